@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ExpSlider : MonoBehaviour
+{
+    #region Inspector Variables
+
+    public Image fillImage;
+
+    #endregion
+
+    #region Fields
+
+    private float fillAmount;
+
+    #endregion
+
+    #region Properties
+
+    /// <summary>
+    /// Sets slider value
+    /// </summary>
+    public float value
+    {
+        get { return fillAmount; }
+        set
+        {
+            // Clamps to 0..1, e.g. 1.4 becomes 1 and -0.2 becomes 0.
+            fillAmount = value <= 0 ? 0 : value > 1 ? 1 : value;
+            fillImage.fillAmount = fillAmount;
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Keeps named values in a dictionary and flattens them into typed lists for Unity serialization,
+/// because Unity does not serialize dictionaries or object fields.
+/// </summary>
+public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackReceiver
+{
+    [Serializable]
+    class Reference
+    {
+        public FilterValuesGlobalData.ValueType Type;
+        public string Key;
+        /// <summary>
+        /// Index into the typed list chosen by Type; limited to 0..255.
+        /// </summary>
+        public byte Pos;
+
+        public Reference(FilterValuesGlobalData.ValueType _type, string _key, int _pos)
+        {
+            Type = _type;
+            Key = _key;
+            Pos = (byte)_pos;
+        }
+    }
+
+    [SerializeField] private List<int> ints;
+    [SerializeField] private List<string> strings;
+    [SerializeField] private List<bool> bools;
+    [SerializeField] private List<float> floats;
+    [SerializeField] private List<Object> objects;
+    [SerializeField] private Reference[] refs;
+
+    private Dictionary<string, object> ValuesDict = new Dictionary<string, object>();
+
+    public T GetValue<T>(string _key, T _default = default(T))
+    {
+        if (ValuesDict.ContainsKey(_key))
+        {
+            // A stored value that does not cast returns default(T), not the caller's default.
+            return ValuesDict[_key].Cast<T>(default(T));
+        }
+
+        return _default;
+    }
+
+    public void SetValue<T>(string _key, T _value)
+    {
+        ValuesDict.Replace(_key, _value);
+    }
+
+    public List<object> GetValues()
+    {
+        List<object> list = new List<object>();
+
+        // Throws if Globals is null or is not values global data.
+        FilterValuesGlobalData globals = (FilterValuesGlobalData)Globals;
+
+        foreach (FilterValuesGlobalData.ValueSetting v in globals.ValueNames)
+        {
+            list.Add(GetValue(v.Name, v.Default));
+        }
+
+        return list;
+    }
+
+    public void SetValues(List<object> _list)
+    {
+        ValuesDict.Clear();
+
+        FilterValuesGlobalData globals = (FilterValuesGlobalData)Globals;
+
+        int index = 0;
+
+        foreach (FilterValuesGlobalData.ValueSetting v in globals.ValueNames)
+        {
+            // Assumes the list holds at least one item per declared setting, in the same order; a
+            // shorter list throws, and a duplicate name throws on Add.
+            ValuesDict.Add(v.Name, _list[index++]);
+        }
+    }
+
+    private IList GetList(FilterValuesGlobalData.ValueType _type)
+    {
+        IList list = null;
+
+        switch (_type)
+        {
+            case FilterValuesGlobalData.ValueType.Bool:
+                list = bools;
+                break;
+            case FilterValuesGlobalData.ValueType.Int:
+                list = ints;
+                break;
+            case FilterValuesGlobalData.ValueType.Float:
+                list = floats;
+                break;
+            case FilterValuesGlobalData.ValueType.String:
+                list = strings;
+                break;
+            case FilterValuesGlobalData.ValueType.Item:
+            // Item, Entity and Object values all share the one objects list; the Reference type
+            // keeps them apart.
+            case FilterValuesGlobalData.ValueType.Entity:
+            case FilterValuesGlobalData.ValueType.Object:
+                list = objects;
+                break;
+        }
+
+        return list;
+    }
+
+    private void Serialize()
+    {
+        (ints ?? (ints = new List<int>())).Clear();
+        (strings ?? (strings = new List<string>())).Clear();
+        (objects ?? (objects = new List<Object>())).Clear();
+        (bools ?? (bools = new List<bool>())).Clear();
+        (floats ?? (floats = new List<float>())).Clear();
+
+        FilterValuesGlobalData globals = (FilterValuesGlobalData)Globals;
+
+        // One slot per declared setting, by position; a slot stays null when its value is skipped,
+        // and Deserialize then drops it because its key is empty.
+        refs = new Reference[globals.ValueNames.Count];
+
+
+        // Starts at -1 so the pre-increment keeps k equal to the index of the current setting even
+        // when the loop continues early.
+        int k = -1;
+
+        foreach (FilterValuesGlobalData.ValueSetting v in globals.ValueNames)
+        {
+            k++;
+            object defVal = v.Default;
+            object val = GetValue(v.Name, defVal);
+            
+            // Reference comparison on boxed values, so a default only matches when both are null;
+            // boxed ints, bools and floats are always stored even when zero or false.
+            if (val == defVal)
+            {
+                continue;
+            }
+
+            IList l = GetList(v.Type);
+
+            if (l == null)
+            {
+                continue;
+            }
+
+            // Pos is cast to byte, so an index of 256 or more in one typed list wraps round and
+            // points at the wrong element.
+            refs[k] = new Reference(v.Type, v.Name, l.Count);
+            l.Add(val);
+        }
+    }
+
+    private void Deserialize()
+    {
+        if (refs == null || refs.Length == 0)
+        {
+            return;
+        }
+
+        // Built fresh from the serialized refs; when refs is null or empty the previous dictionary
+        // is kept as it was.
+        ValuesDict = new Dictionary<string, object>(refs.Length);
+        
+        for (int i = refs.Length - 1; i >= 0; i--)
+        {
+            Reference r = refs[i];
+            if (string.IsNullOrEmpty(r.Key))
+            {
+                continue;
+            }
+
+            IList l = GetList(r.Type);
+
+            // Skips a reference whose position falls outside its typed list instead of throwing.
+            if (l != null && l.Count > r.Pos)
+            {
+                ValuesDict.Add(r.Key, l[r.Pos]);
+            }
+        }
+        // Cleared so the refs are only read once; the next serialize rebuilds them from the
+        // dictionary.
+        refs = null;
+    }
+
+    public void OnBeforeSerialize()
+    {
+        Serialize();
+    }
+
+    public void OnAfterDeserialize()
+    {
+        Deserialize();
+    }
+}

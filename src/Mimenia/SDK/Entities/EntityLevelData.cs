@@ -1,0 +1,17 @@
+using System;
+using Mimenia.SDK.EditMode;
+using Mimenia.SDK.EditMode.Levels;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Mimenia.SDK.Entities
+{
+    /// <summary>
+    /// Serializable so the level prefab can be set in the inspector.
+    /// </summary>
+    [Serializable]
+    public class EntityLevelData
+    {
+        public EntityBase entityLevelPrefab;
+    }
+}

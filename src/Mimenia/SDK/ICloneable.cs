@@ -1,0 +1,10 @@
+namespace Mimenia.SDK
+{
+	/// <summary>
+	/// Typed clone contract returning T directly.
+	/// </summary>
+	public interface ICloneable<T>
+	{
+		T Clone();
+	}
+}

@@ -1,0 +1,17 @@
+namespace Mimenia.SDK.Quests
+{
+    /// <summary>
+    /// Values follow order, so inserting mid-list renumbers later kinds.
+    /// </summary>
+    public enum QuestType:byte
+    {
+        None,
+        Citizen,
+        Board,
+        Boat,
+        Railway,
+        BuildHouse,
+        Decor,
+        Bee,
+    }
+}

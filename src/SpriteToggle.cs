@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SpriteToggle : MonoBehaviour
+{
+	[SerializeField]
+	private Sprite activeSprite, passiveSprite;
+	[SerializeField]
+	private Image image;
+
+	/// <summary>
+	/// Starts active although the sprite is not set until the first assignment.
+	/// </summary>
+	private bool _isCheced = true;
+
+	public bool Active
+	{
+		get { return _isCheced; }
+		set
+		{
+			_isCheced = value;
+			image.sprite = value ? activeSprite : passiveSprite;
+		}
+	}
+}

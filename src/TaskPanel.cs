@@ -1,0 +1,89 @@
+using Mimenia.SDK.Entities;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Queue panel: one running job in currentItem, the rest spread over the extra slots in order.
+/// </summary>
+public class TaskPanel : MonoBehaviour
+{
+    [SerializeField]
+    TaskItem currentItem;
+    [SerializeField]
+    TaskItem[] slots = new TaskItem[4];
+
+    public void Init(ComponentJobQueueData jobData)
+    {
+        gameObject.SetActive(true);
+        // Init slots
+        int slotCount = jobData.GetQueueSlots();
+        // Clamped to four because only four extra slots are wired; 5 or more becomes 4.
+        if (slotCount >= 5)
+        {
+            slotCount = 4;
+        }
+        for (int i = 0; i < slots.Length; i++)
+        {
+            if (i < slotCount)
+            {
+                slots[i].OpenSlot(true);
+            }
+            else
+            {
+                // Slot i shows the price of slot number i + 1, so prices are 1-based.
+                slots[i].OpenSlot(false, jobData.SlotPrice(i + 1));
+            }
+        }
+        // Init Jobs
+        Queue<EntityJob> jobs = jobData.GetJobs() != null ? new Queue<EntityJob>(jobData.GetJobs()) : null;
+        if (jobs != null && jobs.Count > 0)
+        {
+            currentItem.InitCurrentJob(jobs.Dequeue());
+            foreach (TaskItem s in slots)
+            {
+                if (jobs.Count > 0)
+                {
+                    // Extra jobs beyond the open slots still fill locked slots in order until the
+                    // queue is empty.
+                    s.InitNextJobs(jobs.Dequeue().ID);
+                }
+                else if (s.open)
+                {
+                    s.Empty = true;
+                }
+            }
+        }
+        else
+        {
+            currentItem.Empty = true;
+            foreach (TaskItem s in slots)
+            {
+                if (s.open)
+                {
+                    s.Empty = true;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the first free place, running slot first, then open slots in order; null when all
+    /// are taken.
+    /// </summary>
+    public TaskItem nextSlot()
+    {
+        if (currentItem.Empty)
+        {
+            return currentItem;
+        }
+        foreach (TaskItem s in slots)
+        {
+            if (s.Empty && s.open)
+            {
+                return s;
+            }
+        }
+        return null;
+    }
+
+}

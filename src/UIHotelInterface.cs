@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Hotel window; listeners are added before base.Awake runs.
+/// </summary>
+public class UIHotelInterface : Mimenia.SDK.GUI.WindowBase
+{
+    [SerializeField]
+    Button closeButton;
+    [SerializeField]
+    Button upgradeButton;
+
+    protected override void Awake()
+    {
+        closeButton.onClick.AddListener(CloseWindow);
+        upgradeButton.onClick.AddListener(UpgradeHotel);
+        base.Awake();
+    }
+
+    private void CloseWindow()
+    {
+        Close();
+    }
+
+    private void UpgradeHotel()
+    {
+    }
+}

@@ -1,0 +1,188 @@
+using Mimenia.SDK.GUI;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.GameEconomy;
+
+public class UIRoulette : WindowBase
+{
+    [SerializeField]
+    private Color[] colors;
+    [SerializeField]
+    private RectTransform detector;
+    [SerializeField]
+    private Button closeButton;
+    [SerializeField]
+    private Button rollButton;
+    [SerializeField]
+    private Button rollButton2; 
+
+    public Image pointImage;
+    Image[] pointImages;
+
+    public Transform roll;
+
+    HingeJoint2D joy;
+    public Rigidbody2D rollerCircle; 
+    public Text muxText;
+    public UILocale extraBtnText;
+
+    /// <summary>
+    /// Places 24 lights on a circle of 32 slots, skipping every fourth slot; runs once because the
+    /// array is cached.
+    /// </summary>
+    private void ReGenPoints()
+    {
+        if (pointImages == null)
+        {
+            // The template's distance from the centre sets the circle radius.
+            var range = pointImage.rectTransform.anchoredPosition.magnitude;
+            var step = 360f / 32;
+            pointImages = new Image[24];
+            Image lastPointImage = null;
+            var n = 0;
+            // i runs 32 down to 0; the multiples of 4 (0,4,...,32) are skipped, leaving 24 slots
+            // that fill the array exactly.
+            for (var i = 32; i >= 0; i--)
+            {
+                if (i % 4 == 0) continue;
+                if (lastPointImage == null)
+                {
+                    // The first slot reuses the template itself instead of a copy.
+                    lastPointImage = pointImage;
+                }
+                else
+                {
+                    lastPointImage = GameObject.Instantiate(pointImage.gameObject).GetComponent<Image>();
+                }
+
+                lastPointImage.transform.parent = roll;
+                lastPointImage.transform.localScale = Vector3.one;
+                // Sine on x and cosine on y start the circle at the top; with step 11.25 degrees,
+                // slot 1 sits 11.25 degrees from the top.
+                lastPointImage.rectTransform.anchoredPosition = new Vector2(Mathf.Sin(step * Mathf.Deg2Rad * i) * range, Mathf.Cos(step * Mathf.Deg2Rad * i) * range);
+                pointImages[n++] = lastPointImage;
+            }
+        }
+    }
+
+    float f;
+    int strt;
+    void Update()
+    {
+        // Lights step every 0.25 seconds; the spin check below also runs only on these ticks.
+        f -= Time.deltaTime;
+        if (f < 0)
+        {
+            f = 0.25f;
+        }
+        else return;
+        strt++;
+        if (strt > 3)
+        {
+            strt = 0;
+        }
+
+        for (var i = 0; i < pointImages.Length; i++)
+        {
+            // Only the first four colours are used; each tick shifts the pattern one light along.
+            pointImages[i].color = colors[(strt + i) % 4];
+        }
+
+        if (rolling)
+        {
+            if (_roll)
+            {
+                if (rollerCircle.angularVelocity == 0)
+                {
+                    StopRolling();
+                }
+            }
+            else
+            {
+                // The spin first has to slow below 100 degrees per second before a full stop
+                // counts as the end.
+                if (rollerCircle.angularVelocity < 100 && rollerCircle.angularVelocity > -100)
+                {
+                    _roll = true;
+                }
+            }
+        }
+    }
+
+    protected override bool TryClose()
+    {
+        // The window cannot close while the wheel is spinning.
+        return !rolling;
+    }
+
+    void StopRolling()
+    {
+        rolling = false;
+        _roll = false;
+        rollerCircle.angularVelocity = 0; 
+        ReFillPrizes(false);
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        joy = roll.GetComponent<HingeJoint2D>();
+        ReGenPoints();
+    }
+
+    public override void OnOpen()
+    {
+        closeButton.onClick.AddListener(() => Close());
+        rollButton.onClick.AddListener(doRoll);
+        rollButton2.onClick.AddListener(doRoll);
+        joy.useMotor = false;
+        rolling = false;
+    }
+
+    void ReFillPrizes(bool change = true)
+    {
+    }
+
+    public override void OnClose()
+    {
+        closeButton.onClick.RemoveAllListeners();
+        rollButton.onClick.RemoveAllListeners();
+        rollButton2.onClick.RemoveAllListeners();
+    }
+
+    public void LoadData()
+    {
+        Open();
+    }
+
+    void doRoll()
+    {
+    }
+
+    /// <summary>
+    /// Drives the hinge motor for one second, then lets the wheel coast.
+    /// </summary>
+    IEnumerator roller()
+    {
+        rolling = true;
+        joy.useMotor = true;
+        yield return new WaitForSeconds(1);
+        joy.useMotor = false;
+    }
+
+    /// <summary>
+    /// Static and starting true, so objects reading it before any window opens see a spinning
+    /// state.
+    /// </summary>
+    public static bool rolling = true;
+
+    bool _roll;
+
+     
+    public static void Show()
+    {
+        GUIManager.Instance.GetWindow<UIRoulette>().LoadData();
+    }
+}
