@@ -39,14 +39,14 @@ public class DBComponentManager : ScriptableObject
         if (cached != null)
         {
             Debug.LogWarning("Component " + cached.ComponentType.Name + " do already exist.");
-            return cached.Component;
+            return (iComponent)cached.Component;
         }
 
         ComponentLink c = new ComponentLink(this, _type);
         _components.Add(c);
         EditorTools.SetDirtySafe(this);
 
-        return c.Component;
+        return (iComponent)c.Component;
     }
 
     public void RemoveComponent<TComp>() where TComp : iComponent
@@ -110,7 +110,7 @@ public class DBComponentManager : ScriptableObject
         List<iComponent> result = new List<iComponent>();
         foreach (ComponentLink link in _components)
         {
-            result.Add(link.Component);
+            result.Add((iComponent)link.Component);
         }
         return result;
     }
@@ -133,7 +133,7 @@ public class DBComponentManager : ScriptableObject
             return AddComponent(_type);
         }
 
-        return c.Component;
+        return (iComponent)c.Component;
     }
 
     [System.Serializable]

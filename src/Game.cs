@@ -1,4 +1,5 @@
 using UnityEngine;
+using Mimenia.SDK.Config;
 
 
 public class Game : MonoBehaviour {

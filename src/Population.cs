@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Candlelight;
-using DarkTonic.MasterAudio;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 

@@ -33,7 +33,7 @@ public class SoaringText : MonoBehaviour
 
     private const string needLevelKey = "Level_needed";
 
-    public void Init(int level, float duration)
+    public void Init(int level, float duration = 1f)
     {
         // A call made while the hint is already visible is ignored, so the message on screen is
         // never replaced.

@@ -1,6 +1,5 @@
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Progression;
-using Tayx.Graphy.Utils.NumString;
 using UnityEngine;
 using UnityEngine.UI;
 

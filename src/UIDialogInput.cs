@@ -17,6 +17,11 @@ public class UIDialogInput : UIDialogPart
         }
     }
 	
+    public override void Init(UIDialog _owner, UIDialog.Data _data, ref System.Action _onClosed)
+    {
+        inputField.text = string.Empty;
+    }
+
     /// <summary>
     /// Listeners added to the input field while enabled are dropped on disable so they do not pile
     /// up across openings.

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.GameEconomy;
 
 public class UIRoulette : WindowBase
 {

@@ -1,4 +1,3 @@
-using DoozyUI;
 using Mimenia.SDK.GUI;
 using UnityEngine;
 using UnityEngine.UI;

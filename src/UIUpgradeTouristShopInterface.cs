@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Mimenia.SDK.Commands;
 
 /// <summary>
 /// Tourist shop upgrade window; only Close has behaviour, the other buttons do nothing yet.

@@ -1,5 +1,4 @@
 using Mimenia.Core.Function;
-using Spine.Unity;
 using UnityEngine;
 
 [ExecuteInEditMode]

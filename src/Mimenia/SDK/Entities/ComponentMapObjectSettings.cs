@@ -2,7 +2,6 @@ using System;
 using Mimenia.SDK.Map;
 using JetBrains.Annotations;
 using UnityEngine;
-using DisneyMobile.CoreUnitySystems;
 using Pathfinding;
 using Mimenia.SDK.EditMode;
 using Mimenia.SDK.EditMode.Entities;

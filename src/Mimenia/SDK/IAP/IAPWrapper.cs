@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using UnityEngine.Purchasing;
 
-using UnityEngine.Purchasing.Security;
 
 
 namespace Mimenia.SDK.IAP

@@ -21,6 +21,7 @@ namespace Mimenia.SDK.Items
             Data = null;
             Count = 1;
         }
+        public Item(int id) : this(id, 1) { }
         public Item(int id, int pCount)
         {
             this.dataId = id;

@@ -20,7 +20,7 @@ namespace Mimenia.SDK.Networking
 			}
 		}
 
-		public static string uServer = "http://server.example/cb/";
+		public static string uServer = System.Environment.GetEnvironmentVariable("CITYBUILDER_SERVER") ?? "http://127.0.0.1:8317/cb/";
 		public static string uProfile = "profiles/";
 		public static string uStatistic = "statistic/";
 		public static string uOffers = "offers/";

@@ -1,0 +1,235 @@
+// Stand-in for UnityEngine.UI's controls (Unity is not on this machine): Selectable, Button, InputField and ScrollRect.
+// They keep what the code sets and raise their events when their value changes or when clicked.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+	{
+		public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
+
+		[SerializeField] bool m_Interactable = true;
+		[SerializeField] Graphic m_TargetGraphic;
+
+		protected Selectable() { }
+
+		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null); } }
+		public Transition transition { get; set; } = Transition.ColorTint;
+		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+		protected bool isPointerInside { get; private set; }
+		protected bool isPointerDown { get; private set; }
+		protected bool hasSelection { get; private set; }
+
+		public virtual bool IsInteractable() => m_Interactable;
+
+		public virtual void Select()
+		{
+			if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
+			EventSystem.current.SetSelectedGameObject(gameObject);
+		}
+
+		public virtual void OnPointerDown(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left) return;
+			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+			isPointerDown = true;
+		}
+		public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
+		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
+		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
+		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+	}
+
+	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	{
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+		protected Button() { }
+
+		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+
+		// A left click runs the listeners when the button is active and interactable.
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left) return;
+			Press();
+		}
+		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+
+		void Press()
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			m_OnClick.Invoke();
+		}
+	}
+
+	public class InputField : Selectable, ISubmitHandler
+	{
+		public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
+		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
+
+		[SerializeField] string m_Text = "";
+		[SerializeField] int m_CharacterLimit;
+		[SerializeField] Text m_TextComponent;
+		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+		[NonSerialized] bool m_Focused;
+
+		protected InputField() { }
+
+		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public ContentType contentType { get; set; }
+		public Graphic placeholder { get; set; }
+		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
+		public bool readOnly { get; set; }
+		public bool isFocused => m_Focused;
+		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); text = m_Text; } }
+
+		// Setting the text cuts it to characterLimit, shows it in the text component and raises onValueChanged when it changed.
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				string v = value ?? "";
+				if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
+				if (v == m_Text) return;
+				m_Text = v;
+				UpdateLabel();
+				m_OnValueChanged.Invoke(m_Text);
+			}
+		}
+
+		void UpdateLabel()
+		{
+			if (m_TextComponent != null) m_TextComponent.text = contentType == ContentType.Password || contentType == ContentType.Pin ? new string('*', m_Text.Length) : m_Text;
+			if (placeholder != null) placeholder.enabled = m_Text.Length == 0;
+		}
+
+		public void ActivateInputField() { if (IsInteractable() && !readOnly) m_Focused = true; }
+		public void DeactivateInputField()
+		{
+			if (!m_Focused) return;
+			m_Focused = false;
+			m_OnEndEdit.Invoke(m_Text);
+		}
+		public virtual void OnSubmit(BaseEventData eventData) { DeactivateInputField(); }
+		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
+		public override void OnPointerDown(PointerEventData eventData) { base.OnPointerDown(eventData); ActivateInputField(); }
+	}
+
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+	{
+		public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
+		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+		[SerializeField] RectTransform m_Content;
+		[SerializeField] RectTransform m_Viewport;
+		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+		[NonSerialized] Vector2 m_Velocity;
+		[NonSerialized] bool m_Dragging;
+
+		protected ScrollRect() { }
+
+		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
+		public bool horizontal { get; set; } = true;
+		public bool vertical { get; set; } = true;
+		public MovementType movementType { get; set; } = MovementType.Elastic;
+		public bool inertia { get; set; } = true;
+		public float decelerationRate { get; set; } = 0.135f;
+		public float scrollSensitivity { get; set; } = 1f;
+		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+		protected RectTransform viewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
+
+		public void StopMovement() { m_Velocity = Vector2.zero; }
+
+		// The content's box in the view's local space.
+		Bounds ContentBounds()
+		{
+			var corners = new Vector3[4];
+			m_Content.GetWorldCorners(corners);
+			Bounds b = new Bounds(viewRect.InverseTransformPoint(corners[0]), Vector3.zero);
+			for (int i = 1; i < 4; i++) b.Encapsulate(viewRect.InverseTransformPoint(corners[i]));
+			return b;
+		}
+
+		// 0 shows the content's left (bottom) edge, 1 its right (top) edge.
+		float GetNormalized(int axis)
+		{
+			if (m_Content == null) return 0f;
+			Rect view = viewRect.rect;
+			Bounds cb = ContentBounds();
+			float viewMin = axis == 0 ? view.xMin : view.yMin, viewSize = axis == 0 ? view.width : view.height;
+			if (cb.size[axis] <= viewSize) return viewMin > cb.min[axis] ? 1f : 0f;
+			return (viewMin - cb.min[axis]) / (cb.size[axis] - viewSize);
+		}
+
+		void SetNormalized(float value, int axis)
+		{
+			if (m_Content == null) return;
+			Rect view = viewRect.rect;
+			Bounds cb = ContentBounds();
+			float viewMin = axis == 0 ? view.xMin : view.yMin, viewSize = axis == 0 ? view.width : view.height;
+			float offset = (viewMin - cb.min[axis]) - value * (cb.size[axis] - viewSize);
+			if (Mathf.Abs(offset) <= 0.01f) return;
+			Vector3 local = m_Content.localPosition;
+			local[axis] += offset;
+			m_Content.localPosition = local;
+			m_Velocity[axis] = 0f;
+			m_OnValueChanged.Invoke(normalizedPosition);
+		}
+
+		public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
+		public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
+		public Vector2 normalizedPosition
+		{
+			get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
+			set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
+		}
+
+		// Dragging moves the content by the pointer's movement on the enabled axes.
+		public virtual void OnBeginDrag(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
+			m_Dragging = true;
+			m_Velocity = Vector2.zero;
+		}
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
+			Move(eventData.delta);
+			float dt = Time.unscaledDeltaTime;
+			if (dt > 0f) m_Velocity = eventData.delta / dt;
+		}
+		public virtual void OnEndDrag(PointerEventData eventData) { m_Dragging = false; }
+		public virtual void OnScroll(PointerEventData data)
+		{
+			if (!IsActive()) return;
+			Vector2 d = data.scrollDelta;
+			d.y *= -1f;
+			if (vertical && !horizontal && Mathf.Abs(d.x) > Mathf.Abs(d.y)) d.y = d.x;
+			if (horizontal && !vertical && Mathf.Abs(d.y) > Mathf.Abs(d.x)) d.x = d.y;
+			Move(d * scrollSensitivity);
+		}
+
+		void Move(Vector2 delta)
+		{
+			if (m_Content == null) return;
+			if (!horizontal) delta.x = 0f;
+			if (!vertical) delta.y = 0f;
+			if (delta == Vector2.zero) return;
+			m_Content.anchoredPosition += delta;
+			m_OnValueChanged.Invoke(normalizedPosition);
+		}
+	}
+}

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine.Random (Unity is not on this machine): a seedable generator (System.Random behind it).
+using System;
+
+namespace UnityEngine
+{
+	public static class Random
+	{
+		// The state is the seed plus how many numbers were drawn since: restoring it replays the same sequence.
+		[Serializable]
+		public struct State
+		{
+			internal int seed;
+			internal long draws;
+		}
+
+		static int s_Seed = Environment.TickCount;
+		static long s_Draws;
+		static System.Random s_Random = new System.Random(s_Seed);
+
+		public static void InitState(int seed)
+		{
+			s_Seed = seed;
+			s_Draws = 0;
+			s_Random = new System.Random(seed);
+		}
+
+		[Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
+		public static int seed
+		{
+			get { return s_Seed; }
+			set { InitState(value); }
+		}
+
+		public static State state
+		{
+			get { return new State { seed = s_Seed, draws = s_Draws }; }
+			set
+			{
+				InitState(value.seed);
+				for (long i = 0; i < value.draws; i++) s_Random.Next();
+				s_Draws = value.draws;
+			}
+		}
+
+		// In [0, 1], both ends included.
+		static float Value01()
+		{
+			s_Draws++;
+			return (float)(s_Random.Next() / (double)(int.MaxValue - 1));
+		}
+
+		static int NextInt(long count)
+		{
+			s_Draws++;
+			return (int)(s_Random.NextDouble() * count);
+		}
+
+		public static float value => Value01();
+
+		public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * Value01();
+
+		public static int Range(int minInclusive, int maxExclusive)
+		{
+			if (minInclusive == maxExclusive) return minInclusive;
+			if (maxExclusive > minInclusive) return minInclusive + NextInt((long)maxExclusive - minInclusive);
+			return maxExclusive + 1 + NextInt((long)minInclusive - maxExclusive);
+		}
+
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float angle = Value01() * Mathf.PI * 2f, r = Mathf.Sqrt(Value01());
+				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
+			}
+		}
+
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				float z = Value01() * 2f - 1f, angle = Value01() * Mathf.PI * 2f, r = Mathf.Sqrt(1f - z * z);
+				return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
+			}
+		}
+
+		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(Value01(), 1.0 / 3.0);
+
+		public static Quaternion rotation
+		{
+			get
+			{
+				float u1 = Value01(), u2 = Value01() * Mathf.PI * 2f, u3 = Value01() * Mathf.PI * 2f;
+				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
+				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
+			}
+		}
+
+		public static Color ColorHSV() => Color.HSVToRGB(Value01(), Value01(), Value01());
+	}
+}

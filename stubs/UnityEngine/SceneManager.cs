@@ -1,0 +1,154 @@
+// Stand-in for UnityEngine.SceneManagement (Unity is not on this machine). There are no scene files here: the game starts in
+// one scene; LoadScene loads nothing (it logs, renames the scene, and raises the scene events at the start of the next frame).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+	public struct Scene : IEquatable<Scene>
+	{
+		internal int m_Handle;
+		internal Scene(int handle) { m_Handle = handle; }
+		SceneManager.SceneData Data { get { return SceneManager.Find(m_Handle); } }
+
+		public int handle { get { return m_Handle; } }
+		public string name { get { return Data?.Name; } }
+		public string path { get { return Data?.Path; } }
+		public int buildIndex { get { return Data?.BuildIndex ?? -1; } }
+		public bool isLoaded { get { return Data?.Loaded ?? false; } }
+		public bool isDirty { get { return false; } }
+		public bool IsValid() { return Data != null; }
+		public int rootCount { get { return GetRootGameObjects().Length; } }
+		public GameObject[] GetRootGameObjects()
+		{
+			int h = m_Handle;
+			return Engine.Roots.Select(t => t.gameObject).Where(g => SceneManager.SceneOf(g).m_Handle == h).ToArray();
+		}
+		public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
+
+		public bool Equals(Scene other) { return m_Handle == other.m_Handle; }
+		public override bool Equals(object other) { return other is Scene s && Equals(s); }
+		public override int GetHashCode() { return m_Handle; }
+		public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }
+		public static bool operator !=(Scene lhs, Scene rhs) { return lhs.m_Handle != rhs.m_Handle; }
+	}
+
+	public static class SceneManager
+	{
+		internal sealed class SceneData { public int Handle; public string Name, Path; public int BuildIndex; public bool Loaded = true; }
+
+		static readonly List<SceneData> s_Loaded = new List<SceneData>();
+		static readonly List<SceneData> s_All = new List<SceneData>();
+		static readonly List<string> s_BuildScenes = new List<string>();
+		static readonly List<Tuple<string, LoadSceneMode, AsyncOperation>> s_Pending = new List<Tuple<string, LoadSceneMode, AsyncOperation>>();
+		static readonly SceneData s_DontDestroy = new SceneData { Handle = -1, Name = "DontDestroyOnLoad", Path = "DontDestroyOnLoad", BuildIndex = -1 };
+		static int s_NextHandle;
+		static SceneData s_Active;
+		internal const string FirstSceneName = "Main";
+
+		public static event Action<Scene, LoadSceneMode> sceneLoaded;
+		public static event Action<Scene> sceneUnloaded;
+		public static event Action<Scene, Scene> activeSceneChanged;
+
+		static SceneManager() { ResetScenes(); }
+
+		internal static void ResetScenes()
+		{
+			s_Loaded.Clear(); s_All.Clear(); s_BuildScenes.Clear(); s_Pending.Clear();
+			s_Active = NewScene(FirstSceneName);
+			s_Loaded.Add(s_Active);
+		}
+		static SceneData NewScene(string name)
+		{
+			if (!s_BuildScenes.Contains(name)) s_BuildScenes.Add(name);
+			var d = new SceneData { Handle = ++s_NextHandle, Name = name, Path = "Assets/Scenes/" + name + ".unity", BuildIndex = s_BuildScenes.IndexOf(name) };
+			s_All.Add(d);
+			return d;
+		}
+		internal static SceneData Find(int handle)
+		{
+			return handle == -1 ? s_DontDestroy : s_All.FirstOrDefault(s => s.Handle == handle);
+		}
+		internal static Scene SceneOf(GameObject go)
+		{
+			GameObject root = go.transform.root.gameObject;
+			if (root.m_DontDestroyOnLoad) return new Scene(-1);
+			if (Find(root.m_SceneHandle)?.Loaded != true) root.m_SceneHandle = s_Active.Handle;
+			return new Scene(root.m_SceneHandle);
+		}
+		internal static int ActiveHandle { get { return s_Active.Handle; } }
+
+		public static int sceneCount { get { return s_Loaded.Count; } }
+		public static int sceneCountInBuildSettings { get { return s_BuildScenes.Count; } }
+		public static Scene GetActiveScene() { return new Scene(s_Active.Handle); }
+		public static bool SetActiveScene(Scene scene)
+		{
+			SceneData d = Find(scene.m_Handle);
+			if (d == null || d == s_DontDestroy) return false;
+			Scene old = GetActiveScene();
+			s_Active = d;
+			if (old != scene) activeSceneChanged?.Invoke(old, scene);
+			return true;
+		}
+		public static Scene GetSceneAt(int index)
+		{
+			if (index < 0 || index >= s_Loaded.Count) throw new ArgumentException("Invalid scene index: " + index);
+			return new Scene(s_Loaded[index].Handle);
+		}
+		public static Scene GetSceneByName(string name)
+		{
+			SceneData d = s_Loaded.FirstOrDefault(s => s.Name == name || s.Path == name);
+			return new Scene(d?.Handle ?? 0);
+		}
+		public static Scene GetSceneByBuildIndex(int buildIndex)
+		{
+			SceneData d = s_Loaded.FirstOrDefault(s => s.BuildIndex == buildIndex);
+			return new Scene(d?.Handle ?? 0);
+		}
+
+		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
+		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Queue(NameOf(sceneBuildIndex), mode); }
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(sceneName, mode); }
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(NameOf(sceneBuildIndex), mode); }
+		static string NameOf(int index) { return index >= 0 && index < s_BuildScenes.Count ? s_BuildScenes[index] : "Scene" + index; }
+		static AsyncOperation Queue(string name, LoadSceneMode mode)
+		{
+			var op = new AsyncOperation();
+			s_Pending.Add(Tuple.Create(name, mode, op));
+			return op;
+		}
+
+		internal static void RaiseFirstSceneLoaded() { sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single); }
+
+		// Called by Engine.Step at the start of a frame.
+		internal static void ProcessPending()
+		{
+			var pending = s_Pending.ToList();
+			s_Pending.Clear();
+			foreach (var p in pending)
+			{
+				Debug.Log("SceneManager.LoadScene: " + p.Item1 + " (" + p.Item2 + "): no scene files here, nothing is loaded");
+				SceneData d = NewScene(p.Item1);
+				if (p.Item2 == LoadSceneMode.Single)
+				{
+					var old = s_Loaded.ToList();
+					s_Loaded.Clear();
+					s_Loaded.Add(d);
+					foreach (Transform root in Engine.Roots) root.gameObject.m_SceneHandle = d.Handle;
+					Scene before = GetActiveScene();
+					s_Active = d;
+					Time.s_LevelLoadTime = Time.s_Time;
+					foreach (SceneData o in old) { o.Loaded = false; sceneUnloaded?.Invoke(new Scene(o.Handle)); }
+					activeSceneChanged?.Invoke(before, GetActiveScene());
+				}
+				else s_Loaded.Add(d);
+				sceneLoaded?.Invoke(new Scene(d.Handle), p.Item2);
+				p.Item3.Complete();
+			}
+		}
+	}
+}
