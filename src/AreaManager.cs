@@ -1,7 +1,6 @@
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.LanguageSupport;
 using Mimenia.SDK.Tools;
 using Mimenia.SDK.UniversalData;
 using System;

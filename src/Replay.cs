@@ -41,7 +41,7 @@ public class Replay : ISerializable<JsonObject>
         // ReplayManager overwrites this with the seed captured before the save was loaded, so
         // playback can reseed at the same point.
         RandomSeed = global::Random.seed;
-        Revision = Config.CurrentBundle.revision;
+        Revision = Mimenia.SDK.Config.CurrentBundle.revision;
         Savedata = PlayerPrefs.GetString("data_0");
         PlayTime = Clocks.totalTimeInGame;
     }

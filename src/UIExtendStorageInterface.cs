@@ -5,7 +5,6 @@ using Mimenia.SDK.Items;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Smena;
 using Mimenia.SDK.Playable;
-using Mimenia.SDK.LanguageSystem;
 using Mimenia.SDK.Plugins;
 
 /// <summary>

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using Mimenia.SDK;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Tools;
+using UnityEngine;
+
+/// <summary>
+/// The town's own quests of one player: whether the festival (paid with FestivalRepairItems), the ship and the
+/// train are repaired, and the festival that runs for festivalTime seconds, multiplying the drops by festivalMultiplier while it runs.
+/// </summary>
+public class CBQuestManager : PlayerStored
+{
+	public const string NameShort = "qs";
+	public const string NameFull = "Quests";
+
+	public static event Action OnFestivalStart;
+	public static event Action OnFestivalEnd;
+	public static event Action OnFestivalRepaired;
+	public static event Action OnShipRepaired;
+	public static event Action OnTrainRepaired;
+
+	/// <summary>
+	/// The multiplier of the festival that runs now; 1 while none runs.
+	/// </summary>
+	public static float currentFestivalMultiplier = 1f;
+
+	[Tooltip("How long a festival lasts, seconds")]
+	public long festivalTime = 3600;
+
+	[Tooltip("Drops are multiplied by it while the festival runs")]
+	public float festivalMultiplier = 2f;
+
+	[Tooltip("What repairing the festival costs")]
+	public List<Item> FestivalRepairItems = new List<Item>();
+
+	public bool FestivalIsRepaired { get; private set; }
+
+	public bool ShipIsRepaired { get; private set; }
+
+	public bool TrainIsRepaired { get; private set; }
+
+	private long festivalEnd;
+
+	public bool IsFestivalActive()
+	{
+		return festivalEnd > Clocks.time;
+	}
+
+	public void StartFestival()
+	{
+		festivalEnd = Clocks.time + festivalTime;
+		currentFestivalMultiplier = festivalMultiplier;
+		OnFestivalStart.Execute();
+	}
+
+	private void Update()
+	{
+		if (festivalEnd != 0 && !IsFestivalActive() && Player.IsCurrent())
+		{
+			festivalEnd = 0;
+			currentFestivalMultiplier = 1f;
+			OnFestivalEnd.Execute();
+		}
+	}
+
+	/// <summary>
+	/// Pays FestivalRepairItems and repairs the festival; false (nothing paid) if the player lacks any of them.
+	/// </summary>
+	public bool TryRepairFestival()
+	{
+		foreach (Item item in FestivalRepairItems)
+		{
+			if (!Player.Items.CanRemoveItem(item))
+			{
+				return false;
+			}
+		}
+		foreach (Item item in FestivalRepairItems)
+		{
+			Player.Items.RemoveItem(item, null, StatisticTag.Festival);
+		}
+		FestivalIsRepaired = true;
+		OnFestivalRepaired.Execute();
+		return true;
+	}
+
+	public override JsonObject Serialize()
+	{
+		return new JsonObject
+		{
+			{ "fr", FestivalIsRepaired },
+			{ "sr", ShipIsRepaired },
+			{ "tr", TrainIsRepaired },
+			{ "fe", festivalEnd }
+		};
+	}
+
+	public override void Deserialize(JsonObject _data)
+	{
+		_data = _data ?? new JsonObject();
+		FestivalIsRepaired = _data.Get("fr", false);
+		ShipIsRepaired = _data.Get("sr", false);
+		TrainIsRepaired = _data.Get("tr", false);
+		festivalEnd = _data.Get("fe", 0L);
+		if (Player.IsCurrent())
+		{
+			currentFestivalMultiplier = IsFestivalActive() ? festivalMultiplier : 1f;
+		}
+	}
+}
