@@ -14,6 +14,6 @@ public class Bank : MonoBehaviour
 			UnityEngine.Debug.LogError("Bundle do not exists");
 			return;
 		}			
-		IAPWrapper.Purchase(bundle.tag);
+		Mimenia.SDK.IAP.IAPWrapper.Purchase(bundle.tag);
 	}
 }

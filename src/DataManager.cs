@@ -15,7 +15,8 @@ using Object = UnityEngine.Object;
 /// Holds the game's databases and level table. A scene object: on Awake it reads them from the data
 /// files under Resources/Databases (Items, Entities, Tasks, Levels, Bank). In the files, an entry or item
 /// kind is referred to by its id, art by its Resources path, and an entry's component settings are
-/// listed under "settings" with their "component" and "type".
+/// listed under "settings" with their "component" and "type". Every frame it updates the databases'
+/// components (the entities' per-frame and per-second component updates).
 /// </summary>
 public class DataManager : MonoBehaviour
 {
@@ -35,6 +36,13 @@ public class DataManager : MonoBehaviour
         Load();
     }
 
+    private void Update()
+    {
+        foreach (Database db in loaded)
+            foreach (iComponent component in db.Components.GetComponents())
+                component.Update();
+    }
+
     public static void Load()
     {
         loaded.Clear();
@@ -51,6 +59,13 @@ public class DataManager : MonoBehaviour
             Serializer.Populate(pair.Value.CreateReader(), pair.Key);
             if (settings != null) AddSettings((DatabaseEntry)pair.Key, settings);
         }
+
+        // The components that the entity categories name all exist from the start, each ready for its
+        // entities' data to subscribe (ComponentBase.Init); Update runs them every frame.
+        foreach (var set in entities.categorySettings) EntityConnections.CategoryComponentList(set.category);
+        foreach (Database db in loaded)
+            foreach (iComponent component in db.Components.GetComponents())
+                component.Init();
 
         TextAsset bank = Resources.Load<TextAsset>(Folder + "Bank");
         if (bank != null) Mimenia.SDK.IAP.BankBundles.bundles = JArray.Parse(bank.text).ToObject<List<Mimenia.SDK.IAP.VirtualGood>>(Serializer);

@@ -15,7 +15,7 @@ public abstract class DatabaseEntry : ScriptableObject
     [SerializeField] private Database owner;
 
     /// <summary>
-    /// Settings of this entry, one per component; a component without one here gives its category default.
+    /// Settings of this entry, one per component (GetSettings<T> gives the category default of a component without one here).
     /// </summary>
     [SerializeField] protected List<ScriptableObject> settings = new List<ScriptableObject>();
 
@@ -56,12 +56,18 @@ public abstract class DatabaseEntry : ScriptableObject
         return result;
     }
 
+    /// <summary>
+    /// The entry's own settings of the component; an entry that has none yet gets them made, as the
+    /// editor makes them for each entry of a category that carries the component.
+    /// </summary>
     public iComponentSettings GetSettings(iComponent _component)
     {
         foreach (ScriptableObject s in settings)
             if (((iComponentSettings)s).Owner == _component)
                 return (iComponentSettings)s;
-        return _component.GetDefaults(GetCategoryKey());
+        iComponentSettings made = _component.MakeSettings(this, owner, GetCategoryKey());
+        settings.Add((ScriptableObject)made);
+        return made;
     }
 
     public T GetSettings<T>() where T : class, iComponentSettings

@@ -5,7 +5,6 @@ using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
-using Mimenia.SDK.Tools.Pooling;
 using JetBrains.Annotations;
 using Pathfinding;
 using Sirenix.OdinInspector;
@@ -480,7 +479,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     private static void StartTimer()
     {
         if (nextTimer <= 0)
-            nextTimer = Tools.Clocks.time + QuestWaitTime;
+            nextTimer = Mimenia.SDK.Tools.Clocks.time + QuestWaitTime;
 
         if (timer == null)
             timer = Player.Current.StartCoroutine(doTimer());
@@ -492,7 +491,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         while (true)
         {
             // Checks the clock once per second until the wait time has passed.
-            while (nextTimer > Tools.Clocks.time)
+            while (nextTimer > Mimenia.SDK.Tools.Clocks.time)
                 yield return wfs;
 
            var    ctz = Player.Current.Entities.GetEntities<EntityCitizen>();

@@ -344,6 +344,11 @@ public static class Extensions
         return new Vector3(Mathf.Sign(_v.x), Mathf.Sign(_v.y), Mathf.Sign(_v.z));
     }
 
+    public static Vector3 Abs(this Vector3 _v)
+    {
+        return new Vector3(Mathf.Abs(_v.x), Mathf.Abs(_v.y), Mathf.Abs(_v.z));
+    }
+
     public static Vector3 SetX(this Vector3 _v, float _x)
     {
         _v.x = _x;

@@ -59,7 +59,7 @@ public class InterstitialAdMimenia : MonoBehaviour
 
     private void Start()
     {
-        interstitialAd = new InterstitialAd(Config.BundleManager.GoogleInterstitialId);
+        interstitialAd = new InterstitialAd(Mimenia.SDK.Config.BundleManager.GoogleInterstitialId);
         SubscribeEvents();
         RequestAd();
         
@@ -80,7 +80,7 @@ public class InterstitialAdMimenia : MonoBehaviour
     private AdRequest CreateAdRequest()
     {
         AdRequest.Builder builder = new AdRequest.Builder();
-        string[] keywords = Config.BundleManager.AdsKeywords;
+        string[] keywords = Mimenia.SDK.Config.BundleManager.AdsKeywords;
         if (keywords == null)
         {
             return builder.Build();

@@ -26,7 +26,7 @@ public static class Language
         set
         {
             currentLanguage = value;
-            texts = null;
+            texts = Load(value);
             foreach (var reciever in recievers.ToArray())
                 reciever.ChangedLanguage(value);
         }
@@ -42,7 +42,7 @@ public static class Language
         if (texts == null)
             texts = Load(currentLanguage);
         string text = texts.Get(_key, _key);
-        for (int i = 0; i < _args.Length; i++)
+        for (int i = 0; _args != null && i < _args.Length; i++)
             text = text.Replace("{" + i + "}", _args[i]);
         return text;
     }

@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;
 using Pathfinding;
 using Mimenia.SDK.Entities;
 using UnityEngine.Rendering;
-using NorroLio.Infos.Tweens;
 using Mimenia.SDK.Tools;
 
 public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable, IEventSystemHandler
@@ -529,7 +528,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		Pump();
 
 		SelectionHighlight.instance.Hide();
-		RoadHighlight.instance.Hide();
+		//RoadHighlight.instance.Hide(); // waits with the road system (RoadHighlight.cs): restore when it joins
 		SetupSelectionTweener ();
 
 		// Unity's overloaded bool test, so a tweener destroyed after a reverse play counts as

@@ -194,8 +194,7 @@ public class PlayerData : PlayerStored {
             }
         } catch (Exception) {
             Debug.LogError("Failed to encode to JSON. Custom structures and classes can't be serialized - use JsonObjects and JsonArrays instead.");
-            // Returns null when global encoding throws, rather than returning the player data.
-            return null;
+            return currentData;
         }
         return currentData;
         
@@ -276,9 +275,7 @@ public class PlayerData : PlayerStored {
     /// <param name="_onSerialize"></param>
     /// <returns></returns>
     public static T GlobalSerializationSubscribe<T>(string _key, GlobalSerializatorDelegate<T> _onSerialize) {
-        // This checks the per-player serializer table, not the global one; a key already used
-        // there skips global registration.
-        if (CustomSerializers.ContainsKey(_key)) {
+        if (CustomGlobalSerializers.ContainsKey(_key)) {
             return GetGlobal<T>(_key);
         }
         // AddOnce keeps the first global hook registered for a key.

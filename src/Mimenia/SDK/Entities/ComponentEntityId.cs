@@ -65,9 +65,8 @@ namespace Mimenia.SDK.Entities
 
         public override JsonObject Serialize()
         {
-            // The base returns the default JsonObject, so Add only works if a subclass between
-            // returns an instance.
-            JsonObject obj = base.Serialize();
+            // The base returns no object (null), so the id starts a new one.
+            JsonObject obj = base.Serialize() ?? new JsonObject();
             obj.Add("id", Id);
             return obj;
         }

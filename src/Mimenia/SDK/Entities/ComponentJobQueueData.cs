@@ -55,7 +55,7 @@ namespace Mimenia.SDK.Entities
          base.OnInit();
          // Clamps the slot count into [queueSlotsBasic, queueSlotsMax], so an unset count of 0
          // starts at the basic number of slots.
-         queueSlots = (byte)Mathf.Clamp(Settings.queueSlotsBasic, queueSlots, Settings.queueSlotsMax);
+         queueSlots = (byte)Mathf.Clamp(queueSlots, Settings.queueSlotsBasic, Settings.queueSlotsMax);
       }
       #endregion
 
@@ -439,6 +439,7 @@ namespace Mimenia.SDK.Entities
 
       public override void OnViewEnable(EntityView _viewObject)
       {
+         base.OnViewEnable(_viewObject);
          if (GotJob())
          {
             OnProduceBegin?.Invoke(this, jobs.Peek());
@@ -489,9 +490,8 @@ namespace Mimenia.SDK.Entities
             foreach (JsonObject job in jobsArray)
             {
                var jobInst = new EntityJob(job);
-               // lastAddedJob is set only once, so it points at the first loaded job and not the
-               // last one.
-               if (lastAddedJob == null) lastAddedJob = jobInst;
+               // New jobs chain onto the last loaded one.
+               lastAddedJob = jobInst;
 
                jobs.Enqueue(jobInst);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Candlelight;
-using Mimenia.SDK.Map;
 using JetBrains.Annotations;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -1,11 +1,7 @@
 using System;
-using Mimenia.SDK.Map;
 using JetBrains.Annotations;
 using UnityEngine;
 using Pathfinding;
-using Mimenia.SDK.EditMode;
-using Mimenia.SDK.EditMode.Entities;
-using Mimenia.SDK.Tutorial;
 using Object = UnityEngine.Object;
 
 namespace Mimenia.SDK.Entities

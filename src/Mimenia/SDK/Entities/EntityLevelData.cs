@@ -1,6 +1,4 @@
 using System;
-using Mimenia.SDK.EditMode;
-using Mimenia.SDK.EditMode.Levels;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -6,7 +6,7 @@ namespace Mimenia.SDK.Entities
     /// A component of a database (ComponentBase): default settings per category and the settings of
     /// each entry. The per-entity side (Subscribe, Unsubscribe, MakeData) joins with EntityBase.
     /// </summary>
-    public interface iComponent
+    public partial interface iComponent
     {
         string NameShort();
         string NameFull();

@@ -1,4 +1,3 @@
-using Mimenia.SDK.Data;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities

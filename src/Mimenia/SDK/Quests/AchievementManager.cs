@@ -95,8 +95,7 @@ namespace Mimenia.SDK.Quests
 			
 			var repairableMansion = achievementBuilding.Entity as EntityRepairable;
 			if (repairableMansion != null) {
-				// Unsubscribes from OnFinalClick, while the subscription was made on OnBoxOpen.
-				repairableMansion.OnFinalClick -= mansion_OnBoxOpen;
+				repairableMansion.OnBoxOpen -= mansion_OnBoxOpen;
 			}
 		}
 
@@ -199,7 +198,7 @@ namespace Mimenia.SDK.Quests
 				anim.CrossFade(notificationClip.name);
 			}
 			else {
-				Bubbles.Hide(achievementBuilding.Transform);
+				Bubbles.Hide(achievementBuilding.BubbleNode);
 				if (_shine != null)
 					_shine.gameObject.SetActive(false);
 				var go = achievementBuilding.gameObject;

@@ -7,7 +7,8 @@ namespace Mimenia.SDK.Tools
 {
     /// <summary>
     /// Game time in whole seconds. It starts at the Unix time of the first use (so times stored in
-    /// saves stay comparable between sessions) and moves with the frame loop. Timers subscribed per
+    /// saves stay comparable between sessions) and moves with the frame loop (unscaled: a time scale
+    /// of 0 does not stop it). Timers subscribed per
     /// owner fire once, on the first frame at or past their time.
     /// </summary>
     public static class Clocks

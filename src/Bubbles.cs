@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows bubble groups over an entity's bubble node: one group per node and key, the group's
+/// bubbles parented under it. A group with a lifetime hides itself when it runs out.
+/// </summary>
+public static class Bubbles {
+	private static readonly Dictionary<Transform, Dictionary<string, BubbleGroup>> groups = new Dictionary<Transform, Dictionary<string, BubbleGroup>>();
+
+	private static Transform shine;
+
+	public static Bubble BPrefab(GameObject _prefab) {
+		return Object.Instantiate(_prefab).GetComponent<Bubble>();
+	}
+
+	/// <summary>
+	/// An icon bubble built in place, for callers that have no prefab of their own.
+	/// </summary>
+	public static Bubble BCustom(Sprite _icon) {
+		IconBubble bubble = new GameObject("bubble").AddComponent<IconBubble>();
+		bubble.Set(_icon, null);
+		return bubble;
+	}
+
+	/// <summary>
+	/// The shine shown behind a bubble; callers instantiate it.
+	/// </summary>
+	public static Transform GetShine() {
+		if (shine == null) {
+			shine = new GameObject("shine").transform;
+		}
+		return shine;
+	}
+
+	/// <summary>
+	/// The child named "BubbleNode" of an entity's view, or the view itself when it has none.
+	/// </summary>
+	public static Transform GetBubbleNode(Transform _view) {
+		GameObject node = _view.gameObject.FindChildGameObject("BubbleNode");
+		return node != null ? node.transform : _view;
+	}
+
+	/// <summary>
+	/// One icon bubble at _node (key "icon"); a tap on it runs _onClick.
+	/// </summary>
+	public static BubbleGroup ShowIcon(Transform _node, Sprite _icon, System.Action _onClick) {
+		IconBubble bubble = new GameObject("bubble").AddComponent<IconBubble>();
+		bubble.Set(_icon, _onClick);
+		return ShowCustom(_node, "icon", 0, bubble);
+	}
+
+	public static BubbleGroup ShowCustom(Transform _node, float _time, params Bubble[] _bubbles) {
+		return ShowCustom(_node, string.Empty, _time, _bubbles);
+	}
+
+	/// <summary>
+	/// Replaces the group shown at _node under _key. _time is its lifetime in seconds; 0 keeps it.
+	/// </summary>
+	public static BubbleGroup ShowCustom(Transform _node, string _key, float _time, params Bubble[] _bubbles) {
+		Hide(_node, _key);
+		BubbleGroup group = new GameObject("bubbles_" + _key).AddComponent<BubbleGroup>();
+		group.transform.SetParent(_node, false);
+		group.bubbles = _bubbles;
+		foreach (Bubble bubble in _bubbles) {
+			bubble.Owner = group;
+			bubble.transform.SetParent(group.transform, false);
+		}
+		Dictionary<string, BubbleGroup> shown;
+		if (!groups.TryGetValue(_node, out shown)) {
+			groups[_node] = shown = new Dictionary<string, BubbleGroup>();
+		}
+		shown[_key] = group;
+		if (_time > 0) {
+			Hide(group, _time);
+		}
+		return group;
+	}
+
+	public static void Hide(Transform _node, string _key = "") {
+		Dictionary<string, BubbleGroup> shown;
+		BubbleGroup group;
+		if (_node != null && groups.TryGetValue(_node, out shown) && shown.TryGetValue(_key, out group)) {
+			Hide(group);
+		}
+	}
+
+	/// <summary>
+	/// Takes the group off its node at once and destroys it after _time seconds.
+	/// </summary>
+	public static void Hide(BubbleGroup _group, float _time = 0) {
+		if (_group == null) {
+			return;
+		}
+		foreach (Dictionary<string, BubbleGroup> shown in groups.Values) {
+			foreach (KeyValuePair<string, BubbleGroup> pair in shown) {
+				if (pair.Value == _group) {
+					shown.Remove(pair.Key);
+					break;
+				}
+			}
+		}
+		Object.Destroy(_group.gameObject, _time);
+	}
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using Pathfinding;
+using UnityEngine;
+
+/// <summary>
+/// The town map: the navigation grid that map objects stand on. An object's footprint takes the grid
+/// nodes under it (owner and walking penalty), the ring of nodes around it is its safety zone (when it
+/// uses one) and the ring beyond that its bonus zone. Dragging moves one object (CurrenltyDragged).
+/// </summary>
+public class Map : MonoBehaviour
+{
+	public enum MapControlMode { Normal, Drag }
+
+	public static Map instance;
+
+	public MapControlMode currentMode = MapControlMode.Normal;
+
+	public MapObject CurrenltyDragged { get; private set; }
+
+	private Action onDragConfirm, onDragCancel;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	private static GridGraph Grid
+	{
+		get { return AstarPath.active != null ? AstarPath.active.astarData.gridGraph : null; }
+	}
+
+	/// <summary>
+	/// Moves the object so that its footprint covers whole grid cells: an odd side is centred on a cell,
+	/// an even side on the line between two.
+	/// </summary>
+	public static void SnapToNavGrid(MapObject _object)
+	{
+		GridGraph grid = Grid;
+		float cell = grid != null ? grid.nodeSize : 1f;
+		Vector3 corner = grid != null ? grid.center - new Vector3(grid.width, 0f, grid.depth) * (cell * 0.5f) : Vector3.zero;
+		Vector3 pos = _object.transform.position;
+		_object.transform.position = new Vector3(
+			Snap(pos.x - corner.x, _object.MapSize.x, cell) + corner.x,
+			pos.y,
+			Snap(pos.z - corner.z, _object.MapSize.z, cell) + corner.z);
+	}
+
+	private static float Snap(float _offset, float _size, float _cell)
+	{
+		return (Mathf.RoundToInt(_size / _cell) % 2 == 1 ? Mathf.Floor(_offset / _cell) + 0.5f : Mathf.Round(_offset / _cell)) * _cell;
+	}
+
+	/// <summary>
+	/// Writes the object onto the nodes of the area, after taking it off the nodes it held. A node that
+	/// another object holds stays with that object unless _forceClear.
+	/// </summary>
+	public static void ApplyNavArea(Bounds _area, MapObject _object, bool forceClear = false)
+	{
+		Release(_object);
+		GridGraph grid = Grid;
+		if (grid == null || grid.nodes == null)
+		{
+			return;
+		}
+
+		foreach (GraphNode node in grid.GetNodesInArea(_area))
+		{
+			if (node.mapObject != null && node.mapObject != _object && !forceClear)
+			{
+				continue;
+			}
+			node.mapObject = _object;
+			node.Penalty = (uint)_object.Penalty;
+			_object.Nodes.Add(node);
+		}
+
+		Bounds safety = _area;
+		safety.Expand(new Vector3(grid.nodeSize * 2f, 0f, grid.nodeSize * 2f));
+		Bounds bonus = safety;
+		bonus.Expand(new Vector3(grid.nodeSize * 2f, 0f, grid.nodeSize * 2f));
+		foreach (GraphNode node in grid.GetNodesInArea(bonus))
+		{
+			if (_area.Contains(node.position))
+			{
+				continue;
+			}
+			if (!safety.Contains(node.position))
+			{
+				_object.BonusNodes.Add(node);
+			}
+			else if (_object.UseSafety)
+			{
+				if (node.SafetyZones == null)
+				{
+					node.SafetyZones = new List<MonoBehaviour>();
+				}
+				node.SafetyZones.Add(_object);
+				_object.SafetyNodes.Add(node);
+			}
+		}
+	}
+
+	private static void Release(MapObject _object)
+	{
+		foreach (GraphNode node in _object.Nodes)
+		{
+			if (node.mapObject == _object)
+			{
+				node.mapObject = null;
+				node.Penalty = 0;
+			}
+		}
+		foreach (GraphNode node in _object.SafetyNodes)
+		{
+			if (node.SafetyZones != null)
+			{
+				node.SafetyZones.Remove(_object);
+			}
+		}
+		_object.Nodes.Clear();
+		_object.SafetyNodes.Clear();
+		_object.BonusNodes.Clear();
+	}
+
+	/// <summary>
+	/// The object follows the drag from here; the confirm or cancel action runs when the drag ends.
+	/// </summary>
+	public void StartDrag(MapObject _object, Action _onConfirm, Action _onCancel)
+	{
+		currentMode = MapControlMode.Drag;
+		CurrenltyDragged = _object;
+		onDragConfirm = _onConfirm;
+		onDragCancel = _onCancel;
+	}
+
+	/// <summary>
+	/// Ends the drag: the object is written onto the map where it stands, then the confirm or cancel
+	/// action given to StartDrag runs.
+	/// </summary>
+	public void EndDrag(bool _confirm)
+	{
+		MapObject dragged = CurrenltyDragged;
+		Action done = _confirm ? onDragConfirm : onDragCancel;
+		currentMode = MapControlMode.Normal;
+		CurrenltyDragged = null;
+		onDragConfirm = onDragCancel = null;
+		if (dragged != null)
+		{
+			dragged.ApplyToMap();
+		}
+		done.Execute();
+	}
+
+	/// <summary>
+	/// The dragged object changed its footprint (a flip): it is snapped to the grid again.
+	/// </summary>
+	public void SwitchDrag(MapObject _object)
+	{
+		CurrenltyDragged = _object;
+		SnapToNavGrid(_object);
+	}
+}
