@@ -36,7 +36,7 @@ public class JsonObject : Dictionary<string, object>
     public string ToJson()
     {
         var sb = new StringBuilder();
-        JsonWriter.Write(sb, this);
+        JsonText.Write(sb, this);
         return sb.ToString();
     }
 
@@ -52,7 +52,7 @@ public class JsonObject : Dictionary<string, object>
     {
         try
         {
-            return JsonWriter.Parse(_json) as JsonObject;
+            return JsonText.Parse(_json) as JsonObject;
         }
         catch (JsonException)
         {
@@ -73,7 +73,7 @@ public class JsonArray : List<object>
     public string ToJson()
     {
         var sb = new StringBuilder();
-        JsonWriter.Write(sb, this);
+        JsonText.Write(sb, this);
         return sb.ToString();
     }
 
@@ -86,7 +86,7 @@ public class JsonArray : List<object>
     {
         try
         {
-            return JsonWriter.Parse(_json) as JsonArray;
+            return JsonText.Parse(_json) as JsonArray;
         }
         catch (JsonException)
         {
@@ -99,7 +99,7 @@ public class JsonArray : List<object>
 /// Text form of JsonObject and JsonArray. Only JSON values are written: anything else
 /// (custom classes and structures) throws, as PlayerData expects.
 /// </summary>
-static class JsonWriter
+static class JsonText
 {
     public static void Write(StringBuilder _sb, object _value)
     {

@@ -64,6 +64,8 @@ public class Map : MonoBehaviour
 			return;
 		}
 
+		// A node on the area's edge belongs to the cell beside it.
+		_area.Expand(new Vector3(-0.01f, 0f, -0.01f) * grid.nodeSize);
 		foreach (GraphNode node in grid.GetNodesInArea(_area))
 		{
 			if (node.mapObject != null && node.mapObject != _object && !forceClear)

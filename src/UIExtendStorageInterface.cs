@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Smena;
-using Mimenia.SDK.Playable;
 using Mimenia.SDK.Plugins;
 
 /// <summary>

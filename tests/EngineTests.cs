@@ -1,10 +1,13 @@
 using UnityEngine;
 using Xunit;
 
+// The engine stand-in keeps one scene per process, as Unity does: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	/// <summary>The first commit's own scripts, run through the engine stand-in's frame loop.</summary>
-	[Collection("engine")]
+	[Collection("Engine")]
 	public class EngineTests
 	{
 		public EngineTests() { Engine.Reset(); }

@@ -33,7 +33,7 @@ namespace Tests
         public void ItemsPastTheStorageSizeAreRefused()
         {
             LoadData();
-            PlayerItems items = new GameObject("Items").AddComponent<PlayerItems>();
+            PlayerItems items = new GameObject("Player").AddComponent<Player>().Items;
             items.Deserialize(null);
 
             Assert.True(items.AddItem(4, items.Size - 10));

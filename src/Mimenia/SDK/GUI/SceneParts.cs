@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Mimenia.SDK.GUI
+{
+	/// <summary>
+	/// Stands in for the game's scene and prefabs, which are not in src: builds the GUI as the scene
+	/// holds it (a root with GUIManager, the window background, the vignette, SoaringText and one child
+	/// object per window), and, as the inspector would, gives every serialized field of a component
+	/// type (or GameObject, Transform, Sprite) that is still empty a blank child object carrying that
+	/// component (a blank sprite for art). Fields named like templates (…Part, …Prefab, prefab) get
+	/// inactive children, as prefabs are not shown themselves. List cells: see Cells.
+	/// </summary>
+	public static class SceneParts
+	{
+		/// <summary>
+		/// The cell template of a GUIList field ("Owner.field"), by type name; ItemPrefab otherwise.
+		/// </summary>
+		public static readonly Dictionary<string, string> Cells = new Dictionary<string, string>
+		{
+			{ "UIExtendStorageInterface.items", "BuyItemPrefab" },
+			{ "UIUpgradeTouristBoatInterface.needsPrefab", "BuyItemPrefab" },
+			{ "UIBank.bundles", "BankBundlePrefab" },
+			{ "UIFriendsInterface.friendsList", "FriendsIcon" },
+			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
+			{ "AchievementInterface.achievementsPool", "AchievementLine" },
+			{ "UIGiftInterface.items", "ItemPrefab" },
+		};
+
+		/// <summary>
+		/// Components that the scene puts beside a part ("Owner.field"), by type name, where the
+		/// code fetches them with GetComponent.
+		/// </summary>
+		public static readonly Dictionary<string, string> Extras = new Dictionary<string, string>
+		{
+			{ "UIRoulette.roll", "UnityEngine.HingeJoint2D, UnityEngine" },
+			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
+		};
+
+		private const int Depth = 5;
+
+		/// <summary>
+		/// The GUI root with GUIManager and every window of the game, awake; call Engine.Step once
+		/// afterwards so that GUIManager hides the closed windows.
+		/// </summary>
+		public static GUIManager BuildGUI()
+		{
+			var root = new GameObject("GUI", typeof(RectTransform));
+			root.SetActive(false);
+			var manager = Fill(root.AddComponent<GUIManager>(), 0, null);
+			Add(typeof(WindowBackground), root.transform);
+			Add(typeof(GUIVignette), root.transform);
+			Add(typeof(FloatingGUI), root.transform);
+			var soaring = Type.GetType("SoaringText, " + typeof(GUIManager).Assembly.FullName);
+			if (soaring != null)
+				Add(soaring, root.transform);
+			foreach (var type in typeof(WindowBase).Assembly.GetTypes().Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType).OrderBy(t => t.Name))
+				Add(type, root.transform);
+			root.SetActive(true);
+			return manager;
+		}
+
+		/// <summary>
+		/// One scene object carrying T, with its parts, awake.
+		/// </summary>
+		public static T Build<T>(Transform _parent = null) where T : Component
+		{
+			return (T)Add(typeof(T), _parent);
+		}
+
+		private static Component Add(Type _type, Transform _parent)
+		{
+			var go = Child(_type.Name, _parent);
+			bool active = go.activeSelf;
+			go.SetActive(false);
+			var component = Fill(go.AddComponent(_type), 0, null);
+			go.SetActive(active);
+			return component;
+		}
+
+		private static GameObject Child(string _name, Transform _parent)
+		{
+			var go = new GameObject(_name, typeof(RectTransform));
+			if (_parent != null)
+				go.transform.SetParent(_parent, false);
+			return go;
+		}
+
+		private static T Fill<T>(T _component, int _depth, string _cell) where T : Component
+		{
+			if (_depth >= Depth)
+				return _component;
+			for (var type = _component.GetType(); type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
+			{
+				foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.IsDefined(typeof(NonSerializedAttribute), false) || !field.IsPublic && !field.IsDefined(typeof(SerializeField), true))
+						continue;
+					var fieldType = field.FieldType;
+					// The cell template of a list comes from the table.
+					if (_component is GUIList && fieldType == typeof(GUIItem))
+						fieldType = Type.GetType((_cell ?? "ItemPrefab") + ", " + typeof(GUIList).Assembly.FullName) ?? fieldType;
+					string cell, extra;
+					Cells.TryGetValue(type.Name + "." + field.Name, out cell);
+					Extras.TryGetValue(type.Name + "." + field.Name, out extra);
+					if (fieldType.IsArray)
+					{
+						var array = (Array)field.GetValue(_component);
+						for (int i = 0; array != null && i < array.Length; i++)
+						{
+							if (array.GetValue(i) == null || array.GetValue(i).Equals(null))
+								array.SetValue(Part(fieldType.GetElementType(), field.Name + i, _component.transform, _depth, cell), i);
+						}
+						continue;
+					}
+					var value = field.GetValue(_component) as UnityEngine.Object;
+					if (value == null)
+					{
+						var part = Part(fieldType, field.Name, _component.transform, _depth, cell);
+						if (part != null && fieldType.IsInstanceOfType(part))
+							field.SetValue(_component, part);
+						var extraType = extra == null ? null : Type.GetType(extra.Contains(",") ? extra : extra + ", " + typeof(GUIList).Assembly.FullName);
+						var host = part is Component c ? c.gameObject : part as GameObject;
+						if (host != null && extraType != null)
+							Fill(host.AddComponent(extraType), _depth + 1, null);
+					}
+				}
+			}
+			return _component;
+		}
+
+		private static object Part(Type _type, string _name, Transform _parent, int _depth, string _cell)
+		{
+			if (_type == typeof(Sprite))
+				return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+			if (_type == typeof(GameObject))
+				return Child(_name, _parent);
+			if (!typeof(Component).IsAssignableFrom(_type) || _type.IsAbstract)
+				return null;
+			var go = Child(_name, _parent);
+			if (typeof(Transform).IsAssignableFrom(_type))
+				return go.transform;
+			var component = Fill(go.AddComponent(_type), _depth + 1, _cell);
+			if (_name.EndsWith("Part") || _name.EndsWith("Prefab") || _name == "prefab")
+				go.SetActive(false);
+			return component;
+		}
+	}
+}

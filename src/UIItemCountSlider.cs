@@ -1,0 +1,63 @@
+using System;
+using Mimenia.SDK;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// HUD counter of one item of the current player: when the count changes, the shown number runs
+/// to the new count over animationTime, and OnAnimationEnd then reports the item with its count.
+/// </summary>
+public class UIItemCountSlider : MonoBehaviour
+{
+	public static event Action<Item> OnAnimationEnd;
+
+	[SerializeField] private int itemId;
+	[SerializeField] private Text countText;
+	[SerializeField] private float animationTime = 1f;
+
+	private int from, target;
+	private float elapsed;
+	private bool animating;
+
+	private void OnEnable()
+	{
+		PlayerItems.ItemsUpdatedEventGlobal += OnItemsUpdated;
+		if (Player.Current != null)
+			from = target = Player.Current.Items.ItemCount(itemId);
+		countText.text = target.ToString();
+	}
+
+	private void OnDisable()
+	{
+		PlayerItems.ItemsUpdatedEventGlobal -= OnItemsUpdated;
+	}
+
+	private void OnItemsUpdated(Player _player, int _id, int _count, StatisticTag _tag)
+	{
+		if (_id != itemId || !_player.IsCurrent())
+			return;
+		// A change during a run starts the next run from the number on screen.
+		from = animating ? Mathf.RoundToInt(Mathf.Lerp(from, target, elapsed / animationTime)) : target;
+		target = _player.Items.ItemCount(itemId);
+		elapsed = 0f;
+		animating = true;
+	}
+
+	private void Update()
+	{
+		if (!animating)
+			return;
+		elapsed += Time.deltaTime;
+		if (elapsed < animationTime)
+		{
+			countText.text = Mathf.RoundToInt(Mathf.Lerp(from, target, elapsed / animationTime)).ToString();
+			return;
+		}
+		animating = false;
+		from = target;
+		countText.text = target.ToString();
+		OnAnimationEnd?.Invoke(new Item(itemId, target));
+	}
+}
