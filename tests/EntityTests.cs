@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -19,6 +20,9 @@ namespace Tests
         public void AFarmWithJobsIsSavedLoadedAndFinishesThem()
         {
             Engine.Reset();
+            // The game loads its databases once per process, and Population keeps its table of them for good:
+            // a test that loads them again starts that table afresh, as a new start of the game would.
+            typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Engine.ResourcesFolder = Resources();
             new GameObject("DataManager").AddComponent<DataManager>();
             var town = new GameObject("Entities").AddComponent<EntitiesController>();

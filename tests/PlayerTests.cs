@@ -1,0 +1,212 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// The profile's save and load through the game's own Player, built as the scene builds it.
+	/// </summary>
+	[Collection("Engine")]
+	public class PlayerTests : IDisposable
+	{
+		public PlayerTests()
+		{
+			Engine.Reset();
+			NewProcess();
+			Engine.ResourcesFolder = Resources();
+			new GameObject("DataManager").AddComponent<DataManager>();
+		}
+
+		private static string Resources([CallerFilePath] string _file = "")
+		{
+			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+		}
+
+		/// <summary>
+		/// As at a new start of the game (the tests share one process): no profile loaded before, signed out.
+		/// </summary>
+		private static void NewProcess()
+		{
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+		}
+
+		private static void SignIn(string _id)
+		{
+			((Local)Social.Active).SignIn(_id, "Ann");
+			SocialManager.Login();
+			Assert.Equal(_id, SocialManager.id);
+		}
+
+		private static Player.CloudInfo AskServer(Player _player)
+		{
+			Player.CloudInfo info = null;
+			bool answered = false;
+			_player.CheckUploadedProfile(delegate(Player.CloudInfo _info)
+			{
+				info = _info;
+				answered = true;
+			});
+			RunUntil(() => answered);
+			return info;
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		private static void RunUntil(Func<bool> _done)
+		{
+			for (int frame = 0; frame < 1000 && !_done(); frame++)
+			{
+				Engine.Step(0.02f);
+				Thread.Sleep(1);
+			}
+			Assert.True(_done());
+		}
+
+		private static Player StartPlayer()
+		{
+			Player player = new GameObject("Player").AddComponent<Player>();
+			RunUntil(() => player.Loaded);
+			// The first load ends a few frames after Loaded (backup slots, upload).
+			for (int frame = 0; frame < 5; frame++)
+			{
+				Engine.Step(0.02f);
+			}
+			return player;
+		}
+
+		[Fact]
+		public void SaveThenLoadInAFreshPlayerRestoresLevelItemsAndAnEntity()
+		{
+			Player first = StartPlayer();
+			Assert.True(first.IsNewProfile);
+			first.level = 4;
+			int coins = first.Items.Coins.id;
+			first.Items.AddItem(coins, 250);
+			int coinCount = first.Items.ItemCount(coins);
+			EntityData data = EntityDatabase.instance["house"];
+			EntityBase built = EntityBase.Create(data, new Vector3(3f, 0f, 5f), null, first.Entities);
+			Engine.Step(0.02f);
+			first.Save();
+			Object.DestroyImmediate(first.gameObject);
+
+			Player second = StartPlayer();
+			Assert.False(second.IsNewProfile);
+			Assert.Equal(4, second.level);
+			Assert.Equal(coinCount, second.Items.ItemCount(coins));
+			EntityBase loaded = second.Entities.GetEntityByID(built.ID);
+			Assert.NotNull(loaded);
+			Assert.Same(data, loaded.EntityData);
+			Assert.Equal(new Vector3(3f, 0f, 5f), loaded.ViewObjectPosition);
+			Assert.Same(second, loaded.Player);
+		}
+
+		[Fact]
+		public void ACanSaveVetoBlocksASave()
+		{
+			Player player = StartPlayer();
+			player.level = 2;
+			player.Save();
+			string saved = PlayerPrefs.GetString("data_0");
+			Assert.False(string.IsNullOrEmpty(saved));
+
+			Player.CanSaveDelegate veto = delegate(ref bool _canSave) { _canSave = false; };
+			Player.CanSave += veto;
+			try
+			{
+				player.level = 7;
+				player.Save();
+			}
+			finally
+			{
+				Player.CanSave -= veto;
+			}
+			Assert.Equal(saved, PlayerPrefs.GetString("data_0"));
+
+			Object.DestroyImmediate(player.gameObject);
+			Assert.Equal(2, StartPlayer().level);
+		}
+
+		[Fact]
+		public void ADamagedFirstSlotLoadsFromTheNextSlot()
+		{
+			Player first = StartPlayer();
+			first.level = 3;
+			first.Save();
+			Object.DestroyImmediate(first.gameObject);
+
+			// The first load of a session copies slot 0 down into slot 1.
+			Player second = StartPlayer();
+			Assert.Equal(PlayerPrefs.GetString("data_0"), PlayerPrefs.GetString("data_1"));
+			Object.DestroyImmediate(second.gameObject);
+
+			PlayerPrefs.SetString("data_0", "damaged");
+			Player third = StartPlayer();
+			Assert.False(third.IsNewProfile);
+			Assert.Equal(3, third.level);
+		}
+
+		[Fact]
+		public void TheServerCheckReportsANewerProfileUploadedThere()
+		{
+			string address = ServerConfig.uServer;
+			using (ProfileServer server = new ProfileServer())
+			{
+				ServerConfig.uServer = server.Url;
+				try
+				{
+					Player first = StartPlayer();
+					Assert.Null(AskServer(first));
+					first.level = 6;
+					first.Save();
+					Object.DestroyImmediate(first.gameObject);
+
+					// Signed in, the first load of the session uploads the profile; it lands a few frames later.
+					SignIn("player-6");
+					Player second = StartPlayer();
+					Player.CloudInfo info = AskServer(second);
+					for (int attempt = 0; attempt < 50 && info == null; attempt++)
+					{
+						info = AskServer(second);
+					}
+					Assert.NotNull(info);
+					Assert.Equal(6, info.Level);
+					Object.DestroyImmediate(second.gameObject);
+
+					// The same account on a device without that save: a new profile, then the sign-in.
+					PlayerPrefs.DeleteAll();
+					NewProcess();
+					Player device = StartPlayer();
+					Assert.True(device.IsNewProfile);
+					SignIn("player-6");
+					info = AskServer(device);
+					Assert.NotNull(info);
+					Assert.Equal(6, info.Level);
+					Assert.True(info.Level > device.level);
+					Assert.True(info.SaveTime > DateTime.Now.AddMinutes(-1) && info.SaveTime < DateTime.Now.AddMinutes(1));
+				}
+				finally
+				{
+					ServerConfig.uServer = address;
+				}
+			}
+		}
+	}
+}
