@@ -1,6 +1,7 @@
 // The start. In the game, Unity loads the scene and calls the scripts; here this program does that part and no more:
 // it builds the objects that the scene holds (listed as data in scene.json), runs the engine stand-in's frame loop
-// at a fixed frame time for the seconds given as its argument, sends OnApplicationQuit and ends.
+// at a fixed frame time for the seconds given as its argument, sends OnApplicationQuit and ends. The stand-in of the
+// game's profile server runs beside it, on this machine.
 using System;
 using System.Globalization;
 using System.IO;
@@ -17,8 +18,16 @@ static class Program
 		var seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 30f;
 		var game = typeof(AnimatableSortingOrder).Assembly;
 		Engine.Start(game);
+		// The game's profile server is not part of this code: its stand-in runs on this machine, at ServerConfig's address.
+		using var server = new GameServer.ProfileServer(new Uri(Mimenia.SDK.Networking.ServerConfig.uServer).Port,
+			Path.Combine(Engine.DataFolder, "server"));
+		Mimenia.SDK.GUI.SceneParts.BuildGUI();
 		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), game);
 		Engine.Run(seconds, FrameTime);
+		var player = Mimenia.SDK.Player.Current;
+		if (player)
+			Debug.Log($"Player: level {player.level}, {(int)player.Items.Coins.Count} coins, {(int)player.Items.Gems.Count} gems, "
+				+ $"{(int)player.Items.Experience.Count} experience, {player.Entities.GetEntities().Count} entities, last saved {player.LastSave:u}");
 		Engine.Quit();
 		Debug.Log($"Quit after {Time.frameCount} frames, {Time.time:0.0} s of game time");
 		return 0;

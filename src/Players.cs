@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK;
-using Mimenia.SDK.ServerFunctions;
 using Mimenia.SDK.SocialPlatforms;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -72,7 +72,7 @@ public class ProfileLoader : MonoBehaviour {
         if (!Player.Current.Loaded) {
             Unsubscribe();
             // A failed load restores the local profile, and the error appears 3 seconds later.
-            Player.Current.Load(null);
+            Player.Current.Load((string)null);
             Player.Current.CallTimeout(() =>   
                 UIDialog.ShowQueued((StringLocale)DialogTitle, (StringLocale)LoadFailedMessage,
                     new UIDialog.ButtonDefault(LoadFailedOK, null)), 3);
@@ -97,7 +97,7 @@ public class ProfileLoader : MonoBehaviour {
 
     private void DoRevert() {
         Unsubscribe();
-        Player.Current.Load(null);
+        Player.Current.Load((string)null);
     }
 
     private void RemindLater() {

@@ -1,10 +1,7 @@
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Network;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.Events;
 using Mimenia.SDK.Plugins;
-using Mimenia.SDK.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

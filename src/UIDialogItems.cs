@@ -1,9 +1,10 @@
 using System;
+using Mimenia.SDK.Plugins;
 using UnityEngine;
 
 /// <summary>
 /// Item row of the generic dialog: one ItemPrefab cell ("have/need") per item of a
-/// UIDialog.ItemList; an ItemListBuy row is made from its own template.
+/// UIDialog.ItemList. An ItemListBuy row has BuyItemPrefab cells: a bought item refreshes the row.
 /// </summary>
 public class UIDialogItems : UIDialogPart
 {
@@ -22,7 +23,11 @@ public class UIDialogItems : UIDialogPart
 		items.Clear();
 		for (int i = 0; i < info.Items.Count; i++)
 		{
-			((ItemPrefab)items.getElement(i, true)).Init(info.Items[i]);
+			var cell = items.getElement(i, true);
+			if (cell is BuyItemPrefab buy && info is UIDialog.ItemListBuy)
+				buy.Init(info.Items[i], Refresh, StatisticTag.BUY);
+			else
+				((ItemPrefab)cell).Init(info.Items[i]);
 		}
 	}
 }

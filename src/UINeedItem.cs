@@ -27,8 +27,16 @@ public class UINeedItem : WindowBase
 	protected override void Awake()
 	{
 		base.Awake();
-		okButton.onClick.AddListener(OkButtonClick);
 		closeButton.onClick.AddListener(() => Close());
+	}
+
+	/// <summary>
+	/// OK is wired on opening (once), so that a window with an Awake of its own has it too.
+	/// </summary>
+	public override void OnOpen()
+	{
+		okButton.onClick.RemoveListener(OkButtonClick);
+		okButton.onClick.AddListener(OkButtonClick);
 	}
 
 	/// <summary>

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Playable;
 using Mimenia.SDK.Road;
 using Mimenia.SDK.Fences;
 using Mimenia.SDK;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.World;
 
 using JetBrains.Annotations;
 

@@ -1,8 +1,20 @@
 using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.IO;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -104,6 +116,108 @@ namespace Tests
 			buttons[0].Button.onClick.Invoke();
 			Assert.True(second);
 			Assert.False(dialog.IsOpened);
+		}
+
+		private static void RunUntil(Func<bool> _done, float _frame = 0.02f)
+		{
+			for (int frame = 0; frame < 2000 && !_done(); frame++)
+			{
+				Engine.Step(_frame);
+				Thread.Sleep(1);
+			}
+			Assert.True(_done());
+		}
+
+		private static Player StartPlayer()
+		{
+			Player player = new GameObject("Player").AddComponent<Player>();
+			RunUntil(() => player.Loaded);
+			for (int frame = 0; frame < 5; frame++)
+				Engine.Step(0.02f);
+			return player;
+		}
+
+		private static void SignIn(string _id)
+		{
+			((Local)Social.Active).SignIn(_id, "Ann");
+			SocialManager.Login();
+		}
+
+		/// <summary>
+		/// As at a new start of the game on another device: nothing cached, signed out.
+		/// </summary>
+		private static void NewDevice()
+		{
+			PlayerPrefs.DeleteAll();
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+		}
+
+		private static void Press(string _text)
+		{
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.Text.text == _text).Button.onClick.Invoke();
+		}
+
+		[Fact]
+		public void ProfileLoaderPreviewsANewerServerProfileAndCancelRestoresTheLocalOne()
+		{
+			string address = ServerConfig.uServer;
+			using (ProfileServer server = new ProfileServer())
+			{
+				ServerConfig.uServer = server.Url;
+				try
+				{
+					Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
+					new GameObject("DataManager").AddComponent<DataManager>();
+					NewDevice();
+					// A level 6 profile reaches the server: saved, then uploaded by a signed-in start.
+					Player first = StartPlayer();
+					first.level = 6;
+					first.Save();
+					Object.DestroyImmediate(first.gameObject);
+					SignIn("player-6");
+					Player uploader = StartPlayer();
+					Player.CloudInfo info = null;
+					RunUntil(() =>
+					{
+						uploader.CheckUploadedProfile(_info => info = _info);
+						return info != null;
+					});
+					Object.DestroyImmediate(uploader.gameObject);
+
+					// Another device keeps a level 2 profile, and signs in with the scene's ProfileLoader.
+					NewDevice();
+					Player device = StartPlayer();
+					device.level = 2;
+					device.Save();
+					SceneParts.Build<ProfileLoader>();
+					SignIn("player-6");
+					var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+					RunUntil(() => dialog.IsOpened);
+					Assert.Equal("Cloud Save", Title());
+
+					Press("Preview");
+					RunUntil(() => device.Loaded && device.level == 6);
+					// After the preview settles, the dialog asks to replace, wait or cancel.
+					RunUntil(() => dialog.IsOpened, 0.1f);
+					Assert.Equal(3, dialog.GetComponentsInChildren<UIDialogButton>().Length);
+
+					Press("Cancel");
+					Assert.False(dialog.IsOpened);
+					RunUntil(() => device.Loaded && device.level == 2);
+				}
+				finally
+				{
+					ServerConfig.uServer = address;
+				}
+			}
+		}
+
+		private static string Source([CallerFilePath] string _file = "")
+		{
+			return _file;
 		}
 	}
 }

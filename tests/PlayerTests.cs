@@ -30,6 +30,11 @@ namespace Tests
 			new GameObject("DataManager").AddComponent<DataManager>();
 		}
 
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
 		private static string Resources([CallerFilePath] string _file = "")
 		{
 			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
@@ -65,14 +70,11 @@ namespace Tests
 			return info;
 		}
 
-		public void Dispose()
-		{
-			Engine.Reset();
-		}
-
 		private static void RunUntil(Func<bool> _done)
 		{
-			for (int frame = 0; frame < 1000 && !_done(); frame++)
+			// Frames go on until done or 10 s of real time (the server's answers take real time).
+			DateTime giveUp = DateTime.Now.AddSeconds(10);
+			while (!_done() && DateTime.Now < giveUp)
 			{
 				Engine.Step(0.02f);
 				Thread.Sleep(1);
@@ -90,6 +92,21 @@ namespace Tests
 				Engine.Step(0.02f);
 			}
 			return player;
+		}
+
+		/// <summary>
+		/// The upload of a first load lands a few frames later: asks the server until it has the profile.
+		/// </summary>
+		private static Player.CloudInfo WaitForUpload(Player _player)
+		{
+			Player.CloudInfo info = AskServer(_player);
+			DateTime giveUp = DateTime.Now.AddSeconds(10);
+			while (info == null && DateTime.Now < giveUp)
+			{
+				info = AskServer(_player);
+			}
+			Assert.NotNull(info);
+			return info;
 		}
 
 		[Fact]
@@ -178,15 +195,10 @@ namespace Tests
 					first.Save();
 					Object.DestroyImmediate(first.gameObject);
 
-					// Signed in, the first load of the session uploads the profile; it lands a few frames later.
+					// Signed in, the first load of the session uploads the profile.
 					SignIn("player-6");
 					Player second = StartPlayer();
-					Player.CloudInfo info = AskServer(second);
-					for (int attempt = 0; attempt < 50 && info == null; attempt++)
-					{
-						info = AskServer(second);
-					}
-					Assert.NotNull(info);
+					Player.CloudInfo info = WaitForUpload(second);
 					Assert.Equal(6, info.Level);
 					Object.DestroyImmediate(second.gameObject);
 
@@ -201,6 +213,46 @@ namespace Tests
 					Assert.Equal(6, info.Level);
 					Assert.True(info.Level > device.level);
 					Assert.True(info.SaveTime > DateTime.Now.AddMinutes(-1) && info.SaveTime < DateTime.Now.AddMinutes(1));
+				}
+				finally
+				{
+					ServerConfig.uServer = address;
+				}
+			}
+		}
+
+		[Fact]
+		public void AFriendsProfileLoadsFromTheServerByUserId()
+		{
+			string address = ServerConfig.uServer;
+			using (ProfileServer server = new ProfileServer())
+			{
+				ServerConfig.uServer = server.Url;
+				try
+				{
+					// The friend's device: level 5, uploaded on the next start.
+					Player friendsOwn = StartPlayer();
+					friendsOwn.level = 5;
+					friendsOwn.Save();
+					Object.DestroyImmediate(friendsOwn.gameObject);
+					SignIn("friend-5");
+					Player uploader = StartPlayer();
+					Assert.Equal(5, WaitForUpload(uploader).Level);
+					Object.DestroyImmediate(uploader.gameObject);
+
+					// This device: its own new town, then a visit.
+					PlayerPrefs.DeleteAll();
+					NewProcess();
+					Player home = StartPlayer();
+					Player friend = Player.Create();
+					friend.Load("friend-5");
+					RunUntil(() => friend.Loaded);
+
+					Assert.Equal(5, friend.level);
+					Assert.Equal("friend-5", friend.UserId);
+					Assert.Same(friend, Player.Active);
+					Assert.Same(home, Player.Current);
+					Assert.Equal(1, home.level);
 				}
 				finally
 				{

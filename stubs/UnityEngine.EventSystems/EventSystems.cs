@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.EventSystems (Unity is not on this machine): the event data, raycast results, handler interfaces,
 // ExecuteEvents (finds the handler components on a GameObject and calls them), UIBehaviour, BaseRaycaster and EventSystem
-// (current, selection, RaycastAll over the enabled raycasters).
+// (current, selection).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,38 +36,17 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public List<GameObject> hovered = new List<GameObject>();
-		public GameObject pointerEnter { get; set; }
-		public GameObject lastPress { get; private set; }
-		GameObject m_PointerPress;
-		public GameObject pointerPress
-		{
-			get { return m_PointerPress; }
-			set { if (m_PointerPress != value) { lastPress = m_PointerPress; m_PointerPress = value; } }
-		}
-		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
+		public GameObject pointerPress { get; set; }
 		public bool eligibleForClick { get; set; }
-		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public Vector2 scrollDelta { get; set; }
-		public float clickTime { get; set; }
-		public int clickCount { get; set; }
-		public bool useDragThreshold { get; set; } = true;
 		public bool dragging { get; set; }
 		public InputButton button { get; set; }
-		public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
-		public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
-		public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-		public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
 	}
 
 	public struct RaycastResult
@@ -81,9 +60,7 @@ namespace UnityEngine.EventSystems
 		public int sortingLayer;
 		public int sortingOrder;
 		public Vector3 worldPosition;
-		public Vector3 worldNormal;
 		public Vector2 screenPosition;
-		public bool isValid => module != null && gameObject != null;
 		public void Clear() { this = default(RaycastResult); }
 		public override string ToString() => "Name: " + gameObject + "\nmodule: " + module + "\ndistance: " + distance + "\ndepth: " + depth;
 	}
@@ -107,25 +84,8 @@ namespace UnityEngine.EventSystems
 	{
 		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-		public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-
-		public static T ValidateEventData<T>(BaseEventData data) where T : class
-		{
-			if (!(data is T result)) throw new ArgumentException(string.Format("Invalid type: {0} passed to event expecting {1}", data?.GetType(), typeof(T)));
-			return result;
-		}
 
 		// The target's components that implement T and are active (a Behaviour must be enabled and in an active hierarchy).
 		static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
@@ -148,22 +108,6 @@ namespace UnityEngine.EventSystems
 			return handlers.Count > 0;
 		}
 
-		// Sends to the first object, from root up its parents, that handles T; returns it (or null).
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-				if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-			return null;
-		}
-
-		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
-
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-		{
-			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
-			return null;
-		}
 	}
 
 	public abstract class BaseRaycaster : UIBehaviour
@@ -191,9 +135,6 @@ namespace UnityEngine.EventSystems
 			set { if (value != null && s_Systems.Remove(value)) s_Systems.Insert(0, value); }
 		}
 
-		public GameObject firstSelectedGameObject;
-		public int pixelDragThreshold = 10;
-		public bool sendNavigationEvents = true;
 		public GameObject currentSelectedGameObject => m_Selected;
 		public bool alreadySelecting => m_SelectionGuard;
 
@@ -215,28 +156,8 @@ namespace UnityEngine.EventSystems
 		}
 
 		// Hits of every enabled raycaster, the front-most first: higher sort order, then deeper drawing order, then nearer.
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-		{
-			raycastResults.Clear();
-			foreach (BaseRaycaster r in BaseRaycaster.s_Raycasters.ToList())
-				if (r != null && r.IsActive()) r.Raycast(eventData, raycastResults);
-			var sorted = raycastResults.OrderByDescending(h => h.module != null ? h.module.sortOrderPriority : int.MinValue)
-				.ThenByDescending(h => h.module != null ? h.module.renderOrderPriority : int.MinValue)
-				.ThenByDescending(h => h.sortingLayer).ThenByDescending(h => h.sortingOrder)
-				.ThenByDescending(h => h.depth).ThenBy(h => h.distance).ThenBy(h => h.index).ToList();
-			raycastResults.Clear();
-			raycastResults.AddRange(sorted);
-		}
 
 		// Whether the pointer (mouse) is over an object that a raycaster hits.
-		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			var data = new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition };
-			var hits = new List<RaycastResult>();
-			RaycastAll(data, hits);
-			return hits.Count > 0;
-		}
 
 		public override string ToString() => "<b>Selected:</b>" + m_Selected;
 	}

@@ -19,7 +19,6 @@ namespace UnityEngine.Events
 		protected void AddDelegate(Delegate call) { if (call != null) m_Listeners.Add(call); }
 		protected void RemoveDelegate(Delegate call) { m_Listeners.RemoveAll(d => d.Equals(call)); }
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
-		public int GetPersistentEventCount() => 0;
 
 		// A snapshot, so listeners may add or remove listeners while the event runs.
 		protected Delegate[] Calls() => m_Listeners.ToArray();

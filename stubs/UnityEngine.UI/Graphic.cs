@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 
 	public interface IMeshModifier
 	{
-		void ModifyMesh(Mesh mesh);
 		void ModifyMesh(VertexHelper verts);
 	}
 
@@ -20,20 +19,9 @@ namespace UnityEngine.UI
 		readonly List<UIVertex> m_Verts = new List<UIVertex>();
 		readonly List<int> m_Indices = new List<int>();
 
-		public VertexHelper() { }
-		public VertexHelper(Mesh m)
-		{
-			Vector3[] pos = m.vertices; Vector2[] uv = m.uv; Color[] col = m.colors;
-			for (int i = 0; i < pos.Length; i++)
-				AddVert(pos[i], i < col.Length ? (Color32)col[i] : new Color32(255, 255, 255, 255), i < uv.Length ? uv[i] : Vector2.zero);
-			m_Indices.AddRange(m.triangles);
-		}
-
 		public int currentVertCount => m_Verts.Count;
-		public int currentIndexCount => m_Indices.Count;
 
 		public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
-		public void AddVert(UIVertex v) { m_Verts.Add(v); }
 		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
 		{
 			UIVertex v = UIVertex.simpleVert;
@@ -41,28 +29,6 @@ namespace UnityEngine.UI
 			m_Verts.Add(v);
 		}
 		public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
-		public void AddUIVertexQuad(UIVertex[] verts)
-		{
-			int start = m_Verts.Count;
-			for (int i = 0; i < 4; i++) m_Verts.Add(verts[i]);
-			AddTriangle(start, start + 1, start + 2);
-			AddTriangle(start + 2, start + 3, start);
-		}
-		public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-		public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
-
-		// One vertex per triangle corner, in index order.
-		public void GetUIVertexStream(List<UIVertex> stream)
-		{
-			stream.Clear();
-			foreach (int i in m_Indices) stream.Add(m_Verts[i]);
-		}
-		public void AddUIVertexTriangleStream(List<UIVertex> verts)
-		{
-			int start = m_Verts.Count;
-			m_Verts.AddRange(verts);
-			for (int i = 0; i < verts.Count; i++) m_Indices.Add(start + i);
-		}
 
 		public void FillMesh(Mesh mesh)
 		{
@@ -104,7 +70,6 @@ namespace UnityEngine.UI
 		public Canvas canvas => GetComponentInParent<Canvas>();
 		public virtual Material defaultMaterial => defaultGraphicMaterial;
 		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { if (m_Material != value) { m_Material = value; SetMaterialDirty(); } } }
-		public virtual Material materialForRendering => material;
 		public virtual Texture mainTexture => null;
 		// The geometry built by the last rebuild.
 		public Mesh workerMesh => m_Mesh ?? (m_Mesh = new Mesh());
@@ -158,21 +123,10 @@ namespace UnityEngine.UI
 		public virtual void SetNativeSize() { }
 
 		// No frames are rendered between the ends of a fade here: the target colour is applied at once.
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
-		}
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			Color c = color;
-			c.a = alpha;
-			color = c;
-		}
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Text : MaskableGraphic
@@ -192,13 +146,7 @@ namespace UnityEngine.UI
 		public int fontSize { get { return m_FontSize; } set { if (m_FontSize != value) { m_FontSize = value; SetVerticesDirty(); SetLayoutDirty(); } } }
 		public FontStyle fontStyle { get; set; }
 		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
 		public bool resizeTextForBestFit { get; set; }
-		public int resizeTextMinSize { get; set; } = 10;
-		public int resizeTextMaxSize { get; set; } = 40;
-		public float lineSpacing { get; set; } = 1f;
-		public HorizontalWrapMode horizontalOverflow { get; set; }
-		public VerticalWrapMode verticalOverflow { get; set; }
 		public override Texture mainTexture => null;
 
 		// Estimated from the text: half an em per character on the longest line, one line height per line.
@@ -211,7 +159,6 @@ namespace UnityEngine.UI
 				return longest * m_FontSize * 0.5f;
 			}
 		}
-		public virtual float preferredHeight => (m_Text.Length == 0 ? 0 : m_Text.Split('\n').Length) * m_FontSize * lineSpacing;
 
 		// No glyphs are rasterized here, so text adds no geometry.
 		protected override void OnPopulateMesh(VertexHelper toFill) { toFill.Clear(); }
@@ -233,8 +180,6 @@ namespace UnityEngine.UI
 		public Type type { get; set; }
 		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
 		public int fillOrigin { get; set; }
-		public bool fillClockwise { get; set; } = true;
-		public bool fillCenter { get; set; } = true;
 		public float fillAmount { get { return m_FillAmount; } set { float v = Mathf.Clamp01(value); if (m_FillAmount != v) { m_FillAmount = v; SetVerticesDirty(); } } }
 		public bool preserveAspect { get; set; }
 		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
@@ -300,7 +245,6 @@ namespace UnityEngine.UI
 		protected RawImage() { }
 
 		public Texture texture { get { return m_Texture; } set { if (m_Texture != value) { m_Texture = value; SetVerticesDirty(); SetMaterialDirty(); } } }
-		public Rect uvRect { get { return m_UVRect; } set { if (m_UVRect != value) { m_UVRect = value; SetVerticesDirty(); } } }
 		public override Texture mainTexture => m_Texture;
 
 		public override void SetNativeSize()
@@ -322,14 +266,6 @@ namespace UnityEngine.UI
 		protected override void OnEnable() { base.OnEnable(); if (graphic != null) graphic.SetVerticesDirty(); }
 		protected override void OnDisable() { if (graphic != null) graphic.SetVerticesDirty(); base.OnDisable(); }
 
-		public virtual void ModifyMesh(Mesh mesh)
-		{
-			using (var vh = new VertexHelper(mesh))
-			{
-				ModifyMesh(vh);
-				vh.FillMesh(mesh);
-			}
-		}
 		public abstract void ModifyMesh(VertexHelper vh);
 	}
 }

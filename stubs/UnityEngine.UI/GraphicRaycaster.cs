@@ -8,10 +8,8 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class GraphicRaycaster : BaseRaycaster
 	{
-		public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
 
 		public bool ignoreReversedGraphics { get; set; } = true;
-		public BlockingObjects blockingObjects { get; set; }
 
 		protected GraphicRaycaster() { }
 

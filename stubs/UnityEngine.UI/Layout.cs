@@ -12,10 +12,7 @@ namespace UnityEngine.UI
 	public abstract class LayoutGroup : UIBehaviour, ILayoutGroup
 	{
 		[SerializeField] protected RectOffset m_Padding = new RectOffset();
-		[SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
-		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; SetDirty(); } }
-		public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; SetDirty(); } }
 		protected RectTransform rectTransform => transform as RectTransform;
 
 		protected List<RectTransform> rectChildren
@@ -66,11 +63,6 @@ namespace UnityEngine.UI
 		protected GridLayoutGroup() { }
 
 		public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; SetDirty(); } }
-		public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; SetDirty(); } }
-		public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; SetDirty(); } }
-		public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Math.Max(1, value); SetDirty(); } }
-		public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; SetDirty(); } }
-		public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; SetDirty(); } }
 
 		public override void SetLayoutHorizontal() { Arrange(0); }
 		public override void SetLayoutVertical() { Arrange(1); }

@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null); } }
 		public Transition transition { get; set; } = Transition.ColorTint;
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 		protected bool isPointerInside { get; private set; }
 		protected bool isPointerDown { get; private set; }
@@ -84,14 +83,10 @@ namespace UnityEngine.UI
 
 		protected InputField() { }
 
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public ContentType contentType { get; set; }
 		public Graphic placeholder { get; set; }
-		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
 		public bool readOnly { get; set; }
-		public bool isFocused => m_Focused;
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); text = m_Text; } }
 
 		// Setting the text cuts it to characterLimit, shows it in the text component and raises onValueChanged when it changed.
 		public string text
@@ -128,7 +123,6 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
 	{
-		public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
 		[SerializeField] RectTransform m_Content;
@@ -140,18 +134,13 @@ namespace UnityEngine.UI
 		protected ScrollRect() { }
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
-		public MovementType movementType { get; set; } = MovementType.Elastic;
-		public bool inertia { get; set; } = true;
-		public float decelerationRate { get; set; } = 0.135f;
 		public float scrollSensitivity { get; set; } = 1f;
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 		protected RectTransform viewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
-		public void StopMovement() { m_Velocity = Vector2.zero; }
 
 		// The content's box in the view's local space.
 		Bounds ContentBounds()
@@ -189,11 +178,9 @@ namespace UnityEngine.UI
 			m_OnValueChanged.Invoke(normalizedPosition);
 		}
 
-		public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
-		public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 		public Vector2 normalizedPosition
 		{
-			get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
+			get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
 			set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
 		}
 

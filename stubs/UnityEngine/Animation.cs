@@ -16,9 +16,7 @@ namespace UnityEngine
 		public AnimationClip() { name = ""; }
 		// Seconds; set where the clip is made, since no clip data is loaded here.
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
 		public bool isLooping => wrapMode == WrapMode.Loop;
 	}
 
@@ -44,17 +42,12 @@ namespace UnityEngine
 		internal float m_Length, m_NormalizedTime, m_Speed;
 		internal bool m_Loop;
 
-		public int fullPathHash => m_Path;
 		public int shortNameHash => m_Name;
 		public int nameHash => m_Path;
-		public int tagHash => m_Tag;
 		public float length => m_Length;
 		public float normalizedTime => m_NormalizedTime;
 		public float speed => m_Speed;
-		public float speedMultiplier => 1f;
 		public bool loop => m_Loop;
-		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
-		public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
 	}
 
 	public class Animator : Behaviour
@@ -83,11 +76,8 @@ namespace UnityEngine
 		[NonSerialized] float m_LastSync = float.NaN;
 
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public bool keepAnimatorControllerStateOnDisable { get; set; }
 		public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
 		public bool isInitialized => m_Controller != null && isActiveAndEnabled;
-		public bool hasBoundPlayables => isInitialized;
 		public int layerCount => m_Controller == null ? 0 : Math.Max(1, m_Layers.Count);
 
 		// Unity hashes names with CRC-32.
@@ -216,13 +206,10 @@ namespace UnityEngine
 			};
 		}
 
-		public bool IsInTransition(int layerIndex) => false;
 
 		// A state is known once its controller has a clip of that name or it was played on the layer.
 		public bool HasState(int layerIndex, int stateID) => ClipOf(stateID) != null || GetLayer(layerIndex).known.Contains(stateID);
 
-		public float GetLayerWeight(int layerIndex) => GetLayer(layerIndex).weight;
-		public void SetLayerWeight(int layerIndex, float weight) { GetLayer(layerIndex).weight = weight; }
 
 		// Back to each layer's first state at its start, and the parameters to their defaults.
 		public void Rebind()
@@ -307,7 +294,6 @@ namespace UnityEngine
 		}
 
 		public AnimationState this[string name] => m_States.FirstOrDefault(s => s.name == name);
-		public int GetClipCount() => m_States.Count;
 		public IEnumerator GetEnumerator() => m_States.ToList().GetEnumerator();
 
 		public bool isPlaying { get { Sync(); return m_States.Any(s => s.Running); } }
@@ -323,8 +309,6 @@ namespace UnityEngine
 			if (this.clip == null) this.clip = clip;
 		}
 
-		public void RemoveClip(string clipName) { m_States.RemoveAll(s => s.name == clipName); }
-		public void RemoveClip(AnimationClip clip) { m_States.RemoveAll(s => s.clip == clip); }
 
 		public bool Play() => Play(PlayMode.StopSameLayer);
 		public bool Play(PlayMode mode) => clip != null && Play(m_States.FirstOrDefault(s => s.clip == clip)?.name ?? clip.name, mode);

@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -16,11 +15,7 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 
 		/// <summary>The camera's part of the screen, in 0..1 viewport units.</summary>
 		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
@@ -29,21 +24,16 @@ namespace UnityEngine
 			get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); }
 			set { m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
-		public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
-		public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
 		public float aspect
 		{
 			get { return m_Aspect > 0f ? m_Aspect : pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f; }
 			set { m_Aspect = value; }
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
 		internal override void OnAdded() { Engine.s_Cameras.Add(this); }
 		public static Camera main { get { return Engine.s_Cameras.FirstOrDefault(c => !c.m_Destroyed && c.isActiveAndEnabled && c.CompareTag("MainCamera")); } }
 		public static Camera current { get { return null; } }
-		public static Camera[] allCameras { get { return Engine.s_Cameras.Where(c => !c.m_Destroyed && c.isActiveAndEnabled).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		// Half extents of the view at distance z along the camera's forward axis.
 		Vector2 HalfSize(float z)

@@ -13,16 +13,10 @@ namespace UnityEngine
 
 		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
-		public float planeDistance { get; set; } = 100f;
-		public bool overrideSorting { get; set; }
 		public int sortingOrder { get; set; }
 		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get { return SortingLayer.IDToName(sortingLayerID); } set { sortingLayerID = SortingLayer.NameToID(value); } }
-		public float scaleFactor { get; set; } = 1f;
 		public float referencePixelsPerUnit { get; set; } = 100f;
-		public bool pixelPerfect { get; set; }
 
-		public bool isRootCanvas => transform == null || transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 		public Canvas rootCanvas
 		{
 			get
@@ -43,14 +37,12 @@ namespace UnityEngine
 	public struct UIVertex
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public Vector4 tangent;
 		public Color32 color;
-		public Vector2 uv0, uv1, uv2, uv3;
+		public Vector2 uv0;
 
 		public static UIVertex simpleVert => new UIVertex
 		{
-			position = Vector3.zero, normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f), color = new Color32(255, 255, 255, 255),
+			position = Vector3.zero, color = new Color32(255, 255, 255, 255),
 		};
 	}
 

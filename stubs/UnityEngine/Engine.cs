@@ -88,7 +88,6 @@ namespace UnityEngine
 		public static void Step(float deltaTime)
 		{
 			Time.BeginFrame(Math.Max(0f, deltaTime));
-			SceneManagement.SceneManager.ProcessPending();
 			Input.BeginFrame();
 			// Start, once, before the first Update (components that start during this pass start too)
 			for (int i = 0; i < s_Behaviours.Count; i++)
@@ -114,6 +113,7 @@ namespace UnityEngine
 			Resume(ReadyAfterUpdate);
 			RunInvokes();
 			Broadcast("LateUpdate");
+			Canvas.ForceUpdateCanvases(); // as before rendering: dirty layouts and UI geometry are rebuilt
 			s_EndOfFramePass++;
 			Resume(c => c.m_Wait is WaitForEndOfFrame && c.m_WaitStamp < s_EndOfFramePass);
 			var due = s_PendingDestroy.Where(p => p.Value <= Time.s_Time + Epsilon).ToList();
@@ -471,7 +471,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		internal static double s_Time, s_UnscaledTime, s_FixedTime, s_LevelLoadTime;
+		internal static double s_Time, s_UnscaledTime, s_FixedTime;
 		internal static float s_DeltaTime, s_UnscaledDeltaTime, s_SmoothDeltaTime, s_TimeScale = 1f, s_FixedDeltaTime = 0.02f;
 		internal static int s_FrameCount;
 		internal static bool s_InFixedStep;
@@ -487,7 +487,7 @@ namespace UnityEngine
 		}
 		internal static void ResetTime()
 		{
-			s_Time = s_UnscaledTime = s_FixedTime = s_LevelLoadTime = 0;
+			s_Time = s_UnscaledTime = s_FixedTime = 0;
 			s_DeltaTime = s_UnscaledDeltaTime = s_SmoothDeltaTime = 0f;
 			s_TimeScale = 1f; s_FixedDeltaTime = 0.02f; s_FrameCount = 0; s_InFixedStep = false;
 		}
@@ -504,10 +504,6 @@ namespace UnityEngine
 		}
 		public static int frameCount { get { return s_FrameCount; } }
 		/// <summary>Here: the unscaled time that Engine.Step has advanced (so that runs are repeatable).</summary>
-		public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-		public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = value; } }
 		public static float fixedTime { get { return (float)s_FixedTime; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 	}
 }

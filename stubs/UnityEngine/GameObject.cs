@@ -36,7 +36,6 @@ namespace UnityEngine
 		public Transform transform { get { return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
 		public int layer { get { return m_Layer; } set { m_Layer = value; } }
-		public bool isStatic { get; set; }
 		public string tag { get { return m_Tag; } set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
 		public bool CompareTag(string tag) { return m_Tag == tag; }
 		public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.SceneOf(this); } }
@@ -90,7 +89,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return Live.FirstOrDefault(type.IsInstanceOfType); }
 		public Component GetComponent(string type) { return Live.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type); }
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { return Live.OfType<T>().ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live.OfType<T>()); }
 		public Component[] GetComponents(Type type) { return Live.Where(type.IsInstanceOfType).ToArray(); }
@@ -148,12 +146,6 @@ namespace UnityEngine
 			if (!Engine.SendMessage(targets, methodName, parameter) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			var targets = InParent(typeof(Transform), false).Select(t => t.gameObject).ToList();
-			if (!Engine.SendMessage(targets, methodName, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
 
 		// ---- finding ----
 		public static GameObject Find(string name)
@@ -173,9 +165,6 @@ namespace UnityEngine
 			}
 			return Engine.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return Engine.AllGameObjects().FirstOrDefault(g => g.m_Tag == tag && g.activeInHierarchy); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllGameObjects().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 
 	public class Component : Object
@@ -194,7 +183,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-		public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
 		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
@@ -225,7 +213,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(methodName, value, options); }
 	}
 
 	public class Behaviour : Component

@@ -19,11 +19,8 @@ namespace UnityEngine
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
 		public TouchType type { get; set; }
 		public float radius { get; set; }
-		public float radiusVariance { get; set; }
 	}
 
 	public static class Input
@@ -40,8 +37,6 @@ namespace UnityEngine
 		static Vector2 s_PendingScroll, s_FrameScroll;
 
 		// ---- setters for the start program and tests (not Unity API) ----
-		/// <summary>Moves the mouse and sets the left button.</summary>
-		public static void SetMouse(Vector3 position, bool pressed) { SetMousePosition(position); SetMouseButton(0, pressed); }
 		public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
 		public static void SetMouseButton(int button, bool pressed)
 		{
@@ -126,11 +121,7 @@ namespace UnityEngine
 
 		// ---- Unity API ----
 		public static Vector3 mousePosition { get { return s_FrameMouse; } }
-		public static Vector2 mouseScrollDelta { get { return s_FrameScroll; } }
 		public static bool mousePresent { get { return true; } }
-		public static bool touchSupported { get { return false; } }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static int touchCount { get { return s_FrameTouches.Length; } }
 		public static Touch[] touches { get { return (Touch[])s_FrameTouches.Clone(); } }
 		public static Touch GetTouch(int index)
@@ -179,7 +170,6 @@ namespace UnityEngine
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
-		public static bool anyKey { get { return s_FrameKeys.Count > 0 || s_FrameHeld.Any(b => b); } }
 		public static bool anyKeyDown { get { return s_FrameKeysDown.Count > 0 || s_FrameDown.Any(b => b); } }
 
 		// The default buttons and axes of Unity's input settings.

@@ -11,8 +11,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool m_Awoken, m_Started, m_OnEnableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-		public bool runInEditMode { get; set; }
 
 		public static void print(object message) { Debug.Log(message); }
 		internal override void OnAdded() { Engine.s_Behaviours.Add(this); }
@@ -35,8 +33,6 @@ namespace UnityEngine
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
 			return Engine.StartCoroutine(this, routine, methodName);
 		}
-		[Obsolete("StartCoroutine_Auto has been deprecated. Use StartCoroutine instead")]
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => c.m_Owner == this && c.m_Root == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine && c.m_Owner == this); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(c => c.m_Owner == this && c.m_MethodName == methodName); }
@@ -44,15 +40,6 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			if (repeatRate <= 0f) throw new UnityException("Invoke repeat rate has to be larger than 0.00001F");
-			Engine.AddInvoke(this, methodName, time, repeatRate);
-		}
-		public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.Owner == this); }
-		public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName); }
-		public bool IsInvoking() { return Engine.s_Invokes.Any(i => i.Owner == this); }
-		public bool IsInvoking(string methodName) { return Engine.s_Invokes.Any(i => i.Owner == this && i.Method == methodName); }
 	}
 
 	public class UnityException : Exception
@@ -93,36 +80,6 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	// Real time here is the unscaled time that Engine.Step advances.
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_WaitUntil = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_WaitUntil < 0f) m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-				bool wait = Time.realtimeSinceStartup + 1e-5f < m_WaitUntil;
-				if (!wait) m_WaitUntil = -1f;
-				return wait;
-			}
-		}
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
 	// A coroutine that yields an AsyncOperation resumes once isDone; subclasses (web requests, scene loads) say when.
 	public class AsyncOperation : YieldInstruction
 	{
@@ -132,7 +89,6 @@ namespace UnityEngine
 		public bool isDone { get { return PollDone(); } }
 		public float progress { get { return isDone ? 1f : m_Progress; } }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		internal virtual bool PollDone() { return m_IsDone; }
 		internal void Complete()
 		{

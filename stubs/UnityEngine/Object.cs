@@ -77,9 +77,7 @@ namespace UnityEngine
 
 		// ---- Find ----
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		public static Object FindObjectOfType(Type type) { return Engine.FindObjects(type).FirstOrDefault(); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type).ToArray(); }
 
 		// ---- Instantiate ----
 		public static Object Instantiate(Object original) { return Clone(original, null, true, null, null); }

@@ -38,8 +38,6 @@ namespace UnityEngine
 
 		public bool isPlaying { get { Sync(); return m_Playing && !m_Paused; } }
 		public bool isPaused => m_Paused;
-		public bool isStopped { get { Sync(); return !m_Playing && m_Particles.Count == 0; } }
-		public bool isEmitting { get { Sync(); return m_Playing && !m_Paused; } }
 		public int particleCount { get { Sync(); return m_Particles.Count; } }
 
 		// Ages the particles to the game clock; a non-looping system stops emitting after its duration.

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum SpritePackingMode { Tight = 0, Rectangle = 1 }
-	public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Renderer : Component
@@ -21,15 +19,12 @@ namespace UnityEngine
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-		public string sortingLayerName { get { return SortingLayer.IDToName(m_SortingLayerID); } set { m_SortingLayerID = SortingLayer.NameToID(value); } }
-		public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
 
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
 			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
-		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; m_Instanced = false; } }
 
 		// Reading material(s) gives this renderer its own copies of the shared materials, once, as in Unity.
 		public Material material
@@ -40,7 +35,7 @@ namespace UnityEngine
 		public Material[] materials
 		{
 			get { Instance(); return (Material[])m_Materials.Clone(); }
-			set { sharedMaterials = value; m_Instanced = true; }
+			set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; m_Instanced = true; }
 		}
 
 		void Instance()
@@ -80,7 +75,6 @@ namespace UnityEngine
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public bool flipX { get; set; }
 		public bool flipY { get; set; }
-		public SpriteDrawMode drawMode { get; set; }
 		public Vector2 size { get { return m_Size; } set { m_Size = value; } }
 		internal override Bounds localBounds => m_Sprite != null ? m_Sprite.bounds : base.localBounds;
 	}
@@ -103,20 +97,9 @@ namespace UnityEngine
 
 		public bool useWorldSpace { get; set; } = true;
 		public bool loop { get; set; }
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
 		public int positionCount { get { return m_Positions.Length; } set { Array.Resize(ref m_Positions, Math.Max(0, value)); } }
 		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public Vector3 GetPosition(int index) => m_Positions[index];
-		public void SetPositions(Vector3[] positions) { Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length)); }
-		public int GetPositions(Vector3[] positions)
-		{
-			int n = Math.Min(positions.Length, m_Positions.Length);
-			Array.Copy(m_Positions, positions, n);
-			return n;
-		}
 		internal override Bounds localBounds
 		{
 			get
@@ -175,15 +158,12 @@ namespace UnityEngine
 			return m;
 		}
 
-		public int vertexCount => m_Vertices.Length;
 		public Vector3[] vertices
 		{
 			get { return (Vector3[])m_Vertices.Clone(); }
 			set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); }
 		}
-		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
-		public Vector2[] uv2 { get { return (Vector2[])m_UV2.Clone(); } set { m_UV2 = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; } }
 		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
@@ -205,8 +185,6 @@ namespace UnityEngine
 		}
 
 		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-		public void SetNormals(List<Vector3> inNormals) { m_Normals = inNormals.ToArray(); }
-		public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
 		public void SetUVs(int channel, List<Vector2> uvs)
 		{
 			if (channel == 0) m_UV = uvs.ToArray();
@@ -221,7 +199,6 @@ namespace UnityEngine
 			m_SubMeshes[submesh] = (int[])triangles.Clone();
 			if (calculateBounds) RecalculateBounds();
 		}
-		public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
 
 		public void Clear() { Clear(true); }
 		public void Clear(bool keepVertexLayout)
@@ -313,11 +290,7 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor(s_Color); } set { SetColor(s_Color, value); } }
 		public Texture mainTexture { get { return GetTexture(s_MainTex); } set { SetTexture(s_MainTex, value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset(s_MainTex); } set { SetTextureOffset(s_MainTex, value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale(s_MainTex); } set { SetTextureScale(s_MainTex, value); } }
 
-		public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-		public bool HasProperty(int nameID) => Find(nameID) is Property p && (p.hasValue || p.hasColor || p.hasTexture);
 
 		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
 		public void SetFloat(int nameID, float value) { Property p = Get(nameID); p.value = value; p.hasValue = true; }
@@ -338,12 +311,6 @@ namespace UnityEngine
 
 		public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
 		public void SetTextureOffset(int nameID, Vector2 value) { Get(nameID).offset = value; }
-		public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
-		public Vector2 GetTextureOffset(int nameID) => Find(nameID)?.offset ?? Vector2.zero;
-		public void SetTextureScale(string name, Vector2 value) { SetTextureScale(Shader.PropertyToID(name), value); }
-		public void SetTextureScale(int nameID, Vector2 value) { Get(nameID).scale = value; }
-		public Vector2 GetTextureScale(string name) => GetTextureScale(Shader.PropertyToID(name));
-		public Vector2 GetTextureScale(int nameID) => Find(nameID)?.scale ?? Vector2.one;
 	}
 
 	public class Texture : Object
@@ -351,7 +318,6 @@ namespace UnityEngine
 		internal int m_Width, m_Height;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
@@ -370,10 +336,6 @@ namespace UnityEngine
 
 		public TextureFormat format { get; private set; }
 
-		public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color; }
-		public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-		public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
 		public void Apply() { }
 		public bool Resize(int width, int height)
 		{
@@ -398,8 +360,6 @@ namespace UnityEngine
 
 		public Texture2D texture => m_Texture;
 		public Rect rect => m_Rect;
-		public Rect textureRect => m_Rect;
-		public Vector2 textureRectOffset => Vector2.zero;
 		public Vector2 pivot => m_Pivot;
 		public float pixelsPerUnit => m_PixelsPerUnit;
 		public bool packed { get; internal set; }
@@ -447,19 +407,15 @@ namespace UnityEngine
 			if (i < 0) { s_Names.Add(name); i = s_Names.Count - 1; }
 			return i;
 		}
-		public static string IDToName(int id) => id >= 0 && id < s_Names.Count ? s_Names[id] : "<unknown layer>";
 	}
 
 	// Gizmos are drawn only in the editor's scene view, which does not exist here: colour and matrix are kept, draws go nowhere.
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 }
 
@@ -469,7 +425,6 @@ namespace UnityEngine.Rendering
 	{
 		public int sortingOrder { get; set; }
 		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get { return SortingLayer.IDToName(sortingLayerID); } set { sortingLayerID = SortingLayer.NameToID(value); } }
 	}
 }
 

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement (Unity is not on this machine). There are no scene files here: the game starts in
-// one scene; LoadScene loads nothing (it logs, renames the scene, and raises the scene events at the start of the next frame).
+// Stand-in for UnityEngine.SceneManagement (Unity is not on this machine). There are no scene files here: the game runs in
+// the one scene that it starts in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,9 +19,7 @@ namespace UnityEngine.SceneManagement
 		public string path { get { return Data?.Path; } }
 		public int buildIndex { get { return Data?.BuildIndex ?? -1; } }
 		public bool isLoaded { get { return Data?.Loaded ?? false; } }
-		public bool isDirty { get { return false; } }
 		public bool IsValid() { return Data != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 		public GameObject[] GetRootGameObjects()
 		{
 			int h = m_Handle;
@@ -43,7 +41,6 @@ namespace UnityEngine.SceneManagement
 		static readonly List<SceneData> s_Loaded = new List<SceneData>();
 		static readonly List<SceneData> s_All = new List<SceneData>();
 		static readonly List<string> s_BuildScenes = new List<string>();
-		static readonly List<Tuple<string, LoadSceneMode, AsyncOperation>> s_Pending = new List<Tuple<string, LoadSceneMode, AsyncOperation>>();
 		static readonly SceneData s_DontDestroy = new SceneData { Handle = -1, Name = "DontDestroyOnLoad", Path = "DontDestroyOnLoad", BuildIndex = -1 };
 		static int s_NextHandle;
 		static SceneData s_Active;
@@ -57,7 +54,7 @@ namespace UnityEngine.SceneManagement
 
 		internal static void ResetScenes()
 		{
-			s_Loaded.Clear(); s_All.Clear(); s_BuildScenes.Clear(); s_Pending.Clear();
+			s_Loaded.Clear(); s_All.Clear(); s_BuildScenes.Clear();
 			s_Active = NewScene(FirstSceneName);
 			s_Loaded.Add(s_Active);
 		}
@@ -82,17 +79,7 @@ namespace UnityEngine.SceneManagement
 		internal static int ActiveHandle { get { return s_Active.Handle; } }
 
 		public static int sceneCount { get { return s_Loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return s_BuildScenes.Count; } }
 		public static Scene GetActiveScene() { return new Scene(s_Active.Handle); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			SceneData d = Find(scene.m_Handle);
-			if (d == null || d == s_DontDestroy) return false;
-			Scene old = GetActiveScene();
-			s_Active = d;
-			if (old != scene) activeSceneChanged?.Invoke(old, scene);
-			return true;
-		}
 		public static Scene GetSceneAt(int index)
 		{
 			if (index < 0 || index >= s_Loaded.Count) throw new ArgumentException("Invalid scene index: " + index);
@@ -103,52 +90,7 @@ namespace UnityEngine.SceneManagement
 			SceneData d = s_Loaded.FirstOrDefault(s => s.Name == name || s.Path == name);
 			return new Scene(d?.Handle ?? 0);
 		}
-		public static Scene GetSceneByBuildIndex(int buildIndex)
-		{
-			SceneData d = s_Loaded.FirstOrDefault(s => s.BuildIndex == buildIndex);
-			return new Scene(d?.Handle ?? 0);
-		}
-
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Queue(NameOf(sceneBuildIndex), mode); }
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(sceneName, mode); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(NameOf(sceneBuildIndex), mode); }
-		static string NameOf(int index) { return index >= 0 && index < s_BuildScenes.Count ? s_BuildScenes[index] : "Scene" + index; }
-		static AsyncOperation Queue(string name, LoadSceneMode mode)
-		{
-			var op = new AsyncOperation();
-			s_Pending.Add(Tuple.Create(name, mode, op));
-			return op;
-		}
 
 		internal static void RaiseFirstSceneLoaded() { sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single); }
-
-		// Called by Engine.Step at the start of a frame.
-		internal static void ProcessPending()
-		{
-			var pending = s_Pending.ToList();
-			s_Pending.Clear();
-			foreach (var p in pending)
-			{
-				Debug.Log("SceneManager.LoadScene: " + p.Item1 + " (" + p.Item2 + "): no scene files here, nothing is loaded");
-				SceneData d = NewScene(p.Item1);
-				if (p.Item2 == LoadSceneMode.Single)
-				{
-					var old = s_Loaded.ToList();
-					s_Loaded.Clear();
-					s_Loaded.Add(d);
-					foreach (Transform root in Engine.Roots) root.gameObject.m_SceneHandle = d.Handle;
-					Scene before = GetActiveScene();
-					s_Active = d;
-					Time.s_LevelLoadTime = Time.s_Time;
-					foreach (SceneData o in old) { o.Loaded = false; sceneUnloaded?.Invoke(new Scene(o.Handle)); }
-					activeSceneChanged?.Invoke(before, GetActiveScene());
-				}
-				else s_Loaded.Add(d);
-				sceneLoaded?.Invoke(new Scene(d.Handle), p.Item2);
-				p.Item3.Complete();
-			}
-		}
 	}
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return Application.s_DebugBuild; } }
 
 		static void Write(LogType type, object message, Object context)
 		{
@@ -35,8 +34,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { Write(LogType.Error, message, context); }
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
 		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), context); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
 		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context)
 		{
@@ -49,7 +46,6 @@ namespace UnityEngine
 		public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message, context); }
 		// Lines are drawn in the editor's scene view only: there is none here.
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
 		public static void Break() { }
 	}
 
@@ -126,7 +122,6 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		public static event Action quitting;
-		internal static bool s_DebugBuild = true;
 		internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
 		internal static void RaiseQuitting() { quitting?.Invoke(); }
 
@@ -140,8 +135,6 @@ namespace UnityEngine
 			}
 		}
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 
 		static string Folder(string name)
 		{
@@ -150,9 +143,6 @@ namespace UnityEngine
 			return path;
 		}
 		public static string persistentDataPath { get { return Folder("persistent"); } }
-		public static string dataPath { get { return Folder("data"); } }
-		public static string temporaryCachePath { get { return Folder("cache"); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		// Player settings: the start program may set them.
 		public static string version { get; set; } = "1.0";
@@ -161,8 +151,6 @@ namespace UnityEngine
 		public static string identifier { get { return "com." + companyName + "." + productName; } }
 		[Obsolete("bundleIdentifier is deprecated. Please use identifier instead.")]
 		public static string bundleIdentifier { get { return identifier; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		static NetworkReachability? s_Reachability;
 		/// <summary>From the machine's network interfaces, unless the start program or a test sets it.</summary>
@@ -192,7 +180,6 @@ namespace UnityEngine
 
 		public static void Quit() { Engine.s_QuitRequested = true; }
 		public static void Quit(int exitCode) { Quit(); }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		[Obsolete("Application.ExternalCall is deprecated.")]
 		public static void ExternalCall(string functionName, params object[] args)
 		{
@@ -218,10 +205,7 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " " + Environment.MachineName; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
@@ -232,12 +216,9 @@ namespace UnityEngine
 		static int s_Width = 1280, s_Height = 720;
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-		public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; fullScreen = fullscreen; }
 		public static float dpi { get; set; } = 96f;
 		public static bool fullScreen { get; set; }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
-		public static int sleepTimeout { get; set; } = -2;
-		public static Rect safeArea { get { return new Rect(0f, 0f, s_Width, s_Height); } }
 	}
 
 	// Serializes what Unity serializes: public and [SerializeField] fields (no properties) of serializable types.
@@ -399,7 +380,5 @@ namespace UnityEngine
 				.Select(f => Path.GetRelativePath(Engine.ResourcesFolder, Path.ChangeExtension(f, null)).Replace('\\', '/'))
 				.Distinct().Select(p => Load(p, systemTypeInstance)).Where(o => o != null).ToArray();
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
-		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 	}
 }

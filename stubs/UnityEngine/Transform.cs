@@ -26,7 +26,6 @@ namespace UnityEngine
 			m_HasChanged = true;
 			foreach (Transform c in m_Children) c.Changed();
 		}
-		public bool hasChanged { get { return m_HasChanged; } set { m_HasChanged = value; } }
 
 		// ---- local and world values ----
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; Changed(); } }
@@ -68,7 +67,6 @@ namespace UnityEngine
 		}
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 
 		// ---- conversions ----
 		public Vector3 TransformPoint(Vector3 position)
@@ -85,8 +83,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 		public Vector3 TransformVector(Vector3 vector)
 		{
 			Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, vector);
@@ -121,12 +117,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
@@ -190,8 +180,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		[Obsolete("FindChild has been deprecated. Use Find instead")]
-		public Transform FindChild(string n) { return Find(n); }
 		public bool IsChildOf(Transform parent)
 		{
 			for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true;
@@ -205,9 +193,7 @@ namespace UnityEngine
 			s.Remove(this);
 			s.Insert(Math.Max(0, Math.Min(index, s.Count)), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (Transform c in m_Children.ToList()) c.SetParent(null, true); }
 
 		// AddComponent<RectTransform> on a plain Transform replaces it, keeping values, place and children.
 		internal void BecomeRect()
@@ -232,7 +218,6 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		public enum Axis { Horizontal = 0, Vertical = 1 }
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
 		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_SizeDelta = new Vector2(100f, 100f), m_Pivot = new Vector2(0.5f, 0.5f);
@@ -294,15 +279,6 @@ namespace UnityEngine
 				anchoredPosition = new Vector2(a.x + d.x * m_Pivot.x, a.y + d.y * m_Pivot.y);
 			}
 		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Rect pr = ParentRect;
-			int i = (int)axis;
-			Vector2 s = m_SizeDelta;
-			if (i == 0) s.x = size - pr.width * (m_AnchorMax.x - m_AnchorMin.x);
-			else s.y = size - pr.height * (m_AnchorMax.y - m_AnchorMin.y);
-			m_SizeDelta = s;
-		}
 		public void GetLocalCorners(Vector3[] fourCornersArray)
 		{
 			Rect r = rect;
@@ -316,6 +292,5 @@ namespace UnityEngine
 			GetLocalCorners(fourCornersArray);
 			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
 		}
-		public void ForceUpdateRectTransforms() { }
 	}
 }

@@ -41,26 +41,8 @@ namespace UnityEngine
 		public int length => m_Keys.Count;
 		public Keyframe this[int index] => m_Keys[index];
 
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Count; i++)
-			{
-				if (m_Keys[i].time == key.time) return -1;
-				if (m_Keys[i].time > key.time) { m_Keys.Insert(i, key); return i; }
-			}
-			m_Keys.Add(key);
-			return m_Keys.Count - 1;
-		}
 
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int at = AddKey(key);
-			return at;
-		}
 
-		public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 
 		public float Evaluate(float time)
 		{

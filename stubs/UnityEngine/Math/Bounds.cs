@@ -39,38 +39,10 @@ namespace UnityEngine
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
 
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
 
-		public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
 
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out float _);
 
 		// Slab test; distance is 0 when the ray starts inside, as Unity reports.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-12f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tMin = Math.Max(tMin, t1);
-				tMax = Math.Min(tMax, t2);
-				if (tMin > tMax) { distance = 0f; return false; }
-			}
-			if (tMax < 0f) { distance = 0f; return false; }
-			distance = Math.Max(tMin, 0f);
-			return true;
-		}
 
 		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);

@@ -52,11 +52,7 @@ namespace UnityEngine
 		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
 		public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-		public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		public void SetColumn(int index, Vector4 column) { this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w; }
-		public void SetRow(int index, Vector4 row) { this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w; }
 
-		public bool isIdentity => this == identity;
 		public Matrix4x4 transpose
 		{
 			get
@@ -70,7 +66,6 @@ namespace UnityEngine
 		public Quaternion rotation => Quaternion.FromMatrix(this);
 		public Vector3 lossyScale => new Vector3(new Vector3(m00, m10, m20).magnitude, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
 
-		public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
 
 		// General inverse by cofactors; a singular matrix gives Matrix4x4.zero, as in Unity.
 		public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -120,47 +115,11 @@ namespace UnityEngine
 		}
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
 		// OpenGL-style projections, as Unity documents them.
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
 
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float cot = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = cot / aspect;
-			m.m11 = cot;
-			m.m22 = (zFar + zNear) / (zNear - zFar);
-			m.m23 = 2f * zFar * zNear / (zNear - zFar);
-			m.m32 = -1f;
-			return m;
-		}
 
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-			float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-			float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			w = 1f / w;
-			return new Vector3(x * w, y * w, z * w);
-		}
 
-		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
-			m00 * p.x + m01 * p.y + m02 * p.z + m03,
-			m10 * p.x + m11 * p.y + m12 * p.z + m13,
-			m20 * p.x + m21 * p.y + m22 * p.z + m23);
 
 		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
 			m00 * v.x + m01 * v.y + m02 * v.z,

@@ -5,22 +5,12 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		// The state is the seed plus how many numbers were drawn since: restoring it replays the same sequence.
-		[Serializable]
-		public struct State
-		{
-			internal int seed;
-			internal long draws;
-		}
-
 		static int s_Seed = Environment.TickCount;
-		static long s_Draws;
 		static System.Random s_Random = new System.Random(s_Seed);
 
 		public static void InitState(int seed)
 		{
 			s_Seed = seed;
-			s_Draws = 0;
 			s_Random = new System.Random(seed);
 		}
 
@@ -31,27 +21,14 @@ namespace UnityEngine
 			set { InitState(value); }
 		}
 
-		public static State state
-		{
-			get { return new State { seed = s_Seed, draws = s_Draws }; }
-			set
-			{
-				InitState(value.seed);
-				for (long i = 0; i < value.draws; i++) s_Random.Next();
-				s_Draws = value.draws;
-			}
-		}
-
 		// In [0, 1], both ends included.
 		static float Value01()
 		{
-			s_Draws++;
 			return (float)(s_Random.Next() / (double)(int.MaxValue - 1));
 		}
 
 		static int NextInt(long count)
 		{
-			s_Draws++;
 			return (int)(s_Random.NextDouble() * count);
 		}
 
@@ -84,7 +61,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(Value01(), 1.0 / 3.0);
 
 		public static Quaternion rotation
 		{
@@ -96,6 +72,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static Color ColorHSV() => Color.HSVToRGB(Value01(), Value01(), Value01());
 	}
 }

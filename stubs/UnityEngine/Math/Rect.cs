@@ -38,24 +38,9 @@ namespace UnityEngine
 		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
 
-		static Rect OrderMinMax(Rect r)
-		{
-			if (r.xMin > r.xMax) { float t = r.xMin; r.xMin = r.xMax; r.xMax = t; }
-			if (r.yMin > r.yMax) { float t = r.yMin; r.yMin = r.yMax; r.yMax = t; }
-			return r;
-		}
-		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		public bool Overlaps(Rect other, bool allowInverse)
-		{
-			Rect self = this;
-			if (allowInverse) { self = OrderMinMax(self); other = OrderMinMax(other); }
-			return self.Overlaps(other);
-		}
 
 		public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 normalizedRectCoordinates)
 			=> new Vector2(Mathf.Lerp(rectangle.x, rectangle.xMax, normalizedRectCoordinates.x), Mathf.Lerp(rectangle.y, rectangle.yMax, normalizedRectCoordinates.y));
-		public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
-			=> new Vector2(Mathf.InverseLerp(rectangle.x, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.y, rectangle.yMax, point.y));
 
 		public static bool operator ==(Rect a, Rect b) => a.Equals(b);
 		public static bool operator !=(Rect a, Rect b) => !a.Equals(b);

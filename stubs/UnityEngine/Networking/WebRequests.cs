@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; internal set; }
+		internal UnityWebRequest webRequest;
 
 		internal override bool PollDone()
 		{

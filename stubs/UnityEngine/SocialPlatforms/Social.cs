@@ -7,7 +7,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IUserProfile
 	{
-		string userName { get; }
 		string id { get; }
 	}
 
@@ -29,7 +28,6 @@ namespace UnityEngine.SocialPlatforms
 			public Local Platform;
 			public bool authenticated { get; private set; }
 			public string id { get { return authenticated ? Platform.accountId : null; } }
-			public string userName { get { return authenticated ? Platform.accountName : null; } }
 
 			public void Authenticate(Action<bool> callback)
 			{

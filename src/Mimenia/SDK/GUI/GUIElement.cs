@@ -19,6 +19,12 @@ namespace Mimenia.SDK.GUI
 		{
 			elements.RemoveAll(e => e == null);
 			Opened.RemoveAll(e => e == null);
+			// The element of exactly that type first, then one derived from it.
+			foreach (var element in elements)
+			{
+				if (element.GetType() == typeof(E))
+					return (E)element;
+			}
 			foreach (var element in elements)
 			{
 				if (element is E found)

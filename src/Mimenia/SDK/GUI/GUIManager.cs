@@ -21,6 +21,7 @@ namespace Mimenia.SDK.GUI
 		private class QueuedCall
 		{
 			public Action Action;
+			public bool IgnoreDrag;
 			public bool IgnorePopup;
 		}
 
@@ -68,6 +69,8 @@ namespace Mimenia.SDK.GUI
 			{
 				if (AnyWindowsOpened(queue[i].IgnorePopup))
 					continue;
+				if (!queue[i].IgnoreDrag && Map.instance != null && Map.instance.currentMode == Map.MapControlMode.Drag)
+					continue;
 				var call = queue[i];
 				queue.RemoveAt(i);
 				call.Action();
@@ -92,15 +95,13 @@ namespace Mimenia.SDK.GUI
 			return window;
 		}
 
+		/// <summary>
+		/// The window of that type (exactly, else derived from it), as a tutorial names it.
+		/// </summary>
 		public WindowBase GetWindow(Type _type)
 		{
-			FindWindows();
-			foreach (var window in GetComponentsInChildren<WindowBase>(true))
-			{
-				if (_type.IsInstanceOfType(window))
-					return window;
-			}
-			return null;
+			var windows = GetComponentsInChildren<WindowBase>(true);
+			return Array.Find(windows, w => w.GetType() == _type) ?? Array.Find(windows, _type.IsInstanceOfType);
 		}
 
 		public T OpenWindow<T>() where T : WindowBase
@@ -118,11 +119,12 @@ namespace Mimenia.SDK.GUI
 
 		/// <summary>
 		/// Runs the action on a later frame, once no window is open (secondary ones aside when
-		/// _ignorePopup), after the calls queued before it.
+		/// _ignorePopup) and, unless _ignoreDrag, nothing is dragged on the map; after the calls
+		/// queued before it.
 		/// </summary>
 		public void CallInQueue(Action _action, bool _ignoreDrag = false, bool _ignorePopup = false, bool _ignoreRestrictions = false)
 		{
-			queue.Add(new QueuedCall { Action = _action, IgnorePopup = _ignorePopup });
+			queue.Add(new QueuedCall { Action = _action, IgnoreDrag = _ignoreDrag, IgnorePopup = _ignorePopup });
 		}
 
 		/// <summary>

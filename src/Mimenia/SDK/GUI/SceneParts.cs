@@ -17,10 +17,12 @@ namespace Mimenia.SDK.GUI
 	public static class SceneParts
 	{
 		/// <summary>
-		/// The cell template of a GUIList field ("Owner.field"), by type name; ItemPrefab otherwise.
+		/// The cell template of a GUIList field ("Owner.field", or the path of fields from the window),
+		/// by type name; ItemPrefab otherwise.
 		/// </summary>
 		public static readonly Dictionary<string, string> Cells = new Dictionary<string, string>
 		{
+			{ "UIDialog.itemListBuyPart.items", "BuyItemPrefab" },
 			{ "UIExtendStorageInterface.items", "BuyItemPrefab" },
 			{ "UIUpgradeTouristBoatInterface.needsPrefab", "BuyItemPrefab" },
 			{ "UIBank.bundles", "BankBundlePrefab" },
@@ -40,6 +42,11 @@ namespace Mimenia.SDK.GUI
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
 		};
 
+		/// <summary>
+		/// Window classes that are only bases of others, not placed in the scene themselves.
+		/// </summary>
+		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob" };
+
 		private const int Depth = 5;
 
 		/// <summary>
@@ -50,14 +57,14 @@ namespace Mimenia.SDK.GUI
 		{
 			var root = new GameObject("GUI", typeof(RectTransform));
 			root.SetActive(false);
-			var manager = Fill(root.AddComponent<GUIManager>(), 0, null);
+			var manager = Fill(root.AddComponent<GUIManager>(), 0, null, "GUIManager");
 			Add(typeof(WindowBackground), root.transform);
 			Add(typeof(GUIVignette), root.transform);
 			Add(typeof(FloatingGUI), root.transform);
 			var soaring = Type.GetType("SoaringText, " + typeof(GUIManager).Assembly.FullName);
 			if (soaring != null)
 				Add(soaring, root.transform);
-			foreach (var type in typeof(WindowBase).Assembly.GetTypes().Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType).OrderBy(t => t.Name))
+			foreach (var type in typeof(WindowBase).Assembly.GetTypes().Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType && !Bases.Contains(t.Name)).OrderBy(t => t.Name))
 				Add(type, root.transform);
 			root.SetActive(true);
 			return manager;
@@ -76,7 +83,7 @@ namespace Mimenia.SDK.GUI
 			var go = Child(_type.Name, _parent);
 			bool active = go.activeSelf;
 			go.SetActive(false);
-			var component = Fill(go.AddComponent(_type), 0, null);
+			var component = Fill(go.AddComponent(_type), 0, null, _type.Name);
 			go.SetActive(active);
 			return component;
 		}
@@ -89,7 +96,7 @@ namespace Mimenia.SDK.GUI
 			return go;
 		}
 
-		private static T Fill<T>(T _component, int _depth, string _cell) where T : Component
+		private static T Fill<T>(T _component, int _depth, string _cell, string _path) where T : Component
 		{
 			if (_depth >= Depth)
 				return _component;
@@ -104,7 +111,8 @@ namespace Mimenia.SDK.GUI
 					if (_component is GUIList && fieldType == typeof(GUIItem))
 						fieldType = Type.GetType((_cell ?? "ItemPrefab") + ", " + typeof(GUIList).Assembly.FullName) ?? fieldType;
 					string cell, extra;
-					Cells.TryGetValue(type.Name + "." + field.Name, out cell);
+					if (!Cells.TryGetValue(_path + "." + field.Name, out cell))
+						Cells.TryGetValue(type.Name + "." + field.Name, out cell);
 					Extras.TryGetValue(type.Name + "." + field.Name, out extra);
 					if (fieldType.IsArray)
 					{
@@ -112,27 +120,27 @@ namespace Mimenia.SDK.GUI
 						for (int i = 0; array != null && i < array.Length; i++)
 						{
 							if (array.GetValue(i) == null || array.GetValue(i).Equals(null))
-								array.SetValue(Part(fieldType.GetElementType(), field.Name + i, _component.transform, _depth, cell), i);
+								array.SetValue(Part(fieldType.GetElementType(), field.Name + i, _component.transform, _depth, cell, _path + "." + field.Name), i);
 						}
 						continue;
 					}
 					var value = field.GetValue(_component) as UnityEngine.Object;
 					if (value == null)
 					{
-						var part = Part(fieldType, field.Name, _component.transform, _depth, cell);
+						var part = Part(fieldType, field.Name, _component.transform, _depth, cell, _path + "." + field.Name);
 						if (part != null && fieldType.IsInstanceOfType(part))
 							field.SetValue(_component, part);
 						var extraType = extra == null ? null : Type.GetType(extra.Contains(",") ? extra : extra + ", " + typeof(GUIList).Assembly.FullName);
 						var host = part is Component c ? c.gameObject : part as GameObject;
 						if (host != null && extraType != null)
-							Fill(host.AddComponent(extraType), _depth + 1, null);
+							Fill(host.AddComponent(extraType), _depth + 1, null, _path + "." + field.Name);
 					}
 				}
 			}
 			return _component;
 		}
 
-		private static object Part(Type _type, string _name, Transform _parent, int _depth, string _cell)
+		private static object Part(Type _type, string _name, Transform _parent, int _depth, string _cell, string _path)
 		{
 			if (_type == typeof(Sprite))
 				return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
@@ -143,7 +151,7 @@ namespace Mimenia.SDK.GUI
 			var go = Child(_name, _parent);
 			if (typeof(Transform).IsAssignableFrom(_type))
 				return go.transform;
-			var component = Fill(go.AddComponent(_type), _depth + 1, _cell);
+			var component = Fill(go.AddComponent(_type), _depth + 1, _cell, _path);
 			if (_name.EndsWith("Part") || _name.EndsWith("Prefab") || _name == "prefab")
 				go.SetActive(false);
 			return component;
