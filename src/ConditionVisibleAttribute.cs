@@ -5,12 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ConditionVisibleAttribute : PropertyAttribute
 {
-    public string Field;
-    public object[] Values;
-
     public ConditionVisibleAttribute(string _field, params object[] _values)
     {
-        Field = _field;
-        Values = _values;
     }
 }

@@ -72,7 +72,7 @@ public class EntityDatabase : Database
             }
             EntityBuildData before = e.GetPackLast(_level - 1, 0);
             if (before != null && now.maxSelfCount != before.maxSelfCount)
-                news.IncreasedCapacity.Add(new NewsReport.EntityCapacity(e, now.maxSelfCount));
+                news.IncreasedCapacity.Add(new NewsReport.EntityCapacity(e));
         }
         return news;
     }
@@ -85,12 +85,9 @@ public class EntityDatabase : Database
         public class EntityCapacity
         {
             public EntityData Entity;
-            public int Capacity;
-
-            public EntityCapacity(EntityData _entity, int _capacity)
+            public EntityCapacity(EntityData _entity)
             {
                 Entity = _entity;
-                Capacity = _capacity;
             }
         }
     }

@@ -12,11 +12,6 @@ public class GUIList : MonoBehaviour
 
 	private readonly List<GUIItem> elements = new List<GUIItem>();
 
-	public int Count
-	{
-		get { return elements.Count; }
-	}
-
 	/// <summary>
 	/// The cell at index, shown; missing cells up to it are made when create is set, else null.
 	/// </summary>

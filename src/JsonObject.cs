@@ -33,12 +33,7 @@ public class JsonObject : Dictionary<string, object>
             _field = value.Cast(_field);
     }
 
-    public string ToJson()
-    {
-        var sb = new StringBuilder();
-        JsonText.Write(sb, this);
-        return sb.ToString();
-    }
+    public string ToJson() => JsonText.ToJson(this);
 
     public override string ToString()
     {
@@ -70,28 +65,11 @@ public class JsonArray : List<object>
 
     public JsonArray(int _capacity) : base(_capacity) { }
 
-    public string ToJson()
-    {
-        var sb = new StringBuilder();
-        JsonText.Write(sb, this);
-        return sb.ToString();
-    }
+    public string ToJson() => JsonText.ToJson(this);
 
     public override string ToString()
     {
         return ToJson();
-    }
-
-    public static JsonArray FromJson(string _json)
-    {
-        try
-        {
-            return JsonText.Parse(_json) as JsonArray;
-        }
-        catch (JsonException)
-        {
-            return null;
-        }
     }
 }
 
@@ -101,6 +79,13 @@ public class JsonArray : List<object>
 /// </summary>
 static class JsonText
 {
+    public static string ToJson(object _value)
+    {
+        var sb = new StringBuilder();
+        Write(sb, _value);
+        return sb.ToString();
+    }
+
     public static void Write(StringBuilder _sb, object _value)
     {
         switch (_value)

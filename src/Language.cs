@@ -4,7 +4,6 @@ using UnityEngine;
 public enum LanguageCode
 {
     EN,
-    RU,
 }
 
 /// <summary>

@@ -18,8 +18,6 @@ public class Map : MonoBehaviour
 
 	public MapObject CurrenltyDragged { get; private set; }
 
-	private Action onDragConfirm, onDragCancel;
-
 	void Awake()
 	{
 		instance = this;
@@ -126,32 +124,12 @@ public class Map : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The object follows the drag from here; the confirm or cancel action runs when the drag ends.
+	/// The object follows the drag from here.
 	/// </summary>
 	public void StartDrag(MapObject _object, Action _onConfirm, Action _onCancel)
 	{
 		currentMode = MapControlMode.Drag;
 		CurrenltyDragged = _object;
-		onDragConfirm = _onConfirm;
-		onDragCancel = _onCancel;
-	}
-
-	/// <summary>
-	/// Ends the drag: the object is written onto the map where it stands, then the confirm or cancel
-	/// action given to StartDrag runs.
-	/// </summary>
-	public void EndDrag(bool _confirm)
-	{
-		MapObject dragged = CurrenltyDragged;
-		Action done = _confirm ? onDragConfirm : onDragCancel;
-		currentMode = MapControlMode.Normal;
-		CurrenltyDragged = null;
-		onDragConfirm = onDragCancel = null;
-		if (dragged != null)
-		{
-			dragged.ApplyToMap();
-		}
-		done.Execute();
 	}
 
 	/// <summary>

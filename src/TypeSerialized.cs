@@ -49,12 +49,7 @@ public class TypeSerialized
 /// </summary>
 public class TypeSerialisedFilterAttribute : PropertyAttribute
 {
-    public Type BaseType;
-    public bool AllowAbstract;
-
     public TypeSerialisedFilterAttribute(Type _baseType, bool _allowAbstract)
     {
-        BaseType = _baseType;
-        AllowAbstract = _allowAbstract;
     }
 }

@@ -16,11 +16,6 @@ public class UIBank : WindowBase
 	[SerializeField] private Button closeButton;
 	[SerializeField] private GUIList bundles;
 
-	/// <summary>
-	/// What the bank was opened for.
-	/// </summary>
-	public StatisticTag statisticsTag;
-
 	protected override void Awake()
 	{
 		instance = this;
@@ -36,7 +31,6 @@ public class UIBank : WindowBase
 	public static void ShowPage(int itemId, StatisticTag _tag)
 	{
 		UIBank bank = GUIManager.Instance.GetWindow<UIBank>();
-		bank.statisticsTag = _tag;
 		bank.Open();
 		bank.bundles.Clear();
 		int i = 0;

@@ -112,15 +112,8 @@ namespace UnityEngine.EventSystems
 
 	public abstract class BaseRaycaster : UIBehaviour
 	{
-		internal static readonly List<BaseRaycaster> s_Raycasters = new List<BaseRaycaster>();
-
 		public abstract Camera eventCamera { get; }
 		public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
-		public virtual int sortOrderPriority => int.MinValue;
-		public virtual int renderOrderPriority => int.MinValue;
-
-		protected override void OnEnable() { base.OnEnable(); if (!s_Raycasters.Contains(this)) s_Raycasters.Add(this); }
-		protected override void OnDisable() { s_Raycasters.Remove(this); base.OnDisable(); }
 	}
 
 	public class EventSystem : UIBehaviour

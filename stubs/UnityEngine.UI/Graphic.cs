@@ -70,7 +70,6 @@ namespace UnityEngine.UI
 		public Canvas canvas => GetComponentInParent<Canvas>();
 		public virtual Material defaultMaterial => defaultGraphicMaterial;
 		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { if (m_Material != value) { m_Material = value; SetMaterialDirty(); } } }
-		public virtual Texture mainTexture => null;
 		// The geometry built by the last rebuild.
 		public Mesh workerMesh => m_Mesh ?? (m_Mesh = new Mesh());
 
@@ -147,7 +146,6 @@ namespace UnityEngine.UI
 		public FontStyle fontStyle { get; set; }
 		public TextAnchor alignment { get; set; }
 		public bool resizeTextForBestFit { get; set; }
-		public override Texture mainTexture => null;
 
 		// Estimated from the text: half an em per character on the longest line, one line height per line.
 		public virtual float preferredWidth
@@ -182,7 +180,6 @@ namespace UnityEngine.UI
 		public int fillOrigin { get; set; }
 		public float fillAmount { get { return m_FillAmount; } set { float v = Mathf.Clamp01(value); if (m_FillAmount != v) { m_FillAmount = v; SetVerticesDirty(); } } }
 		public bool preserveAspect { get; set; }
-		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
 		// Sprite pixels per UI unit: the sprite's density over the canvas reference density.
 		public float pixelsPerUnit
@@ -245,7 +242,6 @@ namespace UnityEngine.UI
 		protected RawImage() { }
 
 		public Texture texture { get { return m_Texture; } set { if (m_Texture != value) { m_Texture = value; SetVerticesDirty(); SetMaterialDirty(); } } }
-		public override Texture mainTexture => m_Texture;
 
 		public override void SetNativeSize()
 		{

@@ -8,15 +8,11 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class GraphicRaycaster : BaseRaycaster
 	{
-
 		public bool ignoreReversedGraphics { get; set; } = true;
 
 		protected GraphicRaycaster() { }
 
 		Canvas canvas => GetComponent<Canvas>();
-
-		public override int sortOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority;
-		public override int renderOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.sortingOrder : base.renderOrderPriority;
 
 		public override Camera eventCamera
 		{

@@ -139,7 +139,6 @@ namespace UnityEngine
 		}
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			m_StateNames[StringToHash(stateName)] = stateName;
@@ -172,7 +171,6 @@ namespace UnityEngine
 
 		// Transitions are not blended here: the target state is entered at once.
 		public void CrossFade(string stateName, float normalizedTransitionDuration) { CrossFade(stateName, normalizedTransitionDuration, -1, float.NegativeInfinity); }
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { CrossFade(stateName, normalizedTransitionDuration, layer, float.NegativeInfinity); }
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
 		{
 			m_StateNames[StringToHash(stateName)] = stateName;
@@ -220,7 +218,6 @@ namespace UnityEngine
 		}
 
 		public AnimatorControllerParameter[] parameters => m_Params.Values.Select(p => p.info).ToArray();
-		public int parameterCount => m_Params.Count;
 
 		Param GetParam(int id, AnimatorControllerParameterType type, string name = null)
 		{
@@ -231,19 +228,15 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) { GetParam(StringToHash(name), AnimatorControllerParameterType.Float, name).f = value; }
 		public void SetFloat(int id, float value) { GetParam(id, AnimatorControllerParameterType.Float).f = value; }
-		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => m_Params.TryGetValue(id, out Param p) ? p.f : 0f;
 		public void SetInteger(string name, int value) { GetParam(StringToHash(name), AnimatorControllerParameterType.Int, name).i = value; }
 		public void SetInteger(int id, int value) { GetParam(id, AnimatorControllerParameterType.Int).i = value; }
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
 		public int GetInteger(int id) => m_Params.TryGetValue(id, out Param p) ? p.i : 0;
 		public void SetBool(string name, bool value) { GetParam(StringToHash(name), AnimatorControllerParameterType.Bool, name).b = value; }
 		public void SetBool(int id, bool value) { GetParam(id, AnimatorControllerParameterType.Bool).b = value; }
-		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => m_Params.TryGetValue(id, out Param p) && p.b;
 		public void SetTrigger(string name) { GetParam(StringToHash(name), AnimatorControllerParameterType.Trigger, name).b = true; }
 		public void SetTrigger(int id) { GetParam(id, AnimatorControllerParameterType.Trigger).b = true; }
-		public void ResetTrigger(string name) { GetParam(StringToHash(name), AnimatorControllerParameterType.Trigger, name).b = false; }
 		public void ResetTrigger(int id) { GetParam(id, AnimatorControllerParameterType.Trigger).b = false; }
 	}
 
@@ -348,8 +341,5 @@ namespace UnityEngine
 		}
 
 		public void Stop() { Sync(); foreach (AnimationState s in m_States) { s.enabled = false; s.m_Time = 0f; } }
-		public void Stop(string name) { Sync(); AnimationState s = this[name]; if (s != null) { s.enabled = false; s.m_Time = 0f; } }
-		public void Rewind() { foreach (AnimationState s in m_States) s.m_Time = 0f; }
-		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.m_Time = 0f; }
 	}
 }

@@ -32,7 +32,7 @@ namespace UnityEngine
 
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
 		internal override void OnAdded() { Engine.s_Cameras.Add(this); }
-		public static Camera main { get { return Engine.s_Cameras.FirstOrDefault(c => !c.m_Destroyed && c.isActiveAndEnabled && c.CompareTag("MainCamera")); } }
+		public static Camera main { get { return Engine.s_Cameras.FirstOrDefault(c => !c.m_Destroyed && c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")); } }
 		public static Camera current { get { return null; } }
 
 		// Half extents of the view at distance z along the camera's forward axis.

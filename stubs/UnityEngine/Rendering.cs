@@ -257,60 +257,34 @@ namespace UnityEngine
 		class Property
 		{
 			public int id;
-			public float value;
 			public Color color;
-			public Texture texture;
-			public Vector2 offset, scale = Vector2.one;
-			public bool hasValue, hasColor, hasTexture;
+			public Vector2 offset;
 		}
 
 		readonly List<Property> m_Properties = new List<Property>();
-		static readonly int s_MainTex = Shader.PropertyToID("_MainTex"), s_Color = Shader.PropertyToID("_Color");
+		static readonly int s_Color = Shader.PropertyToID("_Color");
 
 		public Material(Shader shader) { this.shader = shader; name = ""; }
 		public Material(Material source)
 		{
 			shader = source.shader;
 			name = source.name;
-			renderQueue = source.renderQueue;
 			foreach (Property p in source.m_Properties)
-				m_Properties.Add(new Property { id = p.id, value = p.value, color = p.color, texture = p.texture, offset = p.offset, scale = p.scale, hasValue = p.hasValue, hasColor = p.hasColor, hasTexture = p.hasTexture });
+				m_Properties.Add(new Property { id = p.id, color = p.color, offset = p.offset });
 		}
 
-		Property Find(int id) => m_Properties.Find(p => p.id == id);
 		Property Get(int id)
 		{
-			Property p = Find(id);
+			Property p = m_Properties.Find(e => e.id == id);
 			if (p == null) m_Properties.Add(p = new Property { id = id });
 			return p;
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = 2000;
 
-		public Color color { get { return GetColor(s_Color); } set { SetColor(s_Color, value); } }
-		public Texture mainTexture { get { return GetTexture(s_MainTex); } set { SetTexture(s_MainTex, value); } }
+		public Color color { get { return m_Properties.Find(e => e.id == s_Color)?.color ?? Color.white; } set { Get(s_Color).color = value; } }
 
-
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-		public void SetFloat(int nameID, float value) { Property p = Get(nameID); p.value = value; p.hasValue = true; }
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-		public float GetFloat(int nameID) => Find(nameID)?.value ?? 0f;
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public int GetInt(string name) => (int)GetFloat(name);
-
-		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
-		public void SetColor(int nameID, Color value) { Property p = Get(nameID); p.color = value; p.hasColor = true; }
-		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-		public Color GetColor(int nameID) => Find(nameID) is Property p && p.hasColor ? p.color : (nameID == s_Color ? Color.white : Color.clear);
-
-		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-		public void SetTexture(int nameID, Texture value) { Property p = Get(nameID); p.texture = value; p.hasTexture = true; }
-		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-		public Texture GetTexture(int nameID) => Find(nameID)?.texture;
-
-		public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
-		public void SetTextureOffset(int nameID, Vector2 value) { Get(nameID).offset = value; }
+		public void SetTextureOffset(string name, Vector2 value) { Get(Shader.PropertyToID(name)).offset = value; }
 	}
 
 	public class Texture : Object

@@ -18,13 +18,10 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-
 		static void Write(LogType type, object message, Object context)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			string trace = type == LogType.Log ? "" : Environment.StackTrace;
 			Console.WriteLine("[" + type + "] " + text);
-			Application.RaiseLog(text, trace, type);
 		}
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
@@ -38,7 +35,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception, Object context)
 		{
 			Console.WriteLine("[Exception] " + exception);
-			Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
 		}
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
@@ -119,10 +115,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
 		public static event Action quitting;
-		internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
 		internal static void RaiseQuitting() { quitting?.Invoke(); }
 
 		public static RuntimePlatform platform
@@ -219,6 +212,7 @@ namespace UnityEngine
 		public static float dpi { get; set; } = 96f;
 		public static bool fullScreen { get; set; }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
+		public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; fullScreen = fullscreen; }
 	}
 
 	// Serializes what Unity serializes: public and [SerializeField] fields (no properties) of serializable types.

@@ -253,15 +253,8 @@ namespace Mimenia.SDK
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class ExpressionArgumentAttribute : Attribute
     {
-        public readonly string Name;
-        public readonly double Default;
-        public readonly string Description;
-
         public ExpressionArgumentAttribute(string _name, double _default, string _description)
         {
-            Name = _name;
-            Default = _default;
-            Description = _description;
         }
     }
 }

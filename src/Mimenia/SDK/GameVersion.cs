@@ -46,22 +46,5 @@ namespace Mimenia.SDK
         public static bool operator >(GameVersion _a, GameVersion _b) => Compare(_a, _b) > 0;
         public static bool operator <=(GameVersion _a, GameVersion _b) => Compare(_a, _b) <= 0;
         public static bool operator >=(GameVersion _a, GameVersion _b) => Compare(_a, _b) >= 0;
-        public static bool operator ==(GameVersion _a, GameVersion _b) => Compare(_a, _b) == 0;
-        public static bool operator !=(GameVersion _a, GameVersion _b) => Compare(_a, _b) != 0;
-
-        public override bool Equals(object _obj)
-        {
-            return _obj is GameVersion other && Compare(this, other) == 0;
-        }
-
-        public override int GetHashCode()
-        {
-            return Major * 1000 + Minor;
-        }
-
-        public override string ToString()
-        {
-            return Major + "." + Minor;
-        }
     }
 }

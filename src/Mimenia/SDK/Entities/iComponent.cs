@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Mimenia.SDK.Entities
 {
     /// <summary>
@@ -12,12 +10,7 @@ namespace Mimenia.SDK.Entities
         string NameFull();
         void Init();
         void Update();
-        void ForceUpdate();
-        iComponentSettings GetDefaults();
         iComponentSettings GetDefaults(string _key);
-        void ClearDefaults(string _key);
-        List<iComponentSettings> GetSettings();
-        List<iComponentSettings> GetSettings(string _categoryKey);
         iComponentSettings MakeSettings(DatabaseEntry _data, Database _db, string _categoryKey);
         iComponentSettings DuplicateSettings(iComponentSettings _settings, DatabaseEntry _entry);
         void RemoveSettings(iComponentSettings _settings);

@@ -8,11 +8,8 @@ namespace Mimenia.SDK.Tools
     /// </summary>
     public class ReadOnlyInt32Attribute : PropertyAttribute
     {
-        public string Label;
-
         public ReadOnlyInt32Attribute(string _label)
         {
-            Label = _label;
         }
     }
 

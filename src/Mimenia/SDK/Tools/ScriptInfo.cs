@@ -11,16 +11,13 @@ namespace Mimenia.SDK.Tools
     {
         private static readonly Dictionary<KeyValuePair<Type, bool>, ScriptInfo> cache = new Dictionary<KeyValuePair<Type, bool>, ScriptInfo>();
 
-        public readonly Type Type;
-
         /// <summary>
-        /// Every type that derives from (or implements) Type, without Type itself; abstract ones only if asked.
+        /// Every type that derives from (or implements) the type, without the type itself; abstract ones only if asked.
         /// </summary>
         public readonly List<Type> Subtypes = new List<Type>();
 
         private ScriptInfo(Type _type, bool _withAbstract)
         {
-            Type = _type;
             string home = _type.Assembly.GetName().Name;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {

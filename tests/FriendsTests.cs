@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// Friend visits: the friends window lists the signed-in account's friends, and Players visits a friend's town
+	/// loaded from the server stand-in and returns home.
+	/// </summary>
+	[Collection("Engine")]
+	public class FriendsTests : IDisposable
+	{
+		public FriendsTests()
+		{
+			Engine.Reset();
+			SceneParts.BuildGUI();
+			Engine.Step(0.02f);
+			Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
+			new GameObject("DataManager").AddComponent<DataManager>();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		private static string Source([CallerFilePath] string _file = "")
+		{
+			return _file;
+		}
+
+		private static void RunUntil(Func<bool> _done)
+		{
+			for (int frame = 0; frame < 2000 && !_done(); frame++)
+			{
+				Engine.Step(0.02f);
+				Thread.Sleep(1);
+			}
+			Assert.True(_done());
+		}
+
+		private static Player StartPlayer()
+		{
+			Player player = new GameObject("Player").AddComponent<Player>();
+			RunUntil(() => player.Loaded);
+			for (int frame = 0; frame < 5; frame++)
+				Engine.Step(0.02f);
+			return player;
+		}
+
+		/// <summary>
+		/// As at a new start of the game on another device: nothing cached, signed out.
+		/// </summary>
+		private static void NewDevice()
+		{
+			PlayerPrefs.DeleteAll();
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+		}
+
+		[Fact]
+		public void ASignedInPlayerVisitsAFriendsTownAndReturnsHome()
+		{
+			string address = ServerConfig.uServer;
+			using (ProfileServer server = new ProfileServer())
+			{
+				ServerConfig.uServer = server.Url;
+				try
+				{
+					// The friend's device: a level 5 town, uploaded by a signed-in start.
+					NewDevice();
+					Player friendsOwn = StartPlayer();
+					friendsOwn.level = 5;
+					friendsOwn.Save();
+					Object.DestroyImmediate(friendsOwn.gameObject);
+					((Local)Social.Active).SignIn("friend-5", "Bob");
+					SocialManager.Login();
+					Player uploader = StartPlayer();
+					Player.CloudInfo info = null;
+					RunUntil(() =>
+					{
+						uploader.CheckUploadedProfile(_info => info = _info);
+						return info != null;
+					});
+					Object.DestroyImmediate(uploader.gameObject);
+
+					// This device: a level 3 town, signed in with an account that has Bob as a friend.
+					NewDevice();
+					Player home = StartPlayer();
+					home.level = 3;
+					new GameObject("Players").AddComponent<Players>();
+					var window = GUIManager.Instance.GetWindow<UIFriendsInterface>();
+					// In the scene the login button stands in a row of its own, which the window hides once signed in;
+					// SceneParts puts it straight under the window.
+					var login = (Button)typeof(UIFriendsInterface).GetField("facebookButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+					var row = new GameObject("loginRow", typeof(RectTransform));
+					row.transform.SetParent(window.transform, false);
+					login.transform.SetParent(row.transform, false);
+					UIFriendsInterface.Show();
+					Assert.True(window.IsOpened);
+					Assert.Empty(window.GetComponentsInChildren<FriendsIcon>());
+					((Local)Social.Active).SignIn("ann-3", "Ann");
+					((Local)Social.Active).AddFriend("friend-5", "Bob");
+					SocialManager.Login();
+					Assert.False(row.activeSelf);
+
+					FriendsIcon icon = window.GetComponentsInChildren<FriendsIcon>().Single();
+					Assert.Equal("Bob", icon.GetComponentInChildren<Text>().text);
+					icon.GetComponentInChildren<Button>().onClick.Invoke();
+					RunUntil(() => Player.Active != home && Player.Active.Loaded);
+					// The visit ends a few frames after Loaded; until then ReturnHome refuses.
+					for (int frame = 0; frame < 5; frame++)
+						Engine.Step(0.02f);
+					Assert.Equal(5, Player.Active.level);
+					Assert.Equal("friend-5", Player.Active.UserId);
+					Assert.Same(home, Player.Current);
+					Assert.False(window.IsOpened);
+
+					Players.ReturnHome();
+					RunUntil(() => Player.Active == home && home.Loaded);
+					Assert.Equal(3, home.level);
+				}
+				finally
+				{
+					ServerConfig.uServer = address;
+				}
+			}
+		}
+	}
+}
