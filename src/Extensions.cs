@@ -436,6 +436,11 @@ public static class Extensions
         return _point.x >= _bounds.min.x && _point.x <= _bounds.max.x && _point.z >= _bounds.min.z && _point.z <= _bounds.max.z;
     }
 
+    public static Ray MouseRay(this Camera _camera)
+    {
+        return _camera.ScreenPointToRay(Mimenia.SDK.Input.mousePosition);
+    }
+
     #endregion
 
     #region Localization

@@ -10,6 +10,11 @@ public class GameCamera : MonoBehaviour {
 
 	public static GameCamera instance;
 
+	/// <summary>
+	/// The camera that the map is seen through.
+	/// </summary>
+	public static Camera CameraActive => instance.GetComponent<Camera>();
+
 	public event EventHandler preClick;
 
 	public static event Action<float> OnZoom;

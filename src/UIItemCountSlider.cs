@@ -19,7 +19,9 @@ public class UIItemCountSlider : MonoBehaviour
 
 	private int from, target;
 	private float elapsed;
-	private bool animating;
+	private bool animating, held;
+
+	public int ItemId => itemId;
 
 	private void OnEnable()
 	{
@@ -36,11 +38,35 @@ public class UIItemCountSlider : MonoBehaviour
 
 	private void OnItemsUpdated(Player _player, int _id, int _count, StatisticTag _tag)
 	{
-		if (_id != itemId || !_player.IsCurrent())
+		if (_id != itemId || !_player.IsCurrent() || held)
 			return;
 		// A change during a run starts the next run from the number on screen.
 		from = animating ? Mathf.RoundToInt(Mathf.Lerp(from, target, elapsed / animationTime)) : target;
 		target = _player.Items.ItemCount(itemId);
+		elapsed = 0f;
+		animating = true;
+	}
+
+	/// <summary>
+	/// Shows _count and keeps it, whatever the count does, until Run.
+	/// </summary>
+	public void Hold(int _count)
+	{
+		held = true;
+		animating = false;
+		from = _count;
+		countText.text = _count.ToString();
+	}
+
+	/// <summary>
+	/// Runs the number kept on screen to the player's count.
+	/// </summary>
+	public void Run()
+	{
+		if (!held)
+			return;
+		held = false;
+		target = Player.Current.Items.ItemCount(itemId);
 		elapsed = 0f;
 		animating = true;
 	}

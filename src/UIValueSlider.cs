@@ -15,7 +15,6 @@ public class UIValueSlider : MonoBehaviour
 
 	public int Value
 	{
-		get { return value; }
 		set { this.value = value; }
 	}
 

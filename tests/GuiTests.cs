@@ -8,6 +8,7 @@ using System.Threading;
 using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Networking;
 using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
@@ -213,6 +214,46 @@ namespace Tests
 					ServerConfig.uServer = address;
 				}
 			}
+		}
+
+		[Fact]
+		public void ItemDropShowsAndATapSendsItsParticlesToTheHudCounterThenTheNextDropShows()
+		{
+			Engine.Reset();
+			Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
+			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
+			new GameObject("DataManager").AddComponent<DataManager>();
+			SceneParts.BuildGUI();
+			Engine.Step(0.02f);
+			Player player = StartPlayer();
+			int gems = ItemDatabase.instance.bankCurrencyId, had = player.Items.ItemCount(gems);
+			var counter = HUD.instance.GetComponentsInChildren<UIItemCountSlider>().Single(c => c.ItemId == gems);
+			var text = counter.transform.Find("countText").GetComponent<Text>();
+			var window = ItemDropInterface.instance;
+			var image = window.transform.Find("itemImage").GetComponent<Image>();
+
+			// Gems come to the player with their drop; planks drop next.
+			player.Items.AddItem(gems, 5);
+			window.Show(gems, 5);
+			window.Show(7, 2);
+			Engine.Step(0.02f);
+			Assert.True(window.IsOpened);
+			Assert.Same(ItemDatabase.instance[gems].icon, image.sprite);
+
+			window.OnPointerClick(null);
+			Assert.False(window.IsOpened);
+			SpawnPool pool;
+			Assert.True(PoolManager.Pools.TryGetValue("HUD", out pool));
+			var particles = pool.GetComponentsInChildren<AttractedParticles>();
+			Assert.Single(particles);
+			// The counter keeps the count of the drop's close until the particles arrive.
+			player.Items.AddItem(gems, 3);
+			Engine.Step(0.02f);
+			Assert.Equal((had + 5).ToString(), text.text);
+			Assert.True(window.IsOpened);
+			Assert.Same(ItemDatabase.instance[7].icon, image.sprite);
+
+			RunUntil(() => !particles[0].gameObject.activeSelf && text.text == (had + 8).ToString());
 		}
 
 		private static string Source([CallerFilePath] string _file = "")

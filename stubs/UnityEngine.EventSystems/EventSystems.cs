@@ -44,7 +44,6 @@ namespace UnityEngine.EventSystems
 		public bool eligibleForClick { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 scrollDelta { get; set; }
 		public bool dragging { get; set; }
 		public InputButton button { get; set; }
 	}
@@ -107,7 +106,6 @@ namespace UnityEngine.EventSystems
 			}
 			return handlers.Count > 0;
 		}
-
 	}
 
 	public abstract class BaseRaycaster : UIBehaviour

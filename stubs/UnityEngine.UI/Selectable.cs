@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI's controls (Unity is not on this machine): Selectable, Button, InputField and ScrollRect.
-// They keep what the code sets and raise their events when their value changes or when clicked.
+// They keep what the code sets and raise their events when their value changes or when clicked (no input module drives
+// dragging or scrolling here, so a ScrollRect only holds its onValueChanged listeners).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -121,102 +122,14 @@ namespace UnityEngine.UI
 		public override void OnPointerDown(PointerEventData eventData) { base.OnPointerDown(eventData); ActivateInputField(); }
 	}
 
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+	public class ScrollRect : UIBehaviour
 	{
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-		[SerializeField] RectTransform m_Content;
-		[SerializeField] RectTransform m_Viewport;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-		[NonSerialized] Vector2 m_Velocity;
-		[NonSerialized] bool m_Dragging;
 
 		protected ScrollRect() { }
 
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
-		public float scrollSensitivity { get; set; } = 1f;
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-		protected RectTransform viewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
-
-
-		// The content's box in the view's local space.
-		Bounds ContentBounds()
-		{
-			var corners = new Vector3[4];
-			m_Content.GetWorldCorners(corners);
-			Bounds b = new Bounds(viewRect.InverseTransformPoint(corners[0]), Vector3.zero);
-			for (int i = 1; i < 4; i++) b.Encapsulate(viewRect.InverseTransformPoint(corners[i]));
-			return b;
-		}
-
-		// 0 shows the content's left (bottom) edge, 1 its right (top) edge.
-		float GetNormalized(int axis)
-		{
-			if (m_Content == null) return 0f;
-			Rect view = viewRect.rect;
-			Bounds cb = ContentBounds();
-			float viewMin = axis == 0 ? view.xMin : view.yMin, viewSize = axis == 0 ? view.width : view.height;
-			if (cb.size[axis] <= viewSize) return viewMin > cb.min[axis] ? 1f : 0f;
-			return (viewMin - cb.min[axis]) / (cb.size[axis] - viewSize);
-		}
-
-		void SetNormalized(float value, int axis)
-		{
-			if (m_Content == null) return;
-			Rect view = viewRect.rect;
-			Bounds cb = ContentBounds();
-			float viewMin = axis == 0 ? view.xMin : view.yMin, viewSize = axis == 0 ? view.width : view.height;
-			float offset = (viewMin - cb.min[axis]) - value * (cb.size[axis] - viewSize);
-			if (Mathf.Abs(offset) <= 0.01f) return;
-			Vector3 local = m_Content.localPosition;
-			local[axis] += offset;
-			m_Content.localPosition = local;
-			m_Velocity[axis] = 0f;
-			m_OnValueChanged.Invoke(normalizedPosition);
-		}
-
-		public Vector2 normalizedPosition
-		{
-			get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-			set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-		}
-
-		// Dragging moves the content by the pointer's movement on the enabled axes.
-		public virtual void OnBeginDrag(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
-			m_Dragging = true;
-			m_Velocity = Vector2.zero;
-		}
-		public virtual void OnDrag(PointerEventData eventData)
-		{
-			if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive()) return;
-			Move(eventData.delta);
-			float dt = Time.unscaledDeltaTime;
-			if (dt > 0f) m_Velocity = eventData.delta / dt;
-		}
-		public virtual void OnEndDrag(PointerEventData eventData) { m_Dragging = false; }
-		public virtual void OnScroll(PointerEventData data)
-		{
-			if (!IsActive()) return;
-			Vector2 d = data.scrollDelta;
-			d.y *= -1f;
-			if (vertical && !horizontal && Mathf.Abs(d.x) > Mathf.Abs(d.y)) d.y = d.x;
-			if (horizontal && !vertical && Mathf.Abs(d.y) > Mathf.Abs(d.x)) d.x = d.y;
-			Move(d * scrollSensitivity);
-		}
-
-		void Move(Vector2 delta)
-		{
-			if (m_Content == null) return;
-			if (!horizontal) delta.x = 0f;
-			if (!vertical) delta.y = 0f;
-			if (delta == Vector2.zero) return;
-			m_Content.anchoredPosition += delta;
-			m_OnValueChanged.Invoke(normalizedPosition);
-		}
 	}
 }

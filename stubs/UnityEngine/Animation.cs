@@ -204,10 +204,8 @@ namespace UnityEngine
 			};
 		}
 
-
 		// A state is known once its controller has a clip of that name or it was played on the layer.
 		public bool HasState(int layerIndex, int stateID) => ClipOf(stateID) != null || GetLayer(layerIndex).known.Contains(stateID);
-
 
 		// Back to each layer's first state at its start, and the parameters to their defaults.
 		public void Rebind()
@@ -301,7 +299,6 @@ namespace UnityEngine
 			s.wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode;
 			if (this.clip == null) this.clip = clip;
 		}
-
 
 		public bool Play() => Play(PlayMode.StopSameLayer);
 		public bool Play(PlayMode mode) => clip != null && Play(m_States.FirstOrDefault(s => s.clip == clip)?.name ?? clip.name, mode);

@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-
 	public class Camera : Behaviour
 	{
 		float m_Aspect = -1f;

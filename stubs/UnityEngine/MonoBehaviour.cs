@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool m_Awoken, m_Started, m_OnEnableCalled;
 
-
 		public static void print(object message) { Debug.Log(message); }
 		internal override void OnAdded() { Engine.s_Behaviours.Add(this); }
 

@@ -41,9 +41,6 @@ namespace UnityEngine
 		public int length => m_Keys.Count;
 		public Keyframe this[int index] => m_Keys[index];
 
-
-
-
 		public float Evaluate(float time)
 		{
 			if (m_Keys.Count == 0) return 0f;

@@ -39,9 +39,6 @@ namespace UnityEngine
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
 
-
-
-
 		// Slab test; distance is 0 when the ray starts inside, as Unity reports.
 
 		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;

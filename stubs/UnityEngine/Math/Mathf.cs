@@ -105,7 +105,6 @@ namespace UnityEngine
 			return output;
 		}
 
-
 		public static bool Approximately(float a, float b)
 			=> Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 
@@ -121,6 +120,5 @@ namespace UnityEngine
 			if (delta > 180f) delta -= 360f;
 			return delta;
 		}
-
 	}
 }

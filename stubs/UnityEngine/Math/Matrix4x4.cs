@@ -66,7 +66,6 @@ namespace UnityEngine
 		public Quaternion rotation => Quaternion.FromMatrix(this);
 		public Vector3 lossyScale => new Vector3(new Vector3(m00, m10, m20).magnitude, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
 
-
 		// General inverse by cofactors; a singular matrix gives Matrix4x4.zero, as in Unity.
 		public static Matrix4x4 Inverse(Matrix4x4 m)
 		{
@@ -117,9 +116,6 @@ namespace UnityEngine
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
 
 		// OpenGL-style projections, as Unity documents them.
-
-
-
 
 		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
 			m00 * v.x + m01 * v.y + m02 * v.z,

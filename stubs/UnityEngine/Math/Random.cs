@@ -61,7 +61,6 @@ namespace UnityEngine
 			}
 		}
 
-
 		public static Quaternion rotation
 		{
 			get
@@ -71,6 +70,5 @@ namespace UnityEngine
 				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
 			}
 		}
-
 	}
 }

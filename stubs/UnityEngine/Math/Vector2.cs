@@ -48,9 +48,6 @@ namespace UnityEngine
 			return current + d / dist * maxDistanceDelta;
 		}
 
-
-
-
 		public static Vector2 SmoothDamp(Vector2 current, Vector2 target, ref Vector2 currentVelocity, float smoothTime, float maxSpeed = float.PositiveInfinity)
 			=> SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 

@@ -59,9 +59,6 @@ namespace UnityEngine
 			return current + d / dist * maxDistanceDelta;
 		}
 
-
-
-
 		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
 		{
 			float sq = onNormal.sqrMagnitude;
@@ -79,7 +76,6 @@ namespace UnityEngine
 			result.z = Mathf.SmoothDamp(current.z, target.z, ref currentVelocity.z, smoothTime, maxSpeed, deltaTime);
 			return result;
 		}
-
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);

@@ -2,16 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Mimenia.SDK.GUI
 {
 	/// <summary>
 	/// Stands in for the game's scene and prefabs, which are not in src: builds the GUI as the scene
-	/// holds it (a root with GUIManager, the window background, the vignette, SoaringText and one child
-	/// object per window), and, as the inspector would, gives every serialized field of a component
-	/// type (or GameObject, Transform, Sprite) that is still empty a blank child object carrying that
-	/// component (a blank sprite for art). Fields named like templates (…Part, …Prefab, prefab) get
+	/// holds it (a root with GUIManager, the window background, the vignette, SoaringText, one child
+	/// object per window, and the main interface (HUD) with its counters), and, as the inspector would,
+	/// gives every serialized field of a component type (or GameObject, Transform, Sprite) that is still
+	/// empty a blank child object carrying that component (a blank sprite for art). Fields named like templates (…Part, …Prefab, prefab) get
 	/// inactive children, as prefabs are not shown themselves. List cells: see Cells.
 	/// </summary>
 	public static class SceneParts
@@ -40,12 +41,20 @@ namespace Mimenia.SDK.GUI
 		{
 			{ "UIRoulette.roll", "UnityEngine.HingeJoint2D, UnityEngine" },
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
+			{ "GUIManager.mainUI", "HUD" },
+			{ "HUD.particlesPrefab", "UnityEngine.ParticleSystem, UnityEngine" },
 		};
 
 		/// <summary>
 		/// Window classes that are only bases of others, not placed in the scene themselves.
 		/// </summary>
 		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob" };
+
+		/// <summary>
+		/// The counters (UIItemCountSlider) of the main interface, one per currency: the fields of the item
+		/// database's data that give their item ids.
+		/// </summary>
+		public static readonly List<string> Counters = new List<string> { "basicCurrencyId", "bankCurrencyId", "expId" };
 
 		private const int Depth = 5;
 
@@ -66,6 +75,13 @@ namespace Mimenia.SDK.GUI
 				Add(soaring, root.transform);
 			foreach (var type in typeof(WindowBase).Assembly.GetTypes().Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType && !Bases.Contains(t.Name)).OrderBy(t => t.Name))
 				Add(type, root.transform);
+			// The counters hold the ids that the item database's data gives its currencies.
+			var items = Resources.Load<TextAsset>(DataManager.Folder + "Items");
+			for (int i = 0; items != null && i < Counters.Count; i++)
+			{
+				var counter = Add(typeof(UIItemCountSlider), root.GetComponentInChildren<HUD>(true).transform);
+				JsonUtility.FromJsonOverwrite("{\"itemId\":" + JObject.Parse(items.text)[Counters[i]] + "}", counter);
+			}
 			root.SetActive(true);
 			return manager;
 		}
@@ -124,6 +140,9 @@ namespace Mimenia.SDK.GUI
 						}
 						continue;
 					}
+					// A curve that no prefab sets is blank, as Unity gives it.
+					if (fieldType == typeof(AnimationCurve) && field.GetValue(_component) == null)
+						field.SetValue(_component, new AnimationCurve());
 					var value = field.GetValue(_component) as UnityEngine.Object;
 					if (value == null)
 					{

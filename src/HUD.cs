@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The main interface over the map (HUD): a canvas with the counters of the player's items
+/// (UIItemCountSlider). Resources that come to the player fly to their counter as particles.
+/// </summary>
+[RequireComponent(typeof(Canvas))]
+public class HUD : MonoBehaviour
+{
+	public static HUD instance;
+
+	/// <summary>
+	/// The camera that draws the HUD canvas; none when the canvas lies over the screen.
+	/// </summary>
+	public static Camera Camera => instance.canvas.worldCamera;
+
+	[SerializeField] private AttractedParticles particlesPrefab;
+
+	private Canvas canvas;
+	private PrefabPool particles;
+
+	private void Awake()
+	{
+		instance = this;
+		canvas = GetComponent<Canvas>();
+	}
+
+	/// <summary>
+	/// Sends _count of the item as particles from _from (a point in the HUD's space) to
+	/// the item's counter, or to the first counter when none shows it. The counter shows _oldCount
+	/// until the particles arrive, then runs to the player's count.
+	/// </summary>
+	public void SetupResourceParticles(int _id, Vector3 _from, int _count, int _oldCount)
+	{
+		var counters = GetComponentsInChildren<UIItemCountSlider>(true);
+		var counter = Array.Find(counters, c => c.ItemId == _id) ?? counters[0];
+		counter.Hold(_oldCount);
+
+		if (particles == null)
+			PoolManager.Pools.Create("HUD").CreatePrefabPool(particles = new PrefabPool(particlesPrefab.transform));
+		// The particles fly in front of the map camera, where AttractedParticles pulls them.
+		Vector2 screen = RectTransformUtility.WorldToScreenPoint(Camera, transform.TransformPoint(_from));
+		var effect = particles.SpawnInstance(GameCamera.CameraActive.ScreenPointToRay(screen).GetPoint(100), Quaternion.identity);
+		effect.GetComponent<AttractedParticles>().Set(counter.transform, default(Vector3), _count, counter.Run, counter.Run);
+	}
+}
