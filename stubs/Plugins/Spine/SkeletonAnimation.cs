@@ -65,8 +65,6 @@ namespace Spine
 		public string name;
 		public float duration;
 
-		public Animation(string name, float duration) { this.name = name; this.duration = duration; }
-
 		public string Name { get { return name; } }
 		public float Duration { get { return duration; } }
 	}
@@ -74,7 +72,6 @@ namespace Spine
 	public class TrackEntry
 	{
 		public Animation Animation { get; internal set; }
-		public bool Loop { get; internal set; }
 		public float Time { get; internal set; }
 		public float EndTime { get; internal set; }
 	}
@@ -96,7 +93,7 @@ namespace Spine
 			Animation animation = data.FindAnimation(animationName);
 			if (animation == null) throw new ArgumentException("Animation not found: " + animationName);
 			while (tracks.Count <= trackIndex) tracks.Add(null);
-			TrackEntry entry = new TrackEntry { Animation = animation, Loop = loop, EndTime = animation.Duration };
+			TrackEntry entry = new TrackEntry { Animation = animation, EndTime = animation.Duration };
 			tracks[trackIndex] = entry;
 			return entry;
 		}
