@@ -50,6 +50,32 @@ public static class Bubbles {
 		return ShowCustom(_node, "icon", 0, bubble);
 	}
 
+	/// <summary>
+	/// One icon bubble at _node (key "icon") that hides itself after _time seconds.
+	/// </summary>
+	public static BubbleGroup ShowIcon(Transform _node, Sprite _icon, float _time) {
+		IconBubble bubble = new GameObject("bubble").AddComponent<IconBubble>();
+		bubble.Set(_icon, null);
+		return ShowCustom(_node, "icon", _time, bubble);
+	}
+
+	/// <summary>
+	/// The group shown at _node under _key, or null.
+	/// </summary>
+	public static BubbleGroup Get(Transform _node, string _key) {
+		Dictionary<string, BubbleGroup> shown;
+		BubbleGroup group;
+		return _node != null && groups.TryGetValue(_node, out shown) && shown.TryGetValue(_key, out group) ? group : null;
+	}
+
+	public static BubbleGroup ShowCustom(Transform _node, params Bubble[] _bubbles) {
+		return ShowCustom(_node, string.Empty, 0, _bubbles);
+	}
+
+	public static BubbleGroup ShowCustom(Transform _node, string _key, params Bubble[] _bubbles) {
+		return ShowCustom(_node, _key, 0, _bubbles);
+	}
+
 	public static BubbleGroup ShowCustom(Transform _node, float _time, params Bubble[] _bubbles) {
 		return ShowCustom(_node, string.Empty, _time, _bubbles);
 	}
@@ -78,9 +104,8 @@ public static class Bubbles {
 	}
 
 	public static void Hide(Transform _node, string _key = "") {
-		Dictionary<string, BubbleGroup> shown;
-		BubbleGroup group;
-		if (_node != null && groups.TryGetValue(_node, out shown) && shown.TryGetValue(_key, out group)) {
+		BubbleGroup group = Get(_node, _key);
+		if (group != null) {
 			Hide(group);
 		}
 	}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Mimenia.SDK.Entities;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +10,11 @@ using UnityEngine;
 public class GameCamera : MonoBehaviour {
 	public delegate void EventHandler();
 
+	public delegate void DragHandler(ref Transform _draggedObject);
+
+	[Flags]
+	public enum Restrictions { None = 0, Clicks = 1, Everything = ~0 }
+
 	public static GameCamera instance;
 
 	/// <summary>
@@ -16,6 +23,115 @@ public class GameCamera : MonoBehaviour {
 	public static Camera CameraActive => instance.GetComponent<Camera>();
 
 	public event EventHandler preClick;
+
+	/// <summary>
+	/// A press released without a drag: the clickable object under it, or null on empty ground.
+	/// </summary>
+	public static event Action<Transform> OnClick;
+
+	/// <summary>
+	/// Every frame of a drag; a handler that takes the drag sets the object, and later handlers see it taken.
+	/// </summary>
+	public event DragHandler onTryObjectDrag;
+
+	public event EventHandler onDragEnd;
+
+	private static Restrictions restrictions;
+
+	/// <summary>
+	/// The input kinds blocked now (the tutorials block and allow them).
+	/// </summary>
+	public static Restrictions GetRestrictions() {
+		return restrictions;
+	}
+
+	/// <summary>
+	/// What an owner (a tutorial or one of its stages) lets through: the input kinds, and the
+	/// entities and objects that stay usable whatever is restricted.
+	/// </summary>
+	private class Allowance {
+		public Restrictions Permitted;
+		public List<EntityBase> Entities = new List<EntityBase>();
+		public List<GameObject> Objects = new List<GameObject>();
+	}
+
+	private static readonly Dictionary<UnityEngine.Object, Restrictions> blocks = new Dictionary<UnityEngine.Object, Restrictions>();
+
+	private static readonly Dictionary<UnityEngine.Object, Allowance> allowances = new Dictionary<UnityEngine.Object, Allowance>();
+
+	/// <summary>
+	/// Blocks these input kinds until the owner unblocks them.
+	/// </summary>
+	public static void Block(UnityEngine.Object _owner, Restrictions _restrictions) {
+		blocks[_owner] = _restrictions;
+		UpdateRestrictions();
+	}
+
+	public static void Unblock(UnityEngine.Object _owner) {
+		if (blocks.Remove(_owner)) {
+			UpdateRestrictions();
+		}
+	}
+
+	/// <summary>
+	/// Until the owner disallows again, only the permitted input kinds and the given entities and
+	/// objects are let through. The lists are kept as given, so UpdateRestrictions sees their changes.
+	/// </summary>
+	public static void Allow(UnityEngine.Object _owner, Restrictions restrictions = Restrictions.None, EntityBase _entity = null, GameObject window = null) {
+		Allow(_owner, restrictions, _entity != null ? new List<EntityBase> { _entity } : null, window != null ? new List<GameObject> { window } : null);
+	}
+
+	public static void Allow(UnityEngine.Object _owner, Restrictions restrictions, GameObject[] _exceptions) {
+		Allow(_owner, restrictions, null, new List<GameObject>(_exceptions));
+	}
+
+	public static void Allow(UnityEngine.Object _owner, Restrictions _restrictions, List<EntityBase> _entities, List<GameObject> _objects) {
+		var allowance = new Allowance { Permitted = _restrictions };
+		if (_entities != null) {
+			allowance.Entities = _entities;
+		}
+		if (_objects != null) {
+			allowance.Objects = _objects;
+		}
+		allowances[_owner] = allowance;
+		UpdateRestrictions();
+	}
+
+	public static void Disallow(UnityEngine.Object _owner) {
+		if (allowances.Remove(_owner)) {
+			UpdateRestrictions();
+		}
+	}
+
+	/// <summary>
+	/// Works out the restrictions again from the blocks and allowances held now.
+	/// </summary>
+	public static void UpdateRestrictions() {
+		Restrictions result = Restrictions.None;
+		foreach (var block in blocks.Values) {
+			result |= block;
+		}
+		foreach (var allowance in allowances.Values) {
+			result |= Restrictions.Everything & ~allowance.Permitted;
+		}
+		restrictions = result;
+	}
+
+	public Camera camera => GetComponent<Camera>();
+
+	/// <summary>
+	/// The point of the map (the ground plane y = 0) under the screen point; under the mouse without one.
+	/// </summary>
+	public Vector3 ScreenPointToNavCoord() {
+		return ScreenPointToNavCoord(Input.mousePosition);
+	}
+
+	public Vector3 ScreenPointToNavCoord(Vector2 _screenPoint) {
+		Ray ray = camera.ScreenPointToRay(_screenPoint);
+		float distance;
+		new Plane(Vector3.up, Vector3.zero).Raycast(ray, out distance);
+		return ray.GetPoint(distance);
+	}
 
 	public static event Action<float> OnZoom;
 
@@ -29,42 +145,137 @@ public class GameCamera : MonoBehaviour {
 	/// Moves the camera so that it looks at the map object, and stops following.
 	/// </summary>
 	public void Show(MapObject _object) {
-		followTarget = null;
-		LookAt(_object.transform.position);
+		Show(_object.transform.position);
+	}
+
+	public void Show(Vector3 _point) {
+		StopFollow();
+		LookAt(_point);
 	}
 
 	/// <summary>
-	/// Keeps the camera looking at the target as it moves, until Show or Follow(null).
+	/// Looks at the point at once, keeping whatever it follows.
 	/// </summary>
-	public void Follow(Transform _target) {
-		followTarget = _target;
+	public void ShowInstant(Vector3 _point) {
+		LookAt(_point);
 	}
 
-	private Transform followTarget;
+	/// <summary>
+	/// Keeps the camera looking at the target as it moves, until Show, StopFollow or Follow(null).
+	/// </summary>
+	public void Follow(Transform _target) {
+		followTargets = _target != null ? new[] { _target } : new Transform[0];
+	}
+
+	/// <summary>
+	/// Keeps the camera looking at the middle of the targets.
+	/// </summary>
+	public void Follow(Transform[] _targets) {
+		followTargets = _targets;
+	}
+
+	public void StopFollow() {
+		followTargets = new Transform[0];
+	}
+
+	/// <summary>
+	/// What the camera follows now.
+	/// </summary>
+	public static IList<Transform> CurrentZoomTargets => instance.followTargets;
+
+	private Transform[] followTargets = new Transform[0];
 
 	private void LateUpdate() {
-		if (followTarget != null) {
-			LookAt(followTarget.position);
+		Vector3 sum = Vector3.zero;
+		int count = 0;
+		foreach (Transform target in followTargets) {
+			if (target != null) {
+				sum += target.position;
+				count++;
+			}
+		}
+		if (count > 0) {
+			LookAt(sum / count);
 		}
 	}
 
 	/// <summary>
-	/// Shifts the camera along the ground so that its view centre (where its forward ray meets the
-	/// ground plane y = 0) comes to the point.
+	/// Puts the camera itself at the position.
 	/// </summary>
-	private void LookAt(Vector3 _point) {
+	public void MoveTo(Vector3 _position) {
+		transform.position = _position;
+	}
+
+	/// <summary>
+	/// The view centre: where the camera's forward ray meets the ground plane y = 0.
+	/// </summary>
+	public Vector3 GetPivot() {
 		Vector3 forward = transform.forward;
 		Vector3 centre = transform.position;
 		if (Mathf.Abs(forward.y) > 0.0001f) {
 			centre += forward * (-centre.y / forward.y);
 		}
+		return centre;
+	}
+
+	/// <summary>
+	/// From the object's position to the middle of its box on the ground.
+	/// </summary>
+	public Vector3 GetCenterOffset(MapObject _object) {
+		Vector3 offset = _object.BoundingBox.center - _object.transform.position;
+		offset.y = 0f;
+		return offset;
+	}
+
+	/// <summary>
+	/// Shifts the camera along the ground so that its view centre comes to the point.
+	/// </summary>
+	private void LookAt(Vector3 _point) {
+		Vector3 centre = GetPivot();
 		transform.position += new Vector3(_point.x - centre.x, 0f, _point.z - centre.z);
 	}
 
+	private const float DragThreshold = 10f;
+
+	private Vector3 pressPosition;
+
+	private bool dragging;
+
 	private void Update() {
-		if (Input.GetMouseButtonDown(0) && preClick != null) {
-			preClick();
+		if (Input.GetMouseButtonDown(0)) {
+			pressPosition = Input.mousePosition;
+			dragging = false;
+			if (preClick != null) {
+				preClick();
+			}
+		} else if (Input.GetMouseButtonUp(0)) {
+			if (dragging) {
+				dragging = false;
+				if (onDragEnd != null) {
+					onDragEnd();
+				}
+			} else {
+				RaycastHit hit;
+				OnClick.Execute(Physics.Raycast(camera.MouseRay(), out hit, 500, LayersManager.clickable) ? hit.transform : null);
+			}
+		} else if (Input.GetMouseButton(0)) {
+			dragging |= Vector3.Distance(pressPosition, Input.mousePosition) > DragThreshold;
+			Transform dragged = null;
+			if (dragging && onTryObjectDrag != null) {
+				onTryObjectDrag(ref dragged);
+			}
 		}
+	}
+
+	/// <summary>
+	/// The zoom kept for each level (0 is closest).
+	/// </summary>
+	public enum ZoomLevel { Close = 0, Normal = 1, Common = 2 }
+
+	public float[] ZoomLevels = { 0f, 0.5f, 1f };
+
+	public void Zoom(ZoomLevel _level) {
+		Zoom(ZoomLevels[(int)_level]);
 	}
 
 	public void Zoom(float _zoom) {

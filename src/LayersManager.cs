@@ -5,4 +5,5 @@ public static class LayersManager
 {
 	public const int clickableLayer = 8;
 	public const int clickerLayer = 9;
+	public const int clickable = 1 << clickableLayer;
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK.GUI;
 using Pathfinding;
-using Mimenia.SDK.Commons;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -57,11 +56,12 @@ namespace Mimenia.SDK.Road
         {
             if (TheRoad.Instance != null)
             {
-                for (int i = 0; i < Points.Values.Count; i++)
+                RoadPoint[] points = Points.Values.ToArray();
+                for (int i = 0; i < points.Length; i++)
                 {
-                    // ToArray copies the values on every pass, and the point list can shrink
-                    // inside the loop when a crossing is dropped below.
-                    RoadPoint rp = Points.Values.ToArray()[i];
+                    // The values are copied once, as the point list can shrink inside the loop
+                    // when a crossing is dropped below.
+                    RoadPoint rp = points[i];
                     
                     rp.Type = RoadPointType.None;
 
@@ -196,8 +196,8 @@ namespace Mimenia.SDK.Road
 
                     DeleteButton.gameObject.SetActive(true);
                     DeleteButton.transform.position = new Vector3(CurrentPoint.PointToWorld.x, 2, CurrentPoint.PointToWorld.y);
-                    // A new handler is added on every selection without removing the old ones.
-                    DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick += () =>
+                    // Each selection replaces the handler, so only the selected line is deleted.
+                    DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick = () =>
                     {
                         UIConfirmAction.Instance.Open();
                         UIConfirmAction.Instance.Init(() =>

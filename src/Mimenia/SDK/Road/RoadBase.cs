@@ -124,10 +124,10 @@ namespace Mimenia.SDK.Road
       {
         RoadPoint point;
 
-        point = new RoadPoint(roadPoint.Point + Vector2.up * CellWidth, this);
+        point = new RoadPoint(roadPoint.Point + Vector2.up * CellHeight, this);
 
-        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.right * CellHeight) &&
-               !HavePoint(point.Point + Vector2.left * CellHeight))
+        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.right * CellWidth) &&
+               !HavePoint(point.Point + Vector2.left * CellWidth))
         {
           result.Add(point);
           point = new RoadPoint(point.Point + Vector2.up * CellHeight, this);
@@ -135,8 +135,8 @@ namespace Mimenia.SDK.Road
 
         point = new RoadPoint(roadPoint.Point + Vector2.down * CellHeight, this);
 
-        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.right * CellHeight) &&
-               !HavePoint(point.Point + Vector2.left * CellHeight))
+        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.right * CellWidth) &&
+               !HavePoint(point.Point + Vector2.left * CellWidth))
         {
           result.Add(point);
           point = new RoadPoint(point.Point + Vector2.down * CellHeight, this);

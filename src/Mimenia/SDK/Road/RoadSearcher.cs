@@ -125,7 +125,7 @@ namespace Mimenia.SDK.Road
                         bool closse = false;
                         foreach (var closeNode in clossed)
                         {
-                            if (closeNode.RoadPoint == neibour.RoadPoint)
+                            if (closeNode.RoadPoint.Point == neibour.RoadPoint.Point)
                             {
                                 closse = true;
                                 break;
@@ -136,7 +136,7 @@ namespace Mimenia.SDK.Road
                             RoadNode _node = null;
                             foreach (var item in queue)
                             {
-                                if (item.RoadPoint == neibour.RoadPoint)
+                                if (item.RoadPoint.Point == neibour.RoadPoint.Point)
                                 {
                                     _node = item;
                                 }

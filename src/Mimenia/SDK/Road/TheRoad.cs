@@ -110,9 +110,9 @@ namespace Mimenia.SDK.Road
                 {
                     DeleteButton.gameObject.SetActive(true);
                     DeleteButton.transform.position = new Vector3(CurrentPoint.PointToWorld.x,2, CurrentPoint.PointToWorld.y);
-                    // Adds a handler on every qualifying click and never removes one, so earlier
-                    // handlers fire as well.
-                    DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick += () => {
+                    // Each qualifying click replaces the handler, so only the selected line is
+                    // deleted.
+                    DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick = () => {
                         UIConfirmAction.Instance.Init(
                             () => { (this).StartCoroutine(Delete()); },
                             ()=> { DeleteButton.gameObject.SetActive(false); },

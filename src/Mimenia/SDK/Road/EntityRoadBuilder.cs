@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+
+namespace Mimenia.SDK.Road
+{
+	/// <summary>
+	/// The road builder: its current build pack prices one road or footpath tile, and the edits of
+	/// the road and the footpath are paid through it.
+	/// </summary>
+	public class EntityRoadBuilder : EntityBase
+	{
+		public EntityBuildData Pack => EntityData.GetPack(Player);
+
+		/// <summary>
+		/// Takes the price of cost tiles and returns true. When the player lacks it, false: the
+		/// shortage is offered for gems; once bought the price is taken and retry runs, and when it
+		/// cannot be paid, cancel runs.
+		/// </summary>
+		public bool TakeMoney(int cost, Action retry, Action cancel)
+		{
+			Item price = new Item(Pack.itemType, cost * Pack.price);
+			if (Player.Items.RemoveItem(price, null, StatisticTag.BUILD))
+				return true;
+			Payment.PurchaseShortage(new List<Item> { price }, StatisticTag.BUILD, () => { if (TakeMoney(cost, retry, cancel)) retry(); }, cancel);
+			return false;
+		}
+	}
+}
