@@ -19,14 +19,14 @@ public class TutorialActionConditionsEnd : TutorialAction
     }
 
     private void OnBegin(Tutorial _tutorial, int _i) {
-        if (ReferenceEquals(_tutorial, Owner)) 
+        if (ReferenceEquals(_tutorial, Root)) 
             _tutorial.IsWeak = true;
     }
 
     protected override void Begin() {
         // Clearing IsWeak while the tutorial plays adds back the play count that Tutorial.IsWeak
         // took away.
-        Tutorial tutorial = Owner as Tutorial;
+        Tutorial tutorial = Root as Tutorial;
         if (tutorial != null)
             tutorial.IsWeak = false;
 

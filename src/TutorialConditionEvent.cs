@@ -27,6 +27,7 @@ public class TutorialConditionEvent : TutorialCondition
     /// </summary>
     protected override void Begin() {
         invokeCount = 0;
+        InvokeTargets.Clear();
         // The binding flags follow Type. Static looks up a static event, and both AnyTarget and
         // AllTargets look up an instance event.
         ev = TargetType.Type.GetEvent(EventName, BindingFlags.Public | (Type == EventType.Static ? BindingFlags.Static : BindingFlags.Instance));

@@ -1,5 +1,4 @@
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.GUI.PopupWindows;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tutorial;
 

@@ -1,5 +1,5 @@
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.GUI.PopupWindows;
+using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;

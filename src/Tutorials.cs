@@ -24,7 +24,7 @@ public class Tutorials : PlayerStored
 
     public static Tutorials Current
     {
-        get { return current ?? (current = Player.Current.GetComponent<Tutorials>()); }
+        get { Tutorials t = current; if (t == null || t.Player != Player.Current) current = t = Player.Current.GetComponent<Tutorials>(); return t; }
     }
 
     private static bool executeEvents = true;

@@ -45,12 +45,14 @@ namespace Mimenia.SDK.Tutorial
                 OnGlobalTutorialBegin(SavegameKey);
             // The global begin event is sent before Tutorials.Begin records the start.
             Tutorials.Begin(this);
+            base.OnBegin();
         }
 
         protected override void OnStop() {
             if (OnGlobalTutorialEnd != null)
                 OnGlobalTutorialEnd(SavegameKey);
             Tutorials.Stop(this);
+            base.OnStop();
         }
 
         protected override void OnEnable() {

@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
+using Mimenia.SDK.Tutorial;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// A tutorial of the game's own stages runs on the Player's load, and its play is saved with the profile.
+	/// </summary>
+	[Collection("Engine")]
+	public class TutorialTests : IDisposable
+	{
+		public TutorialTests()
+		{
+			Engine.Reset();
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+			Engine.ResourcesFolder = Resources();
+			new GameObject("DataManager").AddComponent<DataManager>();
+			SceneParts.BuildGUI();
+			Engine.Step(0.02f);
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		private static string Resources([CallerFilePath] string _file = "")
+		{
+			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+		}
+
+		private static Player StartPlayer()
+		{
+			Player player = new GameObject("Player").AddComponent<Player>();
+			DateTime giveUp = DateTime.Now.AddSeconds(10);
+			while (!player.Loaded && DateTime.Now < giveUp)
+			{
+				Engine.Step(0.02f);
+				Thread.Sleep(1);
+			}
+			Assert.True(player.Loaded);
+			for (int frame = 0; frame < 5; frame++)
+			{
+				Engine.Step(0.02f);
+			}
+			return player;
+		}
+
+		[Fact]
+		public void ATutorialRunsOnLoadUntilItsConditionAndItsPlayIsSaved()
+		{
+			// Blocks the controls, then waits for level 2; it starts once, on the first load.
+			GameObject holder = new GameObject("Tutorial");
+			Tutorial tutorial = holder.AddComponent<Tutorial>();
+			tutorial.SavegameKey = "intro";
+			typeof(Tutorial).GetField("AutoStart", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tutorial, 2);
+			tutorial.Stages.Add(holder.AddComponent<TutorialActionCtrl>());
+			TutorialConditionOnLevel level = holder.AddComponent<TutorialConditionOnLevel>();
+			level.Level = 2;
+			level.WaitForAnimation = false;
+			tutorial.Stages.Add(level);
+			tutorial.RefreshLinks();
+
+			Player player = StartPlayer();
+			Assert.True(Tutorials.IsPlaying(tutorial));
+			Assert.Same(level, tutorial.Stage);
+			Assert.Equal(GameCamera.Restrictions.Everything, GameCamera.GetRestrictions());
+			Assert.Equal(1, Tutorials.PlayCount(tutorial));
+
+			// A running tutorial keeps the profile from saving.
+			player.Save();
+			string saved = PlayerPrefs.GetString("data_0");
+			player.Items.AddItem(player.Items.Coins.id, 5);
+			player.Save();
+			Assert.Equal(saved, PlayerPrefs.GetString("data_0"));
+
+			player.level = 2;
+			Engine.Step(0.02f);
+			Assert.False(Tutorials.IsPlaying(tutorial));
+			Assert.False(tutorial.IsPlaying());
+			Assert.True(level.IsComplete);
+			Assert.Equal(GameCamera.Restrictions.None, GameCamera.GetRestrictions());
+
+			player.Save();
+			Assert.NotEqual(saved, PlayerPrefs.GetString("data_0"));
+			Object.DestroyImmediate(player.gameObject);
+
+			// The next load reads the play count back, so the tutorial does not start again.
+			Player second = StartPlayer();
+			Assert.Same(second, Player.Current);
+			Assert.Equal(1, Tutorials.PlayCount(tutorial));
+			Assert.False(Tutorials.IsPlaying(tutorial));
+		}
+	}
+}
