@@ -18,7 +18,7 @@ public class FloatLinearTweener : MonoBehaviour
 	private float speedForward;
 	private float speedReverse;
 	private Action<float> onUpdate;
-	private Action<bool> onFinished;
+	public Action<bool> onFinished;
 	private bool playing;
 
 	/// <summary>
@@ -34,6 +34,17 @@ public class FloatLinearTweener : MonoBehaviour
 		onUpdate = _onUpdate;
 		onFinished = _onFinished;
 		playing = false;
+	}
+
+	/// <summary>
+	/// Back to `from` without playing, reporting the value.
+	/// </summary>
+	public void ResetToBeginning()
+	{
+		value = from;
+		direction = true;
+		playing = false;
+		onUpdate.Execute(value);
 	}
 
 	public void PlayForward()

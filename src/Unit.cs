@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mimenia.SDK.Storage.Savegames;
 using UnityEngine;
 
 
@@ -273,9 +272,8 @@ public class Unit : MonoBehaviour
 		float speed = GetSpeed();
 		
 		float length = 0;
-		// Skips the final segment: with 4 nodes only 0-1 and 1-2 are summed. The tween time is
-		// that length divided by speed.
-		for (int i = 1, l = _path.count - 1; i < l; i++)
+		// The tween time is the path length divided by speed.
+		for (int i = 1, l = _path.count; i < l; i++)
 		{
 			length += Vector3.Distance(_path[i], _path[i - 1]);
 		}

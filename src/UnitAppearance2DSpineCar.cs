@@ -1,4 +1,3 @@
-using Mimenia.Core.Function;
 using UnityEngine;
 
 [ExecuteInEditMode]

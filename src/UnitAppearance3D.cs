@@ -1,5 +1,4 @@
 using System.Collections;
-using Mimenia.Core.Function;
 using UnityEngine;
 
 public class UnitAppearance3D : UnitAppearance

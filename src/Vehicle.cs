@@ -49,7 +49,7 @@ public class Vehicle : MonoBehaviour
     public int TimeInWay(Transform[] path, int mult = 2)
     {
         float dist = 0;
-        for (int i = 1; i < path.Length - 1; i++)
+        for (int i = 1; i < path.Length; i++)
         {
             // Если переход
             if (path[i] != null && path[i - 1] != null)
@@ -258,7 +258,7 @@ public class Vehicle : MonoBehaviour
         yield return StartPathPrepareRoutine();
 
         float length = 0;
-        for (int i = 1; i < path.Length - 1; i++)
+        for (int i = 1; i < path.Length; i++)
         {
             length += Vector3.Distance(path[i].position, path[i - 1].position);
         }
