@@ -8,7 +8,6 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.UniversalData;
 using Pathfinding;
 using UnityEngine;
 

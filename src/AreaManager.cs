@@ -2,7 +2,6 @@ using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.UniversalData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -168,7 +167,7 @@ public class AreaManager : AreaInfoController
 
         if (Player.Current.Population.Value < _area.Population)
         {
-            NeedPeopleMessages.Instance.Show();
+            NeedPeopleMessages.Instance.Show(false);
             return false;
         }
 
@@ -253,7 +252,7 @@ public class AreaManager : AreaInfoController
                 () =>
                 {
                     area.SpeedUp();
-                    WindowBase.Close<UIProduceInterface>();
+                    WindowBase.Close<UIProgressInterface>();
                 },
                 () =>
                 {

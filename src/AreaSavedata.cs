@@ -1,5 +1,4 @@
 using Mimenia.SDK;
-using Mimenia.SDK.UniversalData;
 
 public class AreaSavedata : PlayerStored
 { 
@@ -23,7 +22,7 @@ public class AreaSavedata : PlayerStored
             _area.BeforeDeserialize();
         }
 
-        if (_data.Get("o", (JsonArray)null) is JsonArray data)
+        if (_data?.Get("o", (JsonArray)null) is JsonArray data)
         {
             for (int i = data.Count - 1; i >= 0; i--)
             {

@@ -30,6 +30,11 @@ public class GameCamera : MonoBehaviour {
 	public static event Action<Transform> OnClick;
 
 	/// <summary>
+	/// A press released without a drag on empty ground (nothing clickable under it).
+	/// </summary>
+	public static event Action OnEmptyClick;
+
+	/// <summary>
 	/// Every frame of a drag; a handler that takes the drag sets the object, and later handlers see it taken.
 	/// </summary>
 	public event DragHandler onTryObjectDrag;
@@ -256,7 +261,11 @@ public class GameCamera : MonoBehaviour {
 				}
 			} else {
 				RaycastHit hit;
-				OnClick.Execute(Physics.Raycast(camera.MouseRay(), out hit, 500, LayersManager.clickable) ? hit.transform : null);
+				Transform clicked = Physics.Raycast(camera.MouseRay(), out hit, 500, LayersManager.clickable) ? hit.transform : null;
+				OnClick.Execute(clicked);
+				if (clicked == null) {
+					OnEmptyClick.Execute();
+				}
 			}
 		} else if (Input.GetMouseButton(0)) {
 			dragging |= Vector3.Distance(pressPosition, Input.mousePosition) > DragThreshold;

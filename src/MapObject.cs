@@ -528,7 +528,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		Pump();
 
 		SelectionHighlight.instance.Hide();
-		//RoadHighlight.instance.Hide(); // waits with the road system (RoadHighlight.cs): restore when it joins
+		RoadHighlight.instance.Hide();
 		SetupSelectionTweener ();
 
 		// Unity's overloaded bool test, so a tweener destroyed after a reverse play counts as

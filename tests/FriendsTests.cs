@@ -32,6 +32,7 @@ namespace Tests
 			Engine.Step(0.02f);
 			Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
 			new GameObject("DataManager").AddComponent<DataManager>();
+			new GameObject("Areas").AddComponent<AreaManager>();
 		}
 
 		public void Dispose()

@@ -172,6 +172,7 @@ namespace Tests
 				{
 					Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
 					new GameObject("DataManager").AddComponent<DataManager>();
+					new GameObject("Areas").AddComponent<AreaManager>();
 					NewDevice();
 					// A level 6 profile reaches the server: saved, then uploaded by a signed-in start.
 					Player first = StartPlayer();
@@ -223,6 +224,7 @@ namespace Tests
 			Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
 			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
 			new GameObject("DataManager").AddComponent<DataManager>();
+			new GameObject("Areas").AddComponent<AreaManager>();
 			SceneParts.BuildGUI();
 			Engine.Step(0.02f);
 			Player player = StartPlayer();

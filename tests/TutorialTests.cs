@@ -31,6 +31,7 @@ namespace Tests
 			SocialManager.Login();
 			Engine.ResourcesFolder = Resources();
 			new GameObject("DataManager").AddComponent<DataManager>();
+			new GameObject("Areas").AddComponent<AreaManager>();
 			SceneParts.BuildGUI();
 			Engine.Step(0.02f);
 		}
