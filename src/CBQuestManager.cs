@@ -9,6 +9,7 @@ using UnityEngine;
 /// <summary>
 /// The town's own quests of one player: whether the festival (paid with FestivalRepairItems), the ship and the
 /// train are repaired, and the festival that runs for festivalTime seconds, multiplying the drops by festivalMultiplier while it runs.
+/// It also keeps where the story quests (QuestActionsOrder) stand: a quest is given at its level, and its state is saved under its id.
 /// </summary>
 public class CBQuestManager : PlayerStored
 {
@@ -22,12 +23,23 @@ public class CBQuestManager : PlayerStored
 	public static event Action OnTrainRepaired;
 
 	/// <summary>
+	/// Raised when a step of a story quest makes progress or completes.
+	/// </summary>
+	public static Action<QuestActions, QuestLogic> OnQuestUpdateProgress;
+
+	/// <summary>
 	/// The multiplier of the festival that runs now; 1 while none runs.
 	/// </summary>
 	public static float currentFestivalMultiplier = 1f;
 
 	[Tooltip("How long a festival lasts, seconds")]
-	public long festivalTime = 3600;
+	public int festivalTime = 3600;
+
+	[Tooltip("How much longer a festival lasts when sped up, seconds")]
+	public int addedFestivalTime = 1800;
+
+	[Tooltip("What speeding up a festival costs, gems")]
+	public int FestivalSpeedUp = 10;
 
 	[Tooltip("Drops are multiplied by it while the festival runs")]
 	public float festivalMultiplier = 2f;
@@ -42,6 +54,55 @@ public class CBQuestManager : PlayerStored
 	public bool TrainIsRepaired { get; private set; }
 
 	private long festivalEnd;
+
+	private JsonObject storyQuests = new JsonObject();
+
+	private void Awake()
+	{
+		Player.OnAfterLoaded += OnPlayerLoaded;
+		Player.OnLevelUp += GiveStoryQuests;
+	}
+
+	private void OnDestroy()
+	{
+		Player.OnAfterLoaded -= OnPlayerLoaded;
+		Player.OnLevelUp -= GiveStoryQuests;
+		if (Player.IsCurrent())
+		{
+			QuestActionsOrder.Existing.ForEach(q => q.Stop());
+		}
+	}
+
+	private void OnPlayerLoaded(Player _player, bool _isFirstLoad)
+	{
+		if (_player != Player || !Player.IsCurrent())
+		{
+			return;
+		}
+		foreach (QuestActionsOrder quest in QuestActionsOrder.Existing)
+		{
+			quest.Deserialize(storyQuests.Get(quest.OwnerQuest.id, (JsonObject)null));
+		}
+		GiveStoryQuests(Player);
+	}
+
+	/// <summary>
+	/// Gives the current player the story quests of its level that it has not got yet.
+	/// </summary>
+	private void GiveStoryQuests(Player _player)
+	{
+		if (_player != Player || !Player.IsCurrent())
+		{
+			return;
+		}
+		foreach (QuestActionsOrder quest in QuestActionsOrder.Existing.ToArray())
+		{
+			if (!quest.IsGiven && Player.level >= quest.OwnerQuest.Level)
+			{
+				quest.Begin();
+			}
+		}
+	}
 
 	public bool IsFestivalActive()
 	{
@@ -93,8 +154,23 @@ public class CBQuestManager : PlayerStored
 			{ "fr", FestivalIsRepaired },
 			{ "sr", ShipIsRepaired },
 			{ "tr", TrainIsRepaired },
-			{ "fe", festivalEnd }
+			{ "fe", festivalEnd },
+			{ "sq", SerializeStoryQuests() }
 		};
+	}
+
+	private JsonObject SerializeStoryQuests()
+	{
+		if (!Player.IsCurrent())
+		{
+			return storyQuests;
+		}
+		JsonObject data = new JsonObject();
+		foreach (QuestActionsOrder quest in QuestActionsOrder.Existing)
+		{
+			data[quest.OwnerQuest.id] = quest.Serialize();
+		}
+		return data;
 	}
 
 	public override void Deserialize(JsonObject _data)
@@ -104,6 +180,7 @@ public class CBQuestManager : PlayerStored
 		ShipIsRepaired = _data.Get("sr", false);
 		TrainIsRepaired = _data.Get("tr", false);
 		festivalEnd = _data.Get("fe", 0L);
+		storyQuests = _data.Get("sq", new JsonObject());
 		if (Player.IsCurrent())
 		{
 			currentFestivalMultiplier = IsFestivalActive() ? festivalMultiplier : 1f;

@@ -7,6 +7,12 @@ public static class JSONHelper
     {
         return _data == null ? _default : _data.Get(_key, _default);
     }
+
+    public static void Get<T>(JsonObject _data, string _key, ref T _field)
+    {
+        if (_data != null)
+            _data.Get(_key, ref _field);
+    }
 }
 
 /// <summary>

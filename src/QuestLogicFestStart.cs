@@ -12,7 +12,7 @@ public class QuestLogicFestStart : QuestLogic {
 	protected override void OnQuestBegin() {
 		// The start is only caught while subscribed; a festival that started before this quest
 		// does not count.
-		FestivalManager.OnFestivalStart += OnFestStart;
+		CBQuestManager.OnFestivalStart += OnFestStart;
 	}
 
 	protected override void OnStart() {
@@ -26,7 +26,7 @@ public class QuestLogicFestStart : QuestLogic {
 	}
 
 	protected override void OnEnd() {
-		FestivalManager.OnFestivalStart -= OnFestStart;
+		CBQuestManager.OnFestivalStart -= OnFestStart;
 	}
 
 	public override QuestActions.Objective GetObjectivesInfo() {

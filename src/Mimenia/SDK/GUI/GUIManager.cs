@@ -173,6 +173,24 @@ namespace Mimenia.SDK.GUI
 		}
 
 		/// <summary>
+		/// Fills reward slots: the count and the item's icon of each reward; the slots past the rewards are hidden.
+		/// </summary>
+		public static void SetupRewardList(Text[] _labels, Image[] _icons, QuestReward[] _rewards)
+		{
+			for (int i = 0; i < _labels.Length; i++)
+			{
+				bool shown = _rewards != null && i < _rewards.Length;
+				_labels[i].gameObject.SetActive(shown);
+				_icons[i].gameObject.SetActive(shown);
+				if (shown)
+				{
+					_labels[i].text = _rewards[i].itemCount.ToString();
+					_icons[i].sprite = ItemDatabase.instance[_rewards[i].itemID].icon;
+				}
+			}
+		}
+
+		/// <summary>
 		/// Called by a window about to open: the others that it closes are closed first.
 		/// </summary>
 		internal void BeforeOpen(WindowBase _window)

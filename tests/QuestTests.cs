@@ -1,0 +1,124 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// A story quest of the game's own steps is given with the Player, counts the game's own events, is saved
+	/// and loaded with the profile, completes and gives its reward.
+	/// </summary>
+	[Collection("Engine")]
+	public class QuestTests : IDisposable
+	{
+		private GameObject quest;
+
+		public QuestTests()
+		{
+			Engine.Reset();
+			ForgetPopulation();
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+			Engine.ResourcesFolder = Resources();
+			new GameObject("DataManager").AddComponent<DataManager>();
+			new GameObject("Areas").AddComponent<AreaManager>();
+			SceneParts.BuildGUI();
+			Engine.Step(0.02f);
+		}
+
+		public void Dispose()
+		{
+			Object.DestroyImmediate(quest);
+			Engine.Reset();
+			ForgetPopulation();
+		}
+
+		/// <summary>
+		/// Population keeps its table of the loaded databases for good; each test loads them afresh, as a new start would.
+		/// </summary>
+		private static void ForgetPopulation()
+		{
+			typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		private static string Resources([CallerFilePath] string _file = "")
+		{
+			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+		}
+
+		private static Player StartPlayer()
+		{
+			Player player = new GameObject("Player").AddComponent<Player>();
+			DateTime giveUp = DateTime.Now.AddSeconds(10);
+			while (!player.Loaded && DateTime.Now < giveUp)
+			{
+				Engine.Step(0.02f);
+				Thread.Sleep(1);
+			}
+			Assert.True(player.Loaded);
+			Engine.Step(0.02f);
+			return player;
+		}
+
+		[Fact]
+		public void AQuestCountsProductionSurvivesALoadCompletesAndGivesItsReward()
+		{
+			// One act: start producing wheat twice; the quest gives 50 coins.
+			quest = new GameObject("Quest");
+			QuestActionsOrder order = quest.AddComponent<QuestActionsOrder>();
+			order.OwnerQuest = new QuestInfo { id = "wheat", Level = 1 };
+			order.OwnerQuest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.basicCurrencyId, itemCount = 50 });
+			QuestActions act = quest.AddComponent<QuestActions>();
+			QuestLogicUseRecipe recipe = quest.AddComponent<QuestLogicUseRecipe>();
+			recipe.Item = ItemDatabase.instance[4];
+			recipe.Count = 2;
+			act.Stages.Add(recipe);
+			order.Acts.Add(act);
+
+			Player player = StartPlayer();
+			Assert.Same(act, order.Active);
+			int updates = 0;
+			CBQuestManager.OnQuestUpdateProgress = (_act, _logic) => updates++;
+			EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, player.Entities);
+			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			Assert.Equal(1, updates);
+			Assert.Equal(1, act.GetObjectives()[0].Progress);
+			Assert.False(act.IsComplete);
+			Assert.False(order.TakeReward());
+
+			player.Save();
+			Object.DestroyImmediate(player.gameObject);
+			Assert.False(act.IsPlaying);
+
+			// The next load goes on from the saved progress.
+			Player second = StartPlayer();
+			Assert.Same(act, order.Active);
+			Assert.Equal(1, act.GetObjectives()[0].Progress);
+			int coins = second.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+			EntityBase loadedFarm = second.Entities.GetEntityByID(farm.ID);
+			loadedFarm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			Assert.True(act.GetObjectives()[0].IsComplete);
+			Assert.True(act.IsComplete);
+
+			Assert.True(order.TakeReward());
+			Assert.Equal(coins + 50, second.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+			Assert.Null(order.Active);
+			Assert.False(order.TakeReward());
+			CBQuestManager.OnQuestUpdateProgress = null;
+		}
+	}
+}
