@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Fences;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Road;
 using Pathfinding;
@@ -46,6 +47,7 @@ namespace Tests
 			SceneParts.BuildGUI();
 			new GameObject("Camera", typeof(Camera)).AddComponent<GameCamera>();
 			new GameObject("Areas").AddComponent<AreaManager>();
+			new GameObject("Fences").AddComponent<HouseFenceBuilder>();
 			Engine.Step(0.02f);
 			var player = new GameObject("Player").AddComponent<Player>();
 			player.Items.Deserialize(null);
@@ -91,6 +93,38 @@ namespace Tests
 			Assert.Equal(5, loaded.Points.Count);
 			foreach (string key in road.Points.Keys)
 				Assert.True(loaded.Points.ContainsKey(key));
+			Engine.Reset();
+		}
+
+		[Fact]
+		public void AHousesFenceLeavesOutTheCellWhereARoadIsLaid()
+		{
+			Engine.Reset();
+			Engine.ResourcesFolder = Resources();
+			new GameObject("DataManager").AddComponent<DataManager>();
+			var fences = new GameObject("Fences").AddComponent<HouseFenceBuilder>();
+			var player = new GameObject("Player").AddComponent<Player>();
+			var astar = new GameObject("A*").AddComponent<AstarPath>();
+			astar.astarData.gridGraph = new GridGraph { width = 12, depth = 9, center = new Vector3(6, 0, 4.5f) };
+			astar.Scan();
+			// A 3 x 3 house on the nodes x 6.5..8.5, z 3.5..5.5; its fence ring is the 16 nodes around them.
+			EntityBase house = EntityBase.Create(EntityDatabase.instance["house"], new Vector3(7.5f, 0, 4.5f), null, player.Entities);
+			house.GetData<ComponentMapObjectData>().MapSize = new Vector3(3, 1, 3);
+			// The road cell (3, 0) covers the world x 3..6, z 3..6: the ring's three left side nodes.
+			TheRoad road = NewRoad();
+			road.Init(new[] { new RoadPoint(new Vector2(3, 0), road) });
+
+			fences.ReBuild(-1);
+
+			HouseFence fence = fences.Fences.Find(f => f.HouseId == house.ID);
+			Assert.True(fences.FenceExists(house.ID));
+			Assert.Equal(13, fence.FenceTiles.Count);
+			Assert.DoesNotContain(fence.FenceTiles, t => t.Node.position.x < 6 && t.Node.position.z > 3 && t.Node.position.z < 6);
+			Assert.Equal(Direction.Left | Direction.Down, fence.FenceTiles.Find(t => t.Node.position == new Vector3(5.5f, 0, 2.5f)).Direction);
+			Assert.Equal(13 * 5, (int)fences.GetFencePrice(house.ID).Count);
+
+			fences.DeleteFence(house.ID);
+			Assert.False(fences.FenceExists(house.ID));
 			Engine.Reset();
 		}
 	}

@@ -395,7 +395,7 @@ namespace Mimenia.SDK.Road
       }
 
       UnconfirmedPoints.Clear();
-      //Fences.HouseFenceBuilder.Instance.ReBuild(-1); // waits with the fence system (HouseFenceBuilder, FenceView, Direction): restore when it joins
+      Fences.HouseFenceBuilder.Instance.ReBuild(-1);
     }
 
     /// <summary>
