@@ -9,7 +9,6 @@ using JetBrains.Annotations;
 using Pathfinding;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 [RequireComponent(typeof(ComponentMapObject), typeof(ComponentFilter))]
 public class EntityCitizen : EntityBase, TutorialActionMoveReactor

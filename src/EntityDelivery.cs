@@ -10,7 +10,6 @@ using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// Delivery station: a board of car orders sized by player level, one car sent on a cooldown job,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using UnityEngine;
@@ -144,6 +145,19 @@ public class GameCamera : MonoBehaviour {
 
 	private void Awake() {
 		instance = this;
+		startPosition = transform.position;
+	}
+
+	private Vector3 startPosition;
+
+	/// <summary>
+	/// Puts the camera back at the view that the scene started with, following nothing (a replay
+	/// restarts it so that its recorded input meets the same view).
+	/// </summary>
+	public IEnumerator Start() {
+		StopFollow();
+		MoveTo(startPosition);
+		yield break;
 	}
 
 	/// <summary>

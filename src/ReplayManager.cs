@@ -106,7 +106,7 @@ public class ReplayManager : PlayerStoredOptional
     {
         Replays.Clear();
 
-        JsonArray replaysData = _data.Get("r", (JsonArray) null);
+        JsonArray replaysData = _data?.Get("r", (JsonArray) null);
         if (replaysData != null)
             foreach (JsonObject data in replaysData)
             {
@@ -276,6 +276,7 @@ public class ReplayManager : PlayerStoredOptional
 
         byte[] strm = Convert.FromBase64String(z.loaded["log"]);
 
+        z.loaded.Clear();
         bytes = Convert.FromBase64String(_replay.Savedata);
         doneNorm = z.LoadZip(bytes, Player.IsCurrent() ? "CityBuilderFile" : Player.UserId);
 
@@ -290,6 +291,7 @@ public class ReplayManager : PlayerStoredOptional
         replayPlaying = _replay;
         IsPlaying = true; 
         Input.ManualInputMode = true;
+        Input.SetMouseButton(0, Input.MouseState.NotPressed);
 
         // Random values drawn during this playback are collected in a new list inserted at the
         // front, so the newest run is always at index 0.
@@ -302,7 +304,7 @@ public class ReplayManager : PlayerStoredOptional
         // SetSeed is subscribed only around this Load, so the seed is reset right before the save
         // loads.
         Player.OnBeforeLoad += SetSeed;
-        yield return Player.Load(z.loaded, Player.IsCurrent() ? "CityBuilderFile" : Player.UserId);
+        yield return Player.Load(z.loaded, Player.IsCurrent() ? null : Player.UserId);
 
 
         Player.OnBeforeLoad -= SetSeed;
@@ -329,9 +331,7 @@ public class ReplayManager : PlayerStoredOptional
 
                     UnityEngine.Debug.Log($"Overriding delta time from {Time.deltaTime} to {dt}");
 
-                    Time.deltaTime = dt;
-                    Time.smoothDeltaTime = dt;
-                    Time.unscaledDeltaTime = dt;
+                    Time.captureDeltaTime = dt;
                     break;
                 case InputType.MouseClick:
                     // Any nonzero byte means pressed.
@@ -355,6 +355,7 @@ public class ReplayManager : PlayerStoredOptional
         }
         // Stops collecting random values. This pairs with the subscription made in SetSeed.
         Random.OnNext -= OnNext;
+        Time.captureDeltaTime = 0;
         IsPlaying = false;
         Input.ManualInputMode = false;
         yield break;

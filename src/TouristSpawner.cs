@@ -6,7 +6,6 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Quests;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// Brings a ship's tourists ashore, tracks them and raises AllOnTheBoat once every one of them has

@@ -5,7 +5,6 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Tutorial;
 using JetBrains.Annotations;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 public class TutorialActionSetTarget : TutorialAction
 {

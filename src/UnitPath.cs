@@ -4,7 +4,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using UnityEngine;
 using Object = System.Object;
-using Random = UnityEngine.Random;
 
 public class UnitPathMono : MonoBehaviour
 {

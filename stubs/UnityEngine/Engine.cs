@@ -472,12 +472,13 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static double s_Time, s_UnscaledTime, s_FixedTime;
-		internal static float s_DeltaTime, s_UnscaledDeltaTime, s_SmoothDeltaTime, s_TimeScale = 1f, s_FixedDeltaTime = 0.02f;
+		internal static float s_DeltaTime, s_UnscaledDeltaTime, s_SmoothDeltaTime, s_TimeScale = 1f, s_FixedDeltaTime = 0.02f, s_CaptureDeltaTime;
 		internal static int s_FrameCount;
 		internal static bool s_InFixedStep;
 
 		internal static void BeginFrame(float dt)
 		{
+			if (s_CaptureDeltaTime > 0f) dt = s_CaptureDeltaTime; // a set step stands for real time
 			s_FrameCount++;
 			s_UnscaledDeltaTime = dt;
 			s_DeltaTime = dt * s_TimeScale;
@@ -489,7 +490,7 @@ namespace UnityEngine
 		{
 			s_Time = s_UnscaledTime = s_FixedTime = 0;
 			s_DeltaTime = s_UnscaledDeltaTime = s_SmoothDeltaTime = 0f;
-			s_TimeScale = 1f; s_FixedDeltaTime = 0.02f; s_FrameCount = 0; s_InFixedStep = false;
+			s_TimeScale = 1f; s_FixedDeltaTime = 0.02f; s_CaptureDeltaTime = 0f; s_FrameCount = 0; s_InFixedStep = false;
 		}
 
 		public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
@@ -503,6 +504,8 @@ namespace UnityEngine
 			set { if (value < 0f) throw new ArgumentException("Time.timeScale is out of range. Needs to be between 0 and 100."); s_TimeScale = value; }
 		}
 		public static int frameCount { get { return s_FrameCount; } }
+		/// <summary>When above 0, every later frame advances by this step whatever real time passed (0 gives real time back).</summary>
+		public static float captureDeltaTime { get { return s_CaptureDeltaTime; } set { s_CaptureDeltaTime = value; } }
 		/// <summary>Here: the unscaled time that Engine.Step has advanced (so that runs are repeatable).</summary>
 		public static float fixedTime { get { return (float)s_FixedTime; } }
 	}

@@ -1,0 +1,140 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	/// <summary>
+	/// The Player's replay recorder: a session's mouse input is recorded after the load and played back over the same save.
+	/// </summary>
+	[Collection("Engine")]
+	public class ReplayTests : IDisposable
+	{
+		public ReplayTests()
+		{
+			Engine.Reset();
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+			Engine.ResourcesFolder = Resources();
+			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
+			new GameObject("DataManager").AddComponent<DataManager>();
+			new GameObject("Areas").AddComponent<AreaManager>();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		private static string Resources([CallerFilePath] string _file = "")
+		{
+			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+		}
+
+		/// <summary>
+		/// What the game reads of the mouse (through the SDK's Input) on each press and release, with a number drawn then.
+		/// </summary>
+		private class InputProbe : MonoBehaviour
+		{
+			public readonly List<string> Seen = new List<string>();
+
+			private void Update()
+			{
+				if (Mimenia.SDK.Input.GetMouseButtonDown(0) || Mimenia.SDK.Input.GetMouseButtonUp(0))
+					Seen.Add(Mimenia.SDK.Input.GetMouseButtonState(0) + " " + Mimenia.SDK.Input.mousePosition + " " + global::Random.Range(0, 1000) + " " + Time.deltaTime);
+			}
+		}
+
+		private static void RunUntil(Func<bool> _done)
+		{
+			DateTime giveUp = DateTime.Now.AddSeconds(10);
+			while (!_done() && DateTime.Now < giveUp)
+			{
+				Engine.Step(0.02f);
+				Thread.Sleep(1);
+			}
+			Assert.True(_done());
+		}
+
+		private static Player StartPlayer(GameObject _object)
+		{
+			Player player = _object.AddComponent<Player>();
+			_object.SetActive(true);
+			RunUntil(() => player.Loaded);
+			for (int frame = 0; frame < 5; frame++)
+			{
+				Engine.Step(0.02f);
+			}
+			return player;
+		}
+
+		private static void Mouse(float _x, float _y, bool _pressed, float _frameTime)
+		{
+			UnityEngine.Input.SetMousePosition(new Vector3(_x, _y, 0f));
+			UnityEngine.Input.SetMouseButton(0, _pressed);
+			Engine.Step(_frameTime);
+		}
+
+		[Fact]
+		public void APlayedBackRecordingGivesTheRecordedInputAndRandomNumbers()
+		{
+			Player first = StartPlayer(new GameObject("Player"));
+			first.Save();
+			Object.DestroyImmediate(first.gameObject);
+
+			// The next start, with the recorder on the Player as on its prefab; the numbers drawn from the load on are kept.
+			List<float> drawn = new List<float>();
+			Action<float, string> keep = (_value, _trace) => drawn.Add(_value);
+			Action<Player, bool> fromLoad = (_player, _first) => global::Random.OnNext += keep;
+			GameObject playerObject = new GameObject("Player");
+			playerObject.SetActive(false);
+			new GameObject(ReplayManager.NameFull).AddComponent<ReplayManager>().transform.SetParent(playerObject.transform);
+			Player.OnBeforeLoad += fromLoad;
+			Player player = StartPlayer(playerObject);
+			Player.OnBeforeLoad -= fromLoad;
+			ReplayManager replays = player.GetComponent<ReplayManager>();
+			Assert.True(replays.IsRecording);
+			InputProbe probe = new GameObject("Probe").AddComponent<InputProbe>();
+
+			// A drag, then a tap elsewhere.
+			Mouse(0f, 0f, false, 0.02f);
+			Mouse(120f, 80f, true, 0.03f);
+			Mouse(150f, 95f, true, 0.02f);
+			Mouse(200f, 140f, true, 0.04f);
+			Mouse(200f, 140f, false, 0.02f);
+			Mouse(200f, 140f, false, 0.02f);
+			Mouse(40f, 60f, true, 0.05f);
+			Mouse(40f, 60f, false, 0.02f);
+			Mouse(40f, 60f, false, 0.02f);
+			Mouse(40f, 60f, false, 0.02f);
+			global::Random.OnNext -= keep;
+			Replay replay = replays.StopRecording();
+			List<string> recorded = new List<string>(probe.Seen);
+			Assert.Equal(4, recorded.Count);
+			Assert.StartsWith("Down (120.0, 80.0, 0.0)", recorded[0]);
+			Assert.StartsWith("Up (200.0, 140.0, 0.0)", recorded[1]);
+
+			// Played back while the live mouse stays still: the game reads the same input, steps and numbers.
+			probe.Seen.Clear();
+			replays.Play(replay);
+			RunUntil(() => !replays.IsPlaying);
+			Assert.Equal(recorded, probe.Seen);
+			Assert.Equal(drawn, replays.randomValues[0].Select(_info => _info.Value));
+			Assert.False(Mimenia.SDK.Input.ManualInputMode);
+		}
+	}
+}
