@@ -28,7 +28,7 @@ public class TutorialPrefabJobStart: TutorialPrefabJobAction
             var components = new List<Item>();
             foreach (var t in Owner.Targets)
             {
-                var r = Item.GetRecipe(t);
+                var r = t.GetData<ComponentJobQueueData>()?.Settings.GetRecipe(Item);
                 if (r == null)
                 {
                     continue;

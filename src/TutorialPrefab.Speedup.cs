@@ -36,7 +36,7 @@ public class TutorialPrefabSpeedup:TutorialPrefab
         // none is active, the last non-null queue found stays in use.
         for (var i = Owner.Targets.Count - 1; i >= 0; i--)
         {
-            job = Owner.Targets[i].GetData<ComponentJobQueueData>();
+            job = Owner.Targets[i].GetData<ComponentJobQueueData>() ?? job;
             if (job != null && job.GotJob())
             {
                 break;
@@ -147,7 +147,7 @@ public class TutorialPrefabSpeedup:TutorialPrefab
                         BubbleDialog.GetTarget(Owner.Targets.First(),SpeakerObject);
                     if (speaker != null)
                     {
-                        BubbleDialog.Show(speaker,Root,TextTap);
+                        BubbleDialog.Show(speaker,Root,TextTap,false,false,null);
                     }
                     else
                     {

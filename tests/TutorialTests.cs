@@ -12,6 +12,7 @@ using Mimenia.SDK.SocialPlatforms;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -106,6 +107,46 @@ namespace Tests
 			Player second = StartPlayer();
 			Assert.Same(second, Player.Current);
 			Assert.Equal(1, Tutorials.PlayCount(tutorial));
+			Assert.False(Tutorials.IsPlaying(tutorial));
+		}
+
+		[Fact]
+		public void ADialogStageShowsItsTextAndCompletesWhenThePlayerTapsNext()
+		{
+			// A dialog, then a wait for level 2: the dialog's Next button moves the tutorial on.
+			GameObject holder = new GameObject("Tutorial");
+			Tutorial tutorial = holder.AddComponent<Tutorial>();
+			tutorial.SavegameKey = "dialog";
+			typeof(Tutorial).GetField("AutoStart", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tutorial, 2);
+			TutorialStageDialog dialog = holder.AddComponent<TutorialStageDialog>();
+			dialog.Text = "expand_territory_text";
+			tutorial.Stages.Add(dialog);
+			TutorialConditionOnLevel level = holder.AddComponent<TutorialConditionOnLevel>();
+			level.Level = 2;
+			level.WaitForAnimation = false;
+			tutorial.Stages.Add(level);
+			tutorial.RefreshLinks();
+
+			Player player = StartPlayer();
+			UITutorialInterface window = GUIManager.Instance.GetWindow<UITutorialInterface>();
+			Assert.Same(dialog, tutorial.Stage);
+			Assert.True(window.IsOpened);
+			Text text = (Text)typeof(UITutorialInterface).GetField("text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+			Assert.Equal("Expand the town into this area?", text.text);
+			Assert.True(UITutorialInterface.NextButton.gameObject.activeSelf);
+			Assert.False(dialog.IsComplete);
+
+			UITutorialInterface.NextButton.onClick.Invoke();
+			for (int frame = 0; frame < 5; frame++)
+			{
+				Engine.Step(0.02f);
+			}
+			Assert.True(dialog.IsComplete);
+			Assert.Same(level, tutorial.Stage);
+			Assert.False(window.IsOpened);
+
+			player.level = 2;
+			Engine.Step(0.02f);
 			Assert.False(Tutorials.IsPlaying(tutorial));
 		}
 	}
