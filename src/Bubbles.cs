@@ -24,6 +24,13 @@ public static class Bubbles {
 	}
 
 	/// <summary>
+	/// The smile shown over a customer who was sold its goods (sprite "Icons/smile").
+	/// </summary>
+	public static Bubble BSmile() {
+		return BCustom(Resources.Load<Sprite>("Icons/smile"));
+	}
+
+	/// <summary>
 	/// The shine shown behind a bubble; callers instantiate it.
 	/// </summary>
 	public static Transform GetShine() {
@@ -126,5 +133,18 @@ public static class Bubbles {
 			}
 		}
 		Object.Destroy(_group.gameObject, _time);
+	}
+
+	/// <summary>
+	/// Hides every group shown at _node; _animated false destroys them at once.
+	/// </summary>
+	public static void HideAll(Transform _node, bool _animated) {
+		Dictionary<string, BubbleGroup> shown;
+		if (_node == null || !groups.TryGetValue(_node, out shown)) {
+			return;
+		}
+		foreach (BubbleGroup group in new List<BubbleGroup>(shown.Values)) {
+			Hide(group, _animated ? 0.3f : 0f);
+		}
 	}
 }

@@ -55,6 +55,24 @@ public class CBQuestManager : PlayerStored
 
 	private long festivalEnd;
 
+	/// <summary> Tourists that the ship brings on each trip. </summary>
+	public int currentShipCapacity = 5;
+
+	/// <summary> Seconds that the ship is away after it sails. </summary>
+	public int ShipWaitTime = 600;
+
+	/// <summary> When the ship last sailed (Clocks time). </summary>
+	public long currentShipTimer { get; private set; }
+
+	/// <summary> One coin per sale to the ship's tourists, paid out at the wharf. </summary>
+	public Item ShipRewardItem = new Item(0, 0);
+
+	/// <summary> Every tourist is back on board: the ship sails now. </summary>
+	public void SendShip()
+	{
+		currentShipTimer = Clocks.time;
+	}
+
 	private JsonObject storyQuests = new JsonObject();
 
 	private void Awake()
@@ -102,6 +120,21 @@ public class CBQuestManager : PlayerStored
 				quest.Begin();
 			}
 		}
+	}
+
+	/// <summary> Ids of every item that a quest generator may ask for. </summary>
+	public List<int> QuestItemList()
+	{
+		var ids = new List<int>();
+		foreach (DatabaseEntry entry in TaskDatabase.instance.entries)
+		{
+			foreach (Item item in ((TaskData)entry).Requests)
+			{
+				if (!ids.Contains(item.id))
+					ids.Add(item.id);
+			}
+		}
+		return ids;
 	}
 
 	public bool IsFestivalActive()
@@ -155,6 +188,8 @@ public class CBQuestManager : PlayerStored
 			{ "sr", ShipIsRepaired },
 			{ "tr", TrainIsRepaired },
 			{ "fe", festivalEnd },
+			{ "st", currentShipTimer },
+			{ "sc", (int)ShipRewardItem.Count },
 			{ "sq", SerializeStoryQuests() }
 		};
 	}
@@ -180,6 +215,8 @@ public class CBQuestManager : PlayerStored
 		ShipIsRepaired = _data.Get("sr", false);
 		TrainIsRepaired = _data.Get("tr", false);
 		festivalEnd = _data.Get("fe", 0L);
+		currentShipTimer = _data.Get("st", 0L);
+		ShipRewardItem = new Item(ItemDatabase.instance.basicCurrencyId, _data.Get("sc", 0));
 		storyQuests = _data.Get("sq", new JsonObject());
 		if (Player.IsCurrent())
 		{

@@ -9,7 +9,7 @@ public class CitizenSpawnerTutHandle : Mimenia.SDK.Tutorial.TutorialAction
 	
 	protected override void Begin()
 	{
-		CitizenSpawner.Instance.IsEnabled = IsEnabled;
+		TouristSpawner.Instance.IsEnabled = IsEnabled;
 		Complete();
 	}
 }

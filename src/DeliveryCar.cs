@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Entities.Views;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Items.Spawners;
 using Pathfinding;
 using UnityEngine;
 

@@ -1,13 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Com.Soaring.Town;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
-using Mimenia.SDK.Storages;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
-using Mimenia.SDK.Popups;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.Analytics;
 
 public class DeliveryTimer : MonoBehaviour
 {

@@ -18,6 +18,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
     public event Action<EntityCitizen, QuestInfo> OnSold;
     public event Action<EntityCitizen, QuestInfo> OnRejected;
+    public event Action<EntityCitizen> OnArrived;
 
     public static Action<EntityCitizen, QuestInfo> OnQuestRemind;
 
@@ -447,6 +448,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             Target = null;
 
             PlayHello(unit.appearance.IdleAnimationStates.GetRandom());
+            OnArrived.Execute(this);
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Entities.Views;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;

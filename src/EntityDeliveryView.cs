@@ -1,6 +1,5 @@
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Entities.Views;
 using UnityEngine;
 
 public class EntityDeliveryView : MonoBehaviour, IEntityView {

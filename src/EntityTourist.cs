@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Mimenia.SDK;
-using Mimenia.SDK.Admin.Tutorials;
-using Mimenia.SDK.CameraShake;
 using Mimenia.SDK.Entities;
 using UnityEngine;
 

@@ -328,7 +328,7 @@ public class EntityTrain : EntityBase
             }
         }
 
-        GameCamera.instance.ClearTarget();
+        GameCamera.instance.StopFollow();
 
         return SendTrain();
     }

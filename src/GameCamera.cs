@@ -42,6 +42,13 @@ public class GameCamera : MonoBehaviour {
 
 	public event EventHandler onDragEnd;
 
+	/// <summary>
+	/// The dragged map object moved on to another grid cell.
+	/// </summary>
+	public event Func<bool> onDragCellProgress;
+
+	private Vector3 dragCell;
+
 	private static Restrictions restrictions;
 
 	/// <summary>
@@ -167,6 +174,10 @@ public class GameCamera : MonoBehaviour {
 		Show(_object.transform.position);
 	}
 
+	public void ShowObject(Transform _object) {
+		Show(_object.position);
+	}
+
 	public void Show(Vector3 _point) {
 		StopFollow();
 		LookAt(_point);
@@ -286,6 +297,13 @@ public class GameCamera : MonoBehaviour {
 			Transform dragged = null;
 			if (dragging && onTryObjectDrag != null) {
 				onTryObjectDrag(ref dragged);
+			}
+			MapObject moved = dragging && Map.instance != null ? Map.instance.CurrenltyDragged : null;
+			if (moved != null && moved.transform.position != dragCell) {
+				dragCell = moved.transform.position;
+				if (onDragCellProgress != null) {
+					onDragCellProgress();
+				}
 			}
 		}
 	}

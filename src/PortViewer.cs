@@ -21,17 +21,17 @@ public class PortViewer : MonoBehaviour {
 	/// </summary>
 	void Awake () {
         //Subscribe to event
-        QuestManagerBoat.OnRepaired += UpdateStatus;
+        CBQuestManager.OnShipRepaired += UpdateStatus;
 	}
 
     /// <summary>
     /// Updates the appearance based on boat's reparation status
     /// </summary>
     /// <param name="_mng">Quest manager instance</param>
-    private void UpdateStatus(QuestManagerBoat _mng)
+    private void UpdateStatus()
     {
         //Update based on given manager's status
-        bool _status = _mng.IsRepaired;
+        bool _status = Mimenia.SDK.Player.Current.Quests.ShipIsRepaired;
 
         //Enabled 
         foreach (GameObject _obj in EnableOnRepair)

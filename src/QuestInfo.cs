@@ -10,4 +10,13 @@ public class QuestInfo
 	public int Level;
 	public Sprite icon;
 	public List<QuestReward> rewards = new List<QuestReward>();
+	/// <summary> The goods asked, one task each (generated quests). </summary>
+	public List<QuestTask> tasks = new List<QuestTask>();
+	public QuestComplexity complex;
+
+	/// <summary> The current player holds every good asked, so the quest can be handed in. </summary>
+	public bool ready
+	{
+		get { return tasks.TrueForAll(t => Mimenia.SDK.Player.Current.Items.CanRemoveItem(t.Item)); }
+	}
 }

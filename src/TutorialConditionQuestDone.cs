@@ -3,6 +3,7 @@ using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;
+using EntityCustomer = EntityCitizen;
 
 public class TutorialConditionQuestDone : TutorialCondition
 {

@@ -13,9 +13,6 @@ namespace Mimenia.SDK
         [RuntimeInitializeOnLoadMethod]
         static void Init()
         {
-            EntityCustomer.OnQuestRemind += ShowBubble;
-            EntityCustomer.OnGlobalSold += OnSell;
-
 			EntityCitizen.OnQuestRemind += ShowBubble;
 			// Citizens also drop their quest bubble on sale before showing the smile.
 			EntityCitizen.OnGlobalSold += (_citizen, _info) => {
@@ -39,24 +36,13 @@ namespace Mimenia.SDK
             Bubbles.Hide(group, 3);
         }
 
-		static void ShowBubble(EntityCustomer _customer, QuestInfo _quest)
-        {
-            // Comparing the Transform to false uses Unity's implicit bool, so a destroyed node
-            // counts as missing.
-            if (!_customer.IsWaitingForQuest || _customer.BubbleNode == false) return;
-            var plate = MakeBubble(_quest, _customer.BubbleNode);
-            if (plate == null) return;
-            // Customer quest bubbles close after 2 while the sale smile closes after 3.
-            Bubbles.Hide(plate, 2);
-        }
-
         static BubbleGroup MakeBubble(QuestInfo _info, Transform _bubbleNode, string _name = "")
         {
             // Only the first task's item is shown, so multi-task quests show one icon.
             if (_info == null || _info.tasks.Count == 0 || _bubbleNode == null) return null;
             var data = ItemDatabase.instance[_info.tasks.First(null).itemID];
 
-            var icon = Bubbles.BIcon( data.icon );
+            var icon = Bubbles.BCustom( data.icon );
             return Bubbles.ShowCustom(_bubbleNode, _name, icon);
         }
         #endregion

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Mimenia.SDK.Items;
+using UnityEngine;
 
 namespace Mimenia.SDK.Quests
 {
@@ -15,6 +17,56 @@ namespace Mimenia.SDK.Quests
 		public static Action<QuestType> OnCompleteQuestType;
 
 		protected readonly HashSet<string> completedPremades = new HashSet<string>();
+
+		/// <summary>
+		/// The generator's first premade quest not done yet; otherwise MinTasks..MaxTasks of its goods (each asked once, 1..Count
+		/// of it), rewarded with coins and experience by the goods' BasicPrice times CoinsKoef and ExpKoef.
+		/// </summary>
+		public QuestInfo GenerateQuest(TaskData _generator)
+		{
+			var quest = new QuestInfo { id = _generator.id.ToString() };
+			foreach (TaskData.PremadeQuest premade in _generator.PremadeQuests)
+			{
+				if (completedPremades.Contains(premade.ComplexID))
+					continue;
+				quest.id = premade.ComplexID;
+				quest.complex = QuestComplexity.Premade;
+				foreach (Item item in premade.Tasks)
+					quest.tasks.Add(new QuestTask(new Item(item)));
+				foreach (Item item in premade.Reward)
+					quest.rewards.Add(new QuestReward { itemID = item.id, itemCount = item.Count });
+				return quest;
+			}
+			var goods = new List<Item>(_generator.Requests);
+			int count = Mathf.Min(Random.Range(_generator.MinTasks, _generator.MaxTasks + 1), goods.Count);
+			long price = 0;
+			for (int i = 0; i < count; i++)
+			{
+				int index = Random.Range(0, goods.Count);
+				var item = new Item(goods[index].id, Random.Range(1, goods[index].Count + 1));
+				goods.RemoveAt(index);
+				quest.tasks.Add(new QuestTask(item));
+				price += item.Data.BasicPrice * item.Count;
+			}
+			quest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.basicCurrencyId, itemCount = (long)(price * _generator.CoinsKoef) });
+			quest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.expId, itemCount = (long)(price * _generator.ExpKoef) });
+			return quest;
+		}
+
+		/// <summary> Takes the asked goods from the player; false (and nothing taken) if one is short. </summary>
+		public bool complete(QuestInfo _quest)
+		{
+			foreach (QuestTask task in _quest.tasks)
+			{
+				if (!Player.Items.CanRemoveItem(task.Item))
+					return false;
+			}
+			foreach (QuestTask task in _quest.tasks)
+				Player.Items.RemoveItem(task.Item);
+			if (_quest.complex == QuestComplexity.Premade)
+				completedPremades.Add(_quest.id);
+			return true;
+		}
 
 		public override JsonObject Serialize()
 		{
