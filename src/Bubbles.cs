@@ -31,6 +31,44 @@ public static class Bubbles {
 	}
 
 	/// <summary>
+	/// A drop waiting at a producer: its item's icon.
+	/// </summary>
+	public static Bubble BDrop(Sprite _icon) {
+		return BCustom(_icon);
+	}
+
+	/// <summary>
+	/// The "zzz" shown over an idle producer (sprite "Icons/zzz").
+	/// </summary>
+	public static Bubble BZzz() {
+		return BCustom(Resources.Load<Sprite>("Icons/zzz"));
+	}
+
+	/// <summary>
+	/// A recipe component with its count ("-count"), from the prefab "Bubbles/ItemBubble".
+	/// </summary>
+	public static Bubble BItem(int _count, Sprite _icon) {
+		ItemBubble bubble = (ItemBubble)BPrefab(Resources.Load<GameObject>("Bubbles/ItemBubble"));
+		bubble.SetReciept(_count, _icon);
+		return bubble;
+	}
+
+	/// <summary>
+	/// The behaviour on a bubble node that runs its timers (added on first use).
+	/// </summary>
+	public static MonoBehaviour GetBubbleNodeMono(Transform _node) {
+		BubbleNodeMono mono = _node.GetComponent<BubbleNodeMono>();
+		return mono != null ? mono : _node.gameObject.AddComponent<BubbleNodeMono>();
+	}
+
+	/// <summary>
+	/// Stops the timers running on a bubble node.
+	/// </summary>
+	public static void StopNodeRoutines(Transform _node) {
+		GetBubbleNodeMono(_node).StopAllCoroutines();
+	}
+
+	/// <summary>
 	/// The shine shown behind a bubble; callers instantiate it.
 	/// </summary>
 	public static Transform GetShine() {
@@ -110,10 +148,10 @@ public static class Bubbles {
 		return group;
 	}
 
-	public static void Hide(Transform _node, string _key = "") {
+	public static void Hide(Transform _node, string _key = "", float _time = 0) {
 		BubbleGroup group = Get(_node, _key);
 		if (group != null) {
-			Hide(group);
+			Hide(group, _time);
 		}
 	}
 

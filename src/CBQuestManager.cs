@@ -47,6 +47,31 @@ public class CBQuestManager : PlayerStored
 	[Tooltip("What repairing the festival costs")]
 	public List<Item> FestivalRepairItems = new List<Item>();
 
+	[Tooltip("What starting a festival asks for, one task each")]
+	public List<Item> FestivalItems = new List<Item>();
+
+	private OtherQuestInfo festivalQuest;
+
+	/// <summary> The tasks of the next festival, made from FestivalItems; each is loaded by the player before the festival starts. </summary>
+	public OtherQuestInfo FestivalQuest
+	{
+		get
+		{
+			if (festivalQuest == null)
+			{
+				festivalQuest = new OtherQuestInfo();
+				festivalQuest.tasks = FestivalItems.ConvertAll(i => new OtherQuestTask(festivalQuest, new Item(i.id, (int)i.Count), new Item[0])).ToArray();
+			}
+			return festivalQuest;
+		}
+	}
+
+	/// <summary> Task list 0 is the festival's: true when it asks for anything. No other list is kept here. </summary>
+	public bool CheckTaskList(int _index)
+	{
+		return _index == 0 && FestivalQuest.tasks.Length > 0;
+	}
+
 	public bool FestivalIsRepaired { get; private set; }
 
 	public bool ShipIsRepaired { get; private set; }
@@ -71,6 +96,13 @@ public class CBQuestManager : PlayerStored
 	public void SendShip()
 	{
 		currentShipTimer = Clocks.time;
+	}
+
+	/// <summary> The ship is back from its trip: it lands a new group of tourists. </summary>
+	public void ShipReturn()
+	{
+		currentShipTimer = 0;
+		TouristSpawner.Instance.SpawnTourist();
 	}
 
 	private JsonObject storyQuests = new JsonObject();
@@ -145,6 +177,7 @@ public class CBQuestManager : PlayerStored
 	public void StartFestival()
 	{
 		festivalEnd = Clocks.time + festivalTime;
+		festivalQuest = null;
 		currentFestivalMultiplier = festivalMultiplier;
 		OnFestivalStart.Execute();
 	}
@@ -190,8 +223,17 @@ public class CBQuestManager : PlayerStored
 			{ "fe", festivalEnd },
 			{ "st", currentShipTimer },
 			{ "sc", (int)ShipRewardItem.Count },
+			{ "fq", SerializeFestivalQuest() },
 			{ "sq", SerializeStoryQuests() }
 		};
+	}
+
+	private JsonArray SerializeFestivalQuest()
+	{
+		var list = new JsonArray();
+		foreach (OtherQuestTask task in FestivalQuest.tasks)
+			list.Add(task.Serialize());
+		return list;
 	}
 
 	private JsonObject SerializeStoryQuests()
@@ -218,6 +260,10 @@ public class CBQuestManager : PlayerStored
 		currentShipTimer = _data.Get("st", 0L);
 		ShipRewardItem = new Item(ItemDatabase.instance.basicCurrencyId, _data.Get("sc", 0));
 		storyQuests = _data.Get("sq", new JsonObject());
+		festivalQuest = null;
+		JsonArray festivalTasks = _data.Get("fq", new JsonArray());
+		for (int i = 0; i < festivalTasks.Count && i < FestivalQuest.tasks.Length; i++)
+			FestivalQuest.tasks[i].Deserialize((JsonObject)festivalTasks[i]);
 		if (Player.IsCurrent())
 		{
 			currentFestivalMultiplier = IsFestivalActive() ? festivalMultiplier : 1f;

@@ -178,6 +178,25 @@ public class GameCamera : MonoBehaviour {
 		Show(_object.position);
 	}
 
+	/// <summary>
+	/// The entity (with a view on the map) closest to the point the camera looks at, or null.
+	/// </summary>
+	public T FindNearest<T>(List<T> _entities) where T : EntityBase {
+		Vector3 centre = GetPivot();
+		T nearest = null;
+		float best = float.MaxValue;
+		foreach (var e in _entities) {
+			if (e.ViewObjectTransform == null) continue;
+			Vector3 d = e.ViewObjectTransform.position - centre;
+			float dist = d.x * d.x + d.z * d.z;
+			if (dist < best) {
+				best = dist;
+				nearest = e;
+			}
+		}
+		return nearest;
+	}
+
 	public void Show(Vector3 _point) {
 		StopFollow();
 		LookAt(_point);

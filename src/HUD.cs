@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +20,13 @@ public class HUD : MonoBehaviour
 
 	private Canvas canvas;
 	private PrefabPool particles;
+
+	public Canvas myCanvas => canvas;
+
+	/// <summary>
+	/// The counter of the player's experience.
+	/// </summary>
+	public UIItemCountSlider expSlider => Array.Find(GetComponentsInChildren<UIItemCountSlider>(true), c => c.ItemId == ItemDatabase.instance.expId);
 
 	private void Awake()
 	{
@@ -43,5 +51,18 @@ public class HUD : MonoBehaviour
 		Vector2 screen = RectTransformUtility.WorldToScreenPoint(Camera, transform.TransformPoint(_from));
 		var effect = particles.SpawnInstance(GameCamera.CameraActive.ScreenPointToRay(screen).GetPoint(100), Quaternion.identity);
 		effect.GetComponent<AttractedParticles>().Set(counter.transform, default(Vector3), _count, counter.Run, counter.Run);
+	}
+
+	/// <summary>
+	/// Ends the drag of the map object a frame after the window that asked closed; with _deselect the
+	/// object stays on the map and loses its selection.
+	/// </summary>
+	public IEnumerator ResetObject(bool _deselect)
+	{
+		yield return null;
+		MapObject dragged = Map.instance.CurrenltyDragged;
+		Map.instance.currentMode = Map.MapControlMode.Normal;
+		if (_deselect && dragged != null)
+			dragged.Deselect();
 	}
 }

@@ -24,7 +24,7 @@ public class ItemDragger : MonoBehaviour
         // Parented under the UILoadGoods window so the icon draws inside that window's canvas
         // hierarchy.
         transform.SetParent(GUIManager.Instance.GetWindow<UILoadGoods>().transform);
-        myCanvas = UIMainInterface.MainInterface.myCanvas;
+        myCanvas = HUD.instance.myCanvas;
     }
 
     public void Init(int itemId, PointerEventData pointerEventData)

@@ -26,6 +26,25 @@ public class ShopWindow : WindowBase
 
 	public static void Show(EntityCategory _category)
 	{
+		instance.changeCategory(_category);
+		instance.Open();
+	}
+
+	/// <summary>
+	/// Opens the shop on the entity's category.
+	/// </summary>
+	public static void Show(EntityData _entity)
+	{
+		Show(_entity.Category);
+	}
+
+	public void changeCategory(EntityData _entity)
+	{
+		changeCategory(_entity.Category);
+	}
+
+	private void changeCategory(EntityCategory _category)
+	{
 		instance.Category = _category;
 		List<DatabaseEntry> entries = EntityDatabase.instance.GetByCategory(_category);
 		instance.list.Clear();
@@ -33,7 +52,6 @@ public class ShopWindow : WindowBase
 		{
 			((ItemPrefab)instance.list.getElement(i)).Init(((EntityData)entries[i]).GetPrice());
 		}
-		instance.Open();
 	}
 
 	public static Sprite GetPriceSprite(SpritesEnum _sprite)

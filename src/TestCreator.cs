@@ -27,9 +27,9 @@ public class TestCreator : MonoBehaviour
             yield return new WaitForSeconds(1);
             Mimenia.SDK.Player.Current.Items.RemoveItem(ItemDatabase.instance.basicCurrencyId, 200);
             yield return new WaitForSeconds(1);
-            Mimenia.SDK.Player.Current.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 300, UIMainInterface.MainInterface.expSlider.gameObject);
+            Mimenia.SDK.Player.Current.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 300, HUD.instance.expSlider.gameObject);
             yield return new WaitForSeconds(1);
-            Mimenia.SDK.Player.Current.Items.RemoveItem(ItemDatabase.instance.basicCurrencyId, 300, UIMainInterface.MainInterface.expSlider.gameObject);
+            Mimenia.SDK.Player.Current.Items.RemoveItem(ItemDatabase.instance.basicCurrencyId, 300, HUD.instance.expSlider.gameObject);
             yield return new WaitForSeconds(1);
         }
     }

@@ -42,7 +42,7 @@ public class UIMoveBuildingsInStorage : WindowBase
 
         // Passes false where the No button passes true, so the two choices reset the placed object
         // differently.
-        StartCoroutine(UIMainInterface.MainInterface.ResetObject(false));
+        StartCoroutine(HUD.instance.ResetObject(false));
 
         Player.Current.Entities.AddEntityInStorage(entity);
     }
@@ -60,7 +60,7 @@ public class UIMoveBuildingsInStorage : WindowBase
         // Added on every open and removed on close, which keeps a single No handler per opening.
         noButton.onClick.AddListener(() =>
         {
-            StartCoroutine(UIMainInterface.MainInterface.ResetObject(true));
+            StartCoroutine(HUD.instance.ResetObject(true));
             Close();
         });
 

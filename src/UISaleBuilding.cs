@@ -52,7 +52,7 @@ public class UISaleBuilding : UIMoveBuildingsInStorage
             fencePrice = HouseFenceBuilder.Instance.GetFencePrice(entity.ID);
         }
 
-        Item entityPrice = entity.EntityData.SellPrice();
+        Item entityPrice = entity.EntityData.GetSellPrice();
         int coinItemId = Player.Current.Items.Coins.id;
 
         // Non-coin prices are converted at BasicPrice per unit, then three quarters is paid and
@@ -81,7 +81,7 @@ public class UISaleBuilding : UIMoveBuildingsInStorage
     {
         Close();
 
-        StartCoroutine(UIMainInterface.MainInterface.ResetObject(false));
+        StartCoroutine(HUD.instance.ResetObject(false));
 
         // Deletes the fence before the sale so it goes together with the house.
         if (entity.EntityData.Category == EntityCategory.House)
