@@ -1,17 +1,7 @@
 using System;
-using System.Collections;
-using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
-using GameServer;
 using Mimenia.SDK;
-using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Networking;
-using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Xunit;
 
 namespace Tests
@@ -26,44 +16,20 @@ namespace Tests
 		public DeliveryTests()
 		{
 			Engine.Reset();
-			ForgetPopulation();
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
+			GameStart.ForgetPopulation();
+			GameStart.Town();
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
-			ForgetPopulation();
-		}
-
-		private static void ForgetPopulation()
-		{
-			typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
-
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+			GameStart.ForgetPopulation();
 		}
 
 		[Fact]
 		public void ACarOrderIsGeneratedFilledWithGoodsAndRewarded()
 		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			DateTime giveUp = DateTime.Now.AddSeconds(10);
-			while (!player.Loaded && DateTime.Now < giveUp)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(player.Loaded);
+			Player player = GameStart.StartPlayer(0);
 
 			QuestInfo quest = player.CitizenQuests.GenerateQuest(TaskDatabase.instance[1]);
 			var order = new CarQuestInfo { quest = quest, tasks = new OtherQuestTask[quest.tasks.Count] };

@@ -1,6 +1,3 @@
-using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using UnityEngine;
@@ -11,20 +8,12 @@ namespace Tests
     [Collection("Engine")]
     public class EntityTests
     {
-        private static string Resources([CallerFilePath] string _file = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
-        }
-
         [Fact]
         public void AFarmWithJobsIsSavedLoadedAndFinishesThem()
         {
             Engine.Reset();
-            // The game loads its databases once per process, and Population keeps its table of them for good:
-            // a test that loads them again starts that table afresh, as a new start of the game would.
-            typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Engine.ResourcesFolder = Resources();
-            new GameObject("DataManager").AddComponent<DataManager>();
+            GameStart.ForgetPopulation();
+            GameStart.Data(false);
             var town = new GameObject("Entities").AddComponent<EntitiesController>();
 
             EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, town);

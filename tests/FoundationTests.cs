@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Tools;
 using UnityEngine;
@@ -74,12 +72,10 @@ namespace Tests
         [Fact]
         public void LanguageReadsTheShippedLocaleAndShowsUnknownKeys()
         {
-            Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(SourceFile()), "..", "resources");
+            Engine.ResourcesFolder = GameStart.Resources();
             Language.CurrentLanguage = LanguageCode.EN;
             Assert.Equal("Level 7 needed", Language.Get("Level_needed", "7"));
             Assert.Equal("no_such_key", "no_such_key".Localize());
         }
-
-        private static string SourceFile([CallerFilePath] string _path = null) => _path;
     }
 }

@@ -1,10 +1,6 @@
 using System;
-using System.Collections;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
@@ -30,49 +26,12 @@ namespace Tests
 			Engine.Reset();
 			SceneParts.BuildGUI();
 			Engine.Step(0.02f);
-			Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
+			GameStart.Data();
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
-		}
-
-		private static string Source([CallerFilePath] string _file = "")
-		{
-			return _file;
-		}
-
-		private static void RunUntil(Func<bool> _done)
-		{
-			for (int frame = 0; frame < 2000 && !_done(); frame++)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(_done());
-		}
-
-		private static Player StartPlayer()
-		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			RunUntil(() => player.Loaded);
-			for (int frame = 0; frame < 5; frame++)
-				Engine.Step(0.02f);
-			return player;
-		}
-
-		/// <summary>
-		/// As at a new start of the game on another device: nothing cached, signed out.
-		/// </summary>
-		private static void NewDevice()
-		{
-			PlayerPrefs.DeleteAll();
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
 		}
 
 		[Fact]
@@ -85,16 +44,16 @@ namespace Tests
 				try
 				{
 					// The friend's device: a level 5 town, uploaded by a signed-in start.
-					NewDevice();
-					Player friendsOwn = StartPlayer();
+					GameStart.NewDevice();
+					Player friendsOwn = GameStart.StartPlayer();
 					friendsOwn.level = 5;
 					friendsOwn.Save();
 					Object.DestroyImmediate(friendsOwn.gameObject);
 					((Local)Social.Active).SignIn("friend-5", "Bob");
 					SocialManager.Login();
-					Player uploader = StartPlayer();
+					Player uploader = GameStart.StartPlayer();
 					Player.CloudInfo info = null;
-					RunUntil(() =>
+					GameStart.RunUntil(() =>
 					{
 						uploader.CheckUploadedProfile(_info => info = _info);
 						return info != null;
@@ -102,8 +61,8 @@ namespace Tests
 					Object.DestroyImmediate(uploader.gameObject);
 
 					// This device: a level 3 town, signed in with an account that has Bob as a friend.
-					NewDevice();
-					Player home = StartPlayer();
+					GameStart.NewDevice();
+					Player home = GameStart.StartPlayer();
 					home.level = 3;
 					new GameObject("Players").AddComponent<Players>();
 					var window = GUIManager.Instance.GetWindow<UIFriendsInterface>();
@@ -124,7 +83,7 @@ namespace Tests
 					FriendsIcon icon = window.GetComponentsInChildren<FriendsIcon>().Single();
 					Assert.Equal("Bob", icon.GetComponentInChildren<Text>().text);
 					icon.GetComponentInChildren<Button>().onClick.Invoke();
-					RunUntil(() => Player.Active != home && Player.Active.Loaded);
+					GameStart.RunUntil(() => Player.Active != home && Player.Active.Loaded);
 					// The visit ends a few frames after Loaded; until then ReturnHome refuses.
 					for (int frame = 0; frame < 5; frame++)
 						Engine.Step(0.02f);
@@ -134,7 +93,7 @@ namespace Tests
 					Assert.False(window.IsOpened);
 
 					Players.ReturnHome();
-					RunUntil(() => Player.Active == home && home.Loaded);
+					GameStart.RunUntil(() => Player.Active == home && home.Loaded);
 					Assert.Equal(3, home.level);
 				}
 				finally

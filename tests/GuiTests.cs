@@ -1,10 +1,6 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.IO;
-using System.Threading;
 using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
@@ -119,39 +115,9 @@ namespace Tests
 			Assert.False(dialog.IsOpened);
 		}
 
-		private static void RunUntil(Func<bool> _done, float _frame = 0.02f)
-		{
-			for (int frame = 0; frame < 2000 && !_done(); frame++)
-			{
-				Engine.Step(_frame);
-				Thread.Sleep(1);
-			}
-			Assert.True(_done());
-		}
-
-		private static Player StartPlayer()
-		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			RunUntil(() => player.Loaded);
-			for (int frame = 0; frame < 5; frame++)
-				Engine.Step(0.02f);
-			return player;
-		}
-
 		private static void SignIn(string _id)
 		{
 			((Local)Social.Active).SignIn(_id, "Ann");
-			SocialManager.Login();
-		}
-
-		/// <summary>
-		/// As at a new start of the game on another device: nothing cached, signed out.
-		/// </summary>
-		private static void NewDevice()
-		{
-			PlayerPrefs.DeleteAll();
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
 			SocialManager.Login();
 		}
 
@@ -170,19 +136,17 @@ namespace Tests
 				ServerConfig.uServer = server.Url;
 				try
 				{
-					Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
-					new GameObject("DataManager").AddComponent<DataManager>();
-					new GameObject("Areas").AddComponent<AreaManager>();
-					NewDevice();
+					GameStart.Data();
+					GameStart.NewDevice();
 					// A level 6 profile reaches the server: saved, then uploaded by a signed-in start.
-					Player first = StartPlayer();
+					Player first = GameStart.StartPlayer();
 					first.level = 6;
 					first.Save();
 					Object.DestroyImmediate(first.gameObject);
 					SignIn("player-6");
-					Player uploader = StartPlayer();
+					Player uploader = GameStart.StartPlayer();
 					Player.CloudInfo info = null;
-					RunUntil(() =>
+					GameStart.RunUntil(() =>
 					{
 						uploader.CheckUploadedProfile(_info => info = _info);
 						return info != null;
@@ -190,25 +154,25 @@ namespace Tests
 					Object.DestroyImmediate(uploader.gameObject);
 
 					// Another device keeps a level 2 profile, and signs in with the scene's ProfileLoader.
-					NewDevice();
-					Player device = StartPlayer();
+					GameStart.NewDevice();
+					Player device = GameStart.StartPlayer();
 					device.level = 2;
 					device.Save();
 					SceneParts.Build<ProfileLoader>();
 					SignIn("player-6");
 					var dialog = GUIManager.Instance.GetWindow<UIDialog>();
-					RunUntil(() => dialog.IsOpened);
+					GameStart.RunUntil(() => dialog.IsOpened);
 					Assert.Equal("Cloud Save", Title());
 
 					Press("Preview");
-					RunUntil(() => device.Loaded && device.level == 6);
+					GameStart.RunUntil(() => device.Loaded && device.level == 6);
 					// After the preview settles, the dialog asks to replace, wait or cancel.
-					RunUntil(() => dialog.IsOpened, 0.1f);
+					GameStart.RunUntil(() => dialog.IsOpened, 0.1f);
 					Assert.Equal(3, dialog.GetComponentsInChildren<UIDialogButton>().Length);
 
 					Press("Cancel");
 					Assert.False(dialog.IsOpened);
-					RunUntil(() => device.Loaded && device.level == 2);
+					GameStart.RunUntil(() => device.Loaded && device.level == 2);
 				}
 				finally
 				{
@@ -221,13 +185,11 @@ namespace Tests
 		public void ItemDropShowsAndATapSendsItsParticlesToTheHudCounterThenTheNextDropShows()
 		{
 			Engine.Reset();
-			Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(Source()), "..", "resources");
 			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
+			GameStart.Data();
 			SceneParts.BuildGUI();
 			Engine.Step(0.02f);
-			Player player = StartPlayer();
+			Player player = GameStart.StartPlayer();
 			int gems = ItemDatabase.instance.bankCurrencyId, had = player.Items.ItemCount(gems);
 			var counter = HUD.instance.GetComponentsInChildren<UIItemCountSlider>().Single(c => c.ItemId == gems);
 			var text = counter.transform.Find("countText").GetComponent<Text>();
@@ -255,12 +217,8 @@ namespace Tests
 			Assert.True(window.IsOpened);
 			Assert.Same(ItemDatabase.instance[7].icon, image.sprite);
 
-			RunUntil(() => !particles[0].gameObject.activeSelf && text.text == (had + 8).ToString());
+			GameStart.RunUntil(() => !particles[0].gameObject.activeSelf && text.text == (had + 8).ToString());
 		}
 
-		private static string Source([CallerFilePath] string _file = "")
-		{
-			return _file;
-		}
 	}
 }

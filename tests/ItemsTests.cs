@@ -1,5 +1,3 @@
-using System.IO;
-using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using UnityEngine;
@@ -10,11 +8,10 @@ namespace Tests
     [Collection("Engine")]
     public class ItemsTests
     {
-        private static void LoadData([CallerFilePath] string _file = "")
+        private static void LoadData()
         {
             Engine.Reset();
-            Engine.ResourcesFolder = Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
-            new GameObject("DataManager").AddComponent<DataManager>();
+            GameStart.Data(false);
         }
 
         [Fact]

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
@@ -19,16 +17,10 @@ namespace Tests
 	{
 		private readonly Player player;
 
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
-		}
-
 		public PaymentTests()
 		{
 			Engine.Reset();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
+			GameStart.Data(false);
 			SceneParts.BuildGUI();
 			Engine.Step(0.02f);
 			player = new GameObject("Player").AddComponent<Player>();

@@ -1,9 +1,5 @@
 using System;
-using System.Collections;
-using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -25,30 +21,13 @@ namespace Tests
 		public PlayerTests()
 		{
 			Engine.Reset();
-			NewProcess();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
+			GameStart.NewProcess();
+			GameStart.Data();
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
-		}
-
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
-		}
-
-		/// <summary>
-		/// As at a new start of the game (the tests share one process): no profile loaded before, signed out.
-		/// </summary>
-		private static void NewProcess()
-		{
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
 		}
 
 		private static void SignIn(string _id)
@@ -67,32 +46,8 @@ namespace Tests
 				info = _info;
 				answered = true;
 			});
-			RunUntil(() => answered);
+			GameStart.RunUntil(() => answered);
 			return info;
-		}
-
-		private static void RunUntil(Func<bool> _done)
-		{
-			// Frames go on until done or 10 s of real time (the server's answers take real time).
-			DateTime giveUp = DateTime.Now.AddSeconds(10);
-			while (!_done() && DateTime.Now < giveUp)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(_done());
-		}
-
-		private static Player StartPlayer()
-		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			RunUntil(() => player.Loaded);
-			// The first load ends a few frames after Loaded (backup slots, upload).
-			for (int frame = 0; frame < 5; frame++)
-			{
-				Engine.Step(0.02f);
-			}
-			return player;
 		}
 
 		/// <summary>
@@ -113,7 +68,7 @@ namespace Tests
 		[Fact]
 		public void SaveThenLoadInAFreshPlayerRestoresLevelItemsAndAnEntity()
 		{
-			Player first = StartPlayer();
+			Player first = GameStart.StartPlayer();
 			Assert.True(first.IsNewProfile);
 			first.level = 4;
 			int coins = first.Items.Coins.id;
@@ -125,7 +80,7 @@ namespace Tests
 			first.Save();
 			Object.DestroyImmediate(first.gameObject);
 
-			Player second = StartPlayer();
+			Player second = GameStart.StartPlayer();
 			Assert.False(second.IsNewProfile);
 			Assert.Equal(4, second.level);
 			Assert.Equal(coinCount, second.Items.ItemCount(coins));
@@ -139,7 +94,7 @@ namespace Tests
 		[Fact]
 		public void ACanSaveVetoBlocksASave()
 		{
-			Player player = StartPlayer();
+			Player player = GameStart.StartPlayer();
 			player.level = 2;
 			player.Save();
 			string saved = PlayerPrefs.GetString("data_0");
@@ -159,24 +114,24 @@ namespace Tests
 			Assert.Equal(saved, PlayerPrefs.GetString("data_0"));
 
 			Object.DestroyImmediate(player.gameObject);
-			Assert.Equal(2, StartPlayer().level);
+			Assert.Equal(2, GameStart.StartPlayer().level);
 		}
 
 		[Fact]
 		public void ADamagedFirstSlotLoadsFromTheNextSlot()
 		{
-			Player first = StartPlayer();
+			Player first = GameStart.StartPlayer();
 			first.level = 3;
 			first.Save();
 			Object.DestroyImmediate(first.gameObject);
 
 			// The first load of a session copies slot 0 down into slot 1.
-			Player second = StartPlayer();
+			Player second = GameStart.StartPlayer();
 			Assert.Equal(PlayerPrefs.GetString("data_0"), PlayerPrefs.GetString("data_1"));
 			Object.DestroyImmediate(second.gameObject);
 
 			PlayerPrefs.SetString("data_0", "damaged");
-			Player third = StartPlayer();
+			Player third = GameStart.StartPlayer();
 			Assert.False(third.IsNewProfile);
 			Assert.Equal(3, third.level);
 		}
@@ -190,7 +145,7 @@ namespace Tests
 				ServerConfig.uServer = server.Url;
 				try
 				{
-					Player first = StartPlayer();
+					Player first = GameStart.StartPlayer();
 					Assert.Null(AskServer(first));
 					first.level = 6;
 					first.Save();
@@ -198,15 +153,14 @@ namespace Tests
 
 					// Signed in, the first load of the session uploads the profile.
 					SignIn("player-6");
-					Player second = StartPlayer();
+					Player second = GameStart.StartPlayer();
 					Player.CloudInfo info = WaitForUpload(second);
 					Assert.Equal(6, info.Level);
 					Object.DestroyImmediate(second.gameObject);
 
 					// The same account on a device without that save: a new profile, then the sign-in.
-					PlayerPrefs.DeleteAll();
-					NewProcess();
-					Player device = StartPlayer();
+					GameStart.NewDevice();
+					Player device = GameStart.StartPlayer();
 					Assert.True(device.IsNewProfile);
 					SignIn("player-6");
 					info = AskServer(device);
@@ -232,22 +186,21 @@ namespace Tests
 				try
 				{
 					// The friend's device: level 5, uploaded on the next start.
-					Player friendsOwn = StartPlayer();
+					Player friendsOwn = GameStart.StartPlayer();
 					friendsOwn.level = 5;
 					friendsOwn.Save();
 					Object.DestroyImmediate(friendsOwn.gameObject);
 					SignIn("friend-5");
-					Player uploader = StartPlayer();
+					Player uploader = GameStart.StartPlayer();
 					Assert.Equal(5, WaitForUpload(uploader).Level);
 					Object.DestroyImmediate(uploader.gameObject);
 
 					// This device: its own new town, then a visit.
-					PlayerPrefs.DeleteAll();
-					NewProcess();
-					Player home = StartPlayer();
+					GameStart.NewDevice();
+					Player home = GameStart.StartPlayer();
 					Player friend = Player.Create();
 					friend.Load("friend-5");
-					RunUntil(() => friend.Loaded);
+					GameStart.RunUntil(() => friend.Loaded);
 
 					Assert.Equal(5, friend.level);
 					Assert.Equal("friend-5", friend.UserId);
@@ -277,7 +230,7 @@ namespace Tests
 			typeof(AreaManager).GetField("areasOrdered", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AreaManager.instance, new[] { area });
 			Assert.Equal(0, area.Index);
 
-			Player first = StartPlayer();
+			Player first = GameStart.StartPlayer();
 			Assert.False(area.Unlocked);
 			first.Items.AddItem(coins, 100);
 			int coinCount = first.Items.ItemCount(coins);
@@ -290,7 +243,7 @@ namespace Tests
 
 			area.BeforeDeserialize();
 			Assert.False(area.Unlocked);
-			StartPlayer();
+			GameStart.StartPlayer();
 			Assert.True(area.Unlocked);
 			Assert.Contains(area, AreaManager.instance.AreasUnlocked);
 		}

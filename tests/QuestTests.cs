@@ -1,17 +1,7 @@
 using System;
-using System.Collections;
-using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
-using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.GUI;
-using Mimenia.SDK.Networking;
-using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -29,49 +19,15 @@ namespace Tests
 		public QuestTests()
 		{
 			Engine.Reset();
-			ForgetPopulation();
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
+			GameStart.ForgetPopulation();
+			GameStart.Town();
 		}
 
 		public void Dispose()
 		{
 			Object.DestroyImmediate(quest);
 			Engine.Reset();
-			ForgetPopulation();
-		}
-
-		/// <summary>
-		/// Population keeps its table of the loaded databases for good; each test loads them afresh, as a new start would.
-		/// </summary>
-		private static void ForgetPopulation()
-		{
-			typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
-
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
-		}
-
-		private static Player StartPlayer()
-		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			DateTime giveUp = DateTime.Now.AddSeconds(10);
-			while (!player.Loaded && DateTime.Now < giveUp)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(player.Loaded);
-			Engine.Step(0.02f);
-			return player;
+			GameStart.ForgetPopulation();
 		}
 
 		[Fact]
@@ -89,7 +45,7 @@ namespace Tests
 			act.Stages.Add(recipe);
 			order.Acts.Add(act);
 
-			Player player = StartPlayer();
+			Player player = GameStart.StartPlayer(1);
 			Assert.Same(act, order.Active);
 			int updates = 0;
 			CBQuestManager.OnQuestUpdateProgress = (_act, _logic) => updates++;
@@ -105,7 +61,7 @@ namespace Tests
 			Assert.False(act.IsPlaying);
 
 			// The next load goes on from the saved progress.
-			Player second = StartPlayer();
+			Player second = GameStart.StartPlayer(1);
 			Assert.Same(act, order.Active);
 			Assert.Equal(1, act.GetObjectives()[0].Progress);
 			int coins = second.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);

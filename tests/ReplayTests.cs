@@ -1,17 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
-using GameServer;
 using Mimenia.SDK;
-using Mimenia.SDK.Networking;
-using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -26,23 +17,14 @@ namespace Tests
 		public ReplayTests()
 		{
 			Engine.Reset();
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
-			Engine.ResourcesFolder = Resources();
+			GameStart.NewProcess();
 			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
+			GameStart.Data();
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
-		}
-
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
 		}
 
 		/// <summary>
@@ -59,27 +41,11 @@ namespace Tests
 			}
 		}
 
-		private static void RunUntil(Func<bool> _done)
-		{
-			DateTime giveUp = DateTime.Now.AddSeconds(10);
-			while (!_done() && DateTime.Now < giveUp)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(_done());
-		}
-
 		private static Player StartPlayer(GameObject _object)
 		{
 			Player player = _object.AddComponent<Player>();
 			_object.SetActive(true);
-			RunUntil(() => player.Loaded);
-			for (int frame = 0; frame < 5; frame++)
-			{
-				Engine.Step(0.02f);
-			}
-			return player;
+			return GameStart.Load(player);
 		}
 
 		private static void Mouse(float _x, float _y, bool _pressed, float _frameTime)
@@ -131,7 +97,7 @@ namespace Tests
 			// Played back while the live mouse stays still: the game reads the same input, steps and numbers.
 			probe.Seen.Clear();
 			replays.Play(replay);
-			RunUntil(() => !replays.IsPlaying);
+			GameStart.RunUntil(() => !replays.IsPlaying);
 			Assert.Equal(recorded, probe.Seen);
 			Assert.Equal(drawn, replays.randomValues[0].Select(_info => _info.Value));
 			Assert.False(Mimenia.SDK.Input.ManualInputMode);

@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
@@ -17,11 +16,6 @@ namespace Tests
 	[Collection("Engine")]
 	public class RoadTests
 	{
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_file), "..", "resources");
-		}
-
 		private static TheRoad NewRoad()
 		{
 			var go = new GameObject("Road", typeof(MeshFilter), typeof(MeshRenderer));
@@ -42,8 +36,7 @@ namespace Tests
 		public void ARoadIsLaidAroundABlockedCellPaidSavedAndLoaded()
 		{
 			Engine.Reset();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
+			GameStart.Data(false);
 			SceneParts.BuildGUI();
 			new GameObject("Camera", typeof(Camera)).AddComponent<GameCamera>();
 			new GameObject("Areas").AddComponent<AreaManager>();
@@ -100,8 +93,7 @@ namespace Tests
 		public void AHousesFenceLeavesOutTheCellWhereARoadIsLaid()
 		{
 			Engine.Reset();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
+			GameStart.Data(false);
 			var fences = new GameObject("Fences").AddComponent<HouseFenceBuilder>();
 			var player = new GameObject("Player").AddComponent<Player>();
 			var astar = new GameObject("A*").AddComponent<AstarPath>();

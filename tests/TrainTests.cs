@@ -1,18 +1,9 @@
 using System;
-using System.Collections;
-using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
-using GameServer;
 using Mimenia.SDK;
-using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Networking;
 using Mimenia.SDK.Quests;
-using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -28,39 +19,20 @@ namespace Tests
 		public TrainTests()
 		{
 			Engine.Reset();
-			typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
+			GameStart.ForgetPopulation();
+			GameStart.Town();
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
-			typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
-
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+			GameStart.ForgetPopulation();
 		}
 
 		[Fact]
 		public void AnOrderIsGeneratedLoadedFromStorageAndKeptThroughASave()
 		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			DateTime giveUp = DateTime.Now.AddSeconds(10);
-			while (!player.Loaded && DateTime.Now < giveUp)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(player.Loaded);
+			Player player = GameStart.StartPlayer(0);
 
 			TaskData generator = TaskDatabase.instance[12];
 			var quests = player.TrainQuests.GenerateQuestMulti(generator, 3, true);

@@ -1,17 +1,9 @@
 using System;
-using System.Collections;
-using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Threading;
-using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Networking;
-using Mimenia.SDK.SocialPlatforms;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -27,41 +19,12 @@ namespace Tests
 		public TutorialTests()
 		{
 			Engine.Reset();
-			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Social.Active = new Local();
-			SocialManager.Login();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
-			new GameObject("Areas").AddComponent<AreaManager>();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
+			GameStart.Town();
 		}
 
 		public void Dispose()
 		{
 			Engine.Reset();
-		}
-
-		private static string Resources([CallerFilePath] string _file = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
-		}
-
-		private static Player StartPlayer()
-		{
-			Player player = new GameObject("Player").AddComponent<Player>();
-			DateTime giveUp = DateTime.Now.AddSeconds(10);
-			while (!player.Loaded && DateTime.Now < giveUp)
-			{
-				Engine.Step(0.02f);
-				Thread.Sleep(1);
-			}
-			Assert.True(player.Loaded);
-			for (int frame = 0; frame < 5; frame++)
-			{
-				Engine.Step(0.02f);
-			}
-			return player;
 		}
 
 		[Fact]
@@ -79,7 +42,7 @@ namespace Tests
 			tutorial.Stages.Add(level);
 			tutorial.RefreshLinks();
 
-			Player player = StartPlayer();
+			Player player = GameStart.StartPlayer();
 			Assert.True(Tutorials.IsPlaying(tutorial));
 			Assert.Same(level, tutorial.Stage);
 			Assert.Equal(GameCamera.Restrictions.Everything, GameCamera.GetRestrictions());
@@ -104,7 +67,7 @@ namespace Tests
 			Object.DestroyImmediate(player.gameObject);
 
 			// The next load reads the play count back, so the tutorial does not start again.
-			Player second = StartPlayer();
+			Player second = GameStart.StartPlayer();
 			Assert.Same(second, Player.Current);
 			Assert.Equal(1, Tutorials.PlayCount(tutorial));
 			Assert.False(Tutorials.IsPlaying(tutorial));
@@ -127,7 +90,7 @@ namespace Tests
 			tutorial.Stages.Add(level);
 			tutorial.RefreshLinks();
 
-			Player player = StartPlayer();
+			Player player = GameStart.StartPlayer();
 			UITutorialInterface window = GUIManager.Instance.GetWindow<UITutorialInterface>();
 			Assert.Same(dialog, tutorial.Stage);
 			Assert.True(window.IsOpened);

@@ -1,0 +1,112 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.SocialPlatforms;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// What the tests do to start the game as a new start would (they share one process).
+	/// </summary>
+	internal static class GameStart
+	{
+		/// <summary>
+		/// The shipped resources/ folder, beside tests/.
+		/// </summary>
+		internal static string Resources([CallerFilePath] string _file = "")
+		{
+			return Path.Combine(Path.GetDirectoryName(_file), "..", "resources");
+		}
+
+		/// <summary>
+		/// Population keeps its table of the loaded databases for good; a test that loads them again starts it afresh.
+		/// </summary>
+		internal static void ForgetPopulation()
+		{
+			typeof(Population).GetField("infos", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		/// <summary>
+		/// No profile loaded before, signed out.
+		/// </summary>
+		internal static void NewProcess()
+		{
+			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			Social.Active = new Local();
+			SocialManager.Login();
+		}
+
+		/// <summary>
+		/// As on another device: nothing saved or cached, signed out.
+		/// </summary>
+		internal static void NewDevice()
+		{
+			PlayerPrefs.DeleteAll();
+			NewProcess();
+		}
+
+		/// <summary>
+		/// The databases from resources/, and the map's areas unless not wanted.
+		/// </summary>
+		internal static void Data(bool _areas = true)
+		{
+			Engine.ResourcesFolder = Resources();
+			new GameObject("DataManager").AddComponent<DataManager>();
+			if (_areas)
+				new GameObject("Areas").AddComponent<AreaManager>();
+		}
+
+		/// <summary>
+		/// Signed out, with the databases, areas and GUI, one frame on.
+		/// </summary>
+		internal static void Town()
+		{
+			NewProcess();
+			Data();
+			Mimenia.SDK.GUI.SceneParts.BuildGUI();
+			Engine.Step(0.02f);
+		}
+
+		/// <summary>
+		/// Frames go on until done or 10 s of real time (the server's answers take real time).
+		/// </summary>
+		internal static void RunUntil(Func<bool> _done, float _frame = 0.02f)
+		{
+			DateTime giveUp = DateTime.Now.AddSeconds(10);
+			while (!_done() && DateTime.Now < giveUp)
+			{
+				Engine.Step(_frame);
+				Thread.Sleep(1);
+			}
+			Assert.True(_done());
+		}
+
+		/// <summary>
+		/// Runs until the Player is loaded, then some frames more (the first load ends a few frames after Loaded).
+		/// </summary>
+		internal static Player Load(Player _player, int _frames = 5)
+		{
+			RunUntil(() => _player.Loaded);
+			for (int frame = 0; frame < _frames; frame++)
+				Engine.Step(0.02f);
+			return _player;
+		}
+
+		/// <summary>
+		/// A new Player, loaded.
+		/// </summary>
+		internal static Player StartPlayer(int _frames = 5)
+		{
+			return Load(new GameObject("Player").AddComponent<Player>(), _frames);
+		}
+	}
+}
