@@ -8,19 +8,14 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-	public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public TouchType type { get; set; }
-		public float radius { get; set; }
 	}
 
 	public static class Input
@@ -93,15 +88,12 @@ namespace UnityEngine
 				{
 					t.deltaPosition = t.position - prev.position;
 					t.phase = t.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-					t.tapCount = prev.tapCount;
 				}
 				else
 				{
 					t.phase = TouchPhase.Began;
 					t.deltaPosition = Vector2.zero;
-					t.tapCount = Math.Max(1, t.tapCount);
 				}
-				if (t.rawPosition == Vector2.zero) t.rawPosition = t.position;
 				frame.Add(t);
 				now[t.fingerId] = t;
 			}

@@ -14,9 +14,6 @@ namespace UnityEngine
 			public Vector3 velocity { get; set; }
 			public float remainingLifetime { get; set; }
 			public float startLifetime { get; set; }
-			public float startSize { get; set; }
-			public Color32 startColor { get; set; }
-			public uint randomSeed { get; set; }
 		}
 
 		// The living particles and the playback are not serialized: a copy made by Instantiate starts empty and stopped.
@@ -117,7 +114,6 @@ namespace UnityEngine
 				m_Particles.Add(new Particle
 				{
 					position = Vector3.zero, velocity = dir * startSpeed, remainingLifetime = startLifetime, startLifetime = startLifetime,
-					startSize = startSize, startColor = startColor, randomSeed = (uint)m_Random.Next(),
 				});
 			}
 		}
