@@ -9,7 +9,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
 	const float FrameTime = 1f / 30f;
 
@@ -21,8 +21,7 @@ static class Program
 		// The game's profile server is not part of this code: its stand-in runs on this machine, at ServerConfig's address.
 		using var server = new GameServer.ProfileServer(new Uri(Mimenia.SDK.Networking.ServerConfig.uServer).Port,
 			Path.Combine(Engine.DataFolder, "server"));
-		Mimenia.SDK.GUI.SceneParts.BuildGUI();
-		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), game);
+		BuildScene();
 		Engine.Run(seconds, FrameTime);
 		var player = Mimenia.SDK.Player.Current;
 		if (player)
@@ -31,6 +30,13 @@ static class Program
 		Engine.Quit();
 		Debug.Log($"Quit after {Time.frameCount} frames, {Time.time:0.0} s of game time");
 		return 0;
+	}
+
+	/// <summary>What Unity's scene load does: the GUI, then the objects of scene.json. Tests start from here too.</summary>
+	public static void BuildScene()
+	{
+		Mimenia.SDK.GUI.SceneParts.BuildGUI();
+		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), typeof(AnimatableSortingOrder).Assembly);
 	}
 
 	/// <summary>Creates the scene's objects in order: name, tag, parent, active flag, and components with their serialized fields.</summary>

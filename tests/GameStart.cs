@@ -77,6 +77,18 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A new start of the game, signed out: the start program's scene (host/scene.json with the GUI), run until its
+		/// Player is loaded.
+		/// </summary>
+		internal static Player Scene(int _frames = 5)
+		{
+			NewProcess();
+			Engine.ResourcesFolder = Resources();
+			Program.BuildScene();
+			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+		}
+
+		/// <summary>
 		/// Frames go on until done or 10 s of real time (the server's answers take real time).
 		/// </summary>
 		internal static void RunUntil(Func<bool> _done, float _frame = 0.02f)
