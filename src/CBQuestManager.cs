@@ -66,10 +66,141 @@ public class CBQuestManager : PlayerStored
 		}
 	}
 
-	/// <summary> Task list 0 is the festival's: true when it asks for anything. No other list is kept here. </summary>
+	/// <summary> Task list 0 is the festival's, 3 the train's: true when it asks for anything. No other list is kept here. </summary>
 	public bool CheckTaskList(int _index)
 	{
+		if (_index == 3)
+		{
+			EntityTrain train = Player.Entities.GetEntity<EntityTrain>();
+			return train != null && train.RequestGenerator != null && train.RequestGenerator.Requests.Count > 0;
+		}
 		return _index == 0 && FestivalQuest.tasks.Length > 0;
+	}
+
+	[Tooltip("The level from which the railway can be repaired")]
+	public int TrainLevel = 1;
+
+	[Tooltip("What repairing the railway costs")]
+	public List<Item> TrainRepairItems = new List<Item>();
+
+	[Tooltip("What repairing the ship costs")]
+	public List<Item> ShipRepairItems = new List<Item>();
+
+	/// <summary> The train has left with its wagons. </summary>
+	public event Action OnTrainReturn;
+	/// <summary> The train's rewards changed (new orders). </summary>
+	public event Action OnTrainReward;
+	/// <summary> The train's orders changed (new, loaded or paid). </summary>
+	public event Action OnTrainTask;
+
+	private EntityTrain watchedTrain;
+
+	/// <summary> Seconds until the train that is away arrives; 0 while it is not away. </summary>
+	public int currentTrainTimer
+	{
+		get
+		{
+			EntityTrain train = Player.Entities.GetEntity<EntityTrain>();
+			return train != null ? train.SecondsTillArrival : 0;
+		}
+	}
+
+	/// <summary> The train's wagon orders as tasks: each asks for its goods and gives its rewards; a loaded one is done. </summary>
+	public OtherQuestInfo TrainQuest
+	{
+		get
+		{
+			var quest = new OtherQuestInfo();
+			EntityTrain train = Player.Entities.GetEntity<EntityTrain>();
+			var tasks = new List<OtherQuestTask>();
+			foreach (EntityRailway.Request request in train != null ? train.Requests : new EntityRailway.Request[0])
+			{
+				if (request == null || request.BaseQuest == null || request.BaseQuest.tasks.Count == 0)
+					continue;
+				var task = new OtherQuestTask(quest, request.BaseQuest.tasks[0].Item, new List<Item>(request.Rewards).ToArray());
+				if (request.IsComplete)
+					task.SetQuestTaskDone();
+				tasks.Add(task);
+			}
+			quest.tasks = tasks.ToArray();
+			return quest;
+		}
+	}
+
+	/// <summary> What the quest's tasks give when all are done, like items summed. </summary>
+	public List<Item> ProbableReward(OtherQuestInfo _quest)
+	{
+		var rewards = new List<Item>();
+		foreach (OtherQuestTask task in _quest.tasks)
+			foreach (Item item in task.RewardItems)
+				PlayerItems.AddItemsToListWithoutDuplicates(item, rewards);
+		return rewards;
+	}
+
+	/// <summary>
+	/// Repairs the railway: pays TrainRepairItems unless _free; false (nothing paid) if the player lacks any of them.
+	/// </summary>
+	public bool TryRepairTrain(bool _free)
+	{
+		if (!_free && !TryPay(TrainRepairItems, StatisticTag.BUILDING))
+			return false;
+		TrainIsRepaired = true;
+		EntityRailway railway = Player.Entities.GetEntity<EntityRailway>();
+		if (railway != null)
+			railway.IsRepaired = true;
+		OnTrainRepaired.Execute();
+		return true;
+	}
+
+	/// <summary> Pays ShipRepairItems and repairs the ship; false (nothing paid) if the player lacks any of them. </summary>
+	public bool TryRepairShip()
+	{
+		if (!TryPay(ShipRepairItems, StatisticTag.boat))
+			return false;
+		ShipIsRepaired = true;
+		OnShipRepaired.Execute();
+		return true;
+	}
+
+	/// <summary> Takes all the items, or none when the player lacks any of them. </summary>
+	private bool TryPay(List<Item> _items, StatisticTag _tag)
+	{
+		foreach (Item item in _items)
+		{
+			if (!Player.Items.CanRemoveItem(item))
+				return false;
+		}
+		foreach (Item item in _items)
+			Player.Items.RemoveItem(item, null, _tag);
+		return true;
+	}
+
+	private void WatchTrain()
+	{
+		EntityTrain train = Player.Entities.GetEntity<EntityTrain>();
+		if (train == watchedTrain)
+			return;
+		if (watchedTrain != null)
+		{
+			watchedTrain.OnSend -= TrainSent;
+			watchedTrain.OnGenerate -= TrainGenerated;
+			watchedTrain.OnCollectReward -= TrainTask;
+		}
+		watchedTrain = train;
+		if (train != null)
+		{
+			train.OnSend += TrainSent;
+			train.OnGenerate += TrainGenerated;
+			train.OnCollectReward += TrainTask;
+		}
+	}
+
+	private void TrainSent() { OnTrainReturn.Execute(); }
+	private void TrainTask() { OnTrainTask.Execute(); }
+	private void TrainGenerated()
+	{
+		OnTrainReward.Execute();
+		OnTrainTask.Execute();
 	}
 
 	public bool FestivalIsRepaired { get; private set; }
@@ -92,10 +223,22 @@ public class CBQuestManager : PlayerStored
 	/// <summary> One coin per sale to the ship's tourists, paid out at the wharf. </summary>
 	public Item ShipRewardItem = new Item(0, 0);
 
-	/// <summary> Every tourist is back on board: the ship sails now. </summary>
+	[Tooltip("What one upgrade of the hotel costs; each gives the ship one tourist more")]
+	public List<Item> HotelUpgradeItems = new List<Item>();
+
+	private bool shipComing;
+
+	/// <summary> Upgrades of the hotel so far. </summary>
+	public int HotelLevel { get; private set; }
+
+	/// <summary> Every tourist is back on board (or a docked, repaired ship is sent from the wharf): the ship sails now. </summary>
 	public void SendShip()
 	{
+		if (!ShipIsRepaired || currentShipTimer > 0)
+			return;
 		currentShipTimer = Clocks.time;
+		if (Steamship.instance != null)
+			Steamship.instance.SendShip();
 	}
 
 	/// <summary> The ship is back from its trip: it lands a new group of tourists. </summary>
@@ -103,6 +246,27 @@ public class CBQuestManager : PlayerStored
 	{
 		currentShipTimer = 0;
 		TouristSpawner.Instance.SpawnTourist();
+		if (Wharf.Instance != null)
+			Wharf.Instance.ShowBubble();
+	}
+
+	/// <summary> Pays what the ship's tourists bought (ShipRewardItem) into the player's coins. </summary>
+	public void CollectShipReward()
+	{
+		if (ShipRewardItem.Count <= 0)
+			return;
+		Player.Items.AddItem(new Item(ItemDatabase.instance.basicCurrencyId, (int)ShipRewardItem.Count), null, StatisticTag.boat);
+		ShipRewardItem.Count = 0;
+	}
+
+	/// <summary> Pays HotelUpgradeItems (offering the shortage for gems) and upgrades the hotel: the ship brings one tourist more. </summary>
+	public void UpgradeHotel()
+	{
+		Payment.Pay(HotelUpgradeItems, StatisticTag.BUILDING, () =>
+		{
+			HotelLevel++;
+			currentShipCapacity++;
+		});
 	}
 
 	private JsonObject storyQuests = new JsonObject();
@@ -133,6 +297,7 @@ public class CBQuestManager : PlayerStored
 		{
 			quest.Deserialize(storyQuests.Get(quest.OwnerQuest.id, (JsonObject)null));
 		}
+		WatchTrain();
 		GiveStoryQuests(Player);
 	}
 
@@ -184,6 +349,23 @@ public class CBQuestManager : PlayerStored
 
 	private void Update()
 	{
+		// The ship's trip is over: it comes back (on its path, where the scene holds the ship) and lands its tourists.
+		if (currentShipTimer > 0 && currentShipTimer + ShipWaitTime <= Clocks.time && Player.IsCurrent())
+		{
+			if (Steamship.instance == null)
+			{
+				ShipReturn();
+			}
+			else if (!shipComing)
+			{
+				shipComing = true;
+				Steamship.instance.SummonShip(() =>
+				{
+					shipComing = false;
+					ShipReturn();
+				});
+			}
+		}
 		if (festivalEnd != 0 && !IsFestivalActive() && Player.IsCurrent())
 		{
 			festivalEnd = 0;
@@ -197,16 +379,9 @@ public class CBQuestManager : PlayerStored
 	/// </summary>
 	public bool TryRepairFestival()
 	{
-		foreach (Item item in FestivalRepairItems)
+		if (!TryPay(FestivalRepairItems, StatisticTag.Festival))
 		{
-			if (!Player.Items.CanRemoveItem(item))
-			{
-				return false;
-			}
-		}
-		foreach (Item item in FestivalRepairItems)
-		{
-			Player.Items.RemoveItem(item, null, StatisticTag.Festival);
+			return false;
 		}
 		FestivalIsRepaired = true;
 		OnFestivalRepaired.Execute();
@@ -223,6 +398,8 @@ public class CBQuestManager : PlayerStored
 			{ "fe", festivalEnd },
 			{ "st", currentShipTimer },
 			{ "sc", (int)ShipRewardItem.Count },
+			{ "hl", HotelLevel },
+			{ "cap", currentShipCapacity },
 			{ "fq", SerializeFestivalQuest() },
 			{ "sq", SerializeStoryQuests() }
 		};
@@ -259,6 +436,8 @@ public class CBQuestManager : PlayerStored
 		festivalEnd = _data.Get("fe", 0L);
 		currentShipTimer = _data.Get("st", 0L);
 		ShipRewardItem = new Item(ItemDatabase.instance.basicCurrencyId, _data.Get("sc", 0));
+		HotelLevel = _data.Get("hl", 0);
+		currentShipCapacity = _data.Get("cap", currentShipCapacity);
 		storyQuests = _data.Get("sq", new JsonObject());
 		festivalQuest = null;
 		JsonArray festivalTasks = _data.Get("fq", new JsonArray());

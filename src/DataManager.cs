@@ -77,6 +77,14 @@ public class DataManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Sets the fields of a scene part from data, as the inspector would (database entries by id, art by path).
+    /// </summary>
+    public static void Populate(string _json, object _target)
+    {
+        Serializer.Populate(new JsonTextReader(new System.IO.StringReader(_json)), _target);
+    }
+
     private static TDatabase Create<TDatabase, TEntry>(string _file, Dictionary<Object, JObject> _files)
         where TDatabase : Database where TEntry : DatabaseEntry
     {

@@ -83,7 +83,7 @@ public class RailwayStation : MonoBehaviour {
         int i = 0;
         foreach (OtherQuestTask task in tasks)
         {
-            if (task.State == CBQuestManager.OtherQuestTaskState.New && i < carriageCount)
+            if (task.State == OtherQuestState.active && i < carriageCount)
             {
                 // Writes through the static Instance, so it assumes this object is that instance.
                 Instance.doneCarriages[i].enabled = true;

@@ -7,6 +7,8 @@ public class Train : Vehicle, IEntityView, IClickable
 {
 	public const string locale_key = "train";
 
+	public static Train instance;
+
 	[SerializeField]
 	Carriage wagonPrefab;
 
@@ -148,6 +150,7 @@ public class Train : Vehicle, IEntityView, IClickable
 	protected override void Awake()
 	{
 		base.Awake();
+		instance = this;
 
 		Player.OnAfterLoaded += OnLoad;
 		wagonPrefab.gameObject.SetActive (false);

@@ -25,6 +25,7 @@ public class UIFestivalInterface : UINeedQuestItem {
         
         // Queues one job lasting festivalTime on the festival entity.
         sci.AddJob(Player.Current.Quests.festivalTime);
+        Player.Current.Quests.StartFestival();
 
        
         Close();

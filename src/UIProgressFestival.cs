@@ -106,14 +106,6 @@ public class UIProgressFestival : WindowBase
         gameObject.SetActive(false);
     }
 
-    public override void OnOpen()
-    {
-        // Adds a listener on every open without removing the old one, so repeated opens stack
-        // close handlers.
-        closeButton.onClick.AddListener(()=> {
-            Close();
-        });
-    }
 
     public override bool Open(EntityBase _entity)
     {
@@ -130,5 +122,7 @@ public class UIProgressFestival : WindowBase
         // The most recently awakened window becomes the shared Instance.
         Instance = this;
         speedUpButton.onClick.AddListener(SpeedUp);
+        closeButton.onClick.AddListener(Close);
+        base.Awake();
     }
 }

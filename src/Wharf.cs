@@ -70,6 +70,12 @@ public class Wharf : MonoBehaviour
         // or repaired when the scene loads.
         animator.CrossFade(isComlete ? "on" : "broken", 0);
         CBQuestManager.OnShipRepaired += Quests_OnShipRepaired;
+        // A tap on the bubble collects what the tourists bought.
+        bubble.onClick = () =>
+        {
+            Mimenia.SDK.Player.Current.Quests.CollectShipReward();
+            HideBubble();
+        };
         // Listeners run after the animator state is set, but before the bubble check; this throws
         // if nobody has subscribed.
         OnWharfLoad.Execute();

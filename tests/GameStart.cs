@@ -59,6 +59,7 @@ namespace Tests
 		/// </summary>
 		internal static void Data(bool _areas = true)
 		{
+			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			new GameObject("DataManager").AddComponent<DataManager>();
 			if (_areas)
@@ -83,6 +84,7 @@ namespace Tests
 		internal static Player Scene(int _frames = 5)
 		{
 			NewProcess();
+			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			Program.BuildScene();
 			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);

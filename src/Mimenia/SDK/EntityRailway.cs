@@ -38,6 +38,17 @@ namespace Mimenia.SDK
 		{
 			base.Init();
 			OnEntityRepaired += Railway_OnEntityRepaired;
+			var map = GetData<ComponentMapObjectData>();
+			if (map != null)
+				map.OnSelectFirst += OnTap;
+		}
+
+		/// <summary>A tap opens the train's window (repair, or where the train is).</summary>
+		bool OnTap(bool _isMine)
+		{
+			if (_isMine)
+				GUI.GUIManager.Instance.GetWindow<UITrainInterface>().Open(this);
+			return _isMine;
 		}
 
 		void Railway_OnEntityRepaired(EntityBase _entity)

@@ -469,10 +469,17 @@ namespace Mimenia.SDK
 			Transform folder = GetFolder(staticFieldValue);
 			// Reuses a component that already exists on the folder object, so repeated validation
 			// does not add duplicates.
-			PlayerStored playerStored = (PlayerStored)(((Component)folder).gameObject.GetComponent(_type) ?? ((Component)folder).gameObject.AddComponent(_type));
+			Component existing = ((Component)folder).gameObject.GetComponent(_type);
+			PlayerStored playerStored = (PlayerStored)(existing ?? ((Component)folder).gameObject.AddComponent(_type));
 			if (playerStored == null)
 			{
 				return null;
+			}
+			// What the Player prefab sets on a new part, where it sets anything: resources/Player/<NameFull>.
+			TextAsset settings = existing == null ? Resources.Load<TextAsset>("Player/" + staticFieldValue) : null;
+			if (settings != null)
+			{
+				DataManager.Populate(settings.text, playerStored);
 			}
 			playerStored.Player = this;
 			if (!Components.Contains(playerStored))

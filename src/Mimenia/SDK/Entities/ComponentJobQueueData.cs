@@ -231,8 +231,10 @@ namespace Mimenia.SDK.Entities
          // With _one set, a single unit is claimed and the drop stays in the list until its count
          // reaches 0.
          var count = _one ? 1 : _drop.Count;
+         // While a festival runs the goods claimed are multiplied, as in ClaimDropAll.
+         var gained = CBQuestManager.currentFestivalMultiplier > 1 ? Mathf.CeilToInt(count * CBQuestManager.currentFestivalMultiplier) : count;
 
-         if (Entity.Controller.Player.Items.AddItem(_drop.ID, count,
+         if (Entity.Controller.Player.Items.AddItem(_drop.ID, gained,
             Entity.ViewObject != null ? Entity.ViewObject.gameObject : null, StatisticTag.VIRTUALWINS))
          {
             _drop.Count = Math.Max(0, _drop.Count - count);
