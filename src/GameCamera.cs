@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using UnityEngine;
+using Input = Mimenia.SDK.Input;
 
 /// <summary>
 /// The map camera. zoom is the current zoom level; a change is announced through OnZoom. preClick
@@ -286,14 +287,26 @@ public class GameCamera : MonoBehaviour {
 
 	private const float DragThreshold = 10f;
 
+	/// <summary>
+	/// Seconds that a press held still takes to become a long press.
+	/// </summary>
+	public float LongPressTime = 0.6f;
+
 	private Vector3 pressPosition;
 
-	private bool dragging;
+	private bool dragging, longPressed;
 
+	private float pressTime;
+
+	/// <summary>
+	/// Reads the game's input (which a replay feeds): a press released without a drag is a click, and the
+	/// clickable under it gets the tap; a press held still is a long press on the map object under it.
+	/// </summary>
 	private void Update() {
 		if (Input.GetMouseButtonDown(0)) {
 			pressPosition = Input.mousePosition;
-			dragging = false;
+			dragging = longPressed = false;
+			pressTime = 0f;
 			if (preClick != null) {
 				preClick();
 			}
@@ -303,16 +316,28 @@ public class GameCamera : MonoBehaviour {
 				if (onDragEnd != null) {
 					onDragEnd();
 				}
-			} else {
+			} else if (!longPressed) {
 				RaycastHit hit;
 				Transform clicked = Physics.Raycast(camera.MouseRay(), out hit, 500, LayersManager.clickable) ? hit.transform : null;
 				OnClick.Execute(clicked);
 				if (clicked == null) {
 					OnEmptyClick.Execute();
 				}
+				IClickable tapped = Hit<IClickable>();
+				if (tapped != null) {
+					tapped.OnTap();
+				}
 			}
 		} else if (Input.GetMouseButton(0)) {
 			dragging |= Vector3.Distance(pressPosition, Input.mousePosition) > DragThreshold;
+			pressTime += Time.deltaTime;
+			if (!dragging && !longPressed && pressTime >= LongPressTime) {
+				longPressed = true;
+				MapObject pressed = Hit<MapObject>();
+				if (pressed != null) {
+					pressed.OnLongPress();
+				}
+			}
 			Transform dragged = null;
 			if (dragging && onTryObjectDrag != null) {
 				onTryObjectDrag(ref dragged);
@@ -325,6 +350,30 @@ public class GameCamera : MonoBehaviour {
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// The T on the object (or its parents) whose collider is the first under the pointer, when the
+	/// restrictions let it through: with clicks restricted, only what an owner allows.
+	/// </summary>
+	private T Hit<T>() where T : class {
+		RaycastHit hit;
+		if (!Physics.Raycast(camera.MouseRay(), out hit, 500)) {
+			return null;
+		}
+		T target = hit.transform.GetComponentInParent<T>();
+		if (target == null || (restrictions & Restrictions.Clicks) == 0) {
+			return target;
+		}
+		MapObject mapObject = hit.transform.GetComponentInParent<MapObject>();
+		EntityBase entity = mapObject != null && mapObject.data != null ? mapObject.data.Entity : null;
+		foreach (var allowance in allowances.Values) {
+			if ((allowance.Permitted & Restrictions.Clicks) != 0 || allowance.Objects.Exists(o => o != null && hit.transform.IsChildOf(o.transform))
+				|| entity != null && allowance.Entities.Contains(entity)) {
+				return target;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using Mimenia.SDK;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The main interface over the map (HUD): a canvas with the counters of the player's items
@@ -18,6 +20,23 @@ public class HUD : MonoBehaviour
 
 	[SerializeField] private AttractedParticles particlesPrefab;
 
+	/// <summary>
+	/// The buttons of the windows that nothing else opens (the scene wires them); the shop
+	/// (ShopButton) and quest (UiActiveQuestButton) buttons stand beside them.
+	/// </summary>
+	[SerializeField] private Button friendsButton, settingsButton, storageButton, bankButton, rouletteButton;
+
+	/// <summary>
+	/// Back to the player's own town, shown while visiting a friend.
+	/// </summary>
+	[SerializeField] private Button homeButton;
+
+	/// <summary>
+	/// Shown while a map object is dragged: put it down, take it back, store or sell it.
+	/// </summary>
+	[SerializeField] private GameObject dragPanel;
+	[SerializeField] private Button confirmDragButton, cancelDragButton, storeButton, sellButton;
+
 	private Canvas canvas;
 	private PrefabPool particles;
 
@@ -32,6 +51,12 @@ public class HUD : MonoBehaviour
 	{
 		instance = this;
 		canvas = GetComponent<Canvas>();
+	}
+
+	private void Update()
+	{
+		homeButton.gameObject.SetActive(Players.ActiveOrLoading != null && !Players.ActiveOrLoading.IsCurrent());
+		dragPanel.SetActive(Map.instance != null && Map.instance.currentMode == Map.MapControlMode.Drag);
 	}
 
 	/// <summary>

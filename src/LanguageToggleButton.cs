@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
+[RequireComponent(typeof(Button))]
 public class LanguageToggleButton : MonoBehaviour
 {
 	[SerializeField]

@@ -18,9 +18,142 @@ public class Map : MonoBehaviour
 
 	public MapObject CurrenltyDragged { get; private set; }
 
+	/// <summary>
+	/// The map object that the last tap selected, or null.
+	/// </summary>
+	public MapObject Selected { get; private set; }
+
+	private Action onConfirm, onCancel;
+
+	private Vector3 dragStart;
+
 	void Awake()
 	{
 		instance = this;
+		MapObject.onMapObjectSelect = OnSelect;
+		MapObject.onMapObjectLongPress = OnLongPress;
+	}
+
+	void Start()
+	{
+		GameCamera.instance.onTryObjectDrag += FollowPointer;
+		GameCamera.OnEmptyClick += Deselect;
+	}
+
+	void OnDestroy()
+	{
+		GameCamera.OnEmptyClick -= Deselect;
+	}
+
+	/// <summary>
+	/// A tap on a map object: the first selects it (it rises, with its highlight), a second one on the
+	/// selected object lets its selection handlers act. Nothing is selected while an object is dragged.
+	/// </summary>
+	private bool OnSelect(MapObject _object)
+	{
+		if (currentMode == MapControlMode.Drag)
+			return false;
+		if (Selected == _object)
+			return true;
+		Deselect();
+		Selected = _object;
+		_object.Select();
+		SelectionHighlight.instance.ShowHighlight(_object, _object.IsDynamic);
+		return false;
+	}
+
+	/// <summary>
+	/// The selected object, if any, is selected no more.
+	/// </summary>
+	public void Deselect()
+	{
+		if (Selected != null)
+			Selected.Deselect();
+		Selected = null;
+	}
+
+	/// <summary>
+	/// A long press on a draggable object of the player's own starts its drag.
+	/// </summary>
+	private bool OnLongPress(MapObject _object)
+	{
+		if (currentMode == MapControlMode.Drag || _object.data == null || !_object.data.Entity.Player.IsCurrent())
+			return false;
+		Deselect();
+		Selected = _object;
+		_object.StartDrag();
+		return true;
+	}
+
+	/// <summary>
+	/// The dragged object follows the pointer over the grid's cells.
+	/// </summary>
+	private void FollowPointer(ref Transform _dragged)
+	{
+		if (_dragged != null || currentMode != MapControlMode.Drag || CurrenltyDragged == null)
+			return;
+		Vector3 point = GameCamera.instance.ScreenPointToNavCoord();
+		CurrenltyDragged.transform.position = new Vector3(point.x, CurrenltyDragged.transform.position.y, point.z);
+		SnapToNavGrid(CurrenltyDragged);
+		_dragged = CurrenltyDragged.transform;
+	}
+
+	/// <summary>
+	/// Whether the dragged object may stand where it is now: every cell of its footprint is on the grid
+	/// and free (its own rule, else no other object and no other's safety zone on it).
+	/// </summary>
+	public bool CanPlace(MapObject _object)
+	{
+		GridGraph grid = Grid;
+		if (grid == null || grid.nodes == null)
+			return true;
+		Bounds area = _object.BoundingBox;
+		area.Expand(new Vector3(-0.01f, 0f, -0.01f) * grid.nodeSize);
+		List<GraphNode> nodes = grid.GetNodesInArea(area);
+		if (nodes.Count < Mathf.RoundToInt(_object.MapSize.x / grid.nodeSize) * Mathf.RoundToInt(_object.MapSize.z / grid.nodeSize))
+			return false;
+		foreach (GraphNode node in nodes)
+		{
+			bool free = _object.NodeIsAvailable != null
+				? _object.NodeIsAvailable(_object, _object.data.Entity.EntityData, node)
+				: (node.mapObject == null || node.mapObject == _object) && (node.SafetyZones == null || node.SafetyZones.TrueForAll(z => z == _object));
+			if (!free || !node.Walkable)
+				return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Puts the dragged object down where it stands, when it may stand there; false leaves the drag on.
+	/// </summary>
+	public bool ConfirmDrag()
+	{
+		MapObject dragged = CurrenltyDragged;
+		if (currentMode != MapControlMode.Drag || dragged == null || !CanPlace(dragged))
+			return false;
+		dragged.ApplyToMap();
+		EndDrag();
+		onConfirm.Execute();
+		return true;
+	}
+
+	/// <summary>
+	/// The dragged object goes back to where its drag started.
+	/// </summary>
+	public void CancelDrag()
+	{
+		if (currentMode != MapControlMode.Drag || CurrenltyDragged == null)
+			return;
+		CurrenltyDragged.transform.position = dragStart;
+		EndDrag();
+		onCancel.Execute();
+	}
+
+	private void EndDrag()
+	{
+		currentMode = MapControlMode.Normal;
+		CurrenltyDragged = null;
+		Deselect();
 	}
 
 	private static GridGraph Grid
@@ -130,6 +263,9 @@ public class Map : MonoBehaviour
 	{
 		currentMode = MapControlMode.Drag;
 		CurrenltyDragged = _object;
+		dragStart = _object.transform.position;
+		onConfirm = _onConfirm;
+		onCancel = _onCancel;
 	}
 
 	/// <summary>

@@ -26,14 +26,31 @@ public class UIItemCountSlider : MonoBehaviour
 	private void OnEnable()
 	{
 		PlayerItems.ItemsUpdatedEventGlobal += OnItemsUpdated;
-		if (Player.Current != null)
-			from = target = Player.Current.Items.ItemCount(itemId);
-		countText.text = target.ToString();
+		Player.OnLoaded += OnLoaded;
+		Show();
 	}
 
 	private void OnDisable()
 	{
 		PlayerItems.ItemsUpdatedEventGlobal -= OnItemsUpdated;
+		Player.OnLoaded -= OnLoaded;
+	}
+
+	/// <summary>
+	/// A loaded profile brings its counts at once.
+	/// </summary>
+	private void OnLoaded(Player _player, bool _first)
+	{
+		if (_player.IsCurrent() && !held)
+			Show();
+	}
+
+	private void Show()
+	{
+		if (Player.Current != null)
+			from = target = Player.Current.Items.ItemCount(itemId);
+		animating = false;
+		countText.text = target.ToString();
 	}
 
 	private void OnItemsUpdated(Player _player, int _id, int _count, StatisticTag _tag)

@@ -8,8 +8,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Base of the "you need these goods" windows: lists the items asked for in itemsList, one
-/// ItemPrefab cell each, and lets OK through only when the player holds them all. Subclasses pay
-/// or run their upgrade in OkButtonClick.
+/// ItemPrefab cell each. Subclasses pay (buying what is lacking) or run their upgrade in OkButtonClick;
+/// a window that needs the goods held first checks them with CheckButtonActive.
 /// </summary>
 public class UINeedItem : WindowBase
 {
@@ -55,7 +55,6 @@ public class UINeedItem : WindowBase
 				continue;
 			((ItemPrefab)itemsList.getElement(i++, true)).Init(item);
 		}
-		CheckButtonActive(new List<Item>(items));
 	}
 
 	/// <summary>

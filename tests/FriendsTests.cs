@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
@@ -66,12 +65,8 @@ namespace Tests
 					home.level = 3;
 					new GameObject("Players").AddComponent<Players>();
 					var window = GUIManager.Instance.GetWindow<UIFriendsInterface>();
-					// In the scene the login button stands in a row of its own, which the window hides once signed in;
-					// SceneParts puts it straight under the window.
-					var login = (Button)typeof(UIFriendsInterface).GetField("facebookButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
-					var row = new GameObject("loginRow", typeof(RectTransform));
-					row.transform.SetParent(window.transform, false);
-					login.transform.SetParent(row.transform, false);
+					// The login button stands in a row of its own, which the window hides once signed in.
+					var row = window.transform.Find("loginRow").gameObject;
 					UIFriendsInterface.Show();
 					Assert.True(window.IsOpened);
 					Assert.Empty(window.GetComponentsInChildren<FriendsIcon>());

@@ -54,6 +54,10 @@ namespace Tests
 			window.Close();
 
 			Assert.False(window.IsOpened);
+			// It plays its closing a frame at least, then hides.
+			Assert.True(window.isClosing);
+			Engine.Step(0.02f);
+			Engine.Step(0.02f);
 			Assert.False(window.gameObject.activeSelf);
 			Assert.DoesNotContain(window, GUIElement<WindowBase>.Opened);
 			Assert.Equal(1, closed);

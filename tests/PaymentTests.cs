@@ -81,7 +81,9 @@ namespace Tests
 			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 5);
 			bool paid = false;
 			Payment.Pay(new Item(7, 2), StatisticTag.BUY, () => paid = true, null, null);
-			GUIManager.Instance.GetWindow<UINeedResourcesInterface>().OkButtonClick();
+			// The offer's OK is pressable while the goods are lacking.
+			GUIManager.Instance.GetWindow<UINeedResourcesInterface>().transform.Find("okButton").GetComponent<UnityEngine.UI.Button>()
+				.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 
 			// One plank of 20 coins, at 100 coins a gem, costs one gem.
 			Assert.True(paid);

@@ -46,6 +46,42 @@ namespace Mimenia.SDK.GUI
 		};
 
 		/// <summary>
+		/// Parts that the scene puts in a group of their own under their owner ("Owner.field", by the
+		/// group's name), which the code shows and hides as one.
+		/// </summary>
+		public static readonly Dictionary<string, string> Groups = new Dictionary<string, string>
+		{
+			{ "UIFriendsInterface.facebookButton", "loginRow" },
+			{ "HUD.confirmDragButton", "dragPanel" },
+			{ "HUD.cancelDragButton", "dragPanel" },
+			{ "HUD.storeButton", "dragPanel" },
+			{ "HUD.sellButton", "dragPanel" },
+		};
+
+		/// <summary>
+		/// Parts that the scene holds hidden until the code shows them ("Owner.field").
+		/// </summary>
+		public static readonly List<string> Hidden = new List<string> { "SoaringText.text" };
+
+		/// <summary>
+		/// What the scene's buttons run when clicked ("Owner.field"), as their inspector wiring does: the
+		/// main interface's window buttons and the buttons of a drag.
+		/// </summary>
+		public static readonly Dictionary<string, UnityEngine.Events.UnityAction> Clicks = new Dictionary<string, UnityEngine.Events.UnityAction>
+		{
+			{ "HUD.friendsButton", UIFriendsInterface.Show },
+			{ "HUD.settingsButton", () => WindowBase.Open<UISettingsInterface>() },
+			{ "HUD.storageButton", () => WindowBase.Open<StoragePanel>() },
+			{ "HUD.bankButton", () => UIBank.ShowGem(Plugins.StatisticTag.UNDEFINED) },
+			{ "HUD.rouletteButton", UIRoulette.Show },
+			{ "HUD.homeButton", Players.ReturnHome },
+			{ "HUD.confirmDragButton", () => Map.instance.ConfirmDrag() },
+			{ "HUD.cancelDragButton", () => Map.instance.CancelDrag() },
+			{ "HUD.storeButton", () => UIMoveBuildingsInStorage.Show(Map.instance.CurrenltyDragged.data.Entity) },
+			{ "HUD.sellButton", () => UISaleBuilding.Show(Map.instance.CurrenltyDragged.data.Entity) },
+		};
+
+		/// <summary>
 		/// Window classes that are only bases of others, not placed in the scene themselves.
 		/// </summary>
 		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob" };
@@ -82,6 +118,9 @@ namespace Mimenia.SDK.GUI
 				var counter = Add(typeof(UIItemCountSlider), root.GetComponentInChildren<HUD>(true).transform);
 				JsonUtility.FromJsonOverwrite("{\"itemId\":" + JObject.Parse(items.text)[Counters[i]] + "}", counter);
 			}
+			// The settings window holds a toggle for each language.
+			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
+				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
 			root.SetActive(true);
 			return manager;
 		}
@@ -146,9 +185,18 @@ namespace Mimenia.SDK.GUI
 					var value = field.GetValue(_component) as UnityEngine.Object;
 					if (value == null)
 					{
-						var part = Part(fieldType, field.Name, _component.transform, _depth, cell, _path + "." + field.Name);
+						string key = type.Name + "." + field.Name, group;
+						var parent = _component.transform;
+						if (Groups.TryGetValue(key, out group))
+							parent = parent.Find(group) ?? Child(group, parent).transform;
+						var part = Part(fieldType, field.Name, parent, _depth, cell, _path + "." + field.Name);
 						if (part != null && fieldType.IsInstanceOfType(part))
 							field.SetValue(_component, part);
+						UnityEngine.Events.UnityAction click;
+						if (part is UnityEngine.UI.Button button && Clicks.TryGetValue(key, out click))
+							button.onClick.AddListener(click);
+						if (Hidden.Contains(key) && part is Component hidden)
+							hidden.gameObject.SetActive(false);
 						var extraType = extra == null ? null : Type.GetType(extra.Contains(",") ? extra : extra + ", " + typeof(GUIList).Assembly.FullName);
 						var host = part is Component c ? c.gameObject : part as GameObject;
 						if (host != null && extraType != null)

@@ -130,11 +130,29 @@ namespace Mimenia.SDK.GUI
 			OnClose();
 			if (!IsOpened)
 			{
-				gameObject.SetActive(false);
-				isClosing = false;
 				GUIManager.Instance.Refresh();
+				// The window plays its closing for AnimationTime (a frame at least), so what its close
+				// starts on it still runs; a closed window that is not shown hides at once.
+				if (gameObject.activeInHierarchy)
+					StartCoroutine(Hide());
+				else
+					Hidden();
 			}
 			OnThisClosed?.Invoke();
+		}
+
+		private System.Collections.IEnumerator Hide()
+		{
+			yield return null;
+			yield return new WaitForSeconds(AnimationTime);
+			if (!IsOpened)
+				Hidden();
+		}
+
+		private void Hidden()
+		{
+			gameObject.SetActive(false);
+			isClosing = false;
 		}
 
 		/// <summary>
