@@ -68,6 +68,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheSettingsWindowTicksTheLanguageAndWritesAReport()
+		{
+			GameStart.Scene();
+			Click(HUD.instance, "settingsButton");
+			var settings = GUIManager.Instance.GetWindow<UISettingsInterface>();
+			var english = settings.GetComponentsInChildren<LanguageToggleButton>().Single(l => l.myLanguage == LanguageCode.EN);
+			english.GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+			Assert.Equal(LanguageCode.EN, Language.CurrentLanguage);
+			Assert.True(english.transform.Find("okImage").GetComponent<Image>().enabled);
+
+			// The report is offered once the settings close, and written on the player's word.
+			Click(settings, "reportButton");
+			Click(settings, "closeButton");
+			Frames(3);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			string report = System.IO.Path.Combine(Application.persistentDataPath, "report.txt");
+			System.IO.File.Delete(report);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.Text.text == Language.Get("make_report")).Button.OnPointerClick(new PointerEventData(null));
+			Assert.StartsWith("version:", System.IO.File.ReadAllText(report));
+		}
+
+		[Fact]
 		public void TheCountersShowTheLoadedItems()
 		{
 			var player = GameStart.Scene();
