@@ -7,6 +7,7 @@ using UnityEngine;
 /// The town map: the navigation grid that map objects stand on. An object's footprint takes the grid
 /// nodes under it (owner and walking penalty), the ring of nodes around it is its safety zone (when it
 /// uses one) and the ring beyond that its bonus zone. Dragging moves one object (CurrenltyDragged).
+/// The map answers the map objects' taps: it holds the selected object and starts a drag on a long press.
 /// </summary>
 public class Map : MonoBehaviour
 {
@@ -36,7 +37,8 @@ public class Map : MonoBehaviour
 
 	void Start()
 	{
-		GameCamera.instance.onTryObjectDrag += FollowPointer;
+		if (GameCamera.instance != null)
+			GameCamera.instance.onTryObjectDrag += FollowPointer;
 		GameCamera.OnEmptyClick += Deselect;
 	}
 
