@@ -74,14 +74,14 @@ public class UiActiveQuestButton : GUIItem
     {
         indicatorUpdate.gameObject.SetActive(false);
         indicatorDone.gameObject.SetActive(true);
-        indicatorDone.FinalPulseAnimation(0.5f);
+        indicatorDone.FinalPulse(0.5f);
     }
 
     private void ShowUpdate()
     {
         indicatorUpdate.gameObject.SetActive(true);
         indicatorDone.gameObject.SetActive(false);
-        indicatorUpdate.FinalPulseAnimation(0.5f);
+        indicatorUpdate.FinalPulse(0.5f);
     }
 
     private void ShowNew()

@@ -82,6 +82,8 @@ namespace Mimenia.SDK.GUI
 				var counter = Add(typeof(UIItemCountSlider), root.GetComponentInChildren<HUD>(true).transform);
 				JsonUtility.FromJsonOverwrite("{\"itemId\":" + JObject.Parse(items.text)[Counters[i]] + "}", counter);
 			}
+			// The population's counter.
+			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
 		}
