@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using _ScriptableObjects;
-using _Database;
 using Mimenia.SDK.Entities;
 using Sirenix.OdinInspector;
 

@@ -4,7 +4,9 @@ using Mimenia.SDK.GUI;
 using UnityEngine;
 
 /// <summary>
-/// The shop, opened on one category: a cell per building of it with the building's price.
+/// The shop, opened on one category: a cell per building of it with the building's price; a tap on a
+/// cell buys the building, which is then placed on the map. The main interface's shop button opens it
+/// on its categories (ShopCategory), which the tile's next and previous buttons go through.
 /// </summary>
 public class ShopWindow : WindowBase
 {
@@ -16,12 +18,37 @@ public class ShopWindow : WindowBase
 	[SerializeField]
 	private Sprite[] priceSprites = new Sprite[2];
 
+	[SerializeField]
+	private ShopCategory[] categories = new ShopCategory[0];
+
+	[SerializeField]
+	private ShopSubCategoryItem categoryItem;
+
+	private int categoryIndex;
+
 	public EntityCategory Category { get; private set; }
 
 	protected override void Awake()
 	{
 		base.Awake();
 		instance = this;
+		if (ShopButton.Instance != null)
+			ShopButton.Instance.Button.onClick.AddListener(() => ShowCategory(categoryIndex));
+	}
+
+	/// <summary>
+	/// Opens the shop on its category at _index, counted round.
+	/// </summary>
+	private void ShowCategory(int _index)
+	{
+		categoryIndex = (_index % categories.Length + categories.Length) % categories.Length;
+		ShopCategory shown = categories[categoryIndex];
+		categoryItem.Init(shown.icon, () => ShowCategory(categoryIndex + 1), () => ShowCategory(categoryIndex - 1));
+		var entries = new List<DatabaseEntry>();
+		foreach (EntityCategory category in shown.Category)
+			entries.AddRange(EntityDatabase.instance.GetByCategory(category));
+		Fill(entries);
+		Open();
 	}
 
 	public static void Show(EntityCategory _category)
@@ -46,12 +73,34 @@ public class ShopWindow : WindowBase
 	private void changeCategory(EntityCategory _category)
 	{
 		instance.Category = _category;
-		List<DatabaseEntry> entries = EntityDatabase.instance.GetByCategory(_category);
-		instance.list.Clear();
-		for (int i = 0; i < entries.Count; i++)
+		instance.Fill(EntityDatabase.instance.GetByCategory(_category));
+	}
+
+	private void Fill(List<DatabaseEntry> _entries)
+	{
+		list.Clear();
+		for (int i = 0; i < _entries.Count; i++)
 		{
-			((ItemPrefab)instance.list.getElement(i)).Init(((EntityData)entries[i]).GetPrice());
+			((ShopItemPrefab)list.getElement(i)).Init((EntityData)_entries[i], Buy);
 		}
+	}
+
+	/// <summary>
+	/// Buys the building when the player may (else says why): the shop closes and the building's site
+	/// is placed on the map where the screen's centre looks.
+	/// </summary>
+	private void Buy(EntityData _entity)
+	{
+		EntityData.CanBuyInfo canBuy = _entity.CanBuy();
+		if (canBuy.Type != EntityData.CanBuyResult.Success)
+		{
+			SoaringText.instance.Init((canBuy.Type & EntityData.CanBuyResult.FailInsufficientLevel) != 0
+				? Language.Get("Level_needed").Replace("{0}", _entity.GetMinLevel().ToString())
+				: Language.Get(canBuy.Message));
+			return;
+		}
+		Close();
+		EntityBuilder.Place(_entity, GameCamera.instance.ScreenPointToNavCoord(new Vector2(Screen.width, Screen.height) * 0.5f));
 	}
 
 	public static Sprite GetPriceSprite(SpritesEnum _sprite)

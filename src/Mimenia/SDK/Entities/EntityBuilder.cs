@@ -1,9 +1,15 @@
 using System;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Tools;
+using UnityEngine;
 
 namespace Mimenia.SDK.Entities
 {
 	/// <summary>
-	/// A building site: stands on the map for the entity it builds (Entity), saved as "bId".
+	/// A building site: stands on the map for the entity it builds (Entity), saved as "bId". Bought from
+	/// the shop, it is first placed (temporary, not saved); Confirm pays the entity's price and the site
+	/// builds for the entity's build time ("t": when it is done), then gives way to the entity and pays
+	/// its build reward in experience. Cancel takes a placed site away, paying nothing.
 	/// </summary>
 	public class EntityBuilder : EntityBase
 	{
@@ -13,11 +19,91 @@ namespace Mimenia.SDK.Entities
 
 		public EntityData Entity;
 
+		/// <summary>
+		/// When the building is done (Clocks time); 0 while the site is only placed.
+		/// </summary>
+		public long EndTime;
+
+		/// <summary>
+		/// A site for _entity at _position, placed and not yet bought; null when the database holds no
+		/// site (an entry that behaves as EntityBuilder).
+		/// </summary>
+		public static EntityBuilder Place(EntityData _entity, Vector3 _position)
+		{
+			var site = EntityDatabase.instance.entries.Find(_e => ((EntityData)_e).GetBehaviour() == typeof(EntityBuilder));
+			var builder = (EntityBuilder)Create((EntityData)site, _position);
+			if (builder == null)
+				return null;
+			builder.Entity = _entity;
+			builder.IsTemporary = true;
+			return builder;
+		}
+
+		/// <summary>
+		/// Pays the entity's price (the need-item window offers what is short); paid, the site starts
+		/// building, or builds at once when the entity takes no time. Not paid, the site stays placed.
+		/// </summary>
+		public void Confirm()
+		{
+			Payment.Pay(Entity.GetPrice(Player), StatisticTag.BUILD, () =>
+			{
+				IsTemporary = false;
+				EndTime = Clocks.time + Entity.GetBuildTime(Player);
+				OnGlobalConfirm.Execute(this, true);
+				if (EndTime <= Clocks.time)
+					Built();
+				else
+					Clocks.Subscribe(this, EndTime, Built);
+			}, null, ViewGameObject);
+		}
+
+		/// <summary>
+		/// A site that is only placed goes away; nothing was paid.
+		/// </summary>
+		public void Cancel()
+		{
+			if (IsTemporary)
+				Destroy();
+		}
+
+		public override void Start()
+		{
+			if (!IsTemporary && EndTime > 0)
+				Clocks.Subscribe(this, EndTime, Built);
+		}
+
+		/// <summary>
+		/// The site gives way to the entity, under the same id and at the same place, and its build
+		/// reward is paid.
+		/// </summary>
+		private void Built()
+		{
+			Player player = Player;
+			EntitiesController controller = Controller;
+			EntityData entity = Entity;
+			int reward = entity.GetBuildReward(player);
+			Vector3 position = controller.Transform.localToWorldMatrix.MultiplyVector(ViewObjectPosition);
+			ushort id = ID;
+			Destroy();
+			EntityBase built = Create(entity, position, id, controller);
+			if (reward > 0)
+				player.Items.AddItem(ItemDatabase.instance.expId, reward, built.ViewGameObject, StatisticTag.BUILD);
+			built.OnBuilt();
+			OnGlobalBuilt.Execute(built, true);
+		}
+
+		public override void Destroy(bool _isClearing = false, bool _removeViewObject = true)
+		{
+			Clocks.Unsubscribe(this);
+			base.Destroy(_isClearing, _removeViewObject);
+		}
+
 		public override JsonObject Serialize()
 		{
 			var node = base.Serialize();
 			if (Entity != null)
 				node.Add("bId", Entity.id);
+			node.Add("t", EndTime);
 			return node;
 		}
 
@@ -26,6 +112,7 @@ namespace Mimenia.SDK.Entities
 			base.Deserialize(_data);
 			int id = JSONHelper.Get(_data, "bId", -1);
 			Entity = id < 0 ? null : EntityDatabase.instance[id];
+			EndTime = JSONHelper.Get(_data, "t", 0L);
 		}
 	}
 }

@@ -31,6 +31,7 @@ namespace Mimenia.SDK.GUI
 			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
 			{ "AchievementInterface.achievementsPool", "AchievementLine" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
+			{ "ShopWindow.list", "ShopItemPrefab" },
 		};
 
 		/// <summary>
@@ -43,6 +44,15 @@ namespace Mimenia.SDK.GUI
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
 			{ "GUIManager.mainUI", "HUD" },
 			{ "HUD.particlesPrefab", "UnityEngine.ParticleSystem, UnityEngine" },
+		};
+
+		/// <summary>
+		/// Values that the scene gives a component's serialized fields (as JSON), by type name.
+		/// </summary>
+		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+		{
+			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
+				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
 		};
 
 		/// <summary>
@@ -82,8 +92,9 @@ namespace Mimenia.SDK.GUI
 				var counter = Add(typeof(UIItemCountSlider), root.GetComponentInChildren<HUD>(true).transform);
 				JsonUtility.FromJsonOverwrite("{\"itemId\":" + JObject.Parse(items.text)[Counters[i]] + "}", counter);
 			}
-			// The population's counter.
+			// The population's counter and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
+			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
 		}
@@ -101,7 +112,11 @@ namespace Mimenia.SDK.GUI
 			var go = Child(_type.Name, _parent);
 			bool active = go.activeSelf;
 			go.SetActive(false);
-			var component = Fill(go.AddComponent(_type), 0, null, _type.Name);
+			var component = go.AddComponent(_type);
+			string values;
+			if (Values.TryGetValue(_type.Name, out values))
+				JsonUtility.FromJsonOverwrite(values, component);
+			Fill(component, 0, null, _type.Name);
 			go.SetActive(active);
 			return component;
 		}
