@@ -16,8 +16,7 @@ using Object = UnityEngine.Object;
 /// files under Resources/Databases (Items, Entities, Tasks, Levels, Bank). In the files, an entry or item
 /// kind is referred to by its id, art by its Resources path, and an entry's component settings are
 /// listed under "settings" with their "component" and "type". Every frame it updates the databases'
-/// components (the entities' per-frame and per-second component updates). An asset that an entry holds
-/// (filter data) is written out in place, with its "type".
+/// components (the entities' per-frame and per-second component updates).
 /// </summary>
 public class DataManager : MonoBehaviour
 {
@@ -202,15 +201,6 @@ public class DataManager : MonoBehaviour
                 return FindEntry(_type, (int)token);
             if (token.Type == JTokenType.String)
                 return Resources.Load((string)token, _type);
-            // An asset that the data writes out in place: its "type" and its fields.
-            if (token is JObject asset && typeof(ScriptableObject).IsAssignableFrom(_type))
-            {
-                var made = ScriptableObject.CreateInstance(FindType((string)asset["type"]) ?? _type);
-                asset.Remove("type");
-                _serializer.Populate(asset.CreateReader(), made);
-                (made as ISerializationCallbackReceiver)?.OnAfterDeserialize();
-                return made;
-            }
             return _existing;
         }
 

@@ -4,6 +4,7 @@ using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,16 +30,24 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A click as the pointer gives it: only an active, interactable button answers.
+		/// </summary>
+		private static void Click(Component _owner, string _button)
+		{
+			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+		}
+
+		/// <summary>
 		/// Taps the shop button, goes on _next categories with the tile's button and taps the first cell.
 		/// </summary>
 		private static void Buy(int _next)
 		{
-			ShopButton.Instance.Button.onClick.Invoke();
+			Click(ShopButton.Instance, "Button");
 			var shop = ShopWindow.instance;
 			Assert.True(shop.IsOpened);
 			for (int i = 0; i < _next; i++)
-				shop.GetComponentInChildren<ShopSubCategoryItem>().Next.onClick.Invoke();
-			shop.GetComponentInChildren<ShopItemPrefab>().GetComponentInChildren<Button>().onClick.Invoke();
+				Click(shop.GetComponentInChildren<ShopSubCategoryItem>(), "next");
+			Click(shop.GetComponentInChildren<ShopItemPrefab>(), "button");
 		}
 
 		[Fact]

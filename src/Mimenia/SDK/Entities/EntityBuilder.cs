@@ -36,12 +36,27 @@ namespace Mimenia.SDK.Entities
 				return null;
 			builder.Entity = _entity;
 			builder.IsTemporary = true;
+			// The site takes the ground that the entity will take.
+			var map = builder.GetData<ComponentMapObjectData>();
+			var size = _entity.GetSettings<ComponentMapObjectSettings>();
+			if (map != null && size != null)
+				map.MapSize = size.Size;
 			return builder;
 		}
 
 		/// <summary>
+		/// A placed site follows the pointer until it is put down (Confirm) or taken back (Cancel).
+		/// </summary>
+		protected override void OnViewEnable()
+		{
+			var mapObject = GetViewComponent<MapObject>();
+			if (IsTemporary && mapObject != null)
+				mapObject.StartDrag(Confirm, Cancel);
+		}
+
+		/// <summary>
 		/// Pays the entity's price (the need-item window offers what is short); paid, the site starts
-		/// building, or builds at once when the entity takes no time. Not paid, the site stays placed.
+		/// building, or builds at once when the entity takes no time. Not paid, the site goes away.
 		/// </summary>
 		public void Confirm()
 		{
@@ -54,7 +69,7 @@ namespace Mimenia.SDK.Entities
 					Built();
 				else
 					Clocks.Subscribe(this, EndTime, Built);
-			}, null, ViewGameObject);
+			}, Cancel, ViewGameObject);
 		}
 
 		/// <summary>
