@@ -38,16 +38,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Taps the shop button, goes on _next categories with the tile's button and taps the first cell.
+		/// Taps the shop button, goes on _next categories with the tile's button and taps the cell at _cell.
 		/// </summary>
-		private static void Buy(int _next)
+		private static void Buy(int _next, int _cell = 0)
 		{
 			Click(ShopButton.Instance, "Button");
 			var shop = ShopWindow.instance;
 			Assert.True(shop.IsOpened);
 			for (int i = 0; i < _next; i++)
 				Click(shop.GetComponentInChildren<ShopSubCategoryItem>(), "next");
-			Click(shop.GetComponentInChildren<ShopItemPrefab>(), "button");
+			Click(shop.GetComponentsInChildren<ShopItemPrefab>()[_cell], "button");
 		}
 
 		[Fact]
@@ -61,6 +61,19 @@ namespace Tests
 			Assert.NotNull(site);
 			Assert.Equal("house", site.Entity.name);
 			Assert.Equal(coins, (int)player.Items.Coins.Count);
+		}
+
+		[Fact]
+		public void ABuildingAboveThePlayersLevelIsNotSold()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 1000);
+			// The mill, beside the farm, wants level 2.
+			Buy(1, 1);
+			Assert.True(ShopWindow.instance.IsOpened);
+			Assert.Equal("Level 2 needed", SoaringText.instance.GetComponentInChildren<Text>().text);
+			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
+			Assert.Equal(1000, (int)player.Items.Coins.Count);
 		}
 	}
 }
