@@ -31,6 +31,7 @@ namespace Mimenia.SDK.GUI
 			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
 			{ "AchievementInterface.achievementsPool", "AchievementLine" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
+			{ "ShopWindow.list", "ShopItemPrefab" },
 		};
 
 		/// <summary>
@@ -82,6 +83,15 @@ namespace Mimenia.SDK.GUI
 		};
 
 		/// <summary>
+		/// Values that the scene gives a component's serialized fields (as JSON), by type name.
+		/// </summary>
+		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+		{
+			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
+				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
+		};
+
+		/// <summary>
 		/// Window classes that are only bases of others, not placed in the scene themselves.
 		/// </summary>
 		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob" };
@@ -121,6 +131,9 @@ namespace Mimenia.SDK.GUI
 			// The settings window holds a toggle for each language.
 			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
 				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
+			// The population's counter and the shop's button.
+			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
+			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
 		}
@@ -138,7 +151,11 @@ namespace Mimenia.SDK.GUI
 			var go = Child(_type.Name, _parent);
 			bool active = go.activeSelf;
 			go.SetActive(false);
-			var component = Fill(go.AddComponent(_type), 0, null, _type.Name);
+			var component = go.AddComponent(_type);
+			string values;
+			if (Values.TryGetValue(_type.Name, out values))
+				JsonUtility.FromJsonOverwrite(values, component);
+			Fill(component, 0, null, _type.Name);
 			go.SetActive(active);
 			return component;
 		}
