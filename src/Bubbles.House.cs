@@ -33,9 +33,10 @@ public static class HouseBubbleCreator
             if (house != null && house.IsIdle())
             {
                 var info= house.jobs.Settings.RecipeList;
-                if (info.Count > 0)
+                if (info.Count > 0 && info[0].Components.Count > 0)
                 {
-                    // Shows the first component of the first recipe as the hint.
+                    // Shows the first component of the first recipe as the hint (a recipe without
+                    // components has none).
                     var curItem = info[0].Components[0];
                     Bubbles.ShowCustom(o.BubbleNode, "reciept", Bubbles.BItem((int)curItem.Count, curItem.Data.icon ));
                 }

@@ -45,10 +45,12 @@ public static class Bubbles {
 	}
 
 	/// <summary>
-	/// A recipe component with its count ("-count"), from the prefab "Bubbles/ItemBubble".
+	/// A recipe component with its count ("-count"), from the prefab "Bubbles/ItemBubble" (built as the scene's
+	/// parts where no prefab ships).
 	/// </summary>
 	public static Bubble BItem(int _count, Sprite _icon) {
-		ItemBubble bubble = (ItemBubble)BPrefab(Resources.Load<GameObject>("Bubbles/ItemBubble"));
+		GameObject prefab = Resources.Load<GameObject>("Bubbles/ItemBubble");
+		ItemBubble bubble = prefab != null ? (ItemBubble)BPrefab(prefab) : Mimenia.SDK.GUI.SceneParts.Build<ItemBubble>();
 		bubble.SetReciept(_count, _icon);
 		return bubble;
 	}
@@ -105,12 +107,18 @@ public static class Bubbles {
 	}
 
 	/// <summary>
-	/// The group shown at _node under _key, or null.
+	/// The group shown at _node under _key, or null; a group whose lifetime ran out leaves the lookup here.
 	/// </summary>
 	public static BubbleGroup Get(Transform _node, string _key) {
 		Dictionary<string, BubbleGroup> shown;
 		BubbleGroup group;
-		return _node != null && groups.TryGetValue(_node, out shown) && shown.TryGetValue(_key, out group) ? group : null;
+		if (_node == null || !groups.TryGetValue(_node, out shown) || !shown.TryGetValue(_key, out group)) {
+			return null;
+		}
+		if (group == null) {
+			shown.Remove(_key);
+		}
+		return group;
 	}
 
 	public static BubbleGroup ShowCustom(Transform _node, params Bubble[] _bubbles) {
@@ -129,6 +137,13 @@ public static class Bubbles {
 	/// Replaces the group shown at _node under _key. _time is its lifetime in seconds; 0 keeps it.
 	/// </summary>
 	public static BubbleGroup ShowCustom(Transform _node, string _key, float _time, params Bubble[] _bubbles) {
+		// With no node (an entity without a view) nothing shows.
+		if (_node == null) {
+			foreach (Bubble bubble in _bubbles) {
+				Object.Destroy(bubble.gameObject);
+			}
+			return null;
+		}
 		Hide(_node, _key);
 		BubbleGroup group = new GameObject("bubbles_" + _key).AddComponent<BubbleGroup>();
 		group.transform.SetParent(_node, false);
@@ -142,8 +157,9 @@ public static class Bubbles {
 			groups[_node] = shown = new Dictionary<string, BubbleGroup>();
 		}
 		shown[_key] = group;
+		// A group with a lifetime stays in the lookup until it is gone.
 		if (_time > 0) {
-			Hide(group, _time);
+			Object.Destroy(group.gameObject, _time);
 		}
 		return group;
 	}
@@ -181,8 +197,12 @@ public static class Bubbles {
 		if (_node == null || !groups.TryGetValue(_node, out shown)) {
 			return;
 		}
-		foreach (BubbleGroup group in new List<BubbleGroup>(shown.Values)) {
-			Hide(group, _animated ? 0.3f : 0f);
+		foreach (KeyValuePair<string, BubbleGroup> pair in new List<KeyValuePair<string, BubbleGroup>>(shown)) {
+			if (pair.Value == null) {
+				shown.Remove(pair.Key);
+			} else {
+				Hide(pair.Value, _animated ? 0.3f : 0f);
+			}
 		}
 	}
 }

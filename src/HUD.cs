@@ -17,6 +17,7 @@ public class HUD : MonoBehaviour
 	public static Camera Camera => instance.canvas.worldCamera;
 
 	[SerializeField] private AttractedParticles particlesPrefab;
+	[SerializeField] private Mimenia.SDK.GUI.DropText dropTextPrefab;
 
 	private Canvas canvas;
 	private PrefabPool particles;
@@ -32,6 +33,51 @@ public class HUD : MonoBehaviour
 	{
 		instance = this;
 		canvas = GetComponent<Canvas>();
+		Mimenia.SDK.Items.PlayerItems.ItemUpdatedEventEndGlobal += OnItemUpdated;
+	}
+
+	private void OnDestroy()
+	{
+		Mimenia.SDK.Items.PlayerItems.ItemUpdatedEventEndGlobal -= OnItemUpdated;
+	}
+
+	/// <summary>
+	/// What the current player gains from an object flies to its counter, with the count over the object; an
+	/// item gained for the first time shows in the item drop window first.
+	/// </summary>
+	private void OnItemUpdated(Mimenia.SDK.Player _player, int _id, int _count, GameObject _object, Mimenia.SDK.Items.DisplayType _type, bool _isFirstTime)
+	{
+		if (_player != Mimenia.SDK.Player.Current || _count <= 0 || _object == null
+			|| _type == Mimenia.SDK.Items.DisplayType.Hidden || _type == Mimenia.SDK.Items.DisplayType.DoNotShow)
+			return;
+		var text = Mimenia.SDK.GUI.DropText.Instantiate(dropTextPrefab);
+		text.transform.SetParent(transform, false);
+		text.gameObject.SetActive(true);
+		text.Initialize("+" + _count, _object);
+		StartCoroutine(Remove(text));
+		if (_isFirstTime)
+		{
+			ItemDropInterface.instance.Show(_id, _count);
+			return;
+		}
+		Vector3 from = _object.layer == (int)LayerIndex.UI ? transform.InverseTransformPoint(_object.transform.position) : Vector3.zero;
+		if (_object.layer != (int)LayerIndex.UI)
+		{
+			Vector2 local;
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform,
+				GameCamera.CameraActive.WorldToScreenPoint(_object.transform.position), Camera, out local);
+			from = local;
+		}
+		SetupResourceParticles(_id, from, _count, Mimenia.SDK.Player.Current.Items.ItemCount(_id) - _count);
+	}
+
+	/// <summary>
+	/// The count shown over an object goes back to its pool after a second.
+	/// </summary>
+	private IEnumerator Remove(Mimenia.SDK.GUI.DropText _text)
+	{
+		yield return new WaitForSeconds(1f);
+		_text.Destroy();
 	}
 
 	/// <summary>

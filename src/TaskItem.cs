@@ -39,6 +39,7 @@ public class TaskItem : MonoBehaviour
             // Listeners are cleared on every call so reopening the slot never stacks click
             // handlers.
             speedUpButton.onClick.RemoveAllListeners();
+            speedUpButton.onClick.AddListener(() => GetComponentInParent<TaskPanel>().BuySlot());
             // The buy button shows only for a locked slot with a price above zero.
             speedUpButton.transform.parent.gameObject.SetActive(!active && price > 0);
             buttonText.text = price.ToString();

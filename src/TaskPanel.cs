@@ -1,4 +1,5 @@
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Plugins;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,8 +13,11 @@ public class TaskPanel : MonoBehaviour
     [SerializeField]
     TaskItem[] slots = new TaskItem[4];
 
+    ComponentJobQueueData data;
+
     public void Init(ComponentJobQueueData jobData)
     {
+        data = jobData;
         gameObject.SetActive(true);
         // Init slots
         int slotCount = jobData.GetQueueSlots();
@@ -64,6 +68,16 @@ public class TaskPanel : MonoBehaviour
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Buys the next locked slot of the queue for its gems (the queue then shows anew); the bank opens when
+    /// the gems are short.
+    /// </summary>
+    public void BuySlot()
+    {
+        if (!data.SlotPurchase())
+            UIBank.ShowGem(StatisticTag.SLOTBUY);
     }
 
     /// <summary>

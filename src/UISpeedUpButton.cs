@@ -68,6 +68,24 @@ public class UISpeedUpButton : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// The editor fills TargetWindows (OnValidate); a button built without it finds them on waking.
+	/// </summary>
+	private void Awake()
+	{
+		if (TargetWindows == null || TargetWindows.Length == 0)
+			OnValidate();
+	}
+
+	/// <summary>
+	/// The shown button is the current one and raises OnShow.
+	/// </summary>
+	private void OnEnable()
+	{
+		Current = this;
+		OnShow.Execute();
+	}
+
 	private void OnValidate()
 	{
 		// Refills from parent windows, inactive ones included, whenever the component is edited.

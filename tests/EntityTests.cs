@@ -27,7 +27,7 @@ namespace Tests
             EntityBase loaded = loadedTown.GetEntityByID(farm.ID);
             var loadedJobs = loaded.GetData<ComponentJobQueueData>();
 
-            Assert.IsType<EntityCrafter>(loaded);
+            Assert.IsType<EntityFarm>(loaded);
             Assert.Equal(new Vector3(3, 0, 5), loaded.ViewObjectPosition);
             Assert.Equal(EntityState.BUSY, loaded.CurrentEntityState);
             Assert.Equal(2, loadedJobs.GetJobs().Count);

@@ -1,4 +1,5 @@
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities
@@ -18,6 +19,8 @@ namespace Mimenia.SDK.Entities
                 {
                     // Taps claim a finished drop only when the tap hits this object itself.
                     map.OnSelectFirst += (_b) => OnClick(queue, _b);
+                    // A tap that claims nothing opens the producer's window.
+                    map.OnSelectSecond += (_b) => { if (_b) WindowBase.Open<UIProduceInterface>(this); };
                 }
 
                 var anim = GetData<ComponentAnimatorData>();
@@ -35,7 +38,7 @@ namespace Mimenia.SDK.Entities
             }
         }
 
-        private bool OnClick(ComponentJobQueueData _data, bool _isSelf)
+        protected virtual bool OnClick(ComponentJobQueueData _data, bool _isSelf)
         {
             return _isSelf && _data.ClaimDrop(false);
         }

@@ -43,6 +43,14 @@ namespace Mimenia.SDK.Entities
             if (IsIdle()) OnIdle?.Invoke(this);
         }
 
+        /// <summary>
+        /// A tap on the producer itself claims all its drops, with its bonus and the festival's multiplier.
+        /// </summary>
+        protected override bool OnClick(ComponentJobQueueData _data, bool _isSelf)
+        {
+            return _isSelf && _data.ClaimDropAll(true, GetBonusKoef());
+        }
+
         public bool IsIdle()
         {
             var queue = jobs;

@@ -27,7 +27,7 @@ namespace Mimenia.SDK.GUI
                 return UnityEngine.Object.Instantiate(dropTextPrefab);
             }
 
-            // A popped instance still has its text object disabled from Destroy.
+            // A popped instance gets its text object back in Initialize.
             return dropTextPool.Pop();
         }
 
@@ -35,6 +35,7 @@ namespace Mimenia.SDK.GUI
         {
             if (go != null)
             {
+                dropText.gameObject.SetActive(true);
                 dropText.text = text;
                 anchorGameObject = go;
                 

@@ -31,6 +31,9 @@ namespace Mimenia.SDK.GUI
 			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
 			{ "AchievementInterface.achievementsPool", "AchievementLine" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
+			{ "UIProduceInterface.recipes", "RecipePrefab" },
+			{ "RecipePrefab.ingredients", "TaskBubble" },
+			{ "UILevelUpInterface.rewards", "ItemPrefab" },
 		};
 
 		/// <summary>
@@ -43,7 +46,15 @@ namespace Mimenia.SDK.GUI
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
 			{ "GUIManager.mainUI", "HUD" },
 			{ "HUD.particlesPrefab", "UnityEngine.ParticleSystem, UnityEngine" },
+			{ "UIProduceInterface.draggerPrefab", "UnityEngine.UI.Image, UnityEngine" },
+			{ "UISpeedUp.speedUpButton", "UISpeedUpButton" },
 		};
+
+		/// <summary>
+		/// Parts ("Owner.field") that the scene puts in a frame of their own, where the code shows or hides
+		/// their parent.
+		/// </summary>
+		public static readonly List<string> Frames = new List<string> { "TaskItem.image", "TaskItem.speedUpButton" };
 
 		/// <summary>
 		/// Window classes that are only bases of others, not placed in the scene themselves.
@@ -146,7 +157,8 @@ namespace Mimenia.SDK.GUI
 					var value = field.GetValue(_component) as UnityEngine.Object;
 					if (value == null)
 					{
-						var part = Part(fieldType, field.Name, _component.transform, _depth, cell, _path + "." + field.Name);
+						var parent = Frames.Contains(type.Name + "." + field.Name) ? Child(field.Name + "Frame", _component.transform).transform : _component.transform;
+						var part = Part(fieldType, field.Name, parent, _depth, cell, _path + "." + field.Name);
 						if (part != null && fieldType.IsInstanceOfType(part))
 							field.SetValue(_component, part);
 						var extraType = extra == null ? null : Type.GetType(extra.Contains(",") ? extra : extra + ", " + typeof(GUIList).Assembly.FullName);
