@@ -22,8 +22,20 @@ public static class Program
 		using var server = new GameServer.ProfileServer(new Uri(Mimenia.SDK.Networking.ServerConfig.uServer).Port,
 			Path.Combine(Engine.DataFolder, "server"));
 		BuildScene();
+		// The platform's account of this device (its sign-in screen is not here): the game signs in with it at start.
+		((UnityEngine.SocialPlatforms.Local)Social.Active).SignIn(SystemInfo.deviceUniqueIdentifier, "Player");
+		Mimenia.SDK.SocialPlatforms.SocialManager.Login();
 		Engine.Run(seconds, FrameTime);
 		var player = Mimenia.SDK.Player.Current;
+		var grid = Pathfinding.AstarPath.active != null ? Pathfinding.AstarPath.active.astarData.gridGraph : null;
+		if (grid != null && Map.instance != null)
+			Debug.Log($"Map: grid of {grid.width} x {grid.depth} nodes of {grid.nodeSize}");
+		if (AreaManager.instance != null)
+			Debug.Log("Zones: " + string.Join(", ", AreaManager.instance.AllAreas.Select(a => $"{a.name} {(a.Unlocked ? "open" : "locked, " + string.Join(" ", a.Price.Select(i => i.Count + " " + i.Data.name)))}")));
+		if (Mimenia.SDK.Road.TheRoad.Instance != null)
+			Debug.Log($"Road: {Mimenia.SDK.Road.TheRoad.Instance.Points.Count} cells, a tile for {Mimenia.SDK.Road.TheRoad.Instance.RoadBuilder?.Pack.price} coins");
+		if (player)
+			Debug.Log("Town: " + string.Join(", ", player.Entities.GetEntities().Select(e => e.EntityData.name + (e.ViewObject != null ? " (view at " + e.ViewObjectWorldPosition + ")" : ""))));
 		if (player)
 			Debug.Log($"Player: level {player.level}, {(int)player.Items.Coins.Count} coins, {(int)player.Items.Gems.Count} gems, "
 				+ $"{(int)player.Items.Experience.Count} experience, {player.Entities.GetEntities().Count} entities, last saved {player.LastSave:u}");
@@ -36,27 +48,13 @@ public static class Program
 	public static void BuildScene()
 	{
 		Mimenia.SDK.GUI.SceneParts.BuildGUI();
-		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), typeof(AnimatableSortingOrder).Assembly);
+		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"));
 	}
 
-	/// <summary>Creates the scene's objects in order: name, tag, parent, active flag, and components with their serialized fields.</summary>
-	static void BuildScene(string file, System.Reflection.Assembly game)
+	/// <summary>Creates the scene's objects in order (SceneData's format; "parent" names an object above), each awake once built.</summary>
+	static void BuildScene(string file)
 	{
 		foreach (JObject o in JObject.Parse(File.ReadAllText(file))["objects"])
-		{
-			var go = new GameObject((string)o["name"]);
-			go.SetActive(false);
-			if (o["tag"] != null) go.tag = (string)o["tag"];
-			if (o["parent"] != null) go.transform.SetParent(GameObject.Find((string)o["parent"]).transform, false);
-			foreach (JObject c in o["components"] ?? new JArray())
-			{
-				var name = (string)c["type"];
-				var type = game.GetType(name) ?? typeof(GameObject).Assembly.GetType(name)
-					?? throw new InvalidOperationException("scene.json: no type " + name);
-				var component = go.GetComponent(type) ?? go.AddComponent(type);
-				if (c["fields"] != null) JsonUtility.FromJsonOverwrite(c["fields"].ToString(), component);
-			}
-			go.SetActive((bool?)o["active"] ?? true);
-		}
+			SceneData.Build(o, o["parent"] != null ? GameObject.Find((string)o["parent"]).transform : null);
 	}
 }

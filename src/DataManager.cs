@@ -162,7 +162,7 @@ public class DataManager : MonoBehaviour
         protected override List<MemberInfo> GetSerializableMembers(Type _type)
         {
             var members = new List<MemberInfo>();
-            for (Type t = _type; t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+            for (Type t = _type; t != null && (t.Assembly != typeof(Object).Assembly || t.IsValueType) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
                         members.Add(f);
@@ -201,6 +201,15 @@ public class DataManager : MonoBehaviour
                 return FindEntry(_type, (int)token);
             if (token.Type == JTokenType.String)
                 return Resources.Load((string)token, _type);
+            // A part kept inside the entry (filter data): its own fields, of the class its "type" names.
+            if (token is JObject part && typeof(ScriptableObject).IsAssignableFrom(_type))
+            {
+                var made = ScriptableObject.CreateInstance(FindType((string)part["type"]) ?? _type);
+                part.Remove("type");
+                _serializer.Populate(part.CreateReader(), made);
+                (made as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+                return made;
+            }
             return _existing;
         }
 

@@ -36,11 +36,19 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// No profile loaded before, signed out.
+		/// No profile loaded before, signed out, no scene before.
 		/// </summary>
 		internal static void NewProcess()
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// What the objects of a scene that went before left in statics: the map objects' collider queue ran on that
+			// scene's Map, and its road and footpath kept the profile's "roadPoints"/"pathPoints" for themselves.
+			typeof(MapObject).GetField("routine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			((IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// Its profile loader, road and zones kept their handlers of the sign-in and of the taps.
+			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GameCamera).GetField("OnClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GameCamera).GetField("OnEmptyClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Social.Active = new Local();
 			SocialManager.Login();
 		}
@@ -83,9 +91,21 @@ namespace Tests
 		internal static Player Scene(int _frames = 5)
 		{
 			NewProcess();
+			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			Program.BuildScene();
 			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+		}
+
+		/// <summary>
+		/// The next start of the game on this device: what was saved is kept, all else goes, and the scene is built again.
+		/// </summary>
+		internal static Player Restart(int _frames = 5)
+		{
+			PlayerPrefs.Save();
+			Engine.Reset();
+			Engine.DataFolder = Engine.DataFolder;
+			return Scene(_frames);
 		}
 
 		/// <summary>

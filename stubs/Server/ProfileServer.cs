@@ -136,10 +136,10 @@ namespace GameServer
 			return _form.TryGetValue(_name, out value) ? Encoding.UTF8.GetString(value) : null;
 		}
 
-		/// <summary>The "lvl" entry of a profile zip, opened with the password that zipLoader gives it.</summary>
+		/// <summary>The "lvl" entry of a profile zip, opened as zipLoader opens it (with its password, names in code page 437).</summary>
 		private static int ReadLevel(byte[] _zip, string _id)
 		{
-			using (Ionic.Zip.ZipInputStream zip = new Ionic.Zip.ZipInputStream(new MemoryStream(_zip)))
+			using (Pathfinding.Ionic.Zip.ZipInputStream zip = new Pathfinding.Ionic.Zip.ZipInputStream(new MemoryStream(_zip)))
 			{
 				zip.Password = @"\dev\test\" + _id + ";";
 				Ionic.Zip.ZipEntry entry;

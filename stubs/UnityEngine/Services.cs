@@ -208,14 +208,17 @@ namespace UnityEngine
 	// Serializes what Unity serializes: public and [SerializeField] fields (no properties) of serializable types.
 	public static class JsonUtility
 	{
-		sealed class FieldResolver : DefaultContractResolver
+		// With references, fields that hold Objects are read too (SceneData gives them a converter).
+		internal sealed class FieldResolver : DefaultContractResolver
 		{
+			readonly bool m_References;
+			public FieldResolver(bool references = false) { m_References = references; }
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
 			{
 				var members = new List<MemberInfo>();
 				for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
 					members.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => Serialized(f) && Serializable(f.FieldType, 0)));
+						.Where(f => Serialized(f) && Serializable(f.FieldType, 0, m_References)));
 				return members;
 			}
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
@@ -229,6 +232,12 @@ namespace UnityEngine
 				if (objectType.IsPrimitive || objectType == typeof(string) || objectType.IsEnum || objectType.IsArray || IsList(objectType))
 					return base.CreateContract(objectType);
 				JsonObjectContract c = CreateObjectContract(objectType);
+				// As Unity does, a class without a parameterless constructor is made without running one.
+				if (!objectType.IsValueType && !objectType.IsAbstract && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				{
+					c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+					c.DefaultCreatorNonPublic = false;
+				}
 				if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
 				{
 					c.OnSerializingCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
@@ -243,12 +252,12 @@ namespace UnityEngine
 			return !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && !f.IsLiteral && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 		}
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
-		static bool Serializable(Type t, int depth)
+		static bool Serializable(Type t, int depth, bool references = false)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
-			if (typeof(Object).IsAssignableFrom(t) || depth > 10) return false;
-			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), depth + 1);
-			if (IsList(t)) return Serializable(t.GetGenericArguments()[0], depth + 1);
+			if (typeof(Object).IsAssignableFrom(t) || depth > 10) return references && depth <= 10 && typeof(Object).IsAssignableFrom(t);
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), depth + 1, references);
+			if (IsList(t)) return Serializable(t.GetGenericArguments()[0], depth + 1, references);
 			if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
 			return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsAbstract;
 		}
@@ -306,11 +315,13 @@ namespace UnityEngine
 		public override string ToString() { return text; }
 	}
 
-	// Loads from Engine.ResourcesFolder: text files as TextAsset, JSON into ScriptableObjects; art is a blank placeholder
-	// named after its path; prefabs (GameObjects) are not on disk, so they load as null.
+	// Loads from Engine.ResourcesFolder: text files as TextAsset, JSON into ScriptableObjects, a prefab's JSON (SceneData's
+	// format) into a GameObject kept out of the scene under an inactive holder, as an asset; art is a blank placeholder
+	// named after its path.
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+		static GameObject s_Prefabs;
 		static readonly string[] s_TextExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
 
 		static string FindFile(string path)
@@ -336,7 +347,14 @@ namespace UnityEngine
 		{
 			string file = FindFile(path);
 			string name = Path.GetFileName(path);
-			if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
+			if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
+			{
+				if (file == null || Path.GetExtension(file) != ".json") return null;
+				if (!s_Prefabs) { s_Prefabs = new GameObject("Prefabs", typeof(Transform), false); s_Prefabs.SetActive(false); }
+				GameObject prefab = SceneData.Build(JObject.Parse(File.ReadAllText(file)), s_Prefabs.transform, false);
+				prefab.name = name;
+				return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+			}
 			bool text = file != null && s_TextExtensions.Contains(Path.GetExtension(file).ToLowerInvariant());
 			if (type == typeof(Object) || typeof(TextAsset).IsAssignableFrom(type))
 				return file != null && (text || type != typeof(Object)) ? new TextAsset(File.ReadAllBytes(file)) { name = name } : null;
@@ -349,7 +367,8 @@ namespace UnityEngine
 				so.name = name;
 				return so;
 			}
-			Object art = Object.CreateBlank(type);
+			// A sprite comes with its (blank) texture, as an imported one does.
+			Object art = type == typeof(Sprite) ? Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)) : Object.CreateBlank(type);
 			art.name = name;
 			return art;
 		}

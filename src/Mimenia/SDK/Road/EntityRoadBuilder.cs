@@ -15,6 +15,16 @@ namespace Mimenia.SDK.Road
 		public EntityBuildData Pack => EntityData.GetPack(Player);
 
 		/// <summary>
+		/// The current player's road and footpath are paid through this builder from its start.
+		/// </summary>
+		public override void Start()
+		{
+			base.Start();
+			if (Player.IsCurrent())
+				TheRoad.Instance.RoadBuilder = Path.Instance.RoadBuilder = this;
+		}
+
+		/// <summary>
 		/// Takes the price of cost tiles and returns true. When the player lacks it, false: the
 		/// shortage is offered for gems; once bought the price is taken and retry runs, and when it
 		/// cannot be paid, cancel runs.

@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Road;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The start's scene: the town that a new player meets, and the next start on the same device.
+	/// </summary>
+	[Collection("Engine")]
+	public class SceneTests : IDisposable
+	{
+		public SceneTests()
+		{
+			Engine.Reset();
+			GameStart.NewDevice();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		[Fact]
+		public void ANewStartShowsTheTownAndTheNextStartLoadsItsSave()
+		{
+			Player player = GameStart.Scene(20);
+
+			// The default town stands on the map's grid with its views: each map object holds its nodes and can be tapped.
+			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
+			Assert.Equal(5, onMap.Count);
+			foreach (EntityBase entity in onMap)
+			{
+				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
+				Assert.NotEmpty(view.Nodes);
+				Assert.True(view.GetComponent<BoxCollider>().enabled);
+			}
+			// Three houses of five people each.
+			Assert.Equal(15, player.Population.Value);
+			// One zone open, two locked with their prices.
+			Assert.Equal(new[] { true, false, false }, AreaManager.instance.AllAreas.Select(a => a.Unlocked));
+			Assert.All(AreaManager.instance.AllAreas.Skip(1), a => Assert.NotEmpty(a.Price));
+			// The road, priced by the town's road builder.
+			Assert.Equal(8, TheRoad.Instance.Points.Count);
+			Assert.Same(player.Entities.GetEntity<EntityRoadBuilder>(), TheRoad.Instance.RoadBuilder);
+
+			int coins = player.Items.Coins.id, had = player.Items.ItemCount(coins);
+			player.Items.AddItem(coins, 75);
+			player.Save();
+
+			player = GameStart.Restart();
+			Assert.False(player.IsNewProfile);
+			Assert.Equal(had + 75, player.Items.ItemCount(coins));
+			Assert.Equal(6, player.Entities.GetEntities().Count);
+		}
+	}
+}
