@@ -26,9 +26,33 @@ namespace Tests
 			Engine.Reset();
 		}
 
-		internal static Button Button(Component _window, string _name)
+		/// <summary>
+		/// A click as the pointer gives it: only an active, interactable button answers.
+		/// </summary>
+		internal static void Click(Component _owner, string _button)
 		{
-			return _window.transform.Find(_name).GetComponent<Button>();
+			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+		}
+
+		/// <summary>
+		/// A tap on the screen where the camera shows the point.
+		/// </summary>
+		internal static void Tap(Vector3 _point)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_point));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		/// <summary>
+		/// A building acts on the tap that follows the one that selects it.
+		/// </summary>
+		internal static void TapBuilding(EntityBase _building)
+		{
+			Tap(_building.ViewObjectWorldPosition + Vector3.up * 0.5f);
+			Tap(_building.ViewObjectWorldPosition + Vector3.up * 0.5f);
 		}
 
 		[Fact]
@@ -43,39 +67,42 @@ namespace Tests
 			// Broken: the tap offers the repair for its items.
 			foreach (var item in quests.FestivalRepairItems)
 				player.Items.AddItem(item.id, (int)item.Count);
-			Assert.False(window.Open(festival));
+			TapBuilding(festival);
 			var repair = GUIManager.Instance.GetWindow<UIRepairFestival>();
 			Assert.True(repair.IsOpened);
-			Button(repair, "okButton").onClick.Invoke();
+			Click(repair, "okButton");
 			Assert.True(quests.FestivalIsRepaired);
 			Assert.Equal(0, player.Items.ItemCount(quests.FestivalRepairItems[0].id));
 
 			// Repaired: the window lists the festival's goods; each is loaded, then OK starts it.
 			foreach (var item in quests.FestivalItems)
 				player.Items.AddItem(item.id, (int)item.Count);
-			Assert.True(window.Open(festival));
+			TapBuilding(festival);
+			Assert.True(window.IsOpened);
 			foreach (LoadItemPrefab row in window.GetComponentsInChildren<LoadItemPrefab>())
-				Button(row, "loadButton").onClick.Invoke();
-			Button(window, "okButton").onClick.Invoke();
+				Click(row, "loadButton");
+			Click(window, "okButton");
 			Assert.True(quests.IsFestivalActive());
 			Assert.Equal(quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
 
 			// A second tap shows the festival running, with its bonus.
-			Assert.False(window.Open(festival));
+			TapBuilding(festival);
+			Assert.False(window.IsOpened);
 			var progress = GUIManager.Instance.GetWindow<UIProgressFestival>();
 			Assert.True(progress.IsOpened);
 			Assert.Equal("+ 100%", progress.transform.Find("bonusText").GetComponent<Text>().text);
-			Button(progress, "closeButton").onClick.Invoke();
+			Click(progress, "closeButton");
 			Assert.False(progress.IsOpened);
 
 			// A farm's wheat comes twice over while the festival runs.
-			EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(2, 0, 2), null, player.Entities);
+			EntityBase farm = player.Entities.GetEntity("farm");
 			var queue = farm.GetData<ComponentJobQueueData>();
 			queue.AddJob(ItemDatabase.instance[4]);
 			Engine.Step(30);
 			Engine.Step(0.02f);
 			int wheat = player.Items.ItemCount(4);
-			Assert.True(queue.ClaimDrop());
+			TapBuilding(farm);
+			Assert.False(queue.GotDrop());
 			Assert.Equal(wheat + 2, player.Items.ItemCount(4));
 
 			// The festival ends on its timer.
