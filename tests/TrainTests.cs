@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Mimenia.SDK.GUI;
 using System.Reflection;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
@@ -10,8 +12,9 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// The train's orders come from its generator (Tasks id 12), a wagon tap loads the goods from storage, which completes
-	/// the order, and an order keeps its goods and rewards through a save.
+	/// The railway of the start's town is repaired for its items; the train comes, a tap on each wagon loads its order's
+	/// goods, the full train leaves and returns on its timer, and a tap on it pays. The orders come from the train's
+	/// generator (Tasks id 12) and keep their goods and rewards through a save.
 	/// </summary>
 	[Collection("Engine")]
 	public class TrainTests : IDisposable
@@ -19,8 +22,6 @@ namespace Tests
 		public TrainTests()
 		{
 			Engine.Reset();
-			GameStart.ForgetPopulation();
-			GameStart.Town();
 		}
 
 		public void Dispose()
@@ -32,6 +33,7 @@ namespace Tests
 		[Fact]
 		public void AnOrderIsGeneratedLoadedFromStorageAndKeptThroughASave()
 		{
+			GameStart.Town();
 			Player player = GameStart.StartPlayer(0);
 
 			TaskData generator = TaskDatabase.instance[12];
@@ -74,5 +76,59 @@ namespace Tests
 			Object.DestroyImmediate(wagon.gameObject);
 			Object.DestroyImmediate(boxes);
 		}
-	}
+	
+		[Fact]
+		public void TheRailwayIsRepairedAndATrainsFilledWagonsArePaid()
+		{
+			GameStart.NewDevice();
+			Player player = GameStart.Scene();
+			CBQuestManager quests = player.Quests;
+			var railway = player.Entities.GetEntity<EntityRailway>();
+			var train = player.Entities.GetEntity<EntityTrain>();
+			Assert.True(quests.CheckTaskList(3));
+
+			// The broken railway's tap offers its repair for its items.
+			foreach (Item item in quests.TrainRepairItems)
+				player.Items.AddItem(item.id, (int)item.Count);
+			FestivalTests.TapBuilding(railway);
+			var repair = GUIManager.Instance.GetWindow<UIRepairRailway>();
+			Assert.True(repair.IsOpened);
+			FestivalTests.Click(repair, "okButton");
+			Assert.True(quests.TrainIsRepaired);
+			Assert.True(railway.IsRepaired);
+			Assert.Equal(0, player.Items.ItemCount(quests.TrainRepairItems[0].id));
+
+			// The first train comes in empty; its tap takes the first reward, and it leaves and comes back with orders.
+			GameStart.RunUntil(() => train.IsAvailable, 0.5f);
+			FestivalTests.Tap(Train.instance.GetComponent<Collider>().bounds.center);
+			Assert.False(railway.IsFirst);
+			GameStart.RunUntil(() => train.IsAvailable && train.Requests.Length > 0 && train.Requests.All(r => r != null && !r.IsComplete), 0.5f);
+			Assert.Equal(train.Requests.Length, quests.TrainQuest.tasks.Length);
+
+			// Each wagon's tap loads its goods; the full train leaves.
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			long reward = 0;
+			foreach (EntityRailway.Request request in train.Requests)
+			{
+				foreach (QuestTask task in request.BaseQuest.tasks)
+					player.Items.AddItem(task.Item.id, (int)task.Item.Count);
+				reward += request.Rewards.Where(r => r.id == player.Items.Coins.id).Sum(r => (long)r.Count);
+			}
+			foreach (Carriage wagon in Train.instance.Carriages.ToArray())
+				FestivalTests.Tap(wagon.MyCollider.bounds.center);
+			Assert.All(train.Requests, r => Assert.True(r.IsComplete));
+			Assert.Equal(0, player.Items.ItemCount(train.Requests[0].BaseQuest.tasks[0].Item.id));
+			Assert.True(train.SecondsTillArrival > 0);
+			Assert.False(train.IsAvailable);
+
+			// It returns on its timer with the boxes; a tap on it pays the orders' rewards.
+			Engine.Step(railway.Cooldown);
+			GameStart.RunUntil(() => train.IsAvailable, 0.5f);
+			FestivalTests.Tap(Train.instance.GetComponent<Collider>().bounds.center);
+			Assert.All(train.Requests, r => Assert.Null(r));
+			// The orders' coins, and those of the levels that their experience reaches.
+			Assert.True(reward > 0);
+			Assert.InRange(player.Items.ItemCount(player.Items.Coins.id), coins + reward, coins + reward + 1500);
+		}
+}
 }
