@@ -44,6 +44,7 @@ namespace Tests
 			// What the objects of a scene that went before left in statics: the map objects' collider queue ran on that
 			// scene's Map, and its road and footpath kept the profile's "roadPoints"/"pathPoints" for themselves.
 			typeof(MapObject).GetField("routine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			ForgetPopulation();
 			((IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			// Its profile loader, road and zones kept their handlers of the sign-in and of the taps.
 			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -91,7 +92,6 @@ namespace Tests
 		internal static Player Scene(int _frames = 5)
 		{
 			NewProcess();
-			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			Program.BuildScene();
 			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);

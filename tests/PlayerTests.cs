@@ -214,38 +214,5 @@ namespace Tests
 				}
 			}
 		}
-
-		[Fact]
-		public void AZoneUnlockedByPayingItsPriceIsSavedAndLoaded()
-		{
-			// One locked zone of the map (index 0, 100 coins, opens at once), as the scene's AreaManager lists it.
-			new GameObject("A*").AddComponent<Pathfinding.AstarPath>().astarData.gridGraph = new Pathfinding.GridGraph();
-			Mimenia.SDK.GUI.SceneParts.Build<AreaHighlight>();
-			Area area = new GameObject("Zone").AddComponent<Area>();
-			area.Size = new Vector3(4f, 0f, 4f);
-			int coins = ItemDatabase.instance.basicCurrencyId;
-			typeof(Area).GetField("price", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(area, new System.Collections.Generic.List<Mimenia.SDK.Items.Item> { new Mimenia.SDK.Items.Item(coins, 100) });
-			foreach (string field in new[] { "areas", "allAreas" })
-				typeof(AreaManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AreaManager.instance, new System.Collections.Generic.List<Area> { area });
-			typeof(AreaManager).GetField("areasOrdered", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AreaManager.instance, new[] { area });
-			Assert.Equal(0, area.Index);
-
-			Player first = GameStart.StartPlayer();
-			Assert.False(area.Unlocked);
-			first.Items.AddItem(coins, 100);
-			int coinCount = first.Items.ItemCount(coins);
-			Assert.True(area.DoUnlock());
-			Assert.True(area.Unlocked);
-			Assert.Equal(coinCount - 100, first.Items.ItemCount(coins));
-			Assert.Equal(0, Mimenia.SDK.MapSimple.Instance.AreaGet(new Vector3(1f, 0f, -1f)));
-			first.Save();
-			Object.DestroyImmediate(first.gameObject);
-
-			area.BeforeDeserialize();
-			Assert.False(area.Unlocked);
-			GameStart.StartPlayer();
-			Assert.True(area.Unlocked);
-			Assert.Contains(area, AreaManager.instance.AreasUnlocked);
-		}
 	}
 }

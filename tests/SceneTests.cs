@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Road;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,43 @@ namespace Tests
 		public void Dispose()
 		{
 			Engine.Reset();
+		}
+
+		/// <summary>
+		/// A tap as the player gives it: pressed and let go over the world point, a frame each.
+		/// </summary>
+		private static void Tap(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		[Fact]
+		public void ATappedLockedZoneIsBoughtForItsPriceAndStaysOpenAfterTheNextStart()
+		{
+			Player player = GameStart.Scene(20);
+			Area north = AreaManager.instance[1];
+			int coins = player.Items.Coins.id;
+			player.Items.AddItem(coins, 600);
+
+			Tap(north.Center);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single().Button.onClick.Invoke();
+			Assert.True(north.Unlocked);
+			Assert.Equal(100, player.Items.ItemCount(coins));
+
+			// The zone beyond it stays locked: its level is not reached.
+			Tap(AreaManager.instance[2].Center);
+			Assert.False(AreaManager.instance[2].Unlocked);
+
+			player.Save();
+			GameStart.Restart();
+			Assert.True(AreaManager.instance[1].Unlocked);
+			Assert.False(AreaManager.instance[2].Unlocked);
 		}
 
 		[Fact]
