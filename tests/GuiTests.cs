@@ -189,11 +189,8 @@ namespace Tests
 		public void ItemDropShowsAndATapSendsItsParticlesToTheHudCounterThenTheNextDropShows()
 		{
 			Engine.Reset();
-			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
-			GameStart.Data();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
-			Player player = GameStart.StartPlayer();
+			GameStart.NewDevice();
+			Player player = GameStart.Scene();
 			int gems = ItemDatabase.instance.bankCurrencyId, had = player.Items.ItemCount(gems);
 			var counter = HUD.instance.GetComponentsInChildren<UIItemCountSlider>().Single(c => c.ItemId == gems);
 			var text = counter.transform.Find("countText").GetComponent<Text>();

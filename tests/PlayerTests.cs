@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;

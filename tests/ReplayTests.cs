@@ -4,7 +4,6 @@ using System.Linq;
 using Mimenia.SDK;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -17,9 +16,7 @@ namespace Tests
 		public ReplayTests()
 		{
 			Engine.Reset();
-			GameStart.NewProcess();
-			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
-			GameStart.Data();
+			GameStart.NewDevice();
 		}
 
 		public void Dispose()
@@ -41,13 +38,6 @@ namespace Tests
 			}
 		}
 
-		private static Player StartPlayer(GameObject _object)
-		{
-			Player player = _object.AddComponent<Player>();
-			_object.SetActive(true);
-			return GameStart.Load(player);
-		}
-
 		private static void Mouse(float _x, float _y, bool _pressed, float _frameTime)
 		{
 			UnityEngine.Input.SetMousePosition(new Vector3(_x, _y, 0f));
@@ -58,19 +48,15 @@ namespace Tests
 		[Fact]
 		public void APlayedBackRecordingGivesTheRecordedInputAndRandomNumbers()
 		{
-			Player first = StartPlayer(new GameObject("Player"));
+			Player first = GameStart.Scene();
 			first.Save();
-			Object.DestroyImmediate(first.gameObject);
 
-			// The next start, with the recorder on the Player as on its prefab; the numbers drawn from the load on are kept.
+			// The next start, with the recorder on the scene's Player; the numbers drawn from the load on are kept.
 			List<float> drawn = new List<float>();
 			Action<float, string> keep = (_value, _trace) => drawn.Add(_value);
 			Action<Player, bool> fromLoad = (_player, _first) => global::Random.OnNext += keep;
-			GameObject playerObject = new GameObject("Player");
-			playerObject.SetActive(false);
-			new GameObject(ReplayManager.NameFull).AddComponent<ReplayManager>().transform.SetParent(playerObject.transform);
 			Player.OnBeforeLoad += fromLoad;
-			Player player = StartPlayer(playerObject);
+			Player player = GameStart.Restart();
 			Player.OnBeforeLoad -= fromLoad;
 			ReplayManager replays = player.GetComponent<ReplayManager>();
 			Assert.True(replays.IsRecording);
