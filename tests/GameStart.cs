@@ -36,9 +36,9 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// No profile loaded before, signed out, no scene before.
+		/// No profile loaded before, no scene before; signed out, or signed in as the platform given is.
 		/// </summary>
-		internal static void NewProcess()
+		internal static void NewProcess(ISocialPlatform _platform = null)
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			// What the objects of a scene that went before left in statics: the map objects' collider queue ran on that
@@ -50,7 +50,7 @@ namespace Tests
 			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnEmptyClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			Social.Active = new Local();
+			Social.Active = _platform ?? new Local();
 			SocialManager.Login();
 		}
 
@@ -86,26 +86,27 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A new start of the game, signed out: the start program's scene (host/scene.json with the GUI), run until its
+		/// A new start of the game (signed out unless a platform is given): the start program's scene (host/scene.json with the GUI), run until its
 		/// Player is loaded.
 		/// </summary>
-		internal static Player Scene(int _frames = 5)
+		internal static Player Scene(int _frames = 5, ISocialPlatform _platform = null)
 		{
-			NewProcess();
+			NewProcess(_platform);
 			Engine.ResourcesFolder = Resources();
 			Program.BuildScene();
 			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
 		}
 
 		/// <summary>
-		/// The next start of the game on this device: what was saved is kept, all else goes, and the scene is built again.
+		/// The next start of the game on this device: what was saved and the platform's account are kept, all else goes,
+		/// and the scene is built again.
 		/// </summary>
 		internal static Player Restart(int _frames = 5)
 		{
 			PlayerPrefs.Save();
 			Engine.Reset();
 			Engine.DataFolder = Engine.DataFolder;
-			return Scene(_frames);
+			return Scene(_frames, Social.Active);
 		}
 
 		/// <summary>

@@ -140,29 +140,26 @@ namespace Tests
 				ServerConfig.uServer = server.Url;
 				try
 				{
-					GameStart.Data();
-					GameStart.NewDevice();
 					// A level 6 profile reaches the server: saved, then uploaded by a signed-in start.
-					Player first = GameStart.StartPlayer();
+					GameStart.NewDevice();
+					Player first = GameStart.Scene();
 					first.level = 6;
 					first.Save();
-					Object.DestroyImmediate(first.gameObject);
 					SignIn("player-6");
-					Player uploader = GameStart.StartPlayer();
+					Player uploader = GameStart.Restart();
 					Player.CloudInfo info = null;
 					GameStart.RunUntil(() =>
 					{
 						uploader.CheckUploadedProfile(_info => info = _info);
 						return info != null;
 					});
-					Object.DestroyImmediate(uploader.gameObject);
 
 					// Another device keeps a level 2 profile, and signs in with the scene's ProfileLoader.
+					Engine.Reset();
 					GameStart.NewDevice();
-					Player device = GameStart.StartPlayer();
+					Player device = GameStart.Scene();
 					device.level = 2;
 					device.Save();
-					SceneParts.Build<ProfileLoader>();
 					SignIn("player-6");
 					var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 					GameStart.RunUntil(() => dialog.IsOpened);
