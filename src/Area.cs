@@ -318,6 +318,8 @@ public class Area : MonoBehaviour
         }
         else
         {
+            // The zone's level and population are asked for before its price.
+            if (!CheckUnlockable()) return false;
             List<Item> _items = Price;
             // Pay may finish later or never; the method returns true as soon as payment was
             // requested, not when the zone opened.

@@ -53,9 +53,12 @@ namespace Tests
 			Assert.True(north.Unlocked);
 			Assert.Equal(100, player.Items.ItemCount(coins));
 
-			// The zone beyond it stays locked: its level is not reached.
+			// The zone beyond it asks for level 2 first: it stays locked and its price is not taken.
+			player.Items.AddItem(coins, 900);
 			Tap(AreaManager.instance[2].Center);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single().Button.onClick.Invoke();
 			Assert.False(AreaManager.instance[2].Unlocked);
+			Assert.Equal(1000, player.Items.ItemCount(coins));
 
 			player.Save();
 			GameStart.Restart();
