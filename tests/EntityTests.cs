@@ -1,40 +1,50 @@
+using System;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Tools;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     [Collection("Engine")]
-    public class EntityTests
+    public class EntityTests : IDisposable
     {
+        public EntityTests()
+        {
+            Engine.Reset();
+            GameStart.NewDevice();
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+        }
+
         [Fact]
         public void AFarmWithJobsIsSavedLoadedAndFinishesThem()
         {
-            Engine.Reset();
-            GameStart.ForgetPopulation();
-            GameStart.Data(false);
-            var town = new GameObject("Entities").AddComponent<EntitiesController>();
-
-            EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, town);
+            // The town's farm.
+            Player player = GameStart.Scene();
+            EntityBase farm = player.Entities.GetEntity("farm");
             var jobs = farm.GetData<ComponentJobQueueData>();
             EntityJob first = jobs.AddJob(ItemDatabase.instance[4]);
             jobs.AddJob(ItemDatabase.instance[4]);
             Assert.Equal(EntityState.BUSY, farm.CurrentEntityState);
+            player.Save();
 
-            var loadedTown = new GameObject("Entities").AddComponent<EntitiesController>();
-            loadedTown.Deserialize(JsonObject.FromJson(town.Serialize().ToJson()));
-            EntityBase loaded = loadedTown.GetEntityByID(farm.ID);
+            player = GameStart.Restart();
+            EntityBase loaded = player.Entities.GetEntityByID(farm.ID);
             var loadedJobs = loaded.GetData<ComponentJobQueueData>();
 
             Assert.IsType<EntityFarm>(loaded);
-            Assert.Equal(new Vector3(3, 0, 5), loaded.ViewObjectPosition);
+            Assert.Equal(farm.ViewObjectPosition, loaded.ViewObjectPosition);
             Assert.Equal(EntityState.BUSY, loaded.CurrentEntityState);
             Assert.Equal(2, loadedJobs.GetJobs().Count);
             // A job added after the load chains onto the last loaded one (20 s each).
             Assert.Equal(first.endingTime + 40, loadedJobs.AddJob(ItemDatabase.instance[4]).endingTime);
 
-            Engine.Run(first.Length + 1, 1f);
+            Engine.Run(first.endingTime - Clocks.time + 1, 1f);
             Assert.Equal(4, loadedJobs.GetDrop()[0].ID);
             Assert.Equal(2, loadedJobs.GetJobs().Count);
             Engine.Run(41, 1f);
