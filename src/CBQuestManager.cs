@@ -250,13 +250,30 @@ public class CBQuestManager : PlayerStored
 			Wharf.Instance.ShowBubble();
 	}
 
-	/// <summary> Pays what the ship's tourists bought (ShipRewardItem) into the player's coins. </summary>
+	[Tooltip("What one upgrade of the tourist shop costs")]
+	public List<Item> TouristShopUpgradeItems = new List<Item>();
+
+	/// <summary> Coins paid for each sale to the ship's tourists. </summary>
+	public int ShipCoinsPerSale = 1;
+
+	/// <summary> Experience given for each sale to the ship's tourists. </summary>
+	public int ShipExpPerSale;
+
+	/// <summary> Pays the sales to the ship's tourists (ShipRewardItem counts them) in coins and experience. </summary>
 	public void CollectShipReward()
 	{
 		if (ShipRewardItem.Count <= 0)
 			return;
-		Player.Items.AddItem(new Item(ItemDatabase.instance.basicCurrencyId, (int)ShipRewardItem.Count), null, StatisticTag.boat);
+		Player.Items.AddItem(new Item(ItemDatabase.instance.basicCurrencyId, (int)ShipRewardItem.Count * ShipCoinsPerSale), null, StatisticTag.boat);
+		if (ShipExpPerSale > 0)
+			Player.Items.AddItem(new Item(ItemDatabase.instance.expId, (int)ShipRewardItem.Count * ShipExpPerSale), null, StatisticTag.boat);
 		ShipRewardItem.Count = 0;
+	}
+
+	/// <summary> Pays TouristShopUpgradeItems (offering the shortage for gems), then upgrades what _upgrade changes. </summary>
+	public void UpgradeTouristShop(Action _upgrade)
+	{
+		Payment.Pay(TouristShopUpgradeItems, StatisticTag.boat, () => _upgrade());
 	}
 
 	/// <summary> Pays HotelUpgradeItems (offering the shortage for gems) and upgrades the hotel: the ship brings one tourist more. </summary>
@@ -267,6 +284,12 @@ public class CBQuestManager : PlayerStored
 			HotelLevel++;
 			currentShipCapacity++;
 		});
+	}
+
+	/// <summary> Pays _items (offering the shortage for gems) and raises the ship's capacity by one tourist. </summary>
+	public void UpgradeShip(IList<Item> _items)
+	{
+		Payment.Pay(_items, StatisticTag.boat, () => currentShipCapacity++);
 	}
 
 	private JsonObject storyQuests = new JsonObject();
@@ -400,6 +423,9 @@ public class CBQuestManager : PlayerStored
 			{ "sc", (int)ShipRewardItem.Count },
 			{ "hl", HotelLevel },
 			{ "cap", currentShipCapacity },
+			{ "wt", ShipWaitTime },
+			{ "cs", ShipCoinsPerSale },
+			{ "es", ShipExpPerSale },
 			{ "fq", SerializeFestivalQuest() },
 			{ "sq", SerializeStoryQuests() }
 		};
@@ -438,6 +464,9 @@ public class CBQuestManager : PlayerStored
 		ShipRewardItem = new Item(ItemDatabase.instance.basicCurrencyId, _data.Get("sc", 0));
 		HotelLevel = _data.Get("hl", 0);
 		currentShipCapacity = _data.Get("cap", currentShipCapacity);
+		ShipWaitTime = _data.Get("wt", ShipWaitTime);
+		ShipCoinsPerSale = _data.Get("cs", ShipCoinsPerSale);
+		ShipExpPerSale = _data.Get("es", ShipExpPerSale);
 		storyQuests = _data.Get("sq", new JsonObject());
 		festivalQuest = null;
 		JsonArray festivalTasks = _data.Get("fq", new JsonArray());

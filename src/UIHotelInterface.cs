@@ -24,11 +24,11 @@ public class UIHotelInterface : Mimenia.SDK.GUI.WindowBase
     }
 
     /// <summary>
-    /// Pays the hotel's upgrade (what is lacking is offered for gems) and upgrades it.
+    /// Leads to the hotel's upgrade window.
     /// </summary>
     private void UpgradeHotel()
     {
         Close();
-        Mimenia.SDK.Player.Current.Quests.UpgradeHotel();
+        Open<UIUpgradeHotelInterface>();
     }
 }

@@ -23,7 +23,12 @@ public class UIUpgradeHotelInterface : Mimenia.SDK.GUI.WindowBase
         Close();
     }
 
+    /// <summary>
+    /// Pays the hotel's upgrade (what is lacking is offered for gems) and upgrades it.
+    /// </summary>
     private void UpgradeHotel()
     {
+        Close();
+        Mimenia.SDK.Player.Current.Quests.UpgradeHotel();
     }
 }

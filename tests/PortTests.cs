@@ -85,6 +85,9 @@ namespace Tests
 			FestivalTests.TapBuilding(hotel);
 			Assert.True(window.IsOpened);
 			FestivalTests.Click(window, "upgradeButton");
+			var upgrade = GUIManager.Instance.GetWindow<UIUpgradeHotelInterface>();
+			Assert.True(upgrade.IsOpened);
+			FestivalTests.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			foreach (Item item in quests.HotelUpgradeItems)
@@ -93,9 +96,42 @@ namespace Tests
 			// Without the goods nothing is paid: the shortage is offered instead.
 			FestivalTests.TapBuilding(hotel);
 			FestivalTests.Click(window, "upgradeButton");
+			FestivalTests.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			Assert.True(GUIManager.Instance.GetWindow<UINeedResourcesInterface>().IsOpened);
+		}
+
+		[Fact]
+		public void TheTouristShopsUpgradesPayForMoreTouristsAndCoins()
+		{
+			Player player = GameStart.Scene();
+			CBQuestManager quests = player.Quests;
+			EntityBase shop = player.Entities.GetEntity("TouristShop");
+			var window = GUIManager.Instance.GetWindow<UIUpgradeTouristShopInterface>();
+			Item price = quests.TouristShopUpgradeItems[0];
+			int capacity = quests.currentShipCapacity, wait = quests.ShipWaitTime;
+			player.Items.AddItem(price.id, (int)price.Count * 3);
+
+			FestivalTests.TapBuilding(shop);
+			Assert.True(window.IsOpened);
+			FestivalTests.Click(window, "coinsButton");
+			Assert.Equal(2, quests.ShipCoinsPerSale);
+			FestivalTests.Click(window, "serviceTimeButton");
+			Assert.Equal(wait / 2, quests.ShipWaitTime);
+			// More tourists: the boat's window shows the capacity and takes the price.
+			FestivalTests.Click(window, "touristButton");
+			var boat = GUIManager.Instance.GetWindow<UIUpgradeTouristBoatInterface>();
+			Assert.True(boat.IsOpened);
+			FestivalTests.Click(boat, "upgradeButton");
+			Assert.Equal(capacity + 1, quests.currentShipCapacity);
+			Assert.Equal(0, player.Items.ItemCount(price.id));
+
+			// Sales pay the coins that the shop's upgrades give.
+			quests.ShipRewardItem.Count = 3;
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			quests.CollectShipReward();
+			Assert.Equal(coins + 6, player.Items.ItemCount(player.Items.Coins.id));
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Tests
 
 			// The default town stands on the map's grid with its views: each map object holds its nodes and can be tapped.
 			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
-			Assert.Equal(10, onMap.Count);
+			Assert.Equal(11, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -96,7 +96,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(11, player.Entities.GetEntities().Count);
+			Assert.Equal(12, player.Entities.GetEntities().Count);
 		}
 	}
 }
