@@ -46,6 +46,7 @@ namespace Tests
 				FestivalTests.Click(repair, "okButton");
 				Assert.True(quests.ShipIsRepaired);
 				Assert.True(repaired);
+				Assert.True(Wharf.Instance.transform.Find("Ship Repaired").gameObject.activeSelf);
 				Assert.Equal(0, player.Items.ItemCount(quests.ShipRepairItems[0].id));
 			}
 			finally
