@@ -159,6 +159,9 @@ public class CBQuestManager : PlayerStored
 			return false;
 		ShipIsRepaired = true;
 		OnShipRepaired.Execute();
+		// The repaired ship comes to the wharf.
+		if (Steamship.instance != null)
+			Steamship.instance.SummonShip();
 		return true;
 	}
 
@@ -375,7 +378,7 @@ public class CBQuestManager : PlayerStored
 		// The ship's trip is over: it comes back (on its path, where the scene holds the ship) and lands its tourists.
 		if (currentShipTimer > 0 && currentShipTimer + ShipWaitTime <= Clocks.time && Player.IsCurrent())
 		{
-			if (Steamship.instance == null)
+			if (Steamship.instance == null || Steamship.instance.available)
 			{
 				ShipReturn();
 			}

@@ -106,7 +106,6 @@ public class UIProgressFestival : WindowBase
         gameObject.SetActive(false);
     }
 
-
     public override bool Open(EntityBase _entity)
     {
         if (Open())

@@ -54,15 +54,17 @@ namespace Tests
 				CBQuestManager.OnShipRepaired -= onRepaired;
 			}
 
-			// A tap on the wharf sends the docked ship; it is away for its wait time.
+			// The repaired ship comes to the wharf; a tap on the wharf sends it, and it is away for its wait time.
+			GameStart.RunUntil(() => Steamship.instance.available, 0.5f);
 			FestivalTests.TapBuilding(wharf);
 			Assert.True(quests.currentShipTimer > 0);
+			Assert.False(Steamship.instance.available);
 			// What the ship's tourists buy in town is paid out at the wharf once the ship is back.
 			quests.ShipRewardItem.Count = 12;
 			GameObject bubble = Wharf.Instance.transform.Find("WharfBubble").gameObject;
 			Engine.Step(quests.ShipWaitTime);
-			Engine.Step(0.02f);
-			Assert.Equal(0, quests.currentShipTimer);
+			GameStart.RunUntil(() => quests.currentShipTimer == 0, 0.5f);
+			Assert.True(Steamship.instance.available);
 			Assert.True(bubble.activeSelf);
 
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
