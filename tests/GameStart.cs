@@ -41,6 +41,8 @@ namespace Tests
 		internal static void NewProcess()
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// The scene's ProfileLoader listens to sign-ins for the life of the process.
+			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Social.Active = new Local();
 			SocialManager.Login();
 		}
