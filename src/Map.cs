@@ -101,8 +101,9 @@ public class Map : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether the dragged object may stand where it is now: every cell of its footprint is on the grid
-	/// and free (its own rule, else no other object and no other's safety zone on it).
+	/// Whether the dragged object may stand where it is now: every cell of its footprint is on the grid,
+	/// free (its own rule, else no other object and no other's safety zone on it) and, unless the object
+	/// skips the check, in an open zone.
 	/// </summary>
 	public bool CanPlace(MapObject _object)
 	{
@@ -120,6 +121,8 @@ public class Map : MonoBehaviour
 				? _object.NodeIsAvailable(_object, _object.data.Entity.EntityData, node)
 				: (node.mapObject == null || node.mapObject == _object) && (node.SafetyZones == null || node.SafetyZones.TrueForAll(z => z == _object));
 			if (!free || !node.Walkable)
+				return false;
+			if (_object.AreaMethod == MapObject.AreaType.Normal && !AreaManager.GetUnlocked(Mimenia.SDK.MapSimple.Instance.AreaGet((Vector3)node.position)))
 				return false;
 		}
 		return true;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GameServer;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Networking;
 using Mimenia.SDK.SocialPlatforms;
@@ -43,6 +44,148 @@ namespace Tests
 		{
 			for (int i = 0; i < _count; i++)
 				Engine.Step(0.02f);
+		}
+
+		/// <summary>
+		/// The pointer over a point of the map.
+		/// </summary>
+		private static void Point(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(GameCamera.CameraActive.WorldToScreenPoint(_world));
+		}
+
+		private static void Tap(Vector3 _world)
+		{
+			Point(_world);
+			UnityEngine.Input.SetMouseButton(0, true);
+			Frames(1);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Frames(1);
+		}
+
+		/// <summary>
+		/// A press held still on the map object (over its middle) until it counts as a long press.
+		/// </summary>
+		private static void LongPress(MapObject _object)
+		{
+			Point(_object.transform.position + Vector3.up * 0.5f);
+			UnityEngine.Input.SetMouseButton(0, true);
+			Frames(40);
+		}
+
+		/// <summary>
+		/// The held pointer moves to the point and lets go.
+		/// </summary>
+		private static void DragTo(Vector3 _world)
+		{
+			Point(_world);
+			Frames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Frames(1);
+		}
+
+		private static MapObject View(Player _player, string _name, int _index = 0)
+		{
+			return _player.Entities.GetEntities(e => e.EntityData.name == _name)[_index].ViewGameObject.GetComponent<MapObject>();
+		}
+
+		[Fact]
+		public void ATapSelectsABuildingAndASecondTapActsOnIt()
+		{
+			var player = GameStart.Scene(20);
+			MapObject farm = View(player, "farm");
+			Tap(farm.transform.position + Vector3.up * 0.5f);
+			Assert.Same(farm, Map.instance.Selected);
+			Assert.True(SelectionHighlight.instance.gameObject.activeSelf);
+			Assert.False(GUIManager.Instance.AnyWindowsOpened());
+
+			Tap(farm.transform.position + Vector3.up * 0.5f);
+			Assert.Equal(new[] { farm.data.Entity }, ((UIProduceInterface)GUIManager.GetOpened(typeof(UIProduceInterface))).GetTargets());
+		}
+
+		[Fact]
+		public void ALongPressDragsAHouseToAFreeCellWhereItStays()
+		{
+			var player = GameStart.Scene(20);
+			MapObject house = View(player, "house");
+			var id = house.data.Entity.ID;
+			LongPress(house);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			DragTo(new Vector3(-10, 0, -10));
+			Frames(1);
+			Assert.True(HUD.instance.transform.Find("dragPanel").gameObject.activeSelf);
+			Click(HUD.instance.transform.Find("dragPanel"), "confirmDragButton");
+
+			Assert.Equal(Map.MapControlMode.Normal, Map.instance.currentMode);
+			Assert.Equal(new Vector3(-10, 0, -10), house.data.Entity.ViewObjectPosition);
+			Assert.All(house.Nodes, n => Assert.True(((Vector3)n.position - new Vector3(-10, 0, -10)).magnitude < 1));
+			player.Save();
+			player = GameStart.Restart(20);
+			Assert.Equal(new Vector3(-10, 0, -10), player.Entities.GetEntityByID(id).ViewObjectPosition);
+		}
+
+		[Fact]
+		public void ADraggedHouseStaysUpOverAnotherOrALockedZoneAndCancelTakesItBack()
+		{
+			var player = GameStart.Scene(20);
+			MapObject house = View(player, "house"), other = View(player, "house", 1);
+			Vector3 start = house.transform.position;
+			LongPress(house);
+			var panel = HUD.instance.transform.Find("dragPanel");
+			foreach (var place in new[] { other.transform.position, new Vector3(12, 0, 6) })
+			{
+				// Another press on the map takes the dragged house on.
+				UnityEngine.Input.SetMouseButton(0, true);
+				Frames(1);
+				DragTo(place);
+				Click(panel, "confirmDragButton");
+				Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			}
+			Click(panel, "cancelDragButton");
+			Assert.Equal(Map.MapControlMode.Normal, Map.instance.currentMode);
+			Assert.Equal(start, house.transform.position);
+		}
+
+		[Fact]
+		public void TheDraggedHouseGoesIntoStorageAndTheDragEnds()
+		{
+			var player = GameStart.Scene(20);
+			MapObject house = View(player, "house");
+			var entity = house.data.Entity;
+			LongPress(house);
+			DragTo(house.transform.position + Vector3.up * 0.5f);
+			Click(HUD.instance.transform.Find("dragPanel"), "storeButton");
+			var window = GUIManager.Instance.GetWindow<UIMoveBuildingsInStorage>();
+			Assert.True(window.IsOpened);
+			Click(window, "okButton");
+			Frames(3);
+
+			Assert.False(window.gameObject.activeSelf);
+			Assert.Equal(Map.MapControlMode.Normal, Map.instance.currentMode);
+			Assert.Null(player.Entities.GetEntityByID(entity.ID));
+		}
+
+		[Fact]
+		public void AReplayedTapReachesTheMap()
+		{
+			var player = GameStart.Scene(20);
+			MapObject farm = View(player, "farm");
+			// The replay sets the game's own input.
+			Mimenia.SDK.Input.ManualInputMode = true;
+			try
+			{
+				Mimenia.SDK.Input.mousePosition = GameCamera.CameraActive.WorldToScreenPoint(farm.transform.position + Vector3.up * 0.5f);
+				foreach (var state in new[] { Mimenia.SDK.Input.MouseState.Down, Mimenia.SDK.Input.MouseState.Up, Mimenia.SDK.Input.MouseState.NotPressed })
+				{
+					Mimenia.SDK.Input.SetMouseButton(0, state);
+					Frames(1);
+				}
+			}
+			finally
+			{
+				Mimenia.SDK.Input.ManualInputMode = false;
+			}
+			Assert.Same(farm, Map.instance.Selected);
 		}
 
 		[Fact]
@@ -98,12 +241,9 @@ namespace Tests
 			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 1);
 			player.Items.AddItem(ItemDatabase.instance.expId, 30);
 			player.Save(true);
-			string saved = PlayerPrefs.GetString("data_0");
-			Engine.Reset();
 
 			// The next start on this device loads them.
-			PlayerPrefs.SetString("data_0", saved);
-			GameStart.Scene();
+			GameStart.Restart();
 			var counters = HUD.instance.GetComponentsInChildren<UIItemCountSlider>();
 			Assert.Equal(new[] { "100", "1", "30" }, counters.Select(c => c.GetComponentInChildren<Text>().text));
 		}
