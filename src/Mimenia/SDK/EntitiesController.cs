@@ -9,7 +9,8 @@ namespace Mimenia.SDK
 	/// The town's entities of one player. Entities register here when created (EntityBase.Create) and are handed
 	/// out by id, data, name, category and type. Saved as the entities' own JSON ("e") and the JSON of the
 	/// entities put away in storage ("s"). The map's default entities (DefaultEntities, ids with the default bit)
-	/// are created on every load, and the saved JSON of a default entity is applied onto it.
+	/// are created on every load, and the saved JSON of a default entity is applied onto it; those that the
+	/// player took off the map (sold or stored) are saved by id ("r") and stay away.
 	/// </summary>
 	public class EntitiesController : PlayerStored
 	{
@@ -38,6 +39,7 @@ namespace Mimenia.SDK
 		private readonly Dictionary<ushort, EntityBase> entities = new Dictionary<ushort, EntityBase>();
 		private readonly List<EntityBase> toStart = new List<EntityBase>();
 		private JsonArray storage = new JsonArray();
+		private readonly List<ushort> removedDefaults = new List<ushort>();
 		private ushort lastID;
 
 		public Transform Transform
@@ -91,6 +93,8 @@ namespace Mimenia.SDK
 			if (entities.TryGetValue(_entity.ID, out registered) && ReferenceEquals(registered, _entity))
 			{
 				entities.Remove(_entity.ID);
+				if (_entity.IsDefault && !_isClearing && !Loading)
+					removedDefaults.Add(_entity.ID);
 			}
 			toStart.Remove(_entity);
 		}
@@ -225,7 +229,10 @@ namespace Mimenia.SDK
 					saved.Add(data);
 				}
 			}
-			return new JsonObject { { "e", saved }, { "s", storage } };
+			JsonArray removed = new JsonArray(removedDefaults.Count);
+			foreach (ushort id in removedDefaults)
+				removed.Add(id);
+			return new JsonObject { { "e", saved }, { "s", storage }, { "r", removed } };
 		}
 
 		/// <summary>
@@ -238,6 +245,7 @@ namespace Mimenia.SDK
 				entity.Destroy(true);
 			}
 			lastID = 0;
+			removedDefaults.Clear();
 		}
 
 		public override void Deserialize(JsonObject _data)
@@ -245,8 +253,13 @@ namespace Mimenia.SDK
 			Loading = true;
 			try
 			{
+				JsonArray removed = _data != null ? _data.Get<JsonArray>("r", null) : null;
+				foreach (object id in removed ?? new JsonArray())
+					removedDefaults.Add(Convert.ToUInt16(id));
 				foreach (EntityDefault entityDefault in DefaultEntities)
 				{
+					if (removedDefaults.Contains(entityDefault.ID))
+						continue;
 					EntityBase entity = EntityBase.Create(EntityDatabase.instance[entityDefault.Entity], entityDefault.Position, entityDefault.ID, this);
 					if (entity != null)
 					{
