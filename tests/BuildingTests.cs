@@ -37,6 +37,40 @@ namespace Tests
 			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
 		}
 
+		private static void Frames(int _count, float _frame = 0.02f)
+		{
+			for (int i = 0; i < _count; i++)
+				Engine.Step(_frame);
+		}
+
+		/// <summary>
+		/// The pointer presses where it shows the point of the map, is held for _seconds, and moves to
+		/// the point _to before it lets go.
+		/// </summary>
+		private static void Press(Vector3 _at, float _seconds = 0.1f, Vector3? _to = null)
+		{
+			var camera = GameCamera.CameraActive;
+			UnityEngine.Input.SetMousePosition(camera.WorldToScreenPoint(_at));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Frames(Mathf.CeilToInt(_seconds / 0.02f));
+			if (_to != null)
+			{
+				UnityEngine.Input.SetMousePosition(camera.WorldToScreenPoint(_to.Value));
+				Frames(3);
+			}
+			UnityEngine.Input.SetMouseButton(0, false);
+			Frames(2);
+		}
+
+		/// <summary>
+		/// The building that is placed (or moved) is put down at _to with the drag panel's button.
+		/// </summary>
+		private static void PutDown(Vector3 _to)
+		{
+			Press(_to + new Vector3(0f, 0f, 3f), 0.1f, _to);
+			Click(HUD.instance, "dragPanel/confirmDragButton");
+		}
+
 		/// <summary>
 		/// Taps the shop button, goes on _next categories with the tile's button and taps the cell at _cell.
 		/// </summary>
@@ -74,6 +108,167 @@ namespace Tests
 			Assert.Equal("Level 2 needed", SoaringText.instance.GetComponentInChildren<Text>().text);
 			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
 			Assert.Equal(1000, (int)player.Items.Coins.Count);
+		}
+
+		[Fact]
+		public void AHouseAndAFarmAreBoughtPutDownAndBuilt()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 150);
+			int experience = (int)player.Items.Experience.Count;
+			Buy(0);
+			Frames(2);
+			PutDown(new Vector3(-10f, 0f, 8f));
+			Assert.Equal(50, (int)player.Items.Coins.Count);
+			var site = player.Entities.GetEntity<EntityBuilder>();
+			Assert.Equal(new Vector3(-10f, 0f, 8f), site.ViewObjectPosition);
+
+			Buy(1);
+			Frames(2);
+			PutDown(new Vector3(-3.5f, 0f, 8.5f));
+			Assert.Equal(0, (int)player.Items.Coins.Count);
+			Assert.Equal(2, player.Entities.GetEntities<EntityBuilder>().Count);
+
+			// The farm takes 10 s, the house 30 s.
+			Frames(11, 1f);
+			Assert.Single(player.Entities.GetEntities<EntityBuilder>());
+			Frames(20, 1f);
+			Assert.Empty(player.Entities.GetEntities<EntityBuilder>());
+			Assert.Equal(new Vector3(-10f, 0f, 8f), player.Entities.GetEntities(EntityDatabase.instance[1]).Last().ViewObjectPosition);
+			Assert.Equal(new Vector3(-3.5f, 0f, 8.5f), player.Entities.GetEntities(EntityDatabase.instance[2]).Last().ViewObjectPosition);
+			Assert.Equal(experience + 15, (int)player.Items.Experience.Count);
+		}
+
+		/// <summary>
+		/// A house bought, put down at _at and built.
+		/// </summary>
+		private static EntityBase BuildHouse(Player _player, Vector3 _at)
+		{
+			_player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
+			Buy(0);
+			Frames(2);
+			PutDown(_at);
+			Frames(31, 1f);
+			return _player.Entities.GetEntities(EntityDatabase.instance[1]).Last();
+		}
+
+		/// <summary>
+		/// Saves, and starts the game again on this device.
+		/// </summary>
+		private static Player Restart(Player _player)
+		{
+			_player.Save(true);
+			string saved = PlayerPrefs.GetString("data_0");
+			Engine.Reset();
+			GameStart.NewProcess();
+			GameStart.ForgetPopulation();
+			PlayerPrefs.SetString("data_0", saved);
+			return GameStart.Scene();
+		}
+
+		[Fact]
+		public void AHouseBringsItsPopulationWhichTheMainInterfaceShows()
+		{
+			var player = GameStart.Scene();
+			int population = player.Population.Value;
+			var label = HUD.instance.GetComponentInChildren<ResourceIndicator>().GetComponentInChildren<Text>();
+			Assert.Equal(population + "/100", label.text);
+			BuildHouse(player, new Vector3(-10f, 0f, 8f));
+			Assert.Equal(population + 5, player.Population.Value);
+			Assert.Equal(population + 5 + "/100", label.text);
+
+			player = Restart(player);
+			Assert.Equal(population + 5, player.Population.Value);
+			Assert.Equal(population + 5 + "/100", HUD.instance.GetComponentInChildren<ResourceIndicator>().GetComponentInChildren<Text>().text);
+		}
+
+		[Fact]
+		public void ABuildingMovedToAFreeCellStaysThere()
+		{
+			var player = GameStart.Scene();
+			var house = BuildHouse(player, new Vector3(-10f, 0f, 8f));
+			Press(new Vector3(-10f, 0f, 8f), 1f);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			PutDown(new Vector3(-14f, 0f, 8f));
+			Assert.Equal(new Vector3(-14f, 0f, 8f), house.ViewObjectPosition);
+
+			player = Restart(player);
+			Assert.Equal(new Vector3(-14f, 0f, 8f), player.Entities.GetEntityByID(house.ID).ViewObjectPosition);
+		}
+
+		[Fact]
+		public void ASoldBuildingPaysThreeQuartersOfItsPriceAndLeaves()
+		{
+			// One of the town's first houses.
+			var player = GameStart.Scene();
+			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
+			ushort id = house.ID;
+			int population = player.Population.Value;
+			Press(house.ViewObjectWorldPosition, 1f);
+			Click(HUD.instance, "dragPanel/sellButton");
+			var sale = GUIManager.Instance.GetWindow<UISaleBuilding>();
+			Assert.True(sale.IsOpened);
+			Assert.Equal("75", sale.transform.Find("priceText").GetComponent<Text>().text);
+			Click(sale, "okButton");
+			Frames(2);
+			Assert.Equal(75, (int)player.Items.Coins.Count);
+			Assert.Null(player.Entities.GetEntityByID(id));
+			Assert.Equal(population - 5, player.Population.Value);
+
+			player = Restart(player);
+			Assert.Null(player.Entities.GetEntityByID(id));
+			Assert.Equal(75, (int)player.Items.Coins.Count);
+			Assert.Equal(population - 5, player.Population.Value);
+		}
+
+		[Fact]
+		public void AStoredBuildingLeavesTheMapIntoTheStorage()
+		{
+			var player = GameStart.Scene();
+			var house = BuildHouse(player, new Vector3(-10f, 0f, 8f));
+			ushort id = house.ID;
+			Press(new Vector3(-10f, 0f, 8f), 1f);
+			Click(HUD.instance, "dragPanel/storeButton");
+			var storage = GUIManager.Instance.GetWindow<UIMoveBuildingsInStorage>();
+			Assert.True(storage.IsOpened);
+			Click(storage, "okButton");
+			Frames(2);
+			Assert.Null(player.Entities.GetEntityByID(id));
+
+			player = Restart(player);
+			Assert.Null(player.Entities.GetEntityByID(id));
+			var stored = player.Entities.Serialize().Get<JsonArray>("s", null);
+			Assert.Single(stored);
+			Assert.Equal(1, ((JsonObject)stored[0]).Get("sId", 0));
+		}
+
+		[Fact]
+		public void APlacedBuildingTakenBackCostsNothing()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
+			Buy(0);
+			Frames(2);
+			Click(HUD.instance, "dragPanel/cancelDragButton");
+			Frames(2);
+			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
+			Assert.Equal(100, (int)player.Items.Coins.Count);
+		}
+
+		[Fact]
+		public void CoinsThatAreShortAreOfferedForGemsAndDecliningTakesTheSiteAway()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 60);
+			Buy(0);
+			Frames(2);
+			PutDown(new Vector3(-10f, 0f, 8f));
+			var offer = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			Assert.True(offer.IsOpened);
+			Click(offer, "closeButton");
+			Frames(2);
+			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
+			Assert.Equal(60, (int)player.Items.Coins.Count);
 		}
 	}
 }

@@ -261,18 +261,19 @@ namespace Mimenia.SDK.Entities
         }
 
         /// <summary>
-        /// Returns null for null data. The position is converted into the controller's local space,
+        /// Returns null for null data; the entity behaves as _behaviour when given, else as its data says.
+        /// The position is converted into the controller's local space,
         /// components get per-entity data, and the entity is registered before any editor JSON is
         /// applied. A missing ID becomes 0.
         /// </summary>
-        public static EntityBase Create(EntityData _data, Vector3 _position, [CanBeNull] ushort? _id = null, [CanBeNull] EntitiesController _controller = null)
+        public static EntityBase Create(EntityData _data, Vector3 _position, [CanBeNull] ushort? _id = null, [CanBeNull] EntitiesController _controller = null, [CanBeNull] Type _behaviour = null)
         {
             if (_data == null)
             {
                 return null;
             }
 
-            EntityBase entity = (EntityBase) CreateInstance(_data.GetBehaviour());
+            EntityBase entity = (EntityBase) CreateInstance(_behaviour ?? _data.GetBehaviour());
             entity._mEntityData = _data;
 
             entity.ID = _id ?? 0;
@@ -341,7 +342,8 @@ namespace Mimenia.SDK.Entities
                     return null;
                 }
 
-                entity = Create(item, position, id, _controller);
+                // A building site ("bId") stands for the entity that it builds.
+                entity = Create(item, position, id, _controller, _data.Get("bId", -1) >= 0 ? typeof(EntityBuilder) : null);
             }
             else
             {

@@ -1,4 +1,5 @@
 using System;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Tools;
 using UnityEngine;
@@ -6,9 +7,9 @@ using UnityEngine;
 namespace Mimenia.SDK.Entities
 {
 	/// <summary>
-	/// A building site: stands on the map for the entity it builds (Entity), saved as "bId". Bought from
-	/// the shop, it is first placed (temporary, not saved); Confirm pays the entity's price and the site
-	/// builds for the entity's build time ("t": when it is done), then gives way to the entity and pays
+	/// A building site: stands on the map for the entity it builds (Entity, which is also its data), saved
+	/// as "bId". Bought from the shop, it is first placed (temporary, not saved); Confirm pays the entity's
+	/// price and the site builds for the entity's build time ("t": when it is done), then gives way to the entity and pays
 	/// its build reward in experience. Cancel takes a placed site away, paying nothing.
 	/// </summary>
 	public class EntityBuilder : EntityBase
@@ -24,23 +25,22 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public long EndTime;
 
+		private Item price;
+		private int buildTime;
+
 		/// <summary>
-		/// A site for _entity at _position, placed and not yet bought; null when the database holds no
-		/// site (an entry that behaves as EntityBuilder).
+		/// A site for _entity at _position, placed and not yet bought; its price and build time are those
+		/// of the entity before the site stands.
 		/// </summary>
 		public static EntityBuilder Place(EntityData _entity, Vector3 _position)
 		{
-			var site = EntityDatabase.instance.entries.Find(_e => ((EntityData)_e).GetBehaviour() == typeof(EntityBuilder));
-			var builder = (EntityBuilder)Create((EntityData)site, _position);
-			if (builder == null)
-				return null;
+			Item price = _entity.GetPrice();
+			int time = _entity.GetBuildTime();
+			var builder = (EntityBuilder)Create(_entity, _position, null, null, typeof(EntityBuilder));
 			builder.Entity = _entity;
 			builder.IsTemporary = true;
-			// The site takes the ground that the entity will take.
-			var map = builder.GetData<ComponentMapObjectData>();
-			var size = _entity.GetSettings<ComponentMapObjectSettings>();
-			if (map != null && size != null)
-				map.MapSize = size.Size;
+			builder.price = price;
+			builder.buildTime = time;
 			return builder;
 		}
 
@@ -60,10 +60,10 @@ namespace Mimenia.SDK.Entities
 		/// </summary>
 		public void Confirm()
 		{
-			Payment.Pay(Entity.GetPrice(Player), StatisticTag.BUILD, () =>
+			Payment.Pay(price, StatisticTag.BUILD, () =>
 			{
 				IsTemporary = false;
-				EndTime = Clocks.time + Entity.GetBuildTime(Player);
+				EndTime = Clocks.time + buildTime;
 				OnGlobalConfirm.Execute(this, true);
 				if (EndTime <= Clocks.time)
 					Built();
@@ -96,10 +96,10 @@ namespace Mimenia.SDK.Entities
 			Player player = Player;
 			EntitiesController controller = Controller;
 			EntityData entity = Entity;
-			int reward = entity.GetBuildReward(player);
 			Vector3 position = controller.Transform.localToWorldMatrix.MultiplyVector(ViewObjectPosition);
 			ushort id = ID;
 			Destroy();
+			int reward = entity.GetBuildReward(player);
 			EntityBase built = Create(entity, position, id, controller);
 			if (reward > 0)
 				player.Items.AddItem(ItemDatabase.instance.expId, reward, built.ViewGameObject, StatisticTag.BUILD);
