@@ -270,5 +270,40 @@ namespace Tests
 			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
 			Assert.Equal(60, (int)player.Items.Coins.Count);
 		}
+
+		[Fact]
+		public void ASiteSavedWhileItBuildsGoesOnAfterALoad()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
+			int experience = (int)player.Items.Experience.Count;
+			Buy(0);
+			Frames(2);
+			PutDown(new Vector3(-10f, 0f, 8f));
+			Frames(10, 1f);
+
+			player = Restart(player);
+			var site = player.Entities.GetEntity<EntityBuilder>();
+			Assert.Equal(EntityDatabase.instance[1], site.Entity);
+			Assert.Equal(new Vector3(-10f, 0f, 8f), site.ViewObjectPosition);
+			// The clock of this process starts again with the new start.
+			Frames(35, 1f);
+			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
+			Assert.Equal(new Vector3(-10f, 0f, 8f), player.Entities.GetEntityByID(site.ID).ViewObjectPosition);
+			Assert.Equal(experience + 10, (int)player.Items.Experience.Count);
+		}
+
+		[Fact]
+		public void ASitePutDownOnAnotherBuildingStaysInTheDrag()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
+			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
+			Buy(0);
+			Frames(2);
+			PutDown(house.ViewObjectWorldPosition);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			Assert.Equal(100, (int)player.Items.Coins.Count);
+		}
 	}
 }
