@@ -32,6 +32,9 @@ namespace Mimenia.SDK.GUI
 			{ "AchievementInterface.achievementsPool", "AchievementLine" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
 			{ "ShopWindow.list", "ShopItemPrefab" },
+			{ "UIProduceInterface.recipes", "RecipePrefab" },
+			{ "RecipePrefab.ingredients", "TaskBubble" },
+			{ "UILevelUpInterface.rewards", "ItemPrefab" },
 		};
 
 		/// <summary>
@@ -44,6 +47,8 @@ namespace Mimenia.SDK.GUI
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
 			{ "GUIManager.mainUI", "HUD" },
 			{ "HUD.particlesPrefab", "UnityEngine.ParticleSystem, UnityEngine" },
+			{ "UIProduceInterface.draggerPrefab", "UnityEngine.UI.Image, UnityEngine" },
+			{ "UISpeedUp.speedUpButton", "UISpeedUpButton" },
 		};
 
 		/// <summary>
@@ -57,6 +62,8 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.cancelDragButton", "dragPanel" },
 			{ "HUD.storeButton", "dragPanel" },
 			{ "HUD.sellButton", "dragPanel" },
+			{ "TaskItem.image", "jobFrame" },
+			{ "TaskItem.speedUpButton", "buyFrame" },
 		};
 
 		/// <summary>
