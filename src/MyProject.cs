@@ -3,8 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
+using Mimenia.SDK.Tools;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -154,10 +156,48 @@ public class TweenScaleMulti : UITweener
 	}
 }
 
+/// <summary>
+/// The storage: a cell for each building that the player put away; a tap on one takes it out onto the
+/// map, where it follows the pointer until it is put down (taken back, it goes to storage again).
+/// </summary>
 public class StoragePanel : WindowBase
 {
 	[SerializeField]
 	private StorageProgressBar progressBar;
+
+	[SerializeField]
+	private GUIList buildings;
+
+	public override void OnOpen()
+	{
+		buildings.Clear();
+		List<EntityData> stored = Player.Current.Entities.GetStored();
+		for (int i = 0; i < stored.Count; i++)
+		{
+			int index = i;
+			((StoredBuildingPrefab)buildings.getElement(i)).Init(stored[i], () => TakeOut(index));
+		}
+		base.OnOpen();
+	}
+
+	private void TakeOut(int _index)
+	{
+		Close();
+		EntitiesController entities = Player.Current.Entities;
+		EntityBase entity = entities.TakeFromStorage(_index, GameCamera.instance.ScreenPointToNavCoord(new Vector2(Screen.width, Screen.height) * 0.5f));
+		Clocks.Coroutine(Place(entity, entities));
+	}
+
+	/// <summary>
+	/// Once its view stands on the map, the building follows the pointer.
+	/// </summary>
+	private static IEnumerator Place(EntityBase _entity, EntitiesController _entities)
+	{
+		while (_entity != null && _entity.ViewObject == null)
+			yield return null;
+		if (_entity != null)
+			_entity.GetViewComponent<MapObject>().StartDrag(null, () => _entities.AddEntityInStorage(_entity));
+	}
 }
 
 public class WaterConfig : MonoBehaviour

@@ -222,24 +222,38 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AStoredBuildingLeavesTheMapIntoTheStorage()
+		public void AStoredBuildingLeavesTheMapAndComesBackFromTheStorage()
 		{
+			// One of the town's first houses.
 			var player = GameStart.Scene();
-			var house = BuildHouse(player, new Vector3(-10f, 0f, 8f));
+			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
 			ushort id = house.ID;
-			Press(new Vector3(-10f, 0f, 8f), 1f);
+			int population = player.Population.Value;
+			Press(house.ViewObjectWorldPosition, 1f);
 			Click(HUD.instance, "dragPanel/storeButton");
-			var storage = GUIManager.Instance.GetWindow<UIMoveBuildingsInStorage>();
-			Assert.True(storage.IsOpened);
-			Click(storage, "okButton");
+			var window = GUIManager.Instance.GetWindow<UIMoveBuildingsInStorage>();
+			Assert.True(window.IsOpened);
+			Click(window, "okButton");
 			Frames(2);
 			Assert.Null(player.Entities.GetEntityByID(id));
+			Assert.Equal(population - 5, player.Population.Value);
 
 			player = Restart(player);
 			Assert.Null(player.Entities.GetEntityByID(id));
-			var stored = player.Entities.Serialize().Get<JsonArray>("s", null);
-			Assert.Single(stored);
-			Assert.Equal(1, ((JsonObject)stored[0]).Get("sId", 0));
+			Click(HUD.instance, "storageButton");
+			var storage = GUIManager.Instance.GetWindow<StoragePanel>();
+			Assert.True(storage.IsOpened);
+			Click(storage.GetComponentsInChildren<StoredBuildingPrefab>().Single(), "button");
+			Frames(2);
+			PutDown(new Vector3(-10f, 0f, 8f));
+			var back = player.Entities.GetEntities(EntityDatabase.instance[1]).Single(e => e.ViewObjectPosition == new Vector3(-10f, 0f, 8f));
+			Assert.Equal(population, player.Population.Value);
+
+			player = Restart(player);
+			Assert.Equal(new Vector3(-10f, 0f, 8f), player.Entities.GetEntityByID(back.ID).ViewObjectPosition);
+			Assert.Equal(population, player.Population.Value);
+			Click(HUD.instance, "storageButton");
+			Assert.Empty(GUIManager.Instance.GetWindow<StoragePanel>().GetComponentsInChildren<StoredBuildingPrefab>());
 		}
 
 		[Fact]

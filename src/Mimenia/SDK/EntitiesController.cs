@@ -200,8 +200,37 @@ namespace Mimenia.SDK
 		/// </summary>
 		public void AddEntityInStorage(EntityBase _entity)
 		{
-			storage.Add(_entity.Serialize());
+			JsonObject data = _entity.Serialize();
+			// A default entity is saved without its data's id; a stored one needs it to come back.
+			data["sId"] = _entity.EntityData.id;
+			storage.Add(data);
 			_entity.Destroy();
+		}
+
+		/// <summary>
+		/// The data of the entities in storage, in the order that they were put there.
+		/// </summary>
+		public List<EntityData> GetStored()
+		{
+			List<EntityData> result = new List<EntityData>(storage.Count);
+			foreach (object data in storage)
+			{
+				result.Add(EntityDatabase.instance[((JsonObject)data).Get("sId", -1)]);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Takes the entity at _index out of storage onto the map at _position, under a new id.
+		/// </summary>
+		public EntityBase TakeFromStorage(int _index, Vector3 _position)
+		{
+			JsonObject data = (JsonObject)storage[_index];
+			storage.RemoveAt(_index);
+			data.Remove("eId");
+			data["x"] = _position.x;
+			data["z"] = _position.z;
+			return EntityBase.Create(data, this);
 		}
 
 		/// <summary>

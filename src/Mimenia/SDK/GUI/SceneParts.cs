@@ -32,6 +32,7 @@ namespace Mimenia.SDK.GUI
 			{ "AchievementInterface.achievementsPool", "AchievementLine" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
 			{ "ShopWindow.list", "ShopItemPrefab" },
+			{ "StoragePanel.buildings", "StoredBuildingPrefab" },
 			{ "UIProduceInterface.recipes", "RecipePrefab" },
 			{ "RecipePrefab.ingredients", "TaskBubble" },
 			{ "UILevelUpInterface.rewards", "ItemPrefab" },
