@@ -319,5 +319,20 @@ namespace Tests
 			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
 			Assert.Equal(100, (int)player.Items.Coins.Count);
 		}
+
+		[Fact]
+		public void ABuildingWithoutBuildTimeStandsAtOnce()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 10);
+			int trees = player.Entities.GetEntities(EntityDatabase.instance[4]).Count;
+			// The tree, first of the decorations.
+			Buy(2);
+			Frames(2);
+			PutDown(new Vector3(-9.5f, 0f, 8.5f));
+			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
+			Assert.Equal(trees + 1, player.Entities.GetEntities(EntityDatabase.instance[4]).Count);
+			Assert.Equal(0, (int)player.Items.Coins.Count);
+		}
 	}
 }
