@@ -334,5 +334,23 @@ namespace Tests
 			Assert.Equal(trees + 1, player.Entities.GetEntities(EntityDatabase.instance[4]).Count);
 			Assert.Equal(0, (int)player.Items.Coins.Count);
 		}
+
+		[Fact]
+		public void SitesCountTowardsTheLimitOfABuilding()
+		{
+			// Three of the five houses stand in the town from the start.
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 300);
+			foreach (float x in new[] { -10f, -14f })
+			{
+				Buy(0);
+				Frames(2);
+				PutDown(new Vector3(x, 0f, 8f));
+			}
+			Buy(0);
+			Assert.True(ShopWindow.instance.IsOpened);
+			Assert.Equal("You have as many of these as you may build", SoaringText.instance.GetComponentInChildren<Text>().text);
+			Assert.Equal(100, (int)player.Items.Coins.Count);
+		}
 	}
 }
