@@ -103,6 +103,11 @@ public class HUD : MonoBehaviour
 	{
 		homeButton.gameObject.SetActive(Players.ActiveOrLoading != null && !Players.ActiveOrLoading.IsCurrent());
 		dragPanel.SetActive(Map.instance != null && Map.instance.currentMode == Map.MapControlMode.Drag);
+		// A building that is being placed, not bought yet, is neither sold nor stored.
+		bool placing = dragPanel.activeSelf && Map.instance.CurrenltyDragged != null && Map.instance.CurrenltyDragged.data != null
+			&& Map.instance.CurrenltyDragged.data.Entity.IsTemporary;
+		storeButton.gameObject.SetActive(!placing);
+		sellButton.gameObject.SetActive(!placing);
 	}
 
 	/// <summary>

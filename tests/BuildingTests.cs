@@ -263,6 +263,9 @@ namespace Tests
 			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
 			Buy(0);
 			Frames(2);
+			// Not bought yet, it is neither sold nor stored.
+			Assert.False(HUD.instance.transform.Find("dragPanel/sellButton").gameObject.activeSelf);
+			Assert.False(HUD.instance.transform.Find("dragPanel/storeButton").gameObject.activeSelf);
 			Click(HUD.instance, "dragPanel/cancelDragButton");
 			Frames(2);
 			Assert.Null(player.Entities.GetEntity<EntityBuilder>());
