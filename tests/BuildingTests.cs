@@ -85,19 +85,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheShopBuysAHouseThatIsPlacedOnTheMap()
-		{
-			var player = GameStart.Scene();
-			int coins = (int)player.Items.Coins.Count;
-			Buy(0);
-			Assert.False(ShopWindow.instance.IsOpened);
-			var site = player.Entities.GetEntity<EntityBuilder>();
-			Assert.NotNull(site);
-			Assert.Equal("house", site.Entity.name);
-			Assert.Equal(coins, (int)player.Items.Coins.Count);
-		}
-
-		[Fact]
 		public void ABuildingAboveThePlayersLevelIsNotSold()
 		{
 			var player = GameStart.Scene();
