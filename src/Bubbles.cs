@@ -18,8 +18,16 @@ public static class Bubbles {
 	/// An icon bubble built in place, for callers that have no prefab of their own.
 	/// </summary>
 	public static Bubble BCustom(Sprite _icon) {
-		IconBubble bubble = new GameObject("bubble").AddComponent<IconBubble>();
-		bubble.Set(_icon, null);
+		return Icon(_icon, null);
+	}
+
+	/// <summary>
+	/// An icon bubble as the scene's parts build it, with a collider so that a tap on the map reaches it.
+	/// </summary>
+	private static IconBubble Icon(Sprite _icon, System.Action _onClick) {
+		IconBubble bubble = Mimenia.SDK.GUI.SceneParts.Build<IconBubble>();
+		bubble.gameObject.AddComponent<BoxCollider>();
+		bubble.Set(_icon, _onClick);
 		return bubble;
 	}
 
@@ -52,6 +60,15 @@ public static class Bubbles {
 		GameObject prefab = Resources.Load<GameObject>("Bubbles/ItemBubble");
 		ItemBubble bubble = prefab != null ? (ItemBubble)BPrefab(prefab) : Mimenia.SDK.GUI.SceneParts.Build<ItemBubble>();
 		bubble.SetReciept(_count, _icon);
+		return bubble;
+	}
+
+	/// <summary>
+	/// The hint over a producer that is moved: its product's count with its bonus (HouseHintBubble).
+	/// </summary>
+	public static Bubble BHouseHint(EntityView _view) {
+		HouseHintBubble bubble = Mimenia.SDK.GUI.SceneParts.Build<HouseHintBubble>();
+		bubble.Set(_view);
 		return bubble;
 	}
 
@@ -92,18 +109,14 @@ public static class Bubbles {
 	/// One icon bubble at _node (key "icon"); a tap on it runs _onClick.
 	/// </summary>
 	public static BubbleGroup ShowIcon(Transform _node, Sprite _icon, System.Action _onClick) {
-		IconBubble bubble = new GameObject("bubble").AddComponent<IconBubble>();
-		bubble.Set(_icon, _onClick);
-		return ShowCustom(_node, "icon", 0, bubble);
+		return ShowCustom(_node, "icon", 0, Icon(_icon, _onClick));
 	}
 
 	/// <summary>
 	/// One icon bubble at _node (key "icon") that hides itself after _time seconds.
 	/// </summary>
 	public static BubbleGroup ShowIcon(Transform _node, Sprite _icon, float _time) {
-		IconBubble bubble = new GameObject("bubble").AddComponent<IconBubble>();
-		bubble.Set(_icon, null);
-		return ShowCustom(_node, "icon", _time, bubble);
+		return ShowCustom(_node, "icon", _time, Icon(_icon, null));
 	}
 
 	/// <summary>

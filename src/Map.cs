@@ -268,6 +268,10 @@ public class Map : MonoBehaviour
 		dragStart = _object.transform.position;
 		onConfirm = _onConfirm;
 		onCancel = _onCancel;
+		// A producer that is moved shows what it makes there, with its bonus, until the drag ends.
+		var producer = _object.data != null ? _object.data.Entity as Mimenia.SDK.Entities.EntityProducer : null;
+		if (producer != null && producer.ViewObject != null)
+			Bubbles.ShowCustom(producer.BubbleNode, "hint", Bubbles.BHouseHint(producer.ViewObject));
 	}
 
 	/// <summary>
