@@ -3,20 +3,27 @@ using UnityEngine;
 
 /// <summary>
 /// One icon of a producer's table of items (ItemTableController): shows a drop waiting to be claimed or the
-/// growth of a job. A tap on a clickable icon that shows a drop claims that drop.
+/// growth of a job. A tap on a clickable icon that shows a drop claims that drop (the icon's collider is on its
+/// sprite, so an empty icon takes no tap).
 /// </summary>
 public class TableItem : MonoBehaviour, IClickable
 {
 	[SerializeField] private SpriteRenderer icon;
+	[SerializeField] private bool isClickable;
+	[SerializeField] private bool autoScale = true;
+	[SerializeField] private ItemTableController owner;
 
-	public bool IsClickable { get; set; }
+	public bool IsClickable { get { return isClickable; } set { isClickable = value; } }
 
 	/// <summary>
 	/// With it, a sprite is scaled so that its larger side is one unit.
 	/// </summary>
-	public bool AutoScale { get; set; } = true;
+	public bool AutoScale { get { return autoScale; } set { autoScale = value; } }
 
-	public ItemTableController Owner { get; set; }
+	/// <summary>
+	/// The table, as ItemTableController.FindIcons sets it in the editor.
+	/// </summary>
+	public ItemTableController Owner { get { return owner; } set { owner = value; } }
 
 	/// <summary>
 	/// The drop or job that the icon shows (null when empty).

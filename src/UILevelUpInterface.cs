@@ -20,8 +20,9 @@ public class UILevelUpInterface : WindowBase
 		PlayerExperience.LevelUpEvent += OnLevelUp;
 	}
 
-	private void OnDestroy()
+	protected override void OnDestroy()
 	{
+		base.OnDestroy();
 		PlayerExperience.LevelUpEvent -= OnLevelUp;
 	}
 

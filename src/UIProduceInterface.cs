@@ -12,9 +12,10 @@ using UnityEngine.UI;
 /// The producer's window, opened by selecting the producer: its recipes (ComponentJobQueueSettings) with their
 /// ingredients and times, and its queue (TaskPanel). A recipe dragged onto a producer of the same kind on the map
 /// starts the job there, a tapped recipe starts it at the window's producer: the ingredients are paid through
-/// Payment when the job is queued, and a full queue refuses it. The running job is sped up in UISpeedUp.
+/// Payment when the job is queued, and a full queue refuses it. The running job is sped up in UISpeedUp. It is the
+/// window where goods are loaded (UILoadGoods), under which the dragged recipe's icon (ItemDragger) is drawn.
 /// </summary>
-public class UIProduceInterface : WindowBase, ITargetedWindow
+public class UIProduceInterface : UILoadGoods, ITargetedWindow
 {
 	[SerializeField] private Text titleText;
 	[SerializeField] private GUIList recipes;

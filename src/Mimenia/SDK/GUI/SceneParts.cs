@@ -101,7 +101,7 @@ namespace Mimenia.SDK.GUI
 		/// <summary>
 		/// Window classes that are only bases of others, not placed in the scene themselves.
 		/// </summary>
-		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob" };
+		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob", "UILoadGoods" };
 
 		/// <summary>
 		/// The counters (UIItemCountSlider) of the main interface, one per currency: the fields of the item
