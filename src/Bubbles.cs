@@ -22,11 +22,13 @@ public static class Bubbles {
 	}
 
 	/// <summary>
-	/// An icon bubble as the scene's parts build it, with a collider so that a tap on the map reaches it.
+	/// An icon bubble as the scene's parts build it, with a collider on the clickable layer so that a tap on the map
+	/// reaches it.
 	/// </summary>
 	private static IconBubble Icon(Sprite _icon, System.Action _onClick) {
 		IconBubble bubble = Mimenia.SDK.GUI.SceneParts.Build<IconBubble>();
 		bubble.gameObject.AddComponent<BoxCollider>();
+		bubble.gameObject.layer = LayersManager.clickableLayer;
 		bubble.Set(_icon, _onClick);
 		return bubble;
 	}

@@ -62,7 +62,7 @@ public class HUD : MonoBehaviour
 
 	/// <summary>
 	/// What the current player gains from an object flies to its counter, with the count over the object; an
-	/// item gained for the first time shows in the item drop window first.
+	/// item without a counter of its own shows in the item drop window first when it is gained the first time.
 	/// </summary>
 	private void OnItemUpdated(Mimenia.SDK.Player _player, int _id, int _count, GameObject _object, Mimenia.SDK.Items.DisplayType _type, bool _isFirstTime)
 	{
@@ -74,7 +74,7 @@ public class HUD : MonoBehaviour
 		text.gameObject.SetActive(true);
 		text.Initialize("+" + _count, _object);
 		StartCoroutine(Remove(text));
-		if (_isFirstTime)
+		if (_isFirstTime && Array.Find(GetComponentsInChildren<UIItemCountSlider>(true), c => c.ItemId == _id) == null)
 		{
 			ItemDropInterface.instance.Show(_id, _count);
 			return;

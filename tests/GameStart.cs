@@ -93,6 +93,8 @@ namespace Tests
 			NewProcess();
 			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
+			// As the start program: the game's load methods run before the scene is built.
+			Engine.Start(typeof(Player).Assembly);
 			Program.BuildScene();
 			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
 		}

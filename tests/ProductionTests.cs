@@ -98,7 +98,17 @@ namespace Tests
 			var mill = Producer<EntityProducer>(player, "mill");
 			var window = OpenWindow(mill);
 			var flour = window.GetComponentsInChildren<RecipePrefab>()[0];
-			Click(flour, "button");
+			Assert.Equal("0/2", flour.GetComponentInChildren<TaskBubble>().CountText.text);
+
+			// Dragged, the recipe shows over the idle mill what it asks; let go over the mill, the wheat is lacking.
+			UnityEngine.Input.SetMouseButton(0, true);
+			flour.OnBeginDrag(new PointerEventData(null));
+			Assert.Equal("-2", Bubbles.Get(mill.BubbleNode, "reciept").GetComponentInChildren<Text>().text);
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(mill.ViewObjectWorldPosition));
+			Frames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Frames(2);
+			Assert.Null(Bubbles.Get(mill.BubbleNode, "reciept"));
 			var need = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
 			Assert.True(need.IsOpened);
 			Assert.Equal("0/2", need.GetComponentInChildren<ItemPrefab>().GetComponentInChildren<Text>().text);
@@ -113,6 +123,113 @@ namespace Tests
 			Click(window.GetComponentsInChildren<RecipePrefab>()[0], "button");
 			Assert.True(mill.jobs.GotJob());
 			Assert.Equal(0, player.Items.ItemCount(4));
+		}
+	
+		/// <summary>
+		/// Starts the farm's wheat from its window, which then closes.
+		/// </summary>
+		private static EntityFarm FarmAtWork(Player _player)
+		{
+			var farm = Producer<EntityFarm>(_player, "farm");
+			var window = OpenWindow(farm);
+			Click(window.GetComponentsInChildren<RecipePrefab>().Single(), "button");
+			Click(window, "closeButton");
+			return farm;
+		}
+
+		[Fact]
+		public void TheRunningJobIsSpedUpForGemsAndTheBankOpensWhenTheyAreShort()
+		{
+			var player = GameStart.Scene();
+			var farm = FarmAtWork(player);
+			var window = OpenWindow(farm);
+			Click(window, "speedUpButton");
+			var speedUp = GUIManager.Instance.GetWindow<UISpeedUp>();
+			Assert.True(speedUp.IsOpened);
+			Assert.Equal("1", speedUp.transform.Find("priceText").GetComponent<Text>().text);
+			Assert.True(UISpeedUpButton.GotTarget(farm));
+
+			Click(speedUp, "speedUpButton");
+			Assert.True(GUIManager.Instance.GetWindow<UIBank>().IsOpened);
+			Assert.True(farm.jobs.GotJob());
+
+			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 3);
+			window = OpenWindow(farm);
+			Click(window, "speedUpButton");
+			Click(speedUp, "speedUpButton");
+			Assert.False(speedUp.IsOpened);
+			Assert.False(farm.jobs.GotJob());
+			Assert.True(farm.jobs.GotDrop());
+			Assert.Equal(2, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+		}
+
+		[Fact]
+		public void AReadyDropShowsItsBubbleAndATapCollectsItWithItsExperienceFlyingToTheMainInterface()
+		{
+			var player = GameStart.Scene();
+			var farm = FarmAtWork(player);
+			Engine.Run(21, 1f);
+			// The bubble keeps its 2 s of life, and the table on the farm shows the wheat.
+			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
+			Assert.Single(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
+
+			var dropBubble = Bubbles.Get(farm.BubbleNode, "ind");
+			Tap(farm.ViewObjectWorldPosition);
+			Assert.False(farm.jobs.GotDrop());
+			Assert.Equal(1, player.Items.ItemCount(4));
+			Assert.Equal(1, (int)player.Items.Experience.Count);
+			Assert.Contains(HUD.instance.GetComponentsInChildren<DropText>(), t => t.GetComponentInChildren<Text>().text == "+1");
+			// The first wheat shows in the drop window, then flies to the main interface.
+			Frames(3);
+			Assert.True(GUIManager.Instance.GetWindow<ItemDropInterface>().IsOpened);
+			Engine.Run(4, 0.1f);
+			// The drop's bubble is gone, and the idle farm shows its idle bubble.
+			Assert.True(dropBubble == null);
+			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
+			Assert.False(GUIManager.Instance.GetWindow<ItemDropInterface>().IsOpened);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(AttractedParticles)));
+		}
+
+		[Fact]
+		public void ATapOnTheDropBubbleThatBringsTheLevelsExperienceShowsTheLevelUpWindow()
+		{
+			var player = GameStart.Scene();
+			player.Items.AddItem(ItemDatabase.instance.expId, PlayerExperience.maxExp - 1);
+			var farm = FarmAtWork(player);
+			Engine.Run(20.5f, 0.5f);
+			var bubble = Bubbles.Get(farm.BubbleNode, "ind").GetComponentInChildren<IconBubble>();
+			Tap(bubble.transform.position);
+			Assert.Equal(2, player.level);
+
+			var levelUp = GUIManager.Instance.GetWindow<UILevelUpInterface>();
+			GameStart.RunUntil(() => levelUp.IsOpened, 0.1f);
+			Assert.Equal("2", levelUp.transform.Find("levelText").GetComponent<Text>().text);
+			Assert.NotEmpty(levelUp.GetComponentsInChildren<ItemPrefab>());
+			Click(levelUp, "okButton");
+			Assert.False(levelUp.IsOpened);
+		}
+
+		[Fact]
+		public void TheQueueHoldsTheRunningJobAndOnePerSlotAndALockedSlotIsBoughtWithGems()
+		{
+			var player = GameStart.Scene();
+			var farm = Producer<EntityFarm>(player, "farm");
+			var window = OpenWindow(farm);
+			var recipe = window.GetComponentsInChildren<RecipePrefab>().Single();
+			for (int i = 0; i < 4; i++)
+				Click(recipe, "button");
+			Assert.Equal(3, farm.jobs.GetJobs().Count);
+
+			var locked = window.GetComponentInChildren<TaskPanel>().transform.Find("slots2");
+			Assert.Equal("10", locked.Find("buttonText").GetComponent<Text>().text);
+			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 10);
+			Click(locked.Find("buyFrame"), "speedUpButton");
+			Assert.Equal(3, farm.jobs.GetQueueSlots());
+			Assert.Equal(0, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+			Assert.False(locked.Find("buyFrame").gameObject.activeSelf);
+
+			Click(recipe, "button");
+			Assert.Equal(4, farm.jobs.GetJobs().Count);
 		}
 	}
 }
