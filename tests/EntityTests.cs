@@ -1,3 +1,4 @@
+using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using UnityEngine;
@@ -12,23 +13,20 @@ namespace Tests
         public void AFarmWithJobsIsSavedLoadedAndFinishesThem()
         {
             Engine.Reset();
-            GameStart.ForgetPopulation();
-            GameStart.Data(false);
-            var town = new GameObject("Entities").AddComponent<EntitiesController>();
-
-            EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, town);
+            GameStart.NewDevice();
+            var player = GameStart.Scene();
+            EntityBase farm = player.Entities.GetEntities().Single(e => e.EntityData.name == "farm");
             var jobs = farm.GetData<ComponentJobQueueData>();
             EntityJob first = jobs.AddJob(ItemDatabase.instance[4]);
             jobs.AddJob(ItemDatabase.instance[4]);
             Assert.Equal(EntityState.BUSY, farm.CurrentEntityState);
 
-            var loadedTown = new GameObject("Entities").AddComponent<EntitiesController>();
-            loadedTown.Deserialize(JsonObject.FromJson(town.Serialize().ToJson()));
-            EntityBase loaded = loadedTown.GetEntityByID(farm.ID);
+            player.Save(true);
+            EntityBase loaded = GameStart.Restart().Entities.GetEntityByID(farm.ID);
             var loadedJobs = loaded.GetData<ComponentJobQueueData>();
 
             Assert.IsType<EntityFarm>(loaded);
-            Assert.Equal(new Vector3(3, 0, 5), loaded.ViewObjectPosition);
+            Assert.Equal(new Vector3(-13.5f, 0, -5.5f), loaded.ViewObjectPosition);
             Assert.Equal(EntityState.BUSY, loaded.CurrentEntityState);
             Assert.Equal(2, loadedJobs.GetJobs().Count);
             // A job added after the load chains onto the last loaded one (20 s each).
@@ -40,6 +38,7 @@ namespace Tests
             Engine.Run(41, 1f);
             Assert.Equal(3, loadedJobs.GetDrop().Length);
             Assert.Equal(EntityState.Normal, loaded.CurrentEntityState);
+            Engine.Reset();
         }
     }
 }

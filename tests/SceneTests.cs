@@ -32,7 +32,7 @@ namespace Tests
 
 			// The default town stands on the map's grid with its views: each map object holds its nodes and can be tapped.
 			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
-			Assert.Equal(5, onMap.Count);
+			Assert.Equal(6, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -55,7 +55,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(6, player.Entities.GetEntities().Count);
+			Assert.Equal(7, player.Entities.GetEntities().Count);
 		}
 	}
 }
