@@ -9,6 +9,7 @@ using UnityEngine;
 /// <summary>
 /// The town's own quests of one player: whether the festival (paid with FestivalRepairItems), the ship and the
 /// train are repaired, and the festival that runs for festivalTime seconds, multiplying the drops by festivalMultiplier while it runs.
+/// The delivery station's repair is kept here too, and its car orders are read through here from the station's entity.
 /// It also keeps where the story quests (QuestActionsOrder) stand: a quest is given at its level, and its state is saved under its id.
 /// </summary>
 public class CBQuestManager : PlayerStored
@@ -103,6 +104,115 @@ public class CBQuestManager : PlayerStored
 	{
 		currentShipTimer = 0;
 		TouristSpawner.Instance.SpawnTourist();
+	}
+
+	[Tooltip("What repairing the delivery station costs")]
+	public List<Item> DeliveryRepairItems = new List<Item>();
+
+	public bool DeliveryRepaired { get; private set; }
+
+	/// <summary>
+	/// Pays DeliveryRepairItems (nothing when _free) and repairs the delivery station; false (nothing paid) if the
+	/// player lacks any of them.
+	/// </summary>
+	public bool TryRepairDelivery(bool _free)
+	{
+		if (!_free)
+		{
+			foreach (Item item in DeliveryRepairItems)
+			{
+				if (!Player.Items.CanRemoveItem(item))
+					return false;
+			}
+			foreach (Item item in DeliveryRepairItems)
+				Player.Items.RemoveItem(item, null, StatisticTag.QUEST_STATION);
+		}
+		DeliveryRepaired = true;
+		return true;
+	}
+
+	/// <summary>
+	/// The delivery station of the town: the car orders below are its own, under the names that DeliveryStation uses.
+	/// </summary>
+	private EntityDelivery Delivery
+	{
+		get { return Player.Entities.GetEntity<EntityDelivery>(); }
+	}
+
+	public List<CarQuestInfo> CarQuests
+	{
+		get { return Delivery.CarQuests; }
+		set { Delivery.CarQuests = value; }
+	}
+
+	public CarQuestInfo ActiveCarQuest
+	{
+		get { return Delivery.ActiveCarQuest; }
+		set { Delivery.ActiveCarQuest = value; }
+	}
+
+	public Dictionary<CarQuestInfo, long> DeletedCarQuestsManager
+	{
+		get { return Delivery.DeletedCarQuestsManager; }
+	}
+
+	public List<string> EnabledNames
+	{
+		get { return Delivery.EnabledNames; }
+		set { Delivery.EnabledNames = value; }
+	}
+
+	public int DeliveryQuestNamesCount
+	{
+		get { return Delivery.DeliveryQuestNamesCount; }
+	}
+
+	/// <summary> The orders that the board holds at the player's level. </summary>
+	public int MaxCarQuestCount
+	{
+		get { return Delivery.TaskCount; }
+	}
+
+	public int GetCarQuestsCount()
+	{
+		return Delivery.TaskCount;
+	}
+
+	public bool CarUnlocked
+	{
+		get { return Delivery.IsUnlocked; }
+	}
+
+	public int CarUnlockedLevel
+	{
+		get { return Delivery.Level; }
+	}
+
+	/// <summary> Gems that finish the car's trip now. </summary>
+	public int DeliverySpeedUpPrice
+	{
+		get { return GamePricing.SpeedUpPrice(Delivery.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>()); }
+	}
+
+	public void RefreshCarQuests()
+	{
+		Delivery.RefreshCarQuests();
+	}
+
+	public CarQuestInfo GenerateCarQuestInfo(bool _checkOverflow)
+	{
+		return Delivery.GenerateCarQuestInfo(_checkOverflow);
+	}
+
+	/// <summary>
+	/// The car's order is done and paid: a new order takes its place on the board.
+	/// </summary>
+	public void EndCarQuest()
+	{
+		EntityDelivery delivery = Delivery;
+		if (delivery.CarQuests.Count < delivery.TaskCount)
+			delivery.CarQuests.Add(delivery.GenerateCarQuestInfo(true));
+		delivery.CheckQuestReady();
 	}
 
 	private JsonObject storyQuests = new JsonObject();
@@ -220,6 +330,7 @@ public class CBQuestManager : PlayerStored
 			{ "fr", FestivalIsRepaired },
 			{ "sr", ShipIsRepaired },
 			{ "tr", TrainIsRepaired },
+			{ "dr", DeliveryRepaired },
 			{ "fe", festivalEnd },
 			{ "st", currentShipTimer },
 			{ "sc", (int)ShipRewardItem.Count },
@@ -256,6 +367,7 @@ public class CBQuestManager : PlayerStored
 		FestivalIsRepaired = _data.Get("fr", false);
 		ShipIsRepaired = _data.Get("sr", false);
 		TrainIsRepaired = _data.Get("tr", false);
+		DeliveryRepaired = _data.Get("dr", false);
 		festivalEnd = _data.Get("fe", 0L);
 		currentShipTimer = _data.Get("st", 0L);
 		ShipRewardItem = new Item(ItemDatabase.instance.basicCurrencyId, _data.Get("sc", 0));

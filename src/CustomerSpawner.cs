@@ -2,6 +2,7 @@ using Mimenia.SDK.Entities;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
+using EntityCustomer = EntityCitizen;
 
 public class CustomerSpawner : MonoBehaviour
 {

@@ -15,7 +15,8 @@ using Object = UnityEngine.Object;
 /// Holds the game's databases and level table. A scene object: on Awake it reads them from the data
 /// files under Resources/Databases (Items, Entities, Tasks, Levels, Bank). In the files, an entry or item
 /// kind is referred to by its id, art by its Resources path, and an entry's component settings are
-/// listed under "settings" with their "component" and "type". Every frame it updates the databases'
+/// listed under "settings" with their "component" and "type" (a part of them that is an object of its own, such as a
+/// filter's data, is written in place with its "type"). Every frame it updates the databases'
 /// components (the entities' per-frame and per-second component updates).
 /// </summary>
 public class DataManager : MonoBehaviour
@@ -137,9 +138,10 @@ public class DataManager : MonoBehaviour
 
     private static DatabaseEntry FindEntry(Type _type, int _id)
     {
-        foreach (Database db in loaded)
+        // The last database first: a reference of no one kind (a filter's entries) names a task.
+        for (int i = loaded.Count - 1; i >= 0; i--)
         {
-            DatabaseEntry e = db[_id];
+            DatabaseEntry e = loaded[i][_id];
             if (e != null && _type.IsInstanceOfType(e)) return e;
         }
         Debug.LogError(_type.Name + " " + _id + " not found");
@@ -201,6 +203,14 @@ public class DataManager : MonoBehaviour
                 return FindEntry(_type, (int)token);
             if (token.Type == JTokenType.String)
                 return Resources.Load((string)token, _type);
+            // A settings' own part (a filter's data) is written in place, with its class under "type".
+            if (token is JObject part && typeof(ScriptableObject).IsAssignableFrom(_type))
+            {
+                var made = ScriptableObject.CreateInstance(part["type"] != null ? FindType((string)part["type"]) : _type);
+                part.Remove("type");
+                _serializer.Populate(part.CreateReader(), made);
+                return made;
+            }
             return _existing;
         }
 

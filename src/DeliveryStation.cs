@@ -95,7 +95,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
         UpdateQuestCount();
     }
 
-    private void OnItemsUpdated(int pId, int pCount)
+    private void OnItemsUpdated(int pId, int pCount, StatisticTag _statisticTag)
     {
         if (Player.Active.IsCurrent())
         {

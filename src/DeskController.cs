@@ -34,7 +34,8 @@ public class DeskController : MonoBehaviour
 	}
 
 	void OnEnable() {
-        QuestManager = (QuestManagerBasic)(Player.Current.GetComponent(ManagerType));
+        // The Player's managers stand on its folders (its children).
+        QuestManager = (QuestManagerBasic)Player.Current.GetComponentsInChildren(ManagerType, true)[0];
         QuestManager.OnUpdate += Refresh;
         // Refreshes on inventory changes as well as on quest updates.
         QuestManager.Player.Items.ItemsUpdatedEvent += OnItems;
@@ -48,7 +49,7 @@ public class DeskController : MonoBehaviour
         QuestManager.Player.Items.ItemsUpdatedEvent -= OnItems;
     }
 
-    void OnItems(int _pId, int _pCount)
+    void OnItems(int _pId, int _pCount, Mimenia.SDK.Plugins.StatisticTag _statisticTag)
     {
         Refresh();
     }

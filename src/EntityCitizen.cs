@@ -127,6 +127,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         map.IsDraggable = false;
         map.IsDynamic = true;
         map.IsClickableSet(this, true, 5);
+        map.OnSelectFirst += OnTap;
 
         // While a building is dragged, a citizen headed for that building picks a new destination.
         GameCamera.instance.onDragCellProgress += CancelMoving;
@@ -176,6 +177,33 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         OnGlobalSold.Execute(this, Quest);
         OnSold.Execute(this, Quest);
         return true;
+    }
+
+    /// <summary>
+    /// A tap on the citizen (or its quest bubble) hands in the goods that its quest asks and takes the reward; without
+    /// them, what is missing is shown (offered for gems: once bought, the quest is handed in).
+    /// </summary>
+    public bool OnTap(bool _isMine)
+    {
+        if (!_isMine || Quest == null)
+            return false;
+
+        if (!TryCompleteQuest())
+            Payment.PurchaseShortage(Quest.tasks.ConvertAll(_task => _task.Item), Mimenia.SDK.Plugins.StatisticTag.QUEST,
+                () => TryCompleteQuest(), () => { });
+        return true;
+    }
+
+    private UnitPath questPoint, path;
+
+    /// <summary>
+    /// Waypoints (CustomerSpawner's) that the citizen walks when no building is its target: _path, or with a quest,
+    /// _questPoint, where it waits for the player.
+    /// </summary>
+    public void SetPath(UnitPath _questPoint, UnitPath _path)
+    {
+        questPoint = _questPoint;
+        path = _path;
     }
 
     private void TakeReward()
@@ -422,8 +450,12 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             target = null;
             targetPrevious = null;
-            // With no valid target, the citizen wanders within a 2x2 area around itself.
-            unit.MoveAround(ViewObjectPosition, Vector2.one * 2);
+            // With no valid target, the citizen walks its waypoints, or else wanders within a 2x2 area around itself.
+            UnitPath waypoints = Quest != null ? questPoint : path;
+            if (waypoints != null && !waypoints.IsEmtpy())
+                unit.MoveAround(waypoints, waypoints.GetNearest(ViewObjectPosition));
+            else
+                unit.MoveAround(ViewObjectPosition, Vector2.one * 2);
         }
 
         if (Quest != null && ViewObject != null)

@@ -55,7 +55,7 @@ public class EntityDelivery : EntityBase {
 
     //действительно удалён
     //В открытом списке квестов отображать такие (к примеру: 1 и 2 активных, 3 удален), с соответствующими таймерами для каждого
-    private Dictionary<CarQuestInfo, long> DeletedCarQuestsManager = new Dictionary<CarQuestInfo, long>();
+    public Dictionary<CarQuestInfo, long> DeletedCarQuestsManager = new Dictionary<CarQuestInfo, long>();
 
     /// <summary>
     /// Dictionary.Add throws if the same order is deleted twice while still tracked.
@@ -136,6 +136,7 @@ public class EntityDelivery : EntityBase {
                 RefreshCarQuests();
             return carQuests;
         }
+        set { carQuests = value; }
     }
 
     [SerializeField] [Tooltip("Количество айтемов, вызывающее генерацию специальных квестов")]

@@ -13,10 +13,19 @@ public class QuestInfo
 	/// <summary> The goods asked, one task each (generated quests). </summary>
 	public List<QuestTask> tasks = new List<QuestTask>();
 	public QuestComplexity complex;
+	/// <summary> Active from its giving; Complete once handed in. </summary>
+	public QuestState state;
 
 	/// <summary> The current player holds every good asked, so the quest can be handed in. </summary>
 	public bool ready
 	{
 		get { return tasks.TrueForAll(t => Mimenia.SDK.Player.Current.Items.CanRemoveItem(t.Item)); }
 	}
+}
+
+/// <summary> Where a given quest stands. </summary>
+public enum QuestState
+{
+	Active,
+	Complete
 }

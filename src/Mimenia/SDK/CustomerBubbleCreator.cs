@@ -27,7 +27,8 @@ namespace Mimenia.SDK
 		}
 
 		static void ShowBubble (EntityCitizen _entityCitizen, QuestInfo _questInfo) {
-			MakeBubble(_questInfo, _entityCitizen.BubbleNode, "questBubble");
+			// A tap on the bubble is a tap on the citizen: it hands the goods in.
+			MakeBubble(_questInfo, _entityCitizen.BubbleNode, "questBubble", () => _entityCitizen.OnTap(true));
 		}
 
 		static void OnSell(EntityBase _customer, QuestInfo _questInfo)
@@ -36,13 +37,14 @@ namespace Mimenia.SDK
             Bubbles.Hide(group, 3);
         }
 
-        static BubbleGroup MakeBubble(QuestInfo _info, Transform _bubbleNode, string _name = "")
+        static BubbleGroup MakeBubble(QuestInfo _info, Transform _bubbleNode, string _name = "", Action _onClick = null)
         {
             // Only the first task's item is shown, so multi-task quests show one icon.
             if (_info == null || _info.tasks.Count == 0 || _bubbleNode == null) return null;
             var data = ItemDatabase.instance[_info.tasks.First(null).itemID];
 
-            var icon = Bubbles.BCustom( data.icon );
+            var icon = (IconBubble)Bubbles.BCustom( data.icon );
+            icon.Set(data.icon, _onClick);
             return Bubbles.ShowCustom(_bubbleNode, _name, icon);
         }
         #endregion

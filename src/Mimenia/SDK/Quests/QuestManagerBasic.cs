@@ -18,6 +18,29 @@ namespace Mimenia.SDK.Quests
 
 		protected readonly HashSet<string> completedPremades = new HashSet<string>();
 
+		/// <summary> The quests given and not yet handed in or dropped, in the order given. </summary>
+		public readonly List<QuestInfo> ActiveQuests = new List<QuestInfo>();
+
+		/// <summary> The quests are not shown (as on a quest desk) while set. </summary>
+		public bool hideQuests;
+
+		/// <summary> Raised when a quest is given, handed in or dropped. </summary>
+		public event Action OnUpdate;
+
+		/// <summary> Drops the quest from the active ones. </summary>
+		protected void Remove(QuestInfo _quest)
+		{
+			if (ActiveQuests.Remove(_quest))
+				OnUpdate.Execute();
+		}
+
+		private QuestInfo Give(QuestInfo _quest)
+		{
+			ActiveQuests.Add(_quest);
+			OnUpdate.Execute();
+			return _quest;
+		}
+
 		/// <summary>
 		/// The generator's first premade quest not done yet; otherwise MinTasks..MaxTasks of its goods (each asked once, 1..Count
 		/// of it), rewarded with coins and experience by the goods' BasicPrice times CoinsKoef and ExpKoef.
@@ -35,7 +58,7 @@ namespace Mimenia.SDK.Quests
 					quest.tasks.Add(new QuestTask(new Item(item)));
 				foreach (Item item in premade.Reward)
 					quest.rewards.Add(new QuestReward { itemID = item.id, itemCount = item.Count });
-				return quest;
+				return Give(quest);
 			}
 			var goods = new List<Item>(_generator.Requests);
 			int count = Mathf.Min(Random.Range(_generator.MinTasks, _generator.MaxTasks + 1), goods.Count);
@@ -50,7 +73,7 @@ namespace Mimenia.SDK.Quests
 			}
 			quest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.basicCurrencyId, itemCount = (long)(price * _generator.CoinsKoef) });
 			quest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.expId, itemCount = (long)(price * _generator.ExpKoef) });
-			return quest;
+			return Give(quest);
 		}
 
 		/// <summary> Takes the asked goods from the player; false (and nothing taken) if one is short. </summary>
@@ -65,6 +88,8 @@ namespace Mimenia.SDK.Quests
 				Player.Items.RemoveItem(task.Item);
 			if (_quest.complex == QuestComplexity.Premade)
 				completedPremades.Add(_quest.id);
+			_quest.state = QuestState.Complete;
+			Remove(_quest);
 			return true;
 		}
 

@@ -15,6 +15,7 @@ namespace Mimenia.SDK.Quests
 		public void forceReject(QuestInfo _quest)
 		{
 			completedPremades.Remove(_quest.id);
+			Remove(_quest);
 		}
 
 		public void ResetCompletionFlag(string _complexID)
