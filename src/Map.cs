@@ -14,6 +14,11 @@ public class Map : MonoBehaviour
 
 	public static Map instance;
 
+	/// <summary>
+	/// Raised with the grid's centre, width and depth when its nodes change (a map object takes its place).
+	/// </summary>
+	public static event Action<Vector3, int, int> onGridUpdate;
+
 	public MapControlMode currentMode = MapControlMode.Normal;
 
 	public MapObject CurrenltyDragged { get; private set; }
@@ -99,6 +104,7 @@ public class Map : MonoBehaviour
 				_object.SafetyNodes.Add(node);
 			}
 		}
+		onGridUpdate?.Invoke(grid.center, grid.width, grid.depth);
 	}
 
 	private static void Release(MapObject _object)
