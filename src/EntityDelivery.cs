@@ -246,11 +246,16 @@ public class EntityDelivery : EntityBase {
 
     //взаимодействие с 3Dшным объектом машиной
     public bool OnTap(bool isCurrent) {
-        // Returns false after paying a reward, and true when the order window opens.
+        // Returns false after paying a reward, and true when the order or progress window opens.
         if (isCurrent && Vehicle != null) {
             if (CanTakeReward) {
                 TakeCarReward();
                 return false;
+            }
+            else if (jobs.GotJob()) {
+                // The car is away: the progress window shows its cooldown.
+                WindowBase.Open<UIProgressDelivery>().Open(this);
+                return true;
             }
             else {
                 GUIManager.Instance.GetWindow<UICarQuests>().Open();

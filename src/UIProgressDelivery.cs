@@ -22,6 +22,7 @@ public class UIProgressDelivery : WindowBase
     private ExpSlider slider;
 
     private ComponentJobQueueData jobData;
+    private EntityDelivery delivery;
     private int max = 60;
 
     public void SetMax(int _max)
@@ -96,8 +97,7 @@ public class UIProgressDelivery : WindowBase
         {
             // Gems are taken inside CanSpeedUp before the job completes; on failure the gem shop
             // opens instead.
-            jobData.DoCurrentJob();
-            DeliveryStation.Instance.SpeedUp();
+            delivery.SpeedUp();
         }
         else
         {
@@ -112,7 +112,7 @@ public class UIProgressDelivery : WindowBase
     {
         int price = Player.Current.Quests.DeliverySpeedUpPrice;
 
-        if (Player.Current.Items.RemoveItem(Player.Current.Items.Gems, price, DeliveryStation.Instance.car.gameObject, StatisticTag.SPEEDUP_CAR))
+        if (Player.Current.Items.RemoveItem(Player.Current.Items.Gems, price, delivery.ViewGameObject, StatisticTag.SPEEDUP_CAR))
         {
             return true;
         }
@@ -132,6 +132,7 @@ public class UIProgressDelivery : WindowBase
             return false;
         }
 
+        delivery = _entity as EntityDelivery;
         Subscribe(data);
         priceText.text = Player.Current.Quests.DeliverySpeedUpPrice.ToString();
 

@@ -31,6 +31,8 @@ namespace Mimenia.SDK.GUI
 			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
 			{ "AchievementInterface.achievementsPool", "AchievementLine" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
+			{ "UICarQuests.orders", "UIOrderItem" },
+			{ "UICarQuests.tasks", "UIOrderTaskItem" },
 		};
 
 		/// <summary>
