@@ -183,7 +183,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     /// A tap on the citizen (or its quest bubble) hands in the goods that its quest asks and takes the reward; without
     /// them, what is missing is shown (offered for gems: once bought, the quest is handed in).
     /// </summary>
-    public bool OnTap(bool _isMine)
+    public virtual bool OnTap(bool _isMine)
     {
         if (!_isMine || Quest == null)
             return false;

@@ -37,10 +37,10 @@ public class GirlSpawner : MonoBehaviour
 
 	public bool IsTutorial()
 	{
-		QuestData quest = Player.Current.Quests.QuestsSpecial.Quests.ToList().Find(x => x.Title.Tag == "Girl");
-		// Tutorial while the "Girl" special quest exists, is incomplete, and the player level has
-		// not passed its level.
-		return quest != null && !Player.Current.Quests.IsComplete(quest) && Player.Current.level <= quest.Level;
+		QuestActionsOrder quest = QuestActionsOrder.Existing.Find(x => x.OwnerQuest.id == "Girl");
+		// Tutorial while the "Girl" story quest exists, is incomplete (not given, or given and not past its
+		// last act), and the player level has not passed its level.
+		return quest != null && !(quest.IsGiven && quest.Active == null) && Player.Current.level <= quest.OwnerQuest.Level;
 	}
 
 	private void DoSpawn()
