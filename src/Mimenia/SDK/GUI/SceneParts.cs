@@ -33,6 +33,10 @@ namespace Mimenia.SDK.GUI
 			{ "UIGiftInterface.items", "ItemPrefab" },
 			{ "UICarQuests.orders", "UIOrderItem" },
 			{ "UICarQuests.tasks", "UIOrderTaskItem" },
+			{ "ShopWindow.list", "ShopItemPrefab" },
+			{ "UIProduceInterface.recipes", "RecipePrefab" },
+			{ "RecipePrefab.ingredients", "TaskBubble" },
+			{ "UILevelUpInterface.rewards", "ItemPrefab" },
 		};
 
 		/// <summary>
@@ -45,6 +49,8 @@ namespace Mimenia.SDK.GUI
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
 			{ "GUIManager.mainUI", "HUD" },
 			{ "HUD.particlesPrefab", "UnityEngine.ParticleSystem, UnityEngine" },
+			{ "UIProduceInterface.draggerPrefab", "UnityEngine.UI.Image, UnityEngine" },
+			{ "UISpeedUp.speedUpButton", "UISpeedUpButton" },
 		};
 
 		/// <summary>
@@ -58,6 +64,8 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.cancelDragButton", "dragPanel" },
 			{ "HUD.storeButton", "dragPanel" },
 			{ "HUD.sellButton", "dragPanel" },
+			{ "TaskItem.image", "jobFrame" },
+			{ "TaskItem.speedUpButton", "buyFrame" },
 		};
 
 		/// <summary>
@@ -81,6 +89,15 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.cancelDragButton", () => Map.instance.CancelDrag() },
 			{ "HUD.storeButton", () => UIMoveBuildingsInStorage.Show(Map.instance.CurrenltyDragged.data.Entity) },
 			{ "HUD.sellButton", () => UISaleBuilding.Show(Map.instance.CurrenltyDragged.data.Entity) },
+		};
+
+		/// <summary>
+		/// Values that the scene gives a component's serialized fields (as JSON), by type name.
+		/// </summary>
+		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+		{
+			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
+				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
 		};
 
 		/// <summary>
@@ -123,6 +140,9 @@ namespace Mimenia.SDK.GUI
 			// The settings window holds a toggle for each language.
 			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
 				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
+			// The population's counter and the shop's button.
+			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
+			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
 		}
@@ -140,7 +160,11 @@ namespace Mimenia.SDK.GUI
 			var go = Child(_type.Name, _parent);
 			bool active = go.activeSelf;
 			go.SetActive(false);
-			var component = Fill(go.AddComponent(_type), 0, null, _type.Name);
+			var component = go.AddComponent(_type);
+			string values;
+			if (Values.TryGetValue(_type.Name, out values))
+				JsonUtility.FromJsonOverwrite(values, component);
+			Fill(component, 0, null, _type.Name);
 			go.SetActive(active);
 			return component;
 		}
