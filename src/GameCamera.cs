@@ -318,7 +318,8 @@ public class GameCamera : MonoBehaviour {
 				}
 			} else if (!longPressed) {
 				RaycastHit hit;
-				Transform clicked = Physics.Raycast(camera.MouseRay(), out hit, 500, LayersManager.clickable) ? hit.transform : null;
+				// Walkers stand on the clickers' layer (roads and paths are built through them); a click hits them too.
+				Transform clicked = Physics.Raycast(camera.MouseRay(), out hit, 500, LayersManager.clickable | 1 << LayersManager.clickerLayer) ? hit.transform : null;
 				OnClick.Execute(clicked);
 				if (clicked == null) {
 					OnEmptyClick.Execute();

@@ -84,6 +84,8 @@ namespace Tests
 		{
 			NewProcess();
 			Engine.ResourcesFolder = Resources();
+			// The game's runtime initializers run once, as the start program runs them before the scene.
+			Engine.Start(typeof(AnimatableSortingOrder).Assembly);
 			Program.BuildScene();
 			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
 		}
