@@ -78,6 +78,8 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         Player.OnBeforeLoad += (_player, _b) =>
         {
             nextTimer = 0;
+            // Citizens that went with their player (destroyed unasked) give up their slots.
+            CurrentCustomers.RemoveAll(_citizen => _citizen == null);
             if (timer != null)
             {
                 Player.Current.StopCoroutine(timer);

@@ -14,7 +14,10 @@ namespace Tests
             Engine.Reset();
             GameStart.ForgetPopulation();
             GameStart.Data(false);
+            // The towns belong to a player, as the game's handlers of their jobs ask.
+            Player player = GameStart.StartPlayer(0);
             var town = new GameObject("Entities").AddComponent<EntitiesController>();
+            town.Player = player;
 
             EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, town);
             var jobs = farm.GetData<ComponentJobQueueData>();
@@ -23,6 +26,7 @@ namespace Tests
             Assert.Equal(EntityState.BUSY, farm.CurrentEntityState);
 
             var loadedTown = new GameObject("Entities").AddComponent<EntitiesController>();
+            loadedTown.Player = player;
             loadedTown.Deserialize(JsonObject.FromJson(town.Serialize().ToJson()));
             EntityBase loaded = loadedTown.GetEntityByID(farm.ID);
             var loadedJobs = loaded.GetData<ComponentJobQueueData>();
