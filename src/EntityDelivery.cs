@@ -55,7 +55,7 @@ public class EntityDelivery : EntityBase {
 
     //действительно удалён
     //В открытом списке квестов отображать такие (к примеру: 1 и 2 активных, 3 удален), с соответствующими таймерами для каждого
-    private Dictionary<CarQuestInfo, long> DeletedCarQuestsManager = new Dictionary<CarQuestInfo, long>();
+    public Dictionary<CarQuestInfo, long> DeletedCarQuestsManager = new Dictionary<CarQuestInfo, long>();
 
     /// <summary>
     /// Dictionary.Add throws if the same order is deleted twice while still tracked.
@@ -136,6 +136,7 @@ public class EntityDelivery : EntityBase {
                 RefreshCarQuests();
             return carQuests;
         }
+        set { carQuests = value; }
     }
 
     [SerializeField] [Tooltip("Количество айтемов, вызывающее генерацию специальных квестов")]
@@ -245,11 +246,16 @@ public class EntityDelivery : EntityBase {
 
     //взаимодействие с 3Dшным объектом машиной
     public bool OnTap(bool isCurrent) {
-        // Returns false after paying a reward, and true when the order window opens.
+        // Returns false after paying a reward, and true when the order or progress window opens.
         if (isCurrent && Vehicle != null) {
             if (CanTakeReward) {
                 TakeCarReward();
                 return false;
+            }
+            else if (jobs.GotJob()) {
+                // The car is away: the progress window shows its cooldown.
+                WindowBase.Open<UIProgressDelivery>().Open(this);
+                return true;
             }
             else {
                 GUIManager.Instance.GetWindow<UICarQuests>().Open();

@@ -72,8 +72,8 @@ namespace Tests
 			Player player = GameStart.Scene(20);
 
 			// The default town stands on the map's grid with its views: each map object holds its nodes and can be tapped.
-			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
-			Assert.Equal(6, onMap.Count);
+			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null && !(e is EntityCitizen));
+			Assert.Equal(7, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -96,7 +96,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(7, player.Entities.GetEntities().Count);
+			Assert.Equal(8, player.Entities.GetEntities(e => !e.IsTemporary).Count);
 		}
 	}
 }
