@@ -68,6 +68,7 @@ namespace Tests
 		/// </summary>
 		internal static void Data(bool _areas = true)
 		{
+			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			new GameObject("DataManager").AddComponent<DataManager>();
 			if (_areas)
