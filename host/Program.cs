@@ -3,9 +3,12 @@
 // at a fixed frame time for the seconds given as its argument, sends OnApplicationQuit and ends. The stand-in of the
 // game's profile server runs beside it, on this machine.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -39,15 +42,20 @@ public static class Program
 		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), typeof(AnimatableSortingOrder).Assembly);
 	}
 
-	/// <summary>Creates the scene's objects in order: name, tag, parent, active flag, and components with their serialized fields.</summary>
-	static void BuildScene(string file, System.Reflection.Assembly game)
+	/// <summary>Creates the scene's objects in order: name, tag, parent, active flag, and components with their serialized fields.
+	/// A field that refers to an object gets it once every object exists: a scene object by its name (the component of the
+	/// field's type on it), a database entry by its id, other assets by their Resources path; a list gets one for each.</summary>
+	static void BuildScene(string file, Assembly game)
 	{
+		var named = new Dictionary<string, GameObject>();
+		var references = new List<(Component, JObject)>();
+		var objects = new List<(GameObject, bool)>();
 		foreach (JObject o in JObject.Parse(File.ReadAllText(file))["objects"])
 		{
 			var go = new GameObject((string)o["name"]);
 			go.SetActive(false);
 			if (o["tag"] != null) go.tag = (string)o["tag"];
-			if (o["parent"] != null) go.transform.SetParent(GameObject.Find((string)o["parent"]).transform, false);
+			if (o["parent"] != null) go.transform.SetParent(named[(string)o["parent"]].transform, false);
 			foreach (JObject c in o["components"] ?? new JArray())
 			{
 				var name = (string)c["type"];
@@ -55,8 +63,61 @@ public static class Program
 					?? throw new InvalidOperationException("scene.json: no type " + name);
 				var component = go.GetComponent(type) ?? go.AddComponent(type);
 				if (c["fields"] != null) JsonUtility.FromJsonOverwrite(c["fields"].ToString(), component);
+				if (c["fields"] != null) references.Add((component, (JObject)c["fields"]));
 			}
-			go.SetActive((bool?)o["active"] ?? true);
+			named[go.name] = go;
+			objects.Add((go, (bool?)o["active"] ?? true));
 		}
+		// As Unity's scene load: each object wakes with its fields and references set, in order (the databases first).
+		foreach (var (go, active) in objects)
+		{
+			foreach (var (component, fields) in references.Where(r => r.Item1.gameObject == go))
+				Resolve(component, fields, named);
+			go.SetActive(active);
+		}
+	}
+
+	static void Resolve(Component component, JObject fields, Dictionary<string, GameObject> named)
+	{
+		foreach (var field in fields)
+		{
+			var info = component.GetType().GetField(field.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			for (var t = component.GetType(); info == null && t != null; t = t.BaseType)
+				info = t.GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			var type = info?.FieldType;
+			var element = type == null ? null : type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : type;
+			if (element == null || !typeof(UnityEngine.Object).IsAssignableFrom(element))
+				continue;
+			if (element == type)
+			{
+				info.SetValue(component, Reference(field.Value, element, named));
+				continue;
+			}
+			var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+			foreach (var item in field.Value)
+				list.Add(Reference(item, element, named));
+			if (type.IsArray)
+			{
+				var array = Array.CreateInstance(element, list.Count);
+				list.CopyTo(array, 0);
+				info.SetValue(component, array);
+			}
+			else
+				info.SetValue(component, list);
+		}
+	}
+
+	static UnityEngine.Object Reference(JToken value, Type type, Dictionary<string, GameObject> named)
+	{
+		if (value.Type == JTokenType.Integer)
+			return new Database[] { DataManager.items, DataManager.entities, DataManager.tasks }.Select(d => d?[(int)value]).FirstOrDefault(type.IsInstanceOfType);
+		var name = (string)value;
+		if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+		{
+			if (!named.TryGetValue(name, out var go))
+				throw new InvalidOperationException("scene.json: no object " + name);
+			return type == typeof(GameObject) ? go : go.GetComponent(type);
+		}
+		return Resources.Load(name, type);
 	}
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 /// </summary>
 public enum TraningAnimationEnum
 {
+    camera_move,
 }
 
 /// <summary>

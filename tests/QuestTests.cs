@@ -1,6 +1,7 @@
 using System;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Tutorial;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -14,38 +15,26 @@ namespace Tests
 	[Collection("Engine")]
 	public class QuestTests : IDisposable
 	{
-		private GameObject quest;
-
 		public QuestTests()
 		{
 			Engine.Reset();
 			GameStart.ForgetPopulation();
-			GameStart.Town();
+			GameStart.NewDevice();
 		}
 
 		public void Dispose()
 		{
-			Object.DestroyImmediate(quest);
 			Engine.Reset();
 			GameStart.ForgetPopulation();
 		}
 
 		[Fact]
-		public void AQuestCountsProductionSurvivesALoadCompletesAndGivesItsReward()
+		public void TheSceneQuestCountsProductionSurvivesALoadCompletesAndGivesItsReward()
 		{
-			// One act: start producing wheat twice; the quest gives 50 coins.
-			quest = new GameObject("Quest");
-			QuestActionsOrder order = quest.AddComponent<QuestActionsOrder>();
-			order.OwnerQuest = new QuestInfo { id = "wheat", Level = 1 };
-			order.OwnerQuest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.basicCurrencyId, itemCount = 50 });
-			QuestActions act = quest.AddComponent<QuestActions>();
-			QuestLogicUseRecipe recipe = quest.AddComponent<QuestLogicUseRecipe>();
-			recipe.Item = ItemDatabase.instance[4];
-			recipe.Count = 2;
-			act.Stages.Add(recipe);
-			order.Acts.Add(act);
-
-			Player player = GameStart.StartPlayer(1);
+			// The scene's quest "wheat": start producing wheat twice; it gives 50 coins.
+			Player player = GameStart.Scene(1);
+			QuestActionsOrder order = QuestActionsOrder.Existing.Find(q => q.OwnerQuest.id == "wheat");
+			QuestActions act = order.Acts[0];
 			Assert.Same(act, order.Active);
 			int updates = 0;
 			CBQuestManager.OnQuestUpdateProgress = (_act, _logic) => updates++;
@@ -56,6 +45,7 @@ namespace Tests
 			Assert.False(act.IsComplete);
 			Assert.False(order.TakeReward());
 
+			Tutorial.Existing.ForEach(t => t.Stop());
 			player.Save();
 			Object.DestroyImmediate(player.gameObject);
 			Assert.False(act.IsPlaying);

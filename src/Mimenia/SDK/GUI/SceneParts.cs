@@ -130,6 +130,11 @@ namespace Mimenia.SDK.GUI
 					if (!Cells.TryGetValue(_path + "." + field.Name, out cell))
 						Cells.TryGetValue(type.Name + "." + field.Name, out cell);
 					Extras.TryGetValue(type.Name + "." + field.Name, out extra);
+					if (fieldType.IsArray && Keyed(fieldType.GetElementType()) != null && ((Array)field.GetValue(_component) ?? new int[0]).Length == 0)
+					{
+						field.SetValue(_component, Entries(fieldType.GetElementType(), field.Name, _component.transform, _depth, _path + "." + field.Name));
+						continue;
+					}
 					if (fieldType.IsArray)
 					{
 						var array = (Array)field.GetValue(_component);
@@ -157,6 +162,37 @@ namespace Mimenia.SDK.GUI
 				}
 			}
 			return _component;
+		}
+
+		/// <summary>
+		/// The enum field that keys the entries of a list of a serializable class (such as an animation and its
+		/// animator): the scene holds one entry for each of its values.
+		/// </summary>
+		private static FieldInfo Keyed(Type _type)
+		{
+			if (_type.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(_type) || !_type.IsDefined(typeof(SerializableAttribute), false))
+				return null;
+			var first = _type.GetFields(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault();
+			return first != null && first.FieldType.IsEnum ? first : null;
+		}
+
+		private static Array Entries(Type _type, string _name, Transform _parent, int _depth, string _path)
+		{
+			var values = Enum.GetValues(Keyed(_type).FieldType);
+			var array = Array.CreateInstance(_type, values.Length);
+			for (int i = 0; i < values.Length; i++)
+			{
+				var entry = Activator.CreateInstance(_type);
+				foreach (var field in _type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (field.FieldType.IsEnum)
+						field.SetValue(entry, values.GetValue(i));
+					else if (field.GetValue(entry) == null)
+						field.SetValue(entry, Part(field.FieldType, _name + values.GetValue(i), _parent, _depth, null, _path));
+				}
+				array.SetValue(entry, i);
+			}
+			return array;
 		}
 
 		private static object Part(Type _type, string _name, Transform _parent, int _depth, string _cell, string _path)
