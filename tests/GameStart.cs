@@ -41,6 +41,11 @@ namespace Tests
 		internal static void NewProcess()
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// The tutorials that ran in the last start, and what they blocked.
+			((IList)typeof(Tutorials).GetField("Active", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((IDictionary)typeof(GameCamera).GetField("blocks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((IDictionary)typeof(GameCamera).GetField("allowances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			GameCamera.UpdateRestrictions();
 			Social.Active = new Local();
 			SocialManager.Login();
 		}

@@ -1,8 +1,10 @@
 using System;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -65,6 +67,37 @@ namespace Tests
 			Assert.Null(order.Active);
 			Assert.False(order.TakeReward());
 			CBQuestManager.OnQuestUpdateProgress = null;
+		}
+
+		[Fact]
+		public void AStoryQuestShowsInTheActiveListAndItsRewardIsTakenThroughTheQuestWindow()
+		{
+			Player player = GameStart.Scene();
+			UiActiveQuestButton button = HUD.instance.GetComponentInChildren<UiActiveQuestButton>();
+			Assert.True(button.currentIsNew);
+
+			// A tap on the quest opens its window: one step, 0 of 2, no reward to take yet.
+			button.GetComponentInChildren<Button>().onClick.Invoke();
+			QuestsInterface window = GUIManager.Instance.GetWindow<QuestsInterface>();
+			Assert.True(window.IsOpened);
+			Assert.False(button.currentIsNew);
+			QuestObjectiveItem step = window.GetComponentInChildren<QuestObjectiveItem>();
+			Assert.Equal("0/2", step.transform.Find("progress").GetComponent<Text>().text);
+			Button take = window.transform.Find("takeButton").GetComponent<Button>();
+			Assert.False(take.gameObject.activeSelf);
+
+			// Producing wheat twice completes it; the window shows the reward's button, which pays 50 coins.
+			EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, player.Entities);
+			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			Assert.Equal("2/2", step.transform.Find("progress").GetComponent<Text>().text);
+			Assert.True(take.gameObject.activeSelf);
+			int coins = player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+			take.onClick.Invoke();
+			Assert.Equal(coins + 50, player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+			Assert.False(window.IsOpened);
+			Engine.Step(0.02f);
+			Assert.Null(HUD.instance.GetComponentInChildren<UiActiveQuestButton>());
 		}
 	}
 }

@@ -29,7 +29,9 @@ namespace Mimenia.SDK.GUI
 			{ "UIBank.bundles", "BankBundlePrefab" },
 			{ "UIFriendsInterface.friendsList", "FriendsIcon" },
 			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
-			{ "AchievementInterface.achievementsPool", "AchievementLine" },
+			{ "UIAchievementInterface.achievementsPool", "AchievementLine" },
+			{ "UIActiveQuest.buttons", "UiActiveQuestButton" },
+			{ "QuestsInterface.objectives", "QuestObjectiveItem" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
 			{ "ShopWindow.list", "ShopItemPrefab" },
 		};
@@ -92,8 +94,9 @@ namespace Mimenia.SDK.GUI
 				var counter = Add(typeof(UIItemCountSlider), root.GetComponentInChildren<HUD>(true).transform);
 				JsonUtility.FromJsonOverwrite("{\"itemId\":" + JObject.Parse(items.text)[Counters[i]] + "}", counter);
 			}
-			// The population's counter and the shop's button.
+			// The population's counter, the list of the active quests and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
+			Add(typeof(UIActiveQuest), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
