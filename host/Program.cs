@@ -77,20 +77,33 @@ public static class Program
 		}
 	}
 
-	static void Resolve(Component component, JObject fields, Dictionary<string, GameObject> named)
+	/// <summary>Sets the references that the fields give, in the target and in the serializable classes it holds.</summary>
+	static void Resolve(object target, JObject fields, Dictionary<string, GameObject> named)
 	{
 		foreach (var field in fields)
 		{
-			var info = component.GetType().GetField(field.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			for (var t = component.GetType(); info == null && t != null; t = t.BaseType)
-				info = t.GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			FieldInfo info = null;
+			for (var t = target.GetType(); info == null && t != null; t = t.BaseType)
+				info = t.GetField(field.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
 			var type = info?.FieldType;
 			var element = type == null ? null : type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : type;
-			if (element == null || !typeof(UnityEngine.Object).IsAssignableFrom(element))
+			if (element == null || element.IsValueType || element == typeof(string))
 				continue;
+			var value = info.GetValue(target);
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(element))
+			{
+				// A serializable class, or a list of them, whose fields may refer to objects in turn.
+				if (element == type && value != null && field.Value is JObject inner)
+					Resolve(value, inner, named);
+				else if (element != type && value is IList items && field.Value is JArray jarray)
+					for (int i = 0; i < items.Count && i < jarray.Count; i++)
+						if (items[i] != null && jarray[i] is JObject item)
+							Resolve(items[i], item, named);
+				continue;
+			}
 			if (element == type)
 			{
-				info.SetValue(component, Reference(field.Value, element, named));
+				info.SetValue(target, Reference(field.Value, element, named));
 				continue;
 			}
 			var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
@@ -100,10 +113,10 @@ public static class Program
 			{
 				var array = Array.CreateInstance(element, list.Count);
 				list.CopyTo(array, 0);
-				info.SetValue(component, array);
+				info.SetValue(target, array);
 			}
 			else
-				info.SetValue(component, list);
+				info.SetValue(target, list);
 		}
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using Mimenia.SDK;
-using Mimenia.SDK.Audio;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using UnityEngine;

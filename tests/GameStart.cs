@@ -83,14 +83,20 @@ namespace Tests
 
 		/// <summary>
 		/// A new start of the game, signed out: the start program's scene (host/scene.json with the GUI), run until its
-		/// Player is loaded.
+		/// Player is loaded. The tutorial that a new profile starts with is stopped, unless _tutorial.
 		/// </summary>
-		internal static Player Scene(int _frames = 5)
+		internal static Player Scene(int _frames = 5, bool _tutorial = false)
 		{
 			NewProcess();
 			Engine.ResourcesFolder = Resources();
 			Program.BuildScene();
-			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+			Player player = Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+			if (!_tutorial)
+			{
+				Mimenia.SDK.Tutorial.Tutorial.Existing.ForEach(t => t.Stop());
+				Engine.Step(0.02f);
+			}
+			return player;
 		}
 
 		/// <summary>

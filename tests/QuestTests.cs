@@ -2,7 +2,6 @@ using System;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -47,7 +46,6 @@ namespace Tests
 			Assert.False(act.IsComplete);
 			Assert.False(order.TakeReward());
 
-			Tutorial.Existing.ForEach(t => t.Stop());
 			player.Save();
 			Object.DestroyImmediate(player.gameObject);
 			Assert.False(act.IsPlaying);

@@ -35,7 +35,7 @@ namespace Tests
 		[Fact]
 		public void TheFirstTutorialRunsToItsEndByTaps()
 		{
-			Player player = GameStart.Scene();
+			Player player = GameStart.Scene(_tutorial: true);
 			Tutorial intro = Tutorial.Existing.Find(t => t.SavegameKey == "intro");
 			UITutorialInterface dialog = GUIManager.Instance.GetWindow<UITutorialInterface>();
 			Assert.True(Tutorials.IsPlaying(intro));

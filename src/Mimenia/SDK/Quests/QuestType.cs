@@ -13,5 +13,6 @@ namespace Mimenia.SDK.Quests
         BuildHouse,
         Decor,
         Bee,
+        TAP_TO_CLICKER,
     }
 }
