@@ -66,12 +66,16 @@ public static class Program
 				if (c["fields"] != null) references.Add((component, (JObject)c["fields"]));
 			}
 			named[go.name] = go;
-			objects.Add((go, (bool?)o["active"] ?? true));
+			// A child wakes with its root, as in Unity's hierarchy.
+			if (o["parent"] != null)
+				go.SetActive((bool?)o["active"] ?? true);
+			else
+				objects.Add((go, (bool?)o["active"] ?? true));
 		}
 		// As Unity's scene load: each object wakes with its fields and references set, in order (the databases first).
 		foreach (var (go, active) in objects)
 		{
-			foreach (var (component, fields) in references.Where(r => r.Item1.gameObject == go))
+			foreach (var (component, fields) in references.Where(r => r.Item1.transform.root == go.transform))
 				Resolve(component, fields, named);
 			go.SetActive(active);
 		}

@@ -41,6 +41,7 @@ namespace Tests
 		internal static void NewProcess()
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			ForgetPopulation();
 			// The tutorials that ran in the last start, and what they blocked.
 			((IList)typeof(Tutorials).GetField("Active", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			((IDictionary)typeof(GameCamera).GetField("blocks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
@@ -64,6 +65,7 @@ namespace Tests
 		/// </summary>
 		internal static void Data(bool _areas = true)
 		{
+			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			new GameObject("DataManager").AddComponent<DataManager>();
 			if (_areas)

@@ -71,13 +71,17 @@ namespace Tests
 		public void AStoryQuestShowsInTheActiveListAndItsRewardIsTakenThroughTheQuestWindow()
 		{
 			Player player = GameStart.Scene();
-			UiActiveQuestButton button = HUD.instance.GetComponentInChildren<UiActiveQuestButton>();
-			Assert.True(button.currentIsNew);
+			// The scene's two story quests of level 1, both new.
+			UiActiveQuestButton[] buttons = HUD.instance.GetComponentsInChildren<UiActiveQuestButton>();
+			Assert.Equal(2, buttons.Length);
+			Assert.All(buttons, b => Assert.True(b.currentIsNew));
+			UiActiveQuestButton button = buttons[0];
 
 			// A tap on the quest opens its window: one step, 0 of 2, no reward to take yet.
 			button.GetComponentInChildren<Button>().onClick.Invoke();
 			QuestsInterface window = GUIManager.Instance.GetWindow<QuestsInterface>();
 			Assert.True(window.IsOpened);
+			Assert.Equal("Grow wheat", window.transform.Find("title").GetComponent<Text>().text);
 			Assert.False(button.currentIsNew);
 			QuestObjectiveItem step = window.GetComponentInChildren<QuestObjectiveItem>();
 			Assert.Equal("0/2", step.transform.Find("progress").GetComponent<Text>().text);
@@ -95,7 +99,7 @@ namespace Tests
 			Assert.Equal(coins + 50, player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
 			Assert.False(window.IsOpened);
 			Engine.Step(0.02f);
-			Assert.Null(HUD.instance.GetComponentInChildren<UiActiveQuestButton>());
+			Assert.Single(HUD.instance.GetComponentsInChildren<UiActiveQuestButton>());
 		}
 	}
 }

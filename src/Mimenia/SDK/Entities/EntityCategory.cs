@@ -14,6 +14,7 @@ namespace Mimenia.SDK.Entities
         Decoration,
         Fence,
         Bonuses,
-        MaxPopulation
+        MaxPopulation,
+        Garbage
     }
 }
