@@ -34,6 +34,9 @@ namespace Mimenia.SDK.GUI
 			{ "QuestsInterface.objectives", "QuestObjectiveItem" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
 			{ "ShopWindow.list", "ShopItemPrefab" },
+			{ "UIProduceInterface.recipes", "RecipePrefab" },
+			{ "RecipePrefab.ingredients", "TaskBubble" },
+			{ "UILevelUpInterface.rewards", "ItemPrefab" },
 		};
 
 		/// <summary>
@@ -46,15 +49,8 @@ namespace Mimenia.SDK.GUI
 			{ "UIExtendStorageInterface.extendButton", "SpriteToggle" },
 			{ "GUIManager.mainUI", "HUD" },
 			{ "HUD.particlesPrefab", "UnityEngine.ParticleSystem, UnityEngine" },
-		};
-
-		/// <summary>
-		/// Values that the scene gives a component's serialized fields (as JSON), by type name.
-		/// </summary>
-		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
-		{
-			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
-				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
+			{ "UIProduceInterface.draggerPrefab", "UnityEngine.UI.Image, UnityEngine" },
+			{ "UISpeedUp.speedUpButton", "UISpeedUpButton" },
 		};
 
 		/// <summary>
@@ -68,6 +64,8 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.cancelDragButton", "dragPanel" },
 			{ "HUD.storeButton", "dragPanel" },
 			{ "HUD.sellButton", "dragPanel" },
+			{ "TaskItem.image", "jobFrame" },
+			{ "TaskItem.speedUpButton", "buyFrame" },
 		};
 
 		/// <summary>
@@ -91,6 +89,15 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.cancelDragButton", () => Map.instance.CancelDrag() },
 			{ "HUD.storeButton", () => UIMoveBuildingsInStorage.Show(Map.instance.CurrenltyDragged.data.Entity) },
 			{ "HUD.sellButton", () => UISaleBuilding.Show(Map.instance.CurrenltyDragged.data.Entity) },
+		};
+
+		/// <summary>
+		/// Values that the scene gives a component's serialized fields (as JSON), by type name.
+		/// </summary>
+		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+		{
+			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
+				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
 		};
 
 		/// <summary>
@@ -130,13 +137,13 @@ namespace Mimenia.SDK.GUI
 				var counter = Add(typeof(UIItemCountSlider), root.GetComponentInChildren<HUD>(true).transform);
 				JsonUtility.FromJsonOverwrite("{\"itemId\":" + JObject.Parse(items.text)[Counters[i]] + "}", counter);
 			}
+			// The settings window holds a toggle for each language.
+			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
+				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
 			// The population's counter, the list of the active quests and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(UIActiveQuest), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
-			// The settings window holds a toggle for each language.
-			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
-				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
 			root.SetActive(true);
 			return manager;
 		}
