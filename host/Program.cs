@@ -3,12 +3,9 @@
 // at a fixed frame time for the seconds given as its argument, sends OnApplicationQuit and ends. The stand-in of the
 // game's profile server runs beside it, on this machine.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -25,8 +22,20 @@ public static class Program
 		using var server = new GameServer.ProfileServer(new Uri(Mimenia.SDK.Networking.ServerConfig.uServer).Port,
 			Path.Combine(Engine.DataFolder, "server"));
 		BuildScene();
+		// The platform's account of this device (its sign-in screen is not here): the game signs in with it at start.
+		((UnityEngine.SocialPlatforms.Local)Social.Active).SignIn(SystemInfo.deviceUniqueIdentifier, "Player");
+		Mimenia.SDK.SocialPlatforms.SocialManager.Login();
 		Engine.Run(seconds, FrameTime);
 		var player = Mimenia.SDK.Player.Current;
+		var grid = Pathfinding.AstarPath.active != null ? Pathfinding.AstarPath.active.astarData.gridGraph : null;
+		if (grid != null && Map.instance != null)
+			Debug.Log($"Map: grid of {grid.width} x {grid.depth} nodes of {grid.nodeSize}");
+		if (AreaManager.instance != null)
+			Debug.Log("Zones: " + string.Join(", ", AreaManager.instance.AllAreas.Select(a => $"{a.name} {(a.Unlocked ? "open" : "locked, " + string.Join(" ", a.Price.Select(i => i.Count + " " + i.Data.name)))}")));
+		if (Mimenia.SDK.Road.TheRoad.Instance != null)
+			Debug.Log($"Road: {Mimenia.SDK.Road.TheRoad.Instance.Points.Count} cells, a tile for {Mimenia.SDK.Road.TheRoad.Instance.RoadBuilder?.Pack.price} coins");
+		if (player)
+			Debug.Log("Town: " + string.Join(", ", player.Entities.GetEntities().Select(e => e.EntityData.name + (e.ViewObject != null ? " (view at " + e.ViewObjectWorldPosition + ")" : ""))));
 		if (player)
 			Debug.Log($"Player: level {player.level}, {(int)player.Items.Coins.Count} coins, {(int)player.Items.Gems.Count} gems, "
 				+ $"{(int)player.Items.Experience.Count} experience, {player.Entities.GetEntities().Count} entities, last saved {player.LastSave:u}");
@@ -39,102 +48,13 @@ public static class Program
 	public static void BuildScene()
 	{
 		Mimenia.SDK.GUI.SceneParts.BuildGUI();
-		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), typeof(AnimatableSortingOrder).Assembly);
+		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"));
 	}
 
-	/// <summary>Creates the scene's objects in order: name, tag, parent, active flag, and components with their serialized fields.
-	/// A field that refers to an object gets it once every object exists: a scene object by its name (the component of the
-	/// field's type on it), a database entry by its id, other assets by their Resources path; a list gets one for each.</summary>
-	static void BuildScene(string file, Assembly game)
+	/// <summary>Creates the scene's objects in order (SceneData's format; "parent" names an object above), each awake once built.</summary>
+	static void BuildScene(string file)
 	{
-		var named = new Dictionary<string, GameObject>();
-		var references = new List<(Component, JObject)>();
-		var objects = new List<(GameObject, bool)>();
 		foreach (JObject o in JObject.Parse(File.ReadAllText(file))["objects"])
-		{
-			var go = new GameObject((string)o["name"]);
-			go.SetActive(false);
-			if (o["tag"] != null) go.tag = (string)o["tag"];
-			if (o["parent"] != null) go.transform.SetParent(named[(string)o["parent"]].transform, false);
-			foreach (JObject c in o["components"] ?? new JArray())
-			{
-				var name = (string)c["type"];
-				var type = game.GetType(name) ?? typeof(GameObject).Assembly.GetType(name)
-					?? throw new InvalidOperationException("scene.json: no type " + name);
-				var component = go.GetComponent(type) ?? go.AddComponent(type);
-				if (c["fields"] != null) JsonUtility.FromJsonOverwrite(c["fields"].ToString(), component);
-				if (c["fields"] != null) references.Add((component, (JObject)c["fields"]));
-			}
-			named[go.name] = go;
-			// A child wakes with its root, as in Unity's hierarchy.
-			if (o["parent"] != null)
-				go.SetActive((bool?)o["active"] ?? true);
-			else
-				objects.Add((go, (bool?)o["active"] ?? true));
-		}
-		// As Unity's scene load: each object wakes with its fields and references set, in order (the databases first).
-		foreach (var (go, active) in objects)
-		{
-			foreach (var (component, fields) in references.Where(r => r.Item1.transform.root == go.transform))
-				Resolve(component, fields, named);
-			go.SetActive(active);
-		}
-	}
-
-	/// <summary>Sets the references that the fields give, in the target and in the serializable classes it holds.</summary>
-	static void Resolve(object target, JObject fields, Dictionary<string, GameObject> named)
-	{
-		foreach (var field in fields)
-		{
-			FieldInfo info = null;
-			for (var t = target.GetType(); info == null && t != null; t = t.BaseType)
-				info = t.GetField(field.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			var type = info?.FieldType;
-			var element = type == null ? null : type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : type;
-			if (element == null || element.IsValueType || element == typeof(string))
-				continue;
-			var value = info.GetValue(target);
-			if (!typeof(UnityEngine.Object).IsAssignableFrom(element))
-			{
-				// A serializable class, or a list of them, whose fields may refer to objects in turn.
-				if (element == type && value != null && field.Value is JObject inner)
-					Resolve(value, inner, named);
-				else if (element != type && value is IList items && field.Value is JArray jarray)
-					for (int i = 0; i < items.Count && i < jarray.Count; i++)
-						if (items[i] != null && jarray[i] is JObject item)
-							Resolve(items[i], item, named);
-				continue;
-			}
-			if (element == type)
-			{
-				info.SetValue(target, Reference(field.Value, element, named));
-				continue;
-			}
-			var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-			foreach (var item in field.Value)
-				list.Add(Reference(item, element, named));
-			if (type.IsArray)
-			{
-				var array = Array.CreateInstance(element, list.Count);
-				list.CopyTo(array, 0);
-				info.SetValue(target, array);
-			}
-			else
-				info.SetValue(target, list);
-		}
-	}
-
-	static UnityEngine.Object Reference(JToken value, Type type, Dictionary<string, GameObject> named)
-	{
-		if (value.Type == JTokenType.Integer)
-			return new Database[] { DataManager.items, DataManager.entities, DataManager.tasks }.Select(d => d?[(int)value]).FirstOrDefault(type.IsInstanceOfType);
-		var name = (string)value;
-		if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
-		{
-			if (!named.TryGetValue(name, out var go))
-				throw new InvalidOperationException("scene.json: no object " + name);
-			return type == typeof(GameObject) ? go : go.GetComponent(type);
-		}
-		return Resources.Load(name, type);
+			SceneData.Build(o, o["parent"] != null ? GameObject.Find((string)o["parent"]).transform : null);
 	}
 }

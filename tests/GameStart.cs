@@ -36,17 +36,25 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// No profile loaded before, signed out.
+		/// No profile loaded before, signed out, no scene before.
 		/// </summary>
 		internal static void NewProcess()
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			ForgetPopulation();
 			// The tutorials that ran in the last start, and what they blocked.
 			((IList)typeof(Tutorials).GetField("Active", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			((IDictionary)typeof(GameCamera).GetField("blocks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			((IDictionary)typeof(GameCamera).GetField("allowances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			GameCamera.UpdateRestrictions();
+			// What the objects of a scene that went before left in statics: the map objects' collider queue ran on that
+			// scene's Map, and its road and footpath kept the profile's "roadPoints"/"pathPoints" for themselves.
+			typeof(MapObject).GetField("routine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			ForgetPopulation();
+			((IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// Its profile loader, road and zones kept their handlers of the sign-in and of the taps.
+			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GameCamera).GetField("OnClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(GameCamera).GetField("OnEmptyClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Social.Active = new Local();
 			SocialManager.Login();
 		}
@@ -99,6 +107,17 @@ namespace Tests
 				Engine.Step(0.02f);
 			}
 			return player;
+		}
+
+		/// <summary>
+		/// The next start of the game on this device: what was saved is kept, all else goes, and the scene is built again.
+		/// </summary>
+		internal static Player Restart(int _frames = 5)
+		{
+			PlayerPrefs.Save();
+			Engine.Reset();
+			Engine.DataFolder = Engine.DataFolder;
+			return Scene(_frames);
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Mimenia.SDK.Entities
 {
 	/// <summary>
 	/// The clickers of the map (EntityClicker): a tap on an active one pays Reward to its player, and it
-	/// becomes active again RestoreTime seconds later. A scene object.
+	/// becomes active again RestoreTime seconds later (each frame, the clickers that can be tapped are shown active). A scene object.
 	/// </summary>
 	public class ClickerManager : MonoBehaviour
 	{
@@ -33,12 +33,24 @@ namespace Mimenia.SDK.Entities
 			return true;
 		}
 
+		/// <summary> A clicker that can be tapped is shown active. </summary>
+		private void Update()
+		{
+			if (Player.Current == null)
+				return;
+			foreach (EntityBase entity in Player.Current.Entities.GetEntities(e => e is EntityClicker))
+			{
+				EntityClicker clicker = (EntityClicker)entity;
+				if (clicker.IsAvailable && !clicker.IsActive)
+					clicker.IsActive = true;
+			}
+		}
+
 		private void Restore(EntityClicker _clicker)
 		{
 			if (_clicker == null || _clicker.Player == null)
 				return;
 			_clicker.IsAvailable = true;
-			_clicker.IsActive = true;
 		}
 	}
 }
