@@ -41,6 +41,11 @@ namespace Tests
 		internal static void NewProcess(ISocialPlatform _platform = null)
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// The tutorials that ran in the last start, and what they blocked.
+			((IList)typeof(Tutorials).GetField("Active", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((IDictionary)typeof(GameCamera).GetField("blocks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((IDictionary)typeof(GameCamera).GetField("allowances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			GameCamera.UpdateRestrictions();
 			// What the objects of a scene that went before left in statics: the map objects' collider queue ran on that
 			// scene's Map, and its road and footpath kept the profile's "roadPoints"/"pathPoints" for themselves.
 			typeof(MapObject).GetField("routine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -88,16 +93,22 @@ namespace Tests
 
 		/// <summary>
 		/// A new start of the game (signed out unless a platform is given): the start program's scene (host/scene.json with the GUI), run until its
-		/// Player is loaded.
+		/// Player is loaded. The tutorial that a new profile starts with is stopped, unless _tutorial.
 		/// </summary>
-		internal static Player Scene(int _frames = 5, ISocialPlatform _platform = null)
+		internal static Player Scene(int _frames = 5, ISocialPlatform _platform = null, bool _tutorial = false)
 		{
 			NewProcess(_platform);
 			Engine.ResourcesFolder = Resources();
 			// As the start program: the game's load methods run before the scene is built.
 			Engine.Start(typeof(Player).Assembly);
 			Program.BuildScene();
-			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+			Player player = Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+			if (!_tutorial)
+			{
+				Mimenia.SDK.Tutorial.Tutorial.Existing.ForEach(t => t.Stop());
+				Engine.Step(0.02f);
+			}
+			return player;
 		}
 
 		/// <summary>
