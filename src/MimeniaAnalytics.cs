@@ -1,4 +1,5 @@
 using UnityEngine;
+using Mimenia.SDK.Config;
 using System;
 using System.Collections.Generic;
 
@@ -135,7 +136,7 @@ public class MimeniaAnalytics : MonoBehaviour {
         if(hasData)
         {
             form.AddField("BU", CurrentBundle.identifier);
-            form.AddField("PL", Mimenia.SDK.Config.BundleManager.platform.ToString());
+            form.AddField("PL", CurrentBundle.platform.ToString());
             form.AddField("ID", Mimenia.SDK.Tools.NativeTools.IMEI);
             form.AddField("SN", sessionNo);
             form.AddField("PN", pocketNumber);

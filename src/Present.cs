@@ -20,7 +20,7 @@ public class Present : AnimJumping
         GameCamera.OnClick += this.OnTap;
     }
 
-    protected void OnDestory()
+    protected void OnDestroy()
     {
         GameCamera.OnClick -= this.OnTap;
     }

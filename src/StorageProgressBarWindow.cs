@@ -1,5 +1,4 @@
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Progression;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Mimenia.SDK.GameEconomy;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using UnityEngine;

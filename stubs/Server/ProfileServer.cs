@@ -4,6 +4,8 @@
 //   SAVE: keeps the "file" part (the zip) with the time it came and the level read from it -> "OK"
 //   LOAD: the kept zip, or "-" when there is none
 //   ProfileExistLoad: "serverTime:saveTime:level" in Unix seconds, or "-" when there is none
+// A GET answers with a file of its content folder (the banner list and pictures: stubs/Server/files, copied beside the
+// program), by the path under the address.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +28,7 @@ namespace GameServer
 		private readonly Dictionary<string, Profile> profiles = new Dictionary<string, Profile>();
 		private readonly HttpListener listener = new HttpListener();
 		private readonly string folder;
+		private readonly string files = Path.Combine(AppContext.BaseDirectory, "Server", "files");
 
 		/// <summary>The address to give ServerConfig.uServer (or the CITYBUILDER_SERVER setting).</summary>
 		public string Url { get; private set; }
@@ -77,7 +80,7 @@ namespace GameServer
 				}
 				try
 				{
-					byte[] answer = Answer(ReadForm(context.Request));
+					byte[] answer = context.Request.HttpMethod == "GET" ? ServeFile(context.Request.Url.AbsolutePath) : Answer(ReadForm(context.Request));
 					context.Response.ContentLength64 = answer.Length;
 					context.Response.OutputStream.Write(answer, 0, answer.Length);
 				}
@@ -128,6 +131,17 @@ namespace GameServer
 				default:
 					throw new InvalidDataException("unknown action");
 			}
+		}
+
+		/// <summary>The file at the path under the address, in the content folder.</summary>
+		private byte[] ServeFile(string _path)
+		{
+			string path = Path.GetFullPath(Path.Combine(files, _path.Substring(new Uri(Url).AbsolutePath.Length)));
+			if (!path.StartsWith(files + Path.DirectorySeparatorChar) || !File.Exists(path))
+			{
+				throw new FileNotFoundException("no file " + _path);
+			}
+			return File.ReadAllBytes(path);
 		}
 
 		private static string Field(Dictionary<string, byte[]> _form, string _name)

@@ -77,6 +77,7 @@ namespace UnityEngine
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
 					if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
 			var c = (Component)CreateBlank(componentType);
+			if (c is MonoBehaviour) BlankSerializable(c);
 			c.m_GameObject = this;
 			m_Components.Add(c);
 			c.OnAdded();

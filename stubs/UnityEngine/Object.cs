@@ -141,6 +141,19 @@ namespace UnityEngine
 			return go;
 		}
 
+		// As Unity's serializer does, a new script's serialized field of a [Serializable] class is never null: it gets a blank one.
+		internal static void BlankSerializable(Object obj)
+		{
+			for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false)
+						&& !ft.IsGenericType && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && f.GetValue(obj) == null)
+						f.SetValue(obj, Activator.CreateInstance(ft));
+				}
+		}
+
 		// A new instance through its parameterless constructor, else the shortest one given default arguments.
 		internal static Object CreateBlank(Type type)
 		{

@@ -162,6 +162,8 @@ namespace UnityEngine
 		}
 
 		public static void Quit() { Engine.s_QuitRequested = true; }
+		/// <summary>No browser or store app here: the address is logged.</summary>
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 		public static void Quit(int exitCode) { Quit(); }
 		[Obsolete("Application.ExternalCall is deprecated.")]
 		public static void ExternalCall(string functionName, params object[] args)

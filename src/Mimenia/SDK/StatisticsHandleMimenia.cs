@@ -19,7 +19,7 @@ namespace Mimenia.SDK
         }
 
         [SerializeField, Title("Server")]
-        private string serverURL = "http://stats.example/content/";
+        private string serverURL = Networking.ServerConfig.uServer + Networking.ServerConfig.uStatistic;
 
         /// <summary>
         /// Built once and cached in a static field, so every instance shares the first address,

@@ -1,5 +1,7 @@
-// Stand-in for the Tapjoy Unity plugin (TapjoyUnity.Tapjoy, TJPlacement) as far as src calls it. Nothing connects to the Tapjoy
-// service here, so the SDK stays disconnected: balance requests fail, and placements never get content to show.
+// Stand-in for the Tapjoy Unity plugin (TapjoyUnity.Tapjoy, TJPlacement) as far as src calls it. The offer wall's service is
+// not reached: the SDK counts as connected from the start, a placement has its content ready once requested, and showing
+// it only records that it was shown. The currency balance stays 0: only a test's own call (Tapjoy.Earn, this stand-in's
+// own member) adds to it, as an offer completed on the wall would; a balance request then reports it.
 using System;
 
 namespace TapjoyUnity
@@ -12,25 +14,30 @@ namespace TapjoyUnity
 		public static event Action<string> OnGetCurrencyBalanceResponseFailure;
 		public static event Action<string, int> OnEarnedCurrency;
 
-		static bool connected;
+		const string CurrencyName = "Gems";
+		static int balance;
 		static int userLevel = -1;
 
-		public static bool IsConnected { get { return connected; } }
+		public static bool IsConnected { get { return true; } }
 
 		public static void SetUserLevel(int level) { userLevel = level; }
 
 		public static void GetCurrencyBalance()
 		{
-			if (!connected && OnGetCurrencyBalanceResponseFailure != null)
-				OnGetCurrencyBalanceResponseFailure("Tapjoy is not connected");
+			OnGetCurrencyBalanceResponse?.Invoke(CurrencyName, balance);
 		}
 
-		// Spending needs the service; while disconnected nothing is spent.
-		public static void SpendCurrency(int amount) { }
+		public static void SpendCurrency(int amount) { balance = Math.Max(0, balance - amount); }
+
+		/// <summary>This stand-in's own member, for tests only: an offer of the wall is completed for the amount.</summary>
+		public static void Earn(int amount) { balance += amount; }
 	}
 
 	public class TJPlacement
 	{
+		/// <summary>This stand-in's own record: the name of the placement whose content was shown last.</summary>
+		public static string LastShown { get; private set; }
+
 		readonly string placementName;
 		bool contentReady;
 
@@ -38,12 +45,16 @@ namespace TapjoyUnity
 
 		public static TJPlacement CreatePlacement(string placementName) { return new TJPlacement(placementName); }
 
-		// Content comes from the Tapjoy service; while disconnected a request gets none.
-		public void RequestContent() { }
+		public void RequestContent() { contentReady = true; }
 
 		public bool IsContentReady() { return contentReady; }
 
-		// Showing uses up the content that was ready.
-		public void ShowContent() { contentReady = false; }
+		/// <summary>Showing uses up the content that was ready.</summary>
+		public void ShowContent()
+		{
+			if (!contentReady) return;
+			contentReady = false;
+			LastShown = placementName;
+		}
 	}
 }

@@ -25,7 +25,7 @@ namespace UnityEngine.Networking
 				{
 					throw new HttpRequestException("Cannot resolve destination host (only loopback is reached here)");
 				}
-				HttpResponseMessage response = await client.PostAsync(uri, _form.ToContent());
+				HttpResponseMessage response = _form == null ? await client.GetAsync(uri) : await client.PostAsync(uri, _form.ToContent());
 				result.Bytes = await response.Content.ReadAsByteArrayAsync();
 				if (!response.IsSuccessStatusCode)
 				{
@@ -96,6 +96,8 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction
 	{
 		private readonly Task<Networking.HttpResult> task;
+
+		public WWW(string url) : this(url, null) { }
 
 		public WWW(string url, WWWForm form)
 		{

@@ -64,6 +64,9 @@ namespace Mimenia.SDK.GUI
 
 		private void Update()
 		{
+			// The back key asks to quit, over a promo banner.
+			if (Input.GetKeyDown(KeyCode.Escape))
+				QuitWindow.Show(true);
 			// One queued call per frame, and only while nothing it waits for is open.
 			for (int i = 0; i < queue.Count; i++)
 			{

@@ -24,6 +24,14 @@ namespace Mimenia.SDK.IAP
             return bundles.Find(b => b.tag == _sku);
         }
 
+        /// <summary>
+        /// The tags of the bundles that the current player has bought, comma-separated; empty when none.
+        /// </summary>
+        public static string Buyed()
+        {
+            return string.Join(",", bundles.FindAll(b => Player.Current.LifeTimeValue.GetBuyCount(b._tag) > 0).ConvertAll(b => b._tag));
+        }
+
         public static VirtualGood getByTag(string _tag)
         {
             return bundles.Find(b => b._tag == _tag);

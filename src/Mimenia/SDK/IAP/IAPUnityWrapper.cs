@@ -26,7 +26,7 @@ namespace Mimenia.SDK.IAP
             m_AppleExtensions.RegisterPurchaseDeferredListener(OnDeferred);
 			foreach(Product product in controller.products.all)
 			{
-				virtualGood bundle = BankAssets.getBundle(product.definition.id);
+				VirtualGood bundle = BankBundles.getBySKU(product.definition.id);
                 if (product.availableToPurchase && bundle != null)
 				{
                     if (product.metadata.localizedPrice > 0.1m && !string.IsNullOrEmpty(product.metadata.localizedPriceString)) {
@@ -104,6 +104,8 @@ namespace Mimenia.SDK.IAP
 			}
 
 			Mimenia.SDK.Items.PlayerItems.purchase (e.purchasedProduct.definition.id);
+			Player.Current.LifeTimeValue.RegisterPurchase(new PlayerValue.PurchaseData(e.purchasedProduct.receipt, e.purchasedProduct.transactionID,
+				e.purchasedProduct.definition.id, e.purchasedProduct.metadata.isoCurrencyCode, (float)e.purchasedProduct.metadata.localizedPrice));
 			return PurchaseProcessingResult.Complete;
 		}
 
@@ -138,21 +140,21 @@ namespace Mimenia.SDK.IAP
 
 			// Add a product to sell / restore by way of its identifier, associating the general identifier
 			// with its store-specific identifiers.
-			string[] assets = BankAssets.assets();
+			string[] assets = BankBundles.bundles.ConvertAll(b => b.tag).ToArray();
 			foreach(string asset in assets)
 			{
-				switch (Mimenia.SDK.Config.BundleManager.platform)
+				switch (Mimenia.SDK.Config.CurrentBundle.platform)
 				{
-					case Mimenia.SDK.Config.PlatformTypes.IOS:
+					case Mimenia.SDK.Config.PlatformType.IOS:
 						builder.AddProduct (asset, ProductType.Consumable, new IDs (){{asset, AppleAppStore.Name}});
 						break;
-					case Mimenia.SDK.Config.PlatformTypes.AMAZON:
+					case Mimenia.SDK.Config.PlatformType.AMAZON:
 						builder.AddProduct (asset, ProductType.Consumable, new IDs (){{asset, AmazonApps.Name}});
 						break;
-					case Mimenia.SDK.Config.PlatformTypes.ANDROID:
+					case Mimenia.SDK.Config.PlatformType.ANDROID:
 						builder.AddProduct (asset, ProductType.Consumable, new IDs (){{asset, GooglePlay.Name}});
 						break;
-					case Mimenia.SDK.Config.PlatformTypes.SAMSUNG:
+					case Mimenia.SDK.Config.PlatformType.SAMSUNG:
 						builder.AddProduct (asset, ProductType.Consumable, new IDs (){{asset, SamsungApps.Name}});
 						break;
 					default:

@@ -1,11 +1,7 @@
 using System;
 using System.Timers;
 using Mimenia.SDK;
-using Mimenia.SDK.Components;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Installations;
-using Mimenia.SDK.IO;
-using Mimenia.SDK.Player;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;
 using UnityEngine;

@@ -1,0 +1,134 @@
+using System;
+using System.Linq;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.BannerRouter;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.IAP;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.Plugins;
+using TapjoyUnity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The outside services from the start's scene: the store, ads, the promo banners and quit window, the offer wall.
+	/// </summary>
+	[Collection("Engine")]
+	public class ServicesTests : IDisposable
+	{
+		public ServicesTests()
+		{
+			Engine.Reset();
+			GameStart.NewDevice();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		private static void Frames(float _seconds)
+		{
+			for (float time = 0; time < _seconds; time += 0.1f)
+				Engine.Step(0.1f);
+		}
+
+		private static int Gems(Player _player)
+		{
+			return (int)_player.Items.Gems.Count;
+		}
+
+		/// <summary>
+		/// Opens the bank on its gems page and presses the buy button of the first bundle; the bundle.
+		/// </summary>
+		private static VirtualGood BuyFirstGems()
+		{
+			UIBank.ShowGem(StatisticTag.BUY);
+			var cell = GUIManager.Instance.GetWindow<UIBank>().GetComponentsInChildren<BankBundlePrefab>().First();
+			cell.transform.Find("buyButton").GetComponent<Button>().onClick.Invoke();
+			Frames(1.5f);
+			return BankBundles.bundles.First(b => b.id == ItemDatabase.instance.bankCurrencyId);
+		}
+
+		[Fact]
+		public void ABankPurchaseIsRefusedByTheStoreAndGrantsNothing()
+		{
+			var player = GameStart.Scene();
+			int gems = Gems(player);
+
+			var bundle = BuyFirstGems();
+
+			Assert.Equal(gems, Gems(player));
+			Assert.Equal(0, player.LifeTimeValue.GetBuyCount(bundle._tag));
+		}
+
+		[Fact]
+		public void APaidPurchaseGrantsItsGemsOnce()
+		{
+			var player = GameStart.Scene();
+			int gems = Gems(player);
+			var bundle = BankBundles.bundles.First(b => b.id == ItemDatabase.instance.bankCurrencyId);
+
+			UnityPurchasing.ApprovePayment(bundle.tag);
+			BuyFirstGems();
+			BuyFirstGems();
+
+			Assert.Equal(gems + bundle.amount, Gems(player));
+			// Registered for the server's check, whose stand-in cannot verify the receipt: not a paying player.
+			Assert.Equal(1, player.LifeTimeValue.GetBuyCount(bundle._tag));
+			Assert.False(player.LifeTimeValue.isPaying);
+		}
+
+		[Fact]
+		public void TheQuitWindowOpensOnEscapeWithABanner()
+		{
+			string address = ServerConfig.uServer;
+			using (var server = new ProfileServer())
+			{
+				ServerConfig.uServer = server.Url;
+				try
+				{
+					GameStart.Scene();
+					GameStart.RunUntil(() => BannerRouter.IsInitialized);
+
+					UnityEngine.Input.SetKey(KeyCode.Escape, true);
+					Engine.Step(0.02f);
+					UnityEngine.Input.SetKey(KeyCode.Escape, false);
+					Engine.Step(0.02f);
+
+					var window = GUIManager.Instance.GetWindow<QuitWindow>();
+					Assert.True(window.IsOpened);
+					Assert.True(window.QuitButton.gameObject.activeSelf);
+					Assert.True(window.bannerButton.gameObject.activeSelf);
+					Assert.Equal("Another Town", window.bannerButton.GetComponentInChildren<Text>(true).text);
+				}
+				finally
+				{
+					ServerConfig.uServer = address;
+				}
+			}
+		}
+
+		[Fact]
+		public void TheOfferWallOpensFromItsButtonAndPaysWhatIsEarned()
+		{
+			var player = GameStart.Scene();
+			int gems = Gems(player);
+
+			var button = GameObject.Find("GUI/mainUI/TapJoyButton").GetComponent<TapJoyButton>();
+			button.OnPointerUp(new PointerEventData(EventSystem.current));
+			Assert.Equal("Default", TJPlacement.LastShown);
+
+			// An offer done on the wall: the next balance check pays it as gems.
+			Tapjoy.Earn(7);
+			Frames(6);
+			Assert.Equal(gems + 7, Gems(player));
+		}
+	}
+}
