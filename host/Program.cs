@@ -39,7 +39,8 @@ public static class Program
 		BuildScene(Path.Combine(AppContext.BaseDirectory, "scene.json"), typeof(AnimatableSortingOrder).Assembly);
 	}
 
-	/// <summary>Creates the scene's objects in order: name, tag, parent, active flag, and components with their serialized fields.</summary>
+	/// <summary>Creates the scene's objects in order: name, tag, layer, position, parent, active flag, and components with their serialized
+	/// fields (and, with "parts", the blank parts that their prefab would hold).</summary>
 	static void BuildScene(string file, System.Reflection.Assembly game)
 	{
 		foreach (JObject o in JObject.Parse(File.ReadAllText(file))["objects"])
@@ -47,6 +48,8 @@ public static class Program
 			var go = new GameObject((string)o["name"]);
 			go.SetActive(false);
 			if (o["tag"] != null) go.tag = (string)o["tag"];
+			if (o["layer"] != null) go.layer = (int)o["layer"];
+			if (o["position"] != null) go.transform.localPosition = new Vector3((float)o["position"][0], (float)o["position"][1], (float)o["position"][2]);
 			if (o["parent"] != null) go.transform.SetParent(GameObject.Find((string)o["parent"]).transform, false);
 			foreach (JObject c in o["components"] ?? new JArray())
 			{
@@ -55,6 +58,7 @@ public static class Program
 					?? throw new InvalidOperationException("scene.json: no type " + name);
 				var component = go.GetComponent(type) ?? go.AddComponent(type);
 				if (c["fields"] != null) JsonUtility.FromJsonOverwrite(c["fields"].ToString(), component);
+				if ((bool?)c["parts"] == true) Mimenia.SDK.GUI.SceneParts.Parts(component);
 			}
 			go.SetActive((bool?)o["active"] ?? true);
 		}

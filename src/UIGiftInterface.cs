@@ -5,7 +5,7 @@ using Mimenia.SDK.Items;
 using Mimenia.SDK;
 
 /// <summary>
-/// Gift window; Set opens it before storing the gift list.
+/// Gift window; Set opens it, stores the gift list and shows it; closing collects the gifts.
 /// </summary>
 public class UIGiftInterface : WindowBase
 {
@@ -20,6 +20,20 @@ public class UIGiftInterface : WindowBase
     {
         Open();
         this.gifts = gifts;
+        items.Clear();
+        for (int i = 0; i < gifts.Count; i++)
+            ((ItemPrefab)items.getElement(i, true)).Init(gifts[i]);
+    }
+
+    /// <summary>
+    /// Closing the window collects the gifts shown.
+    /// </summary>
+    public override void OnClose()
+    {
+        base.OnClose();
+        if (gifts == null) return;
+        Player.Current.Items.AddItems(gifts, null, Mimenia.SDK.Plugins.StatisticTag.CollectionBox, ProcessMethod.Final);
+        gifts = null;
     }
 
     public static void Show(IList<Item> gifts)

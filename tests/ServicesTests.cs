@@ -130,5 +130,28 @@ namespace Tests
 			Frames(6);
 			Assert.Equal(gems + 7, Gems(player));
 		}
+	
+		[Fact]
+		public void APresentOnTheMapIsTappedAndPaysItsGifts()
+		{
+			var player = GameStart.Scene();
+			int coins = (int)player.Items.Coins.Count;
+			var present = (Present)UnityEngine.Object.FindObjectOfType(typeof(Present));
+
+			Vector3 point = Camera.main.WorldToScreenPoint(present.transform.position);
+			UnityEngine.Input.SetMousePosition(point);
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			var window = GUIManager.Instance.GetWindow<UIGiftInterface>();
+			GameStart.RunUntil(() => window.IsOpened);
+			Assert.False(present.gameObject.activeSelf);
+
+			// A tap beside the window closes it and collects the gifts, once.
+			GUIManager.Instance.GetComponentInChildren<WindowBackground>(true).OnPointerClick(null);
+			Frames(0.5f);
+			Assert.Equal(coins + 100, (int)player.Items.Coins.Count);
+			Assert.Equal(2, player.Items.ItemCount(7));
+		}
 	}
 }

@@ -94,6 +94,14 @@ namespace Mimenia.SDK.GUI
 			return (T)Add(typeof(T), _parent);
 		}
 
+		/// <summary>
+		/// What its prefab gives a component of a scene object: blank parts for its empty fields.
+		/// </summary>
+		public static Component Parts(Component _component)
+		{
+			return Fill(_component, 0, null, _component.GetType().Name);
+		}
+
 		private static Component Add(Type _type, Transform _parent)
 		{
 			var go = Child(_type.Name, _parent);
