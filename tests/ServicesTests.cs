@@ -45,11 +45,11 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Opens the bank on its gems page and presses the buy button of the first bundle; the bundle.
+		/// Opens the bank from the main interface and presses the buy button of the first bundle; the bundle.
 		/// </summary>
 		private static VirtualGood BuyFirstGems()
 		{
-			UIBank.ShowGem(StatisticTag.BUY);
+			HUD.instance.transform.Find("bankButton").GetComponent<Button>().onClick.Invoke();
 			var cell = GUIManager.Instance.GetWindow<UIBank>().GetComponentsInChildren<BankBundlePrefab>().First();
 			cell.transform.Find("buyButton").GetComponent<Button>().onClick.Invoke();
 			Frames(1.5f);
