@@ -26,6 +26,12 @@ public class UIRoulette : WindowBase
     public Rigidbody2D rollerCircle; 
     public Text muxText;
     public UILocale extraBtnText;
+    /// <summary>
+    /// What a prize is worth in coins: a sector holds as many of its item as that buys.
+    /// </summary>
+    [SerializeField]
+    private int prizeValue = 100;
+    float rollSpeed;
 
     /// <summary>
     /// Places 24 lights on a circle of 32 slots, skipping every fourth slot; runs once because the
@@ -128,6 +134,7 @@ public class UIRoulette : WindowBase
     {
         base.Awake();
         joy = roll.GetComponent<HingeJoint2D>();
+        rollSpeed = joy.motor.motorSpeed;
         ReGenPoints();
     }
 
@@ -138,10 +145,31 @@ public class UIRoulette : WindowBase
         rollButton2.onClick.AddListener(doRoll);
         joy.useMotor = false;
         rolling = false;
+        ReFillPrizes();
     }
 
+    /// <summary>
+    /// Puts prizes in the sectors: new ones in all of them when change is set (on open); otherwise
+    /// the prize of the sector where the wheel stopped is paid and a new one takes its place.
+    /// </summary>
     void ReFillPrizes(bool change = true)
     {
+        var won = UIRouletteSector.LastCollided;
+        if (!change && won != null && won.myItem != null)
+        {
+            Mimenia.SDK.Player.Current.Items.AddItem(won.myItem, won.gameObject, Mimenia.SDK.Plugins.StatisticTag.VIRTUALWINS, ProcessMethod.Final);
+            won.myItem = null;
+        }
+        var prizes = ItemDatabase.instance.entries.ConvertAll(e => e as ItemData).FindAll(d => d != null && d.BasicPrice > 0);
+        foreach (var sector in roll.GetComponentsInChildren<UIRouletteSector>(true))
+        {
+            if (!change && sector.myItem != null || prizes.Count == 0)
+                continue;
+            var prize = prizes[Random.Range(0, prizes.Count)];
+            sector.myItem = new Item(prize.id, Mathf.Max(1, prizeValue / prize.BasicPrice));
+            sector.icon.sprite = prize.icon;
+            sector.text.text = sector.myItem.Count.ToString();
+        }
     }
 
     public override void OnClose()
@@ -156,8 +184,15 @@ public class UIRoulette : WindowBase
         Open();
     }
 
+    /// <summary>
+    /// Spins the wheel, a little faster or slower each time, unless it is spinning.
+    /// </summary>
     void doRoll()
     {
+        if (rolling)
+            return;
+        joy.motor = new JointMotor2D { motorSpeed = rollSpeed * Random.Range(0.75f, 1.25f), maxMotorTorque = joy.motor.maxMotorTorque };
+        StartCoroutine(roller());
     }
 
     /// <summary>

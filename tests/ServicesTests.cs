@@ -153,5 +153,30 @@ namespace Tests
 			Assert.Equal(coins + 100, (int)player.Items.Coins.Count);
 			Assert.Equal(2, player.Items.ItemCount(7));
 		}
+	
+		[Fact]
+		public void TheRouletteRollsStopsAndPaysThePrizeWhereItStopped()
+		{
+			var player = GameStart.Scene();
+			HUD.instance.transform.Find("rouletteButton").GetComponent<Button>().onClick.Invoke();
+			var roulette = GUIManager.Instance.GetWindow<UIRoulette>();
+			Frames(0.5f);
+			Assert.True(roulette.IsOpened);
+			var prizes = roulette.GetComponentsInChildren<UIRouletteSector>().ToDictionary(s => s, s => s.myItem);
+			Assert.Equal(8, prizes.Count);
+			Assert.All(prizes.Values, item => Assert.True(item.Count > 0));
+			var before = prizes.Values.Select(i => i.id).Distinct().ToDictionary(id => id, id => player.Items.ItemCount(id));
+
+			roulette.transform.Find("rollButton").GetComponent<Button>().onClick.Invoke();
+			Frames(0.5f);
+			Assert.True(UIRoulette.rolling);
+			GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
+
+			// The prize of the sector where the pointer stopped is paid, and a new one takes its place.
+			var won = prizes[UIRouletteSector.LastCollided];
+			Assert.Equal(before[won.id] + (int)won.Count, player.Items.ItemCount(won.id));
+			Assert.NotSame(won, UIRouletteSector.LastCollided.myItem);
+			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
+		}
 	}
 }

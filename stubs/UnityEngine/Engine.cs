@@ -106,6 +106,7 @@ namespace UnityEngine
 				Time.s_InFixedStep = true;
 				s_FixedCount++;
 				Broadcast("FixedUpdate");
+				Physics2D.Simulate(Time.s_FixedDeltaTime);
 				Resume(c => c.m_Wait is WaitForFixedUpdate && c.m_WaitStamp < s_FixedCount);
 				Time.s_InFixedStep = false;
 			}
@@ -157,7 +158,7 @@ namespace UnityEngine
 		{
 			foreach (Transform root in Roots.ToList()) DestroyNow(root.gameObject);
 			foreach (ScriptableObject so in s_Scriptables.ToList()) DestroyNow(so);
-			Roots.Clear(); s_Behaviours.Clear(); s_Cameras.Clear(); s_Colliders.Clear(); s_Scriptables.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
+			Roots.Clear(); s_Behaviours.Clear(); s_Cameras.Clear(); s_Colliders.Clear(); Physics2D.Clear(); s_Scriptables.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
 			s_PendingDestroy.Clear(); s_Destroying.Clear(); s_Started.Clear();
 			s_EndOfFramePass = 0; s_FixedCount = 0;
 			HasQuit = false; s_QuitRequested = false;

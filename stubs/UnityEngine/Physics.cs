@@ -185,21 +185,4 @@ namespace UnityEngine
 		public Vector3 connectedAnchor { get; set; }
 	}
 
-	public sealed class Rigidbody2D : Component
-	{
-		public Vector2 velocity { get; set; }
-		public float angularVelocity { get; set; }
-		public bool isKinematic { get; set; }
-	}
-
-	public class HingeJoint2D : Behaviour
-	{
-		public bool useMotor { get; set; }
-	}
-
-	public class Collision2D
-	{
-		public GameObject gameObject { get; internal set; }
-		public Transform transform { get { return gameObject != null ? gameObject.transform : null; } }
-	}
 }

@@ -94,6 +94,7 @@ namespace Mimenia.SDK.GUI
 		/// </summary>
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
+			{ "UIRoulette", "{\"colors\":[{\"r\":1,\"g\":1,\"b\":1,\"a\":1},{\"r\":1,\"g\":0.8,\"b\":0.2,\"a\":1},{\"r\":1,\"g\":1,\"b\":1,\"a\":1},{\"r\":1,\"g\":0.3,\"b\":0.3,\"a\":1}]}" },
 			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
 				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
 		};
@@ -138,11 +139,36 @@ namespace Mimenia.SDK.GUI
 			// The settings window holds a toggle for each language.
 			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
 				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
+			RouletteWheel(root.GetComponentInChildren<UIRoulette>(true));
 			// The population's counter and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
+		}
+
+		/// <summary>
+		/// The roulette's wheel as its prefab holds it: the wheel (roll) turns on its hinge as one body
+		/// (rollerCircle), with eight sectors around it, each with a peg on its edge, and the pointer
+		/// (detector) at its top, which the pegs touch as they pass.
+		/// </summary>
+		private static void RouletteWheel(UIRoulette _roulette)
+		{
+			const float radius = 100f, peg = 5f;
+			var roll = _roulette.roll;
+			_roulette.rollerCircle = roll.GetComponent<Rigidbody2D>();
+			_roulette.rollerCircle.angularDrag = 1f;
+			roll.GetComponent<HingeJoint2D>().motor = new JointMotor2D { motorSpeed = 720f, maxMotorTorque = 10000f };
+			var detector = (Transform)typeof(UIRoulette).GetField("detector", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_roulette);
+			detector.localPosition = roll.localPosition + new Vector3(0f, radius, 0f);
+			detector.gameObject.AddComponent<CircleCollider2D>().radius = peg;
+			for (int i = 0; i < 8; i++)
+			{
+				float angle = i * 45f * Mathf.Deg2Rad;
+				var sector = Build<UIRouletteSector>(roll);
+				sector.transform.localPosition = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0f) * radius;
+				sector.gameObject.AddComponent<CircleCollider2D>().radius = peg;
+			}
 		}
 
 		/// <summary>
