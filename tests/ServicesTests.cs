@@ -178,5 +178,34 @@ namespace Tests
 			Assert.NotSame(won, UIRouletteSector.LastCollided.myItem);
 			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
 		}
+	
+		private static void Tap(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		[Fact]
+		public void TheVideoButtonOfALockedZonePlaysTheAdAndGivesItsItem()
+		{
+			var player = GameStart.Scene();
+			// The ad network's stand-in has a video a few seconds after the start.
+			Frames(6);
+			var zone = GameObject.Find("Zone North");
+			Assert.False(zone.GetComponent<Area>().Unlocked);
+
+			Tap(zone.transform.position);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			var video = dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("videoButtonPart"));
+			video.Button.onClick.Invoke();
+			Frames(0.5f);
+
+			Assert.Equal(1, player.Items.ItemCount(7));
+			Assert.False(zone.GetComponent<Area>().Unlocked);
+		}
 	}
 }
