@@ -81,7 +81,7 @@ namespace Tests
 
 			Assert.Equal(gems + bundle.amount, Gems(player));
 			// Registered for the server's check, whose stand-in cannot verify the receipt: not a paying player.
-			Assert.Equal(1, player.LifeTimeValue.GetBuyCount(bundle._tag));
+			GameStart.RunUntil(() => player.LifeTimeValue.GetBuyCount(bundle._tag) == 1);
 			Assert.False(player.LifeTimeValue.isPaying);
 		}
 

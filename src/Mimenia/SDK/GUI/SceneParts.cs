@@ -140,6 +140,9 @@ namespace Mimenia.SDK.GUI
 			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
 				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
 			RouletteWheel(root.GetComponentInChildren<UIRoulette>(true));
+			// The Facebook quests' window holds a button for each quest.
+			for (int quest = 1; quest <= 3; quest++)
+				((UISuperFriendlyButton)Add(typeof(UISuperFriendlyButton), root.GetComponentInChildren<UISuperFriendly>(true).transform)).FBType = quest;
 			// The population's counter and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
