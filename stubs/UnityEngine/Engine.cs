@@ -84,9 +84,34 @@ namespace UnityEngine
 			RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad, RuntimeInitializeLoadType.AfterSceneLoad
 		};
 
+		static readonly MainThreadContext s_MainThread = new MainThreadContext();
+
+		sealed class MainThreadContext : System.Threading.SynchronizationContext
+		{
+			readonly System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<System.Threading.SendOrPostCallback, object>> m_Posted
+				= new System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<System.Threading.SendOrPostCallback, object>>();
+
+			public override void Post(System.Threading.SendOrPostCallback d, object state) { m_Posted.Enqueue(new KeyValuePair<System.Threading.SendOrPostCallback, object>(d, state)); }
+
+			internal void Clear() { while (m_Posted.TryDequeue(out _)) { } }
+
+			internal void RunPosted()
+			{
+				int count = m_Posted.Count;
+				while (count-- > 0 && m_Posted.TryDequeue(out var p))
+				{
+					try { p.Key(p.Value); }
+					catch (Exception e) { Debug.LogException(e); }
+				}
+			}
+		}
+
 		/// <summary>Runs one frame of deltaTime seconds (scaled by Time.timeScale for game time).</summary>
 		public static void Step(float deltaTime)
 		{
+			// As in Unity, what an await in the game's code continues with runs on this thread, in the frame loop.
+			var outer = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(s_MainThread);
 			Time.BeginFrame(Math.Max(0f, deltaTime));
 			Input.BeginFrame();
 			// Start, once, before the first Update (components that start during this pass start too)
@@ -112,6 +137,7 @@ namespace UnityEngine
 			}
 			Broadcast("Update");
 			Resume(ReadyAfterUpdate);
+			s_MainThread.RunPosted();
 			RunInvokes();
 			Broadcast("LateUpdate");
 			Canvas.ForceUpdateCanvases(); // as before rendering: dirty layouts and UI geometry are rebuilt
@@ -123,6 +149,7 @@ namespace UnityEngine
 			s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
 			s_Cameras.RemoveAll(c => c.m_Destroyed);
 			s_Colliders.RemoveAll(c => c.m_Destroyed);
+			System.Threading.SynchronizationContext.SetSynchronizationContext(outer);
 			if (s_QuitRequested) Quit();
 		}
 
@@ -158,7 +185,7 @@ namespace UnityEngine
 		{
 			foreach (Transform root in Roots.ToList()) DestroyNow(root.gameObject);
 			foreach (ScriptableObject so in s_Scriptables.ToList()) DestroyNow(so);
-			Roots.Clear(); s_Behaviours.Clear(); s_Cameras.Clear(); s_Colliders.Clear(); Physics2D.Clear(); s_Scriptables.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
+			Roots.Clear(); s_Behaviours.Clear(); s_Cameras.Clear(); s_Colliders.Clear(); Physics2D.Clear(); s_MainThread.Clear(); s_Scriptables.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
 			s_PendingDestroy.Clear(); s_Destroying.Clear(); s_Started.Clear();
 			s_EndOfFramePass = 0; s_FixedCount = 0;
 			HasQuit = false; s_QuitRequested = false;
