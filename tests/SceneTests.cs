@@ -56,7 +56,7 @@ namespace Tests
 			// The zone beyond it asks for level 2 first: it stays locked and its price is not taken.
 			player.Items.AddItem(coins, 900);
 			Tap(AreaManager.instance[2].Center);
-			dialog.GetComponentsInChildren<UIDialogButton>().Single().Button.onClick.Invoke();
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("buttonConfirmPart")).Button.onClick.Invoke();
 			Assert.False(AreaManager.instance[2].Unlocked);
 			Assert.Equal(1000, player.Items.ItemCount(coins));
 

@@ -194,7 +194,7 @@ namespace Tests
 			var player = GameStart.Scene();
 			// The ad network's stand-in has a video a few seconds after the start.
 			Frames(6);
-			var zone = GameObject.Find("Zone North");
+			var zone = GameObject.Find("Zone South");
 			Assert.False(zone.GetComponent<Area>().Unlocked);
 
 			Tap(zone.transform.position);
