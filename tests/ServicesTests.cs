@@ -170,6 +170,10 @@ namespace Tests
 			roulette.transform.Find("rollButton").GetComponent<Button>().onClick.Invoke();
 			Frames(0.5f);
 			Assert.True(UIRoulette.rolling);
+			// The window stays while the wheel spins.
+			roulette.transform.Find("closeButton").GetComponent<Button>().onClick.Invoke();
+			Frames(0.1f);
+			Assert.True(roulette.IsOpened);
 			GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
 
 			// The prize of the sector where the pointer stopped is paid, and a new one takes its place.
