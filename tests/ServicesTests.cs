@@ -1,0 +1,215 @@
+using System;
+using System.Linq;
+using GameServer;
+using Mimenia.SDK;
+using Mimenia.SDK.BannerRouter;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.IAP;
+using Mimenia.SDK.Networking;
+using Mimenia.SDK.Plugins;
+using TapjoyUnity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The outside services from the start's scene: the store, ads, the promo banners and quit window, the offer wall.
+	/// </summary>
+	[Collection("Engine")]
+	public class ServicesTests : IDisposable
+	{
+		public ServicesTests()
+		{
+			Engine.Reset();
+			GameStart.NewDevice();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		private static void Frames(float _seconds)
+		{
+			for (float time = 0; time < _seconds; time += 0.1f)
+				Engine.Step(0.1f);
+		}
+
+		private static int Gems(Player _player)
+		{
+			return (int)_player.Items.Gems.Count;
+		}
+
+		/// <summary>
+		/// Opens the bank from the main interface and presses the buy button of the first bundle; the bundle.
+		/// </summary>
+		private static VirtualGood BuyFirstGems()
+		{
+			HUD.instance.transform.Find("bankButton").GetComponent<Button>().onClick.Invoke();
+			var cell = GUIManager.Instance.GetWindow<UIBank>().GetComponentsInChildren<BankBundlePrefab>().First();
+			cell.transform.Find("buyButton").GetComponent<Button>().onClick.Invoke();
+			Frames(1.5f);
+			return BankBundles.bundles.First(b => b.id == ItemDatabase.instance.bankCurrencyId);
+		}
+
+		[Fact]
+		public void ABankPurchaseIsRefusedByTheStoreAndGrantsNothing()
+		{
+			var player = GameStart.Scene();
+			int gems = Gems(player);
+
+			var bundle = BuyFirstGems();
+
+			Assert.Equal(gems, Gems(player));
+			Assert.Equal(0, player.LifeTimeValue.GetBuyCount(bundle._tag));
+		}
+
+		[Fact]
+		public void APaidPurchaseGrantsItsGemsOnce()
+		{
+			var player = GameStart.Scene();
+			int gems = Gems(player);
+			var bundle = BankBundles.bundles.First(b => b.id == ItemDatabase.instance.bankCurrencyId);
+
+			UnityPurchasing.ApprovePayment(bundle.tag);
+			BuyFirstGems();
+			BuyFirstGems();
+
+			Assert.Equal(gems + bundle.amount, Gems(player));
+			// Registered for the server's check, whose stand-in cannot verify the receipt: not a paying player.
+			GameStart.RunUntil(() => player.LifeTimeValue.GetBuyCount(bundle._tag) == 1);
+			Assert.False(player.LifeTimeValue.isPaying);
+		}
+
+		[Fact]
+		public void TheQuitWindowOpensOnEscapeWithABanner()
+		{
+			string address = ServerConfig.uServer;
+			using (var server = new ProfileServer())
+			{
+				ServerConfig.uServer = server.Url;
+				try
+				{
+					GameStart.Scene();
+					GameStart.RunUntil(() => BannerRouter.IsInitialized);
+
+					UnityEngine.Input.SetKey(KeyCode.Escape, true);
+					Engine.Step(0.02f);
+					UnityEngine.Input.SetKey(KeyCode.Escape, false);
+					Engine.Step(0.02f);
+
+					var window = GUIManager.Instance.GetWindow<QuitWindow>();
+					Assert.True(window.IsOpened);
+					Assert.True(window.QuitButton.gameObject.activeSelf);
+					Assert.True(window.bannerButton.gameObject.activeSelf);
+					Assert.Equal("Another Town", window.bannerButton.GetComponentInChildren<Text>(true).text);
+				}
+				finally
+				{
+					ServerConfig.uServer = address;
+				}
+			}
+		}
+
+		[Fact]
+		public void TheOfferWallOpensFromItsButtonAndPaysWhatIsEarned()
+		{
+			var player = GameStart.Scene();
+			int gems = Gems(player);
+
+			var button = GameObject.Find("GUI/mainUI/TapJoyButton").GetComponent<TapJoyButton>();
+			button.OnPointerUp(new PointerEventData(EventSystem.current));
+			Assert.Equal("Default", TJPlacement.LastShown);
+
+			// An offer done on the wall: the next balance check pays it as gems.
+			Tapjoy.Earn(7);
+			Frames(6);
+			Assert.Equal(gems + 7, Gems(player));
+		}
+	
+		[Fact]
+		public void APresentOnTheMapIsTappedAndPaysItsGifts()
+		{
+			var player = GameStart.Scene();
+			int coins = (int)player.Items.Coins.Count;
+			var present = (Present)UnityEngine.Object.FindObjectOfType(typeof(Present));
+
+			Vector3 point = Camera.main.WorldToScreenPoint(present.transform.position);
+			UnityEngine.Input.SetMousePosition(point);
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			var window = GUIManager.Instance.GetWindow<UIGiftInterface>();
+			GameStart.RunUntil(() => window.IsOpened);
+			Assert.False(present.gameObject.activeSelf);
+
+			// A tap beside the window closes it and collects the gifts, once.
+			GUIManager.Instance.GetComponentInChildren<WindowBackground>(true).OnPointerClick(null);
+			Frames(0.5f);
+			Assert.Equal(coins + 100, (int)player.Items.Coins.Count);
+			Assert.Equal(2, player.Items.ItemCount(7));
+		}
+	
+		[Fact]
+		public void TheRouletteRollsStopsAndPaysThePrizeWhereItStopped()
+		{
+			var player = GameStart.Scene();
+			HUD.instance.transform.Find("rouletteButton").GetComponent<Button>().onClick.Invoke();
+			var roulette = GUIManager.Instance.GetWindow<UIRoulette>();
+			Frames(0.5f);
+			Assert.True(roulette.IsOpened);
+			var prizes = roulette.GetComponentsInChildren<UIRouletteSector>().ToDictionary(s => s, s => s.myItem);
+			Assert.Equal(8, prizes.Count);
+			Assert.All(prizes.Values, item => Assert.True(item.Count > 0));
+			var before = prizes.Values.Select(i => i.id).Distinct().ToDictionary(id => id, id => player.Items.ItemCount(id));
+
+			roulette.transform.Find("rollButton").GetComponent<Button>().onClick.Invoke();
+			Frames(0.5f);
+			Assert.True(UIRoulette.rolling);
+			// The window stays while the wheel spins.
+			roulette.transform.Find("closeButton").GetComponent<Button>().onClick.Invoke();
+			Frames(0.1f);
+			Assert.True(roulette.IsOpened);
+			GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
+
+			// The prize of the sector where the pointer stopped is paid, and a new one takes its place.
+			var won = prizes[UIRouletteSector.LastCollided];
+			Assert.Equal(before[won.id] + (int)won.Count, player.Items.ItemCount(won.id));
+			Assert.NotSame(won, UIRouletteSector.LastCollided.myItem);
+			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
+		}
+	
+		private static void Tap(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		[Fact]
+		public void TheVideoButtonOfALockedZonePlaysTheAdAndGivesItsItem()
+		{
+			var player = GameStart.Scene();
+			// The ad network's stand-in has a video a few seconds after the start.
+			Frames(6);
+			var zone = GameObject.Find("Zone South");
+			Assert.False(zone.GetComponent<Area>().Unlocked);
+
+			Tap(zone.transform.position);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			var video = dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("videoButtonPart"));
+			video.Button.onClick.Invoke();
+			Frames(0.5f);
+
+			Assert.Equal(1, player.Items.ItemCount(7));
+			Assert.False(zone.GetComponent<Area>().Unlocked);
+		}
+	}
+}
