@@ -15,6 +15,11 @@ public class Map : MonoBehaviour
 
 	public static Map instance;
 
+	/// <summary>
+	/// Raised with the grid's centre, width and depth when its nodes change (a map object takes its place).
+	/// </summary>
+	public static event Action<Vector3, int, int> onGridUpdate;
+
 	public MapControlMode currentMode = MapControlMode.Normal;
 
 	public MapObject CurrenltyDragged { get; private set; }
@@ -101,8 +106,9 @@ public class Map : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether the dragged object may stand where it is now: every cell of its footprint is on the grid
-	/// and free (its own rule, else no other object and no other's safety zone on it).
+	/// Whether the dragged object may stand where it is now: every cell of its footprint is on the grid,
+	/// free (its own rule, else no other object and no other's safety zone on it) and, unless the object
+	/// skips the check, in an open zone.
 	/// </summary>
 	public bool CanPlace(MapObject _object)
 	{
@@ -120,6 +126,8 @@ public class Map : MonoBehaviour
 				? _object.NodeIsAvailable(_object, _object.data.Entity.EntityData, node)
 				: (node.mapObject == null || node.mapObject == _object) && (node.SafetyZones == null || node.SafetyZones.TrueForAll(z => z == _object));
 			if (!free || !node.Walkable)
+				return false;
+			if (_object.AreaMethod == MapObject.AreaType.Normal && !AreaManager.GetUnlocked(Mimenia.SDK.MapSimple.Instance.AreaGet((Vector3)node.position)))
 				return false;
 		}
 		return true;
@@ -234,6 +242,7 @@ public class Map : MonoBehaviour
 				_object.SafetyNodes.Add(node);
 			}
 		}
+		onGridUpdate?.Invoke(grid.center, grid.width, grid.depth);
 	}
 
 	private static void Release(MapObject _object)
@@ -268,6 +277,10 @@ public class Map : MonoBehaviour
 		dragStart = _object.transform.position;
 		onConfirm = _onConfirm;
 		onCancel = _onCancel;
+		// A producer that is moved shows what it makes there, with its bonus, until the drag ends.
+		var producer = _object.data != null ? _object.data.Entity as Mimenia.SDK.Entities.EntityProducer : null;
+		if (producer != null && producer.ViewObject != null)
+			Bubbles.ShowCustom(producer.BubbleNode, "hint", Bubbles.BHouseHint(producer.ViewObject));
 	}
 
 	/// <summary>

@@ -56,7 +56,7 @@ namespace Tests
 			// The zone beyond it asks for level 2 first: it stays locked and its price is not taken.
 			player.Items.AddItem(coins, 900);
 			Tap(AreaManager.instance[2].Center);
-			dialog.GetComponentsInChildren<UIDialogButton>().Single().Button.onClick.Invoke();
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("buttonConfirmPart")).Button.onClick.Invoke();
 			Assert.False(AreaManager.instance[2].Unlocked);
 			Assert.Equal(1000, player.Items.ItemCount(coins));
 
@@ -71,9 +71,9 @@ namespace Tests
 		{
 			Player player = GameStart.Scene(20);
 
-			// The default town stands on the map's grid with its views: each map object holds its nodes and can be tapped.
-			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
-			Assert.Equal(11, onMap.Count);
+			// The default town (with its garbage, coin bush and hall of fame) stands on the map's grid with its views: each map object holds its nodes and can be tapped.
+			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null && !(e is EntityCitizen));
+			Assert.Equal(20, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -96,7 +96,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(12, player.Entities.GetEntities().Count);
+			Assert.Equal(21, player.Entities.GetEntities(e => !e.IsTemporary).Count);
 		}
 	}
 }

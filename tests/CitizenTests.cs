@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The town's people from the start's scene: citizens walk and ask for goods, a tap hands them in; tourists land
+	/// when the ship returns; the pet in its tent.
+	/// </summary>
+	[Collection("Engine")]
+	public class CitizenTests : IDisposable
+	{
+		public CitizenTests()
+		{
+			Engine.Reset();
+			GameStart.ForgetPopulation();
+			GameStart.NewDevice();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			GameStart.ForgetPopulation();
+		}
+
+		internal static void Frames(int _count, float _frame = 0.1f)
+		{
+			for (int i = 0; i < _count; i++)
+				Engine.Step(_frame);
+		}
+
+		/// <summary>
+		/// A tap as the pointer gives it: pressed and released over the point of the map.
+		/// </summary>
+		internal static void Tap(Vector3 _point)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_point));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		/// <summary>
+		/// The first tap on a map object selects it, the second acts on it.
+		/// </summary>
+		internal static void TapTwice(EntityBase _entity)
+		{
+			Tap(Above(_entity));
+			Tap(Above(_entity));
+		}
+
+		/// <summary>
+		/// A citizen with a request, standing in the clear: a tap on it reaches it.
+		/// </summary>
+		private static EntityCitizen Asking(Player _player)
+		{
+			EntityCitizen asking = null;
+			GameStart.RunUntil(() => (asking = _player.Entities.GetEntities<EntityCitizen>().Find(c => c.Quest != null && c.ViewObject != null
+				&& c.EntityData.name == "citizen" && Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(Above(c))), out RaycastHit hit, 500)
+				&& hit.transform == c.ViewObject.Transform)) != null, 0.05f);
+			return asking;
+		}
+
+		private static Vector3 Above(EntityBase _entity)
+		{
+			return _entity.ViewObject.Transform.position + Vector3.up * 0.5f;
+		}
+
+		[Fact]
+		public void CitizensWalkAndATapHandsTheirRequestInForItsReward()
+		{
+			Player player = GameStart.Scene();
+			var citizens = player.Entities.GetEntities<EntityCitizen>().FindAll(c => c.EntityData.name == "citizen");
+			Assert.NotEmpty(citizens);
+			var start = citizens.ConvertAll(c => c.ViewObjectWorldPosition);
+			Frames(50);
+			Assert.Contains(citizens, c => c.ViewObject != null && Vector3.Distance(c.ViewObjectWorldPosition, start[citizens.IndexOf(c)]) > 0.5f);
+
+			// One asks: its bubble shows the good that it asks for.
+			EntityCitizen asking = Asking(player);
+			var bubble = Bubbles.Get(asking.BubbleNode, "questBubble");
+			Assert.NotNull(bubble);
+			QuestInfo request = asking.Quest;
+
+			foreach (var task in request.tasks)
+				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			TapTwice(asking);
+
+			Assert.Null(asking.Quest);
+			foreach (var task in request.tasks)
+				Assert.Equal(0, player.Items.ItemCount(task.Item.id));
+			Assert.Equal(coins + request.rewards.Find(r => r.itemID == player.Items.Coins.id).itemCount, player.Items.ItemCount(player.Items.Coins.id));
+			Assert.Null(Bubbles.Get(asking.BubbleNode, "questBubble"));
+		}
+
+		[Fact]
+		public void ARequestWithoutTheGoodsIsRefusedWithWhatIsMissing()
+		{
+			Player player = GameStart.Scene();
+			EntityCitizen asking = Asking(player);
+			QuestInfo request = asking.Quest;
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+
+			TapTwice(asking);
+
+			Assert.Same(request, asking.Quest);
+			Assert.Equal(coins, player.Items.ItemCount(player.Items.Coins.id));
+			var window = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			Assert.True(window.IsOpened);
+			var shown = window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text);
+			Assert.Equal(request.tasks.Select(t => "0/" + (int)t.Item.Count), shown);
+		}
+	}
+}
