@@ -111,6 +111,8 @@ namespace Mimenia.SDK.GUI
 
 		private const int Depth = 5;
 
+		private static readonly Font BlankFont = new Font("blank");
+
 		/// <summary>
 		/// The GUI root with GUIManager and every window of the game, awake; call Engine.Step once
 		/// afterwards so that GUIManager hides the closed windows.
@@ -141,6 +143,16 @@ namespace Mimenia.SDK.GUI
 			// The population's counter and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
+			// The GUI's texts: their fonts are swapped by language and their glyphs prepared ahead (FontPrecache
+			// collects them as the editor's Reset does when the component is added).
+			var texts = root.GetComponentsInChildren<UnityEngine.UI.Text>(true);
+			// A text's font is art: a blank one.
+			foreach (var text in texts)
+				text.font = text.font ?? BlankFont;
+			var swapper = root.AddComponent<LanguageFontSwapper>();
+			typeof(LanguageFontSwapper).GetField("possibleTargets", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swapper, texts);
+			var precache = root.AddComponent<FontPrecache>();
+			typeof(FontPrecache).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(precache, null);
 			root.SetActive(true);
 			return manager;
 		}
