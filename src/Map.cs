@@ -15,6 +15,11 @@ public class Map : MonoBehaviour
 
 	public static Map instance;
 
+	/// <summary>
+	/// Raised with the grid's centre, width and depth when its nodes change (a map object takes its place).
+	/// </summary>
+	public static event Action<Vector3, int, int> onGridUpdate;
+
 	public MapControlMode currentMode = MapControlMode.Normal;
 
 	public MapObject CurrenltyDragged { get; private set; }
@@ -237,6 +242,7 @@ public class Map : MonoBehaviour
 				_object.SafetyNodes.Add(node);
 			}
 		}
+		onGridUpdate?.Invoke(grid.center, grid.width, grid.depth);
 	}
 
 	private static void Release(MapObject _object)
@@ -271,6 +277,10 @@ public class Map : MonoBehaviour
 		dragStart = _object.transform.position;
 		onConfirm = _onConfirm;
 		onCancel = _onCancel;
+		// A producer that is moved shows what it makes there, with its bonus, until the drag ends.
+		var producer = _object.data != null ? _object.data.Entity as Mimenia.SDK.Entities.EntityProducer : null;
+		if (producer != null && producer.ViewObject != null)
+			Bubbles.ShowCustom(producer.BubbleNode, "hint", Bubbles.BHouseHint(producer.ViewObject));
 	}
 
 	/// <summary>

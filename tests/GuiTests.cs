@@ -140,29 +140,26 @@ namespace Tests
 				ServerConfig.uServer = server.Url;
 				try
 				{
-					GameStart.Data();
-					GameStart.NewDevice();
 					// A level 6 profile reaches the server: saved, then uploaded by a signed-in start.
-					Player first = GameStart.StartPlayer();
+					GameStart.NewDevice();
+					Player first = GameStart.Scene();
 					first.level = 6;
 					first.Save();
-					Object.DestroyImmediate(first.gameObject);
 					SignIn("player-6");
-					Player uploader = GameStart.StartPlayer();
+					Player uploader = GameStart.Restart();
 					Player.CloudInfo info = null;
 					GameStart.RunUntil(() =>
 					{
 						uploader.CheckUploadedProfile(_info => info = _info);
 						return info != null;
 					});
-					Object.DestroyImmediate(uploader.gameObject);
 
 					// Another device keeps a level 2 profile, and signs in with the scene's ProfileLoader.
+					Engine.Reset();
 					GameStart.NewDevice();
-					Player device = GameStart.StartPlayer();
+					Player device = GameStart.Scene();
 					device.level = 2;
 					device.Save();
-					SceneParts.Build<ProfileLoader>();
 					SignIn("player-6");
 					var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 					GameStart.RunUntil(() => dialog.IsOpened);
@@ -189,11 +186,8 @@ namespace Tests
 		public void ItemDropShowsAndATapSendsItsParticlesToTheHudCounterThenTheNextDropShows()
 		{
 			Engine.Reset();
-			new GameObject("Main Camera", typeof(Camera), typeof(GameCamera));
-			GameStart.Data();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
-			Player player = GameStart.StartPlayer();
+			GameStart.NewDevice();
+			Player player = GameStart.Scene();
 			int gems = ItemDatabase.instance.bankCurrencyId, had = player.Items.ItemCount(gems);
 			var counter = HUD.instance.GetComponentsInChildren<UIItemCountSlider>().Single(c => c.ItemId == gems);
 			var text = counter.transform.Find("countText").GetComponent<Text>();

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Road;
 using UnityEngine;
 using Xunit;
@@ -25,14 +26,54 @@ namespace Tests
 			Engine.Reset();
 		}
 
+		/// <summary>
+		/// A tap as the player gives it: pressed and let go over the world point, a frame each.
+		/// </summary>
+		private static void Tap(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		[Fact]
+		public void ATappedLockedZoneIsBoughtForItsPriceAndStaysOpenAfterTheNextStart()
+		{
+			Player player = GameStart.Scene(20);
+			Area north = AreaManager.instance[1];
+			int coins = player.Items.Coins.id;
+			player.Items.AddItem(coins, 600);
+
+			Tap(north.Center);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single().Button.onClick.Invoke();
+			Assert.True(north.Unlocked);
+			Assert.Equal(100, player.Items.ItemCount(coins));
+
+			// The zone beyond it asks for level 2 first: it stays locked and its price is not taken.
+			player.Items.AddItem(coins, 900);
+			Tap(AreaManager.instance[2].Center);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("buttonConfirmPart")).Button.onClick.Invoke();
+			Assert.False(AreaManager.instance[2].Unlocked);
+			Assert.Equal(1000, player.Items.ItemCount(coins));
+
+			player.Save();
+			GameStart.Restart();
+			Assert.True(AreaManager.instance[1].Unlocked);
+			Assert.False(AreaManager.instance[2].Unlocked);
+		}
+
 		[Fact]
 		public void ANewStartShowsTheTownAndTheNextStartLoadsItsSave()
 		{
 			Player player = GameStart.Scene(20);
 
-			// The default town stands on the map's grid with its views: each map object holds its nodes and can be tapped.
-			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
-			Assert.Equal(5, onMap.Count);
+			// The default town (with its garbage, coin bush and hall of fame) stands on the map's grid with its views: each map object holds its nodes and can be tapped.
+			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null && !(e is EntityCitizen));
+			Assert.Equal(19, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -55,7 +96,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(6, player.Entities.GetEntities().Count);
+			Assert.Equal(20, player.Entities.GetEntities(e => !e.IsTemporary).Count);
 		}
 	}
 }

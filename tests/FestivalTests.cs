@@ -1,0 +1,115 @@
+using System;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The festival place of the start's town: repaired for its items, started for its goods, it multiplies the drops
+	/// while it runs and ends on its timer.
+	/// </summary>
+	[Collection("Engine")]
+	public class FestivalTests : IDisposable
+	{
+		public FestivalTests()
+		{
+			Engine.Reset();
+			GameStart.NewDevice();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		/// <summary>
+		/// A click as the pointer gives it: only an active, interactable button answers.
+		/// </summary>
+		internal static void Click(Component _owner, string _button)
+		{
+			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+		}
+
+		/// <summary>
+		/// A tap on the screen where the camera shows the point.
+		/// </summary>
+		internal static void Tap(Vector3 _point)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_point));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		/// <summary>
+		/// A building acts on the tap that follows the one that selects it.
+		/// </summary>
+		internal static void TapBuilding(EntityBase _building)
+		{
+			Tap(_building.ViewObjectWorldPosition + Vector3.up * 0.5f);
+			Tap(_building.ViewObjectWorldPosition + Vector3.up * 0.5f);
+		}
+
+		[Fact]
+		public void TheFestivalIsRepairedStartedAndDoublesADrop()
+		{
+			Player player = GameStart.Scene();
+			CBQuestManager quests = player.Quests;
+			EntityBase festival = player.Entities.GetEntity("festival");
+			var window = GUIManager.Instance.GetWindow<UIFestivalInterface>();
+			Assert.NotNull(Festival.Instance);
+
+			// Broken: the tap offers the repair for its items.
+			foreach (var item in quests.FestivalRepairItems)
+				player.Items.AddItem(item.id, (int)item.Count);
+			TapBuilding(festival);
+			var repair = GUIManager.Instance.GetWindow<UIRepairFestival>();
+			Assert.True(repair.IsOpened);
+			Click(repair, "okButton");
+			Assert.True(quests.FestivalIsRepaired);
+			Assert.Equal(0, player.Items.ItemCount(quests.FestivalRepairItems[0].id));
+
+			// Repaired: the window lists the festival's goods; each is loaded, then OK starts it.
+			foreach (var item in quests.FestivalItems)
+				player.Items.AddItem(item.id, (int)item.Count);
+			TapBuilding(festival);
+			Assert.True(window.IsOpened);
+			foreach (LoadItemPrefab row in window.GetComponentsInChildren<LoadItemPrefab>())
+				Click(row, "loadButton");
+			Click(window, "okButton");
+			Assert.True(quests.IsFestivalActive());
+			Assert.Equal(quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
+
+			// A second tap shows the festival running, with its bonus.
+			TapBuilding(festival);
+			Assert.False(window.IsOpened);
+			var progress = GUIManager.Instance.GetWindow<UIProgressFestival>();
+			Assert.True(progress.IsOpened);
+			Assert.Equal("+ 100%", progress.transform.Find("bonusText").GetComponent<Text>().text);
+			Click(progress, "closeButton");
+			Assert.False(progress.IsOpened);
+
+			// A farm's wheat comes twice over while the festival runs.
+			EntityBase farm = player.Entities.GetEntity("farm");
+			var queue = farm.GetData<ComponentJobQueueData>();
+			queue.AddJob(ItemDatabase.instance[4]);
+			Engine.Step(30);
+			Engine.Step(0.02f);
+			int wheat = player.Items.ItemCount(4);
+			TapBuilding(farm);
+			Assert.False(queue.GotDrop());
+			Assert.Equal(wheat + 2, player.Items.ItemCount(4));
+
+			// The festival ends on its timer.
+			Engine.Step(quests.festivalTime);
+			Engine.Step(0.02f);
+			Assert.False(quests.IsFestivalActive());
+			Assert.Equal(1f, CBQuestManager.currentFestivalMultiplier);
+		}
+	}
+}
