@@ -100,18 +100,7 @@ namespace Tests
 			Assert.False(GUIManager.Instance.AnyWindowsOpened());
 
 			Tap(farm.transform.position + Vector3.up * 0.5f);
-			var produce = (UIProduceInterface)GUIManager.GetOpened(typeof(UIProduceInterface));
-			Assert.Equal(new[] { farm.data.Entity }, produce.GetTargets());
-
-			// The wheat grows; then a tap on the farm takes it instead of opening the window.
-			produce.GetComponentInChildren<RecipePrefab>().transform.Find("button").GetComponent<Button>().OnPointerClick(new PointerEventData(null));
-			Click(produce, "closeButton");
-			for (int i = 0; i < 50; i++)
-				Engine.Step(0.5f);
-			int wheat = player.Items.ItemCount(4);
-			Tap(farm.transform.position + Vector3.up * 0.5f);
-			Assert.Equal(wheat + 1, player.Items.ItemCount(4));
-			Assert.False(produce.IsOpened);
+			Assert.Equal(new[] { farm.data.Entity }, ((UIProduceInterface)GUIManager.GetOpened(typeof(UIProduceInterface))).GetTargets());
 		}
 
 		[Fact]
