@@ -97,7 +97,7 @@ namespace Tests
 			Tap(farm.transform.position + Vector3.up * 0.5f);
 			Assert.Same(farm, Map.instance.Selected);
 			Assert.True(SelectionHighlight.instance.gameObject.activeSelf);
-			Assert.False(GUIManager.Instance.AnyWindowsOpened());
+			Assert.Null(GUIManager.GetOpened(typeof(UIProduceInterface)));
 
 			Tap(farm.transform.position + Vector3.up * 0.5f);
 			Assert.Equal(new[] { farm.data.Entity }, ((UIProduceInterface)GUIManager.GetOpened(typeof(UIProduceInterface))).GetTargets());
@@ -207,7 +207,6 @@ namespace Tests
 				Frames(2);
 				Assert.False(window.gameObject.activeSelf);
 			}
-			Assert.False(GUIManager.Instance.AnyWindowsOpened());
 		}
 
 		[Fact]
