@@ -55,7 +55,7 @@ namespace Tests
 			}
 
 			// The repaired ship comes to the wharf; a tap on the wharf sends it, and it is away for its wait time.
-			GameStart.RunUntil(() => Steamship.instance.available, 0.5f);
+			FestivalTests.Until(() => Steamship.instance.available);
 			FestivalTests.TapBuilding(wharf);
 			Assert.True(quests.currentShipTimer > 0);
 			Assert.False(Steamship.instance.available);
@@ -63,7 +63,7 @@ namespace Tests
 			quests.ShipRewardItem.Count = 12;
 			GameObject bubble = Wharf.Instance.transform.Find("WharfBubble").gameObject;
 			Engine.Step(quests.ShipWaitTime);
-			GameStart.RunUntil(() => quests.currentShipTimer == 0, 0.5f);
+			FestivalTests.Until(() => quests.currentShipTimer == 0);
 			Assert.True(Steamship.instance.available);
 			Assert.True(bubble.activeSelf);
 

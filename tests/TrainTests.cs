@@ -99,10 +99,10 @@ namespace Tests
 			Assert.Equal(0, player.Items.ItemCount(quests.TrainRepairItems[0].id));
 
 			// The first train comes in empty; its tap takes the first reward, and it leaves and comes back with orders.
-			GameStart.RunUntil(() => train.IsAvailable, 0.5f);
+			FestivalTests.Until(() => train.IsAvailable);
 			FestivalTests.Tap(Train.instance.GetComponent<Collider>().bounds.center);
 			Assert.False(railway.IsFirst);
-			GameStart.RunUntil(() => train.IsAvailable && train.Requests.Length > 0 && train.Requests.All(r => r != null && !r.IsComplete), 0.5f);
+			FestivalTests.Until(() => train.IsAvailable && train.Requests.Length > 0 && train.Requests.All(r => r != null && !r.IsComplete));
 			Assert.Equal(train.Requests.Length, quests.TrainQuest.tasks.Length);
 
 			// Each wagon's tap loads its goods; the full train leaves.
@@ -123,7 +123,7 @@ namespace Tests
 
 			// It returns on its timer with the boxes; a tap on it pays the orders' rewards.
 			Engine.Step(railway.Cooldown);
-			GameStart.RunUntil(() => train.IsAvailable, 0.5f);
+			FestivalTests.Until(() => train.IsAvailable);
 			FestivalTests.Tap(Train.instance.GetComponent<Collider>().bounds.center);
 			Assert.All(train.Requests, r => Assert.Null(r));
 			// The orders' coins, and those of the levels that their experience reaches.
