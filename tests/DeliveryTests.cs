@@ -1,7 +1,10 @@
 using System;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -17,7 +20,7 @@ namespace Tests
 		{
 			Engine.Reset();
 			GameStart.ForgetPopulation();
-			GameStart.Town();
+			GameStart.NewDevice();
 		}
 
 		public void Dispose()
@@ -29,6 +32,7 @@ namespace Tests
 		[Fact]
 		public void ACarOrderIsGeneratedFilledWithGoodsAndRewarded()
 		{
+			GameStart.Town();
 			Player player = GameStart.StartPlayer(0);
 
 			QuestInfo quest = player.CitizenQuests.GenerateQuest(TaskDatabase.instance[1]);
@@ -51,6 +55,41 @@ namespace Tests
 				player.Items.AddItems(task.RewardItems, null, Mimenia.SDK.Plugins.StatisticTag.DELIVERY_REWARD);
 			}
 			Assert.False(order.IsReady());
+			Assert.Equal(coins + order.GetCoinReward(), player.Items.ItemCount(player.Items.Coins.id));
+		}
+
+		[Fact]
+		public void TheStationSendsAFilledOrderShowsItsCooldownAndPaysWhenTheCarIsBack()
+		{
+			Player player = GameStart.Scene();
+			var station = player.Entities.GetEntity<EntityDelivery>();
+			Vector3 roof = station.ViewObject.Transform.position + Vector3.up;
+
+			CitizenTests.Tap(roof);
+			CitizenTests.Tap(roof);
+			var board = GUIManager.Instance.GetWindow<UICarQuests>();
+			Assert.True(board.IsOpened);
+			CarQuestInfo order = station.CarQuests[0];
+			foreach (OtherQuestTask task in order.tasks)
+				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
+			board.Open();
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			board.transform.Find("sendButton").GetComponent<Button>().onClick.Invoke();
+			Assert.Same(order, station.ActiveCarQuest);
+			foreach (OtherQuestTask task in order.tasks)
+				Assert.Equal(0, player.Items.ItemCount(task.Item.id));
+
+			// While the car is away, a tap shows the time left.
+			CitizenTests.Frames(20);
+			CitizenTests.Tap(roof);
+			var progress = GUIManager.Instance.GetWindow<UIProgressDelivery>();
+			Assert.True(progress.IsOpened);
+			Assert.Equal(Mimenia.SDK.Tools.Clocks.SecToTime(station.GetData<ComponentJobQueueData>().GetCurrentJob().Timer),
+				progress.transform.Find("timeText").GetComponent<Text>().text);
+
+			GameStart.RunUntil(() => station.CanTakeReward, 0.5f);
+			CitizenTests.Tap(roof);
+			Assert.Null(station.ActiveCarQuest);
 			Assert.Equal(coins + order.GetCoinReward(), player.Items.ItemCount(player.Items.Coins.id));
 		}
 	}

@@ -40,6 +40,15 @@ namespace Mimenia.SDK.GUI
 		};
 
 		/// <summary>
+		/// Rows of parts ("Owner.field") that the code reads by index, by their length in the scene.
+		/// </summary>
+		public static readonly Dictionary<string, int> Rows = new Dictionary<string, int>
+		{
+			{ "UIOrderItem.rewardLabels", 2 },
+			{ "UIOrderItem.rewardIcons", 2 },
+		};
+
+		/// <summary>
 		/// Components that the scene puts beside a part ("Owner.field"), by type name, where the
 		/// code fetches them with GetComponent.
 		/// </summary>
@@ -198,6 +207,9 @@ namespace Mimenia.SDK.GUI
 					if (fieldType.IsArray)
 					{
 						var array = (Array)field.GetValue(_component);
+						int rows;
+						if (array == null && Rows.TryGetValue(type.Name + "." + field.Name, out rows))
+							field.SetValue(_component, array = Array.CreateInstance(fieldType.GetElementType(), rows));
 						for (int i = 0; array != null && i < array.Length; i++)
 						{
 							if (array.GetValue(i) == null || array.GetValue(i).Equals(null))
