@@ -118,5 +118,36 @@ namespace Tests
 			var shown = window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text);
 			Assert.Equal(request.tasks.Select(t => "0/" + (int)t.Item.Count), shown);
 		}
+
+		[Fact]
+		public void ThePetInItsTentIsTamedForItsPriceAndGivesItsReward()
+		{
+			Player player = GameStart.Scene();
+			var pet = player.Entities.GetEntity<EntityPet>();
+			Assert.Equal("pet_dog", pet.ViewObject.GetComponent<IPet>().Name);
+			Vector3 tent = pet.ViewObject.Transform.position + Vector3.up * 0.5f;
+
+			// Without the wheat that it costs, the dialog offers it for gems or for a video; with it, taming starts.
+			Tap(tent);
+			Tap(tent);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			Assert.Equal(Language.Get("tame_pet"), dialog.transform.Find("title").GetComponent<Text>().text);
+			Assert.Contains(dialog.GetComponentsInChildren<UIDialogButton>(), b => b.Text.text == Language.Get("watch_video"));
+			player.Items.AddItem(4, 3);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.Text.text == Language.Get("confirm")).Button.onClick.Invoke();
+			Assert.Equal(0, player.Items.ItemCount(4));
+			Assert.True(pet.IsRepairing);
+
+			// Tamed after its time: the tent's ribbon shows and a tap takes the experience.
+			Frames(31, 1f);
+			Assert.True(pet.IsRepaired);
+			Assert.True(pet.ViewObject.GetComponent<TentGenerator>().RibbonVisible);
+			int experience = player.Items.ItemCount(player.Items.Experience.id);
+			Tap(tent);
+			Tap(tent);
+			Assert.Equal(experience + 20, player.Items.ItemCount(player.Items.Experience.id));
+			Assert.False(pet.IsRepairing);
+		}
 	}
 }
