@@ -1,7 +1,9 @@
 using System;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -14,38 +16,26 @@ namespace Tests
 	[Collection("Engine")]
 	public class QuestTests : IDisposable
 	{
-		private GameObject quest;
-
 		public QuestTests()
 		{
 			Engine.Reset();
 			GameStart.ForgetPopulation();
-			GameStart.Town();
+			GameStart.NewDevice();
 		}
 
 		public void Dispose()
 		{
-			Object.DestroyImmediate(quest);
 			Engine.Reset();
 			GameStart.ForgetPopulation();
 		}
 
 		[Fact]
-		public void AQuestCountsProductionSurvivesALoadCompletesAndGivesItsReward()
+		public void TheSceneQuestCountsProductionSurvivesALoadCompletesAndGivesItsReward()
 		{
-			// One act: start producing wheat twice; the quest gives 50 coins.
-			quest = new GameObject("Quest");
-			QuestActionsOrder order = quest.AddComponent<QuestActionsOrder>();
-			order.OwnerQuest = new QuestInfo { id = "wheat", Level = 1 };
-			order.OwnerQuest.rewards.Add(new QuestReward { itemID = ItemDatabase.instance.basicCurrencyId, itemCount = 50 });
-			QuestActions act = quest.AddComponent<QuestActions>();
-			QuestLogicUseRecipe recipe = quest.AddComponent<QuestLogicUseRecipe>();
-			recipe.Item = ItemDatabase.instance[4];
-			recipe.Count = 2;
-			act.Stages.Add(recipe);
-			order.Acts.Add(act);
-
-			Player player = GameStart.StartPlayer(1);
+			// The scene's quest "wheat": start producing wheat twice; it gives 50 coins.
+			Player player = GameStart.Scene(1);
+			QuestActionsOrder order = QuestActionsOrder.Existing.Find(q => q.OwnerQuest.id == "wheat");
+			QuestActions act = order.Acts[0];
 			Assert.Same(act, order.Active);
 			int updates = 0;
 			CBQuestManager.OnQuestUpdateProgress = (_act, _logic) => updates++;
@@ -75,6 +65,41 @@ namespace Tests
 			Assert.Null(order.Active);
 			Assert.False(order.TakeReward());
 			CBQuestManager.OnQuestUpdateProgress = null;
+		}
+
+		[Fact]
+		public void AStoryQuestShowsInTheActiveListAndItsRewardIsTakenThroughTheQuestWindow()
+		{
+			Player player = GameStart.Scene();
+			// The scene's two story quests of level 1, both new.
+			UiActiveQuestButton[] buttons = HUD.instance.GetComponentsInChildren<UiActiveQuestButton>();
+			Assert.Equal(2, buttons.Length);
+			Assert.All(buttons, b => Assert.True(b.currentIsNew));
+			UiActiveQuestButton button = buttons[0];
+
+			// A tap on the quest opens its window: one step, 0 of 2, no reward to take yet.
+			button.GetComponentInChildren<Button>().onClick.Invoke();
+			QuestsInterface window = GUIManager.Instance.GetWindow<QuestsInterface>();
+			Assert.True(window.IsOpened);
+			Assert.Equal("Grow wheat", window.transform.Find("title").GetComponent<Text>().text);
+			Assert.False(button.currentIsNew);
+			QuestObjectiveItem step = window.GetComponentInChildren<QuestObjectiveItem>();
+			Assert.Equal("0/2", step.transform.Find("progress").GetComponent<Text>().text);
+			Button take = window.transform.Find("takeButton").GetComponent<Button>();
+			Assert.False(take.gameObject.activeSelf);
+
+			// Producing wheat twice completes it; the window shows the reward's button, which pays 50 coins.
+			EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, player.Entities);
+			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			Assert.Equal("2/2", step.transform.Find("progress").GetComponent<Text>().text);
+			Assert.True(take.gameObject.activeSelf);
+			int coins = player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+			take.onClick.Invoke();
+			Assert.Equal(coins + 50, player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+			Assert.False(window.IsOpened);
+			Engine.Step(0.02f);
+			Assert.Single(HUD.instance.GetComponentsInChildren<UiActiveQuestButton>());
 		}
 	}
 }
