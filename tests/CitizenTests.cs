@@ -149,5 +149,28 @@ namespace Tests
 			Assert.Equal(experience + 20, player.Items.ItemCount(player.Items.Experience.id));
 			Assert.False(pet.IsRepairing);
 		}
+
+		[Fact]
+		public void TouristsLandWhenTheShipReturnsAndAskForGoods()
+		{
+			Player player = GameStart.Scene();
+			CBQuestManager quests = player.Quests;
+			EntityBase wharf = player.Entities.GetEntity("Wharf");
+			foreach (var item in quests.ShipRepairItems)
+				player.Items.AddItem(item.id, (int)item.Count);
+			FestivalTests.TapBuilding(wharf);
+			FestivalTests.Click(GUIManager.Instance.GetWindow<UIRepairShip>(), "okButton");
+			FestivalTests.TapBuilding(wharf);
+			Assert.True(quests.currentShipTimer > 0);
+			Assert.Empty(player.Entities.GetEntities<EntityTourist>());
+
+			// The ship comes back after its wait and its tourists come ashore one after another, each with a request.
+			Engine.Step(quests.ShipWaitTime);
+			Frames(30, 1f);
+			var tourists = player.Entities.GetEntities<EntityTourist>();
+			Assert.Equal(quests.currentShipCapacity, tourists.Count);
+			Assert.All(tourists, t => Assert.NotNull(t.ViewObject));
+			Assert.Contains(tourists, t => t.Quest != null);
+		}
 	}
 }
