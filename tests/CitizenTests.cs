@@ -36,24 +36,12 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A tap as the pointer gives it: pressed and released over the point of the map.
-		/// </summary>
-		internal static void Tap(Vector3 _point)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_point));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
-		}
-
-		/// <summary>
 		/// The first tap on a map object selects it, the second acts on it.
 		/// </summary>
-		internal static void TapTwice(EntityBase _entity)
+		private static void TapTwice(EntityBase _entity)
 		{
-			Tap(Above(_entity));
-			Tap(Above(_entity));
+			FestivalTests.Tap(Above(_entity));
+			FestivalTests.Tap(Above(_entity));
 		}
 
 		/// <summary>
@@ -128,8 +116,8 @@ namespace Tests
 			Vector3 tent = pet.ViewObject.Transform.position + Vector3.up * 0.5f;
 
 			// Without the wheat that it costs, the dialog offers it for gems or for a video; with it, taming starts.
-			Tap(tent);
-			Tap(tent);
+			FestivalTests.Tap(tent);
+			FestivalTests.Tap(tent);
 			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 			Assert.True(dialog.IsOpened);
 			Assert.Equal(Language.Get("tame_pet"), dialog.transform.Find("title").GetComponent<Text>().text);
@@ -144,8 +132,8 @@ namespace Tests
 			Assert.True(pet.IsRepaired);
 			Assert.True(pet.ViewObject.GetComponent<TentGenerator>().RibbonVisible);
 			int experience = player.Items.ItemCount(player.Items.Experience.id);
-			Tap(tent);
-			Tap(tent);
+			FestivalTests.Tap(tent);
+			FestivalTests.Tap(tent);
 			Assert.Equal(experience + 20, player.Items.ItemCount(player.Items.Experience.id));
 			Assert.False(pet.IsRepairing);
 		}
