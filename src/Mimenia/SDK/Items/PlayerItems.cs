@@ -69,12 +69,12 @@ namespace Mimenia.SDK.Items
         }
 
         /// <summary>
-        /// The player's stack of the item with that name, or null when no item has it.
+        /// One piece of the item with that name (CanRemoveItem of it: the player holds one), or null when no item has it.
         /// </summary>
         public Item GetItem(string _name)
         {
             DatabaseEntry data = ItemDatabase.instance.entries.Find(e => e.name == _name);
-            return data != null ? GetStack(data.id) : null;
+            return data != null ? new Item(data.id, 1) : null;
         }
 
         /// <summary>
