@@ -62,7 +62,7 @@ public class HUD : MonoBehaviour
 
 	/// <summary>
 	/// What the current player gains from an object flies to its counter, with the count over the object; an
-	/// item gained for the first time shows in the item drop window first.
+	/// item without a counter of its own shows in the item drop window first when it is gained the first time.
 	/// </summary>
 	private void OnItemUpdated(Mimenia.SDK.Player _player, int _id, int _count, GameObject _object, Mimenia.SDK.Items.DisplayType _type, bool _isFirstTime)
 	{
@@ -74,7 +74,7 @@ public class HUD : MonoBehaviour
 		text.gameObject.SetActive(true);
 		text.Initialize("+" + _count, _object);
 		StartCoroutine(Remove(text));
-		if (_isFirstTime)
+		if (_isFirstTime && Array.Find(GetComponentsInChildren<UIItemCountSlider>(true), c => c.ItemId == _id) == null)
 		{
 			ItemDropInterface.instance.Show(_id, _count);
 			return;
@@ -103,6 +103,11 @@ public class HUD : MonoBehaviour
 	{
 		homeButton.gameObject.SetActive(Players.ActiveOrLoading != null && !Players.ActiveOrLoading.IsCurrent());
 		dragPanel.SetActive(Map.instance != null && Map.instance.currentMode == Map.MapControlMode.Drag);
+		// A building that is being placed, not bought yet, is neither sold nor stored.
+		bool placing = dragPanel.activeSelf && Map.instance.CurrenltyDragged != null && Map.instance.CurrenltyDragged.data != null
+			&& Map.instance.CurrenltyDragged.data.Entity.IsTemporary;
+		storeButton.gameObject.SetActive(!placing);
+		sellButton.gameObject.SetActive(!placing);
 	}
 
 	/// <summary>

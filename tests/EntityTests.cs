@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Tools;
@@ -50,6 +51,7 @@ namespace Tests
             Engine.Run(41, 1f);
             Assert.Equal(3, loadedJobs.GetDrop().Length);
             Assert.Equal(EntityState.Normal, loaded.CurrentEntityState);
+            Engine.Reset();
         }
     }
 }
