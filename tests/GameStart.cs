@@ -106,7 +106,9 @@ namespace Tests
 			if (!_tutorial)
 			{
 				Mimenia.SDK.Tutorial.Tutorial.Existing.ForEach(t => t.Stop());
-				Engine.Step(0.02f);
+				// The stopped tutorial's panel goes with it.
+				UITutorialInterface.Hide();
+				RunUntil(() => !Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UITutorialInterface>().gameObject.activeSelf);
 			}
 			return player;
 		}

@@ -33,32 +33,30 @@ namespace Tests
 			Player player = GameStart.Scene();
 			TheRoad road = TheRoad.Instance;
 			int coin = road.RoadBuilder.Pack.itemType.id, price = road.RoadBuilder.Pack.price;
-			// Something stands on the cell below the road's cell (3, 0).
-			new RoadPoint(new Vector2(3, -3), road).GetPointNodes()[4].Walkable = false;
-
+			// The town's tree stands on the cell (3, 6): the road from the nearest cell (3, 0) to (3, 9) goes round it.
 			player.Items.AddItem(coin, 500);
 			int coins = player.Items.ItemCount(coin);
-			road.AddPoint(new RoadPoint(new Vector2(3, -6), road));
+			road.AddPoint(new RoadPoint(new Vector2(3, 9), road));
 			Engine.Step(0.02f);
 			Engine.Step(0.02f);
 
-			Assert.False(road.HavePoint(new Vector2(3, -3)));
-			Assert.True(road.HavePoint(new Vector2(3, -6)));
-			Assert.Equal(3, road.UnconfirmedPoints.Count);
-			Assert.Equal(11, road.Points.Count);
+			Assert.False(road.HavePoint(new Vector2(3, 6)));
+			Assert.True(road.HavePoint(new Vector2(3, 9)));
+			Assert.Equal(5, road.UnconfirmedPoints.Count);
+			Assert.Equal(13, road.Points.Count);
 			foreach (RoadPoint point in road.Points.Values)
 				Assert.Equal(9, point.GetPointNodes().Count);
-			Assert.Equal((3 * price).ToString(), UIRoadEditInterface.Instance.PaymentText.text);
+			Assert.Equal((5 * price).ToString(), UIRoadEditInterface.Instance.PaymentText.text);
 
 			UIRoadEditInterface.Instance.ConfirmButton.onClick.Invoke();
-			Assert.Equal(coins - 3 * price, player.Items.ItemCount(coin));
+			Assert.Equal(coins - 5 * price, player.Items.ItemCount(coin));
 			Assert.Empty(road.UnconfirmedPoints);
-			Assert.Equal(1u, new RoadPoint(new Vector2(3, -6), road).GetPointNodes()[4].Tag);
+			Assert.Equal(1u, new RoadPoint(new Vector2(3, 9), road).GetPointNodes()[4].Tag);
 
 			player.Save();
 			GameStart.Restart();
-			Assert.Equal(11, TheRoad.Instance.Points.Count);
-			Assert.True(TheRoad.Instance.HavePoint(new Vector2(3, -6)));
+			Assert.Equal(13, TheRoad.Instance.Points.Count);
+			Assert.True(TheRoad.Instance.HavePoint(new Vector2(3, 9)));
 		}
 
 		[Fact]
