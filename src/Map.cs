@@ -102,7 +102,7 @@ public class Map : MonoBehaviour
 
 	/// <summary>
 	/// Whether the dragged object may stand where it is now: every cell of its footprint is on the grid
-	/// and free (its own rule, else no other object and no other's safety zone on it).
+	/// and free (its own rule, else no other object and no other's safety zone on it), in an open zone.
 	/// </summary>
 	public bool CanPlace(MapObject _object)
 	{
@@ -119,7 +119,8 @@ public class Map : MonoBehaviour
 			bool free = _object.NodeIsAvailable != null
 				? _object.NodeIsAvailable(_object, _object.data.Entity.EntityData, node)
 				: (node.mapObject == null || node.mapObject == _object) && (node.SafetyZones == null || node.SafetyZones.TrueForAll(z => z == _object));
-			if (!free || !node.Walkable)
+			// An object that keeps to the zones stands in open ones only.
+			if (!free || !node.Walkable || _object.AreaMethod == MapObject.AreaType.Normal && !AreaManager.GetUnlocked(node.area))
 				return false;
 		}
 		return true;

@@ -298,7 +298,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ASitePutDownOnAnotherBuildingStaysInTheDrag()
+		public void ASitePutDownOnAnotherBuildingOrInALockedZoneStaysInTheDrag()
 		{
 			var player = GameStart.Scene();
 			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
@@ -306,6 +306,9 @@ namespace Tests
 			Buy(0);
 			Frames(2);
 			PutDown(house.ViewObjectWorldPosition);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			// Nor in a zone that is not open yet.
+			PutDown(new Vector3(12f, 0f, 6f));
 			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
 			Assert.Equal(100, (int)player.Items.Coins.Count);
 		}
