@@ -36,20 +36,26 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// No profile loaded before, signed out, no scene before.
+		/// No profile loaded before, no scene before; signed out, or signed in as the platform given is.
 		/// </summary>
-		internal static void NewProcess()
+		internal static void NewProcess(ISocialPlatform _platform = null)
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// The tutorials that ran in the last start, and what they blocked.
+			((IList)typeof(Tutorials).GetField("Active", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((IDictionary)typeof(GameCamera).GetField("blocks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((IDictionary)typeof(GameCamera).GetField("allowances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			GameCamera.UpdateRestrictions();
 			// What the objects of a scene that went before left in statics: the map objects' collider queue ran on that
 			// scene's Map, and its road and footpath kept the profile's "roadPoints"/"pathPoints" for themselves.
 			typeof(MapObject).GetField("routine", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			ForgetPopulation();
 			((IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			// Its profile loader, road and zones kept their handlers of the sign-in and of the taps.
 			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnEmptyClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			Social.Active = new Local();
+			Social.Active = _platform ?? new Local();
 			SocialManager.Login();
 		}
 
@@ -67,6 +73,7 @@ namespace Tests
 		/// </summary>
 		internal static void Data(bool _areas = true)
 		{
+			ForgetPopulation();
 			Engine.ResourcesFolder = Resources();
 			new GameObject("DataManager").AddComponent<DataManager>();
 			if (_areas)
@@ -85,27 +92,35 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A new start of the game, signed out: the start program's scene (host/scene.json with the GUI), run until its
-		/// Player is loaded.
+		/// A new start of the game (signed out unless a platform is given): the start program's scene (host/scene.json with the GUI), run until its
+		/// Player is loaded. The tutorial that a new profile starts with is stopped, unless _tutorial.
 		/// </summary>
-		internal static Player Scene(int _frames = 5)
+		internal static Player Scene(int _frames = 5, ISocialPlatform _platform = null, bool _tutorial = false)
 		{
-			NewProcess();
-			ForgetPopulation();
+			NewProcess(_platform);
 			Engine.ResourcesFolder = Resources();
+			// As the start program: the game's load methods run before the scene is built.
+			Engine.Start(typeof(Player).Assembly);
 			Program.BuildScene();
-			return Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+			Player player = Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
+			if (!_tutorial)
+			{
+				Mimenia.SDK.Tutorial.Tutorial.Existing.ForEach(t => t.Stop());
+				Engine.Step(0.02f);
+			}
+			return player;
 		}
 
 		/// <summary>
-		/// The next start of the game on this device: what was saved is kept, all else goes, and the scene is built again.
+		/// The next start of the game on this device: what was saved and the platform's account are kept, all else goes,
+		/// and the scene is built again.
 		/// </summary>
 		internal static Player Restart(int _frames = 5)
 		{
 			PlayerPrefs.Save();
 			Engine.Reset();
 			Engine.DataFolder = Engine.DataFolder;
-			return Scene(_frames);
+			return Scene(_frames, Social.Active);
 		}
 
 		/// <summary>

@@ -29,8 +29,12 @@ namespace Mimenia.SDK.GUI
 			{ "UIBank.bundles", "BankBundlePrefab" },
 			{ "UIFriendsInterface.friendsList", "FriendsIcon" },
 			{ "UIFestivalInterface.itemsList", "LoadItemPrefab" },
-			{ "AchievementInterface.achievementsPool", "AchievementLine" },
+			{ "UIAchievementInterface.achievementsPool", "AchievementLine" },
+			{ "UIActiveQuest.buttons", "UiActiveQuestButton" },
+			{ "QuestsInterface.objectives", "QuestObjectiveItem" },
 			{ "UIGiftInterface.items", "ItemPrefab" },
+			{ "UICarQuests.orders", "UIOrderItem" },
+			{ "UICarQuests.tasks", "UIOrderTaskItem" },
 			{ "ShopWindow.list", "ShopItemPrefab" },
 			{ "StoragePanel.buildings", "StoredBuildingPrefab" },
 			{ "UIProduceInterface.recipes", "RecipePrefab" },
@@ -95,6 +99,7 @@ namespace Mimenia.SDK.GUI
 		/// </summary>
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
+			{ "UIRoulette", "{\"colors\":[{\"r\":1,\"g\":1,\"b\":1,\"a\":1},{\"r\":1,\"g\":0.8,\"b\":0.2,\"a\":1},{\"r\":1,\"g\":1,\"b\":1,\"a\":1},{\"r\":1,\"g\":0.3,\"b\":0.3,\"a\":1}]}" },
 			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
 				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
 		};
@@ -102,7 +107,7 @@ namespace Mimenia.SDK.GUI
 		/// <summary>
 		/// Window classes that are only bases of others, not placed in the scene themselves.
 		/// </summary>
-		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob" };
+		public static readonly List<string> Bases = new List<string> { "WindowBase", "UINeedItem", "UINeedBuyItem", "UINeedBuyItemWithPicture", "UINeedQuestItem", "WindowWithMob", "UILoadGoods" };
 
 		/// <summary>
 		/// The counters (UIItemCountSlider) of the main interface, one per currency: the fields of the item
@@ -139,11 +144,40 @@ namespace Mimenia.SDK.GUI
 			// The settings window holds a toggle for each language.
 			foreach (LanguageCode code in Enum.GetValues(typeof(LanguageCode)))
 				((LanguageToggleButton)Add(typeof(LanguageToggleButton), root.GetComponentInChildren<UISettingsInterface>(true).transform)).myLanguage = code;
-			// The population's counter and the shop's button.
+			RouletteWheel(root.GetComponentInChildren<UIRoulette>(true));
+			// The Facebook quests' window holds a button for each quest.
+			for (int quest = 1; quest <= 3; quest++)
+				((UISuperFriendlyButton)Add(typeof(UISuperFriendlyButton), root.GetComponentInChildren<UISuperFriendly>(true).transform)).FBType = quest;
+			// The population's counter, the list of the active quests and the shop's button.
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
+			Add(typeof(UIActiveQuest), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
 			root.SetActive(true);
 			return manager;
+		}
+
+		/// <summary>
+		/// The roulette's wheel as its prefab holds it: the wheel (roll) turns on its hinge as one body
+		/// (rollerCircle), with eight sectors around it, each with a peg on its edge, and the pointer
+		/// (detector) at its top, which the pegs touch as they pass.
+		/// </summary>
+		private static void RouletteWheel(UIRoulette _roulette)
+		{
+			const float radius = 100f, peg = 5f;
+			var roll = _roulette.roll;
+			_roulette.rollerCircle = roll.GetComponent<Rigidbody2D>();
+			_roulette.rollerCircle.angularDrag = 1f;
+			roll.GetComponent<HingeJoint2D>().motor = new JointMotor2D { motorSpeed = 720f, maxMotorTorque = 10000f };
+			var detector = (Transform)typeof(UIRoulette).GetField("detector", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_roulette);
+			detector.localPosition = roll.localPosition + new Vector3(0f, radius, 0f);
+			detector.gameObject.AddComponent<CircleCollider2D>().radius = peg;
+			for (int i = 0; i < 8; i++)
+			{
+				float angle = i * 45f * Mathf.Deg2Rad;
+				var sector = Build<UIRouletteSector>(roll);
+				sector.transform.localPosition = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0f) * radius;
+				sector.gameObject.AddComponent<CircleCollider2D>().radius = peg;
+			}
 		}
 
 		/// <summary>
@@ -194,6 +228,11 @@ namespace Mimenia.SDK.GUI
 					if (!Cells.TryGetValue(_path + "." + field.Name, out cell))
 						Cells.TryGetValue(type.Name + "." + field.Name, out cell);
 					Extras.TryGetValue(type.Name + "." + field.Name, out extra);
+					if (fieldType.IsArray && Keyed(fieldType.GetElementType()) != null && ((Array)field.GetValue(_component) ?? new int[0]).Length == 0)
+					{
+						field.SetValue(_component, Entries(fieldType.GetElementType(), field.Name, _component.transform, _depth, _path + "." + field.Name));
+						continue;
+					}
 					if (fieldType.IsArray)
 					{
 						var array = (Array)field.GetValue(_component);
@@ -230,6 +269,37 @@ namespace Mimenia.SDK.GUI
 				}
 			}
 			return _component;
+		}
+
+		/// <summary>
+		/// The enum field that keys the entries of a list of a serializable class (such as an animation and its
+		/// animator): the scene holds one entry for each of its values.
+		/// </summary>
+		private static FieldInfo Keyed(Type _type)
+		{
+			if (_type.IsValueType || typeof(UnityEngine.Object).IsAssignableFrom(_type) || !_type.IsDefined(typeof(SerializableAttribute), false))
+				return null;
+			var first = _type.GetFields(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault();
+			return first != null && first.FieldType.IsEnum ? first : null;
+		}
+
+		private static Array Entries(Type _type, string _name, Transform _parent, int _depth, string _path)
+		{
+			var values = Enum.GetValues(Keyed(_type).FieldType);
+			var array = Array.CreateInstance(_type, values.Length);
+			for (int i = 0; i < values.Length; i++)
+			{
+				var entry = Activator.CreateInstance(_type);
+				foreach (var field in _type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (field.FieldType.IsEnum)
+						field.SetValue(entry, values.GetValue(i));
+					else if (field.GetValue(entry) == null)
+						field.SetValue(entry, Part(field.FieldType, _name + values.GetValue(i), _parent, _depth, null, _path));
+				}
+				array.SetValue(entry, i);
+			}
+			return array;
 		}
 
 		private static object Part(Type _type, string _name, Transform _parent, int _depth, string _cell, string _path)
