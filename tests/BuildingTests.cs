@@ -112,7 +112,7 @@ namespace Tests
 
 			Buy(1);
 			Frames(2);
-			PutDown(new Vector3(-3.5f, 0f, 8.5f));
+			PutDown(new Vector3(-0.5f, 0f, 6.5f));
 			Assert.Equal(0, (int)player.Items.Coins.Count);
 			Assert.Equal(2, player.Entities.GetEntities<EntityBuilder>().Count);
 
@@ -122,7 +122,7 @@ namespace Tests
 			Frames(20, 1f);
 			Assert.Empty(player.Entities.GetEntities<EntityBuilder>());
 			Assert.Equal(new Vector3(-10f, 0f, 8f), player.Entities.GetEntities(EntityDatabase.instance[1]).Last().ViewObjectPosition);
-			Assert.Equal(new Vector3(-3.5f, 0f, 8.5f), player.Entities.GetEntities(EntityDatabase.instance[2]).Last().ViewObjectPosition);
+			Assert.Equal(new Vector3(-0.5f, 0f, 6.5f), player.Entities.GetEntities(EntityDatabase.instance[2]).Last().ViewObjectPosition);
 			Assert.Equal(experience + 15, (int)player.Items.Experience.Count);
 		}
 
