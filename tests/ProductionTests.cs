@@ -161,6 +161,13 @@ namespace Tests
 			Assert.False(farm.jobs.GotJob());
 			Assert.True(farm.jobs.GotDrop());
 			Assert.Equal(2, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+
+			// The wheat waits on the farm's table; a tap on its icon collects it.
+			Frames(2);
+			var icon = farm.ViewObject.GetComponentsInChildren<TableItem>().Single(t => t.Drop != null);
+			Tap(icon.transform.position);
+			Assert.False(farm.jobs.GotDrop());
+			Assert.Equal(1, player.Items.ItemCount(4));
 		}
 
 		[Fact]
@@ -230,6 +237,26 @@ namespace Tests
 
 			Click(recipe, "button");
 			Assert.Equal(4, farm.jobs.GetJobs().Count);
+		}
+	
+		[Fact]
+		public void AProducerHeldAndMovedShowsWhatItMakesUntilItIsLetGo()
+		{
+			var player = GameStart.Scene();
+			var farm = Producer<EntityFarm>(player, "farm");
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(farm.ViewObjectWorldPosition));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Run(1f, 0.1f);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			var hint = Bubbles.Get(farm.BubbleNode, "hint").GetComponentInChildren<HouseHintBubble>();
+			Assert.Equal("1", hint.transform.Find("textProfit").GetComponent<Text>().text);
+			Assert.Equal("+0%", hint.transform.Find("textBonus").GetComponent<Text>().text);
+
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(farm.ViewObjectWorldPosition + Vector3.right * 2));
+			Frames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Frames(2);
+			Assert.Null(Bubbles.Get(farm.BubbleNode, "hint"));
 		}
 	}
 }
