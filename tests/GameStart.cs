@@ -91,6 +91,8 @@ namespace Tests
 			Engine.Step(0.02f);
 		}
 
+		private static bool loadMethodsRan;
+
 		/// <summary>
 		/// A new start of the game (signed out unless a platform is given): the start program's scene (host/scene.json with the GUI), run until its
 		/// Player is loaded. The tutorial that a new profile starts with is stopped, unless _tutorial.
@@ -99,8 +101,11 @@ namespace Tests
 		{
 			NewProcess(_platform);
 			Engine.ResourcesFolder = Resources();
-			// As the start program: the game's load methods run before the scene is built.
-			Engine.Start(typeof(Player).Assembly);
+			// As the start program: the game's load methods run before the scene is built, once in the process (the
+			// handlers that they add to the game's static events stay).
+			if (!loadMethodsRan)
+				Engine.Start(typeof(Player).Assembly);
+			loadMethodsRan = true;
 			Program.BuildScene();
 			Player player = Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
 			if (!_tutorial)
