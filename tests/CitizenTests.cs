@@ -36,24 +36,12 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A tap as the pointer gives it: pressed and released over the point of the map.
-		/// </summary>
-		internal static void Tap(Vector3 _point)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_point));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
-		}
-
-		/// <summary>
 		/// The first tap on a map object selects it, the second acts on it.
 		/// </summary>
-		internal static void TapTwice(EntityBase _entity)
+		private static void TapTwice(EntityBase _entity)
 		{
-			Tap(Above(_entity));
-			Tap(Above(_entity));
+			FestivalTests.Tap(Above(_entity));
+			FestivalTests.Tap(Above(_entity));
 		}
 
 		/// <summary>
@@ -117,6 +105,60 @@ namespace Tests
 			Assert.True(window.IsOpened);
 			var shown = window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text);
 			Assert.Equal(request.tasks.Select(t => "0/" + (int)t.Item.Count), shown);
+		}
+
+		[Fact]
+		public void ThePetInItsTentIsTamedForItsPriceAndGivesItsReward()
+		{
+			Player player = GameStart.Scene();
+			var pet = player.Entities.GetEntity<EntityPet>();
+			Assert.Equal("pet_dog", pet.ViewObject.GetComponent<IPet>().Name);
+			Vector3 tent = pet.ViewObject.Transform.position + Vector3.up * 0.5f;
+
+			// Without the wheat that it costs, the dialog offers it for gems or for a video; with it, taming starts.
+			FestivalTests.Tap(tent);
+			FestivalTests.Tap(tent);
+			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
+			Assert.True(dialog.IsOpened);
+			Assert.Equal(Language.Get("tame_pet"), dialog.transform.Find("title").GetComponent<Text>().text);
+			Assert.Contains(dialog.GetComponentsInChildren<UIDialogButton>(), b => b.Text.text == Language.Get("watch_video"));
+			player.Items.AddItem(4, 3);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.Text.text == Language.Get("confirm")).Button.onClick.Invoke();
+			Assert.Equal(0, player.Items.ItemCount(4));
+			Assert.True(pet.IsRepairing);
+
+			// Tamed after its time: the tent's ribbon shows and a tap takes the experience.
+			Frames(31, 1f);
+			Assert.True(pet.IsRepaired);
+			Assert.True(pet.ViewObject.GetComponent<TentGenerator>().RibbonVisible);
+			int experience = player.Items.ItemCount(player.Items.Experience.id);
+			FestivalTests.Tap(tent);
+			FestivalTests.Tap(tent);
+			Assert.Equal(experience + 20, player.Items.ItemCount(player.Items.Experience.id));
+			Assert.False(pet.IsRepairing);
+		}
+
+		[Fact]
+		public void TouristsLandWhenTheShipReturnsAndAskForGoods()
+		{
+			Player player = GameStart.Scene();
+			CBQuestManager quests = player.Quests;
+			EntityBase wharf = player.Entities.GetEntity("Wharf");
+			foreach (var item in quests.ShipRepairItems)
+				player.Items.AddItem(item.id, (int)item.Count);
+			FestivalTests.TapBuilding(wharf);
+			FestivalTests.Click(GUIManager.Instance.GetWindow<UIRepairShip>(), "okButton");
+			FestivalTests.TapBuilding(wharf);
+			Assert.True(quests.currentShipTimer > 0);
+			Assert.Empty(player.Entities.GetEntities<EntityTourist>());
+
+			// The ship comes back after its wait and its tourists come ashore one after another, each with a request.
+			Engine.Step(quests.ShipWaitTime);
+			Frames(30, 1f);
+			var tourists = player.Entities.GetEntities<EntityTourist>();
+			Assert.Equal(quests.currentShipCapacity, tourists.Count);
+			Assert.All(tourists, t => Assert.NotNull(t.ViewObject));
+			Assert.Contains(tourists, t => t.Quest != null);
 		}
 	}
 }
