@@ -99,6 +99,8 @@ namespace Tests
 		{
 			NewProcess();
 			Engine.ResourcesFolder = Resources();
+			// As the start program: the game's load methods run before the scene is built.
+			Engine.Start(typeof(Player).Assembly);
 			Program.BuildScene();
 			Player player = Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
 			if (!_tutorial)
