@@ -93,6 +93,8 @@ namespace Tests
 			Tap(bush.ViewObjectWorldPosition);
 			Tap(bush.ViewObjectWorldPosition);
 			Assert.Equal(coins + 10, player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+			// Each paid tap counts for the achievement of the clickers.
+			Assert.Equal(2, player.Achievements.Achivements.Single(a => a.questTypeNeeded == QuestType.TAP_TO_CLICKER).progress);
 			QuestManagerBasic.OnCompleteQuestType = null;
 		}
 	}

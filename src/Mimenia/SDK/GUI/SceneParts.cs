@@ -66,6 +66,7 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.sellButton", "dragPanel" },
 			{ "TaskItem.image", "jobFrame" },
 			{ "TaskItem.speedUpButton", "buyFrame" },
+			{ "AchievementLine.progressSlider", "progressPanel" },
 		};
 
 		/// <summary>
