@@ -36,9 +36,9 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// No profile loaded before, signed out, no scene before.
+		/// No profile loaded before, no scene before; signed out, or signed in as the platform given is.
 		/// </summary>
-		internal static void NewProcess()
+		internal static void NewProcess(ISocialPlatform _platform = null)
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			// The tutorials that ran in the last start, and what they blocked.
@@ -55,7 +55,7 @@ namespace Tests
 			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnEmptyClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			Social.Active = new Local();
+			Social.Active = _platform ?? new Local();
 			SocialManager.Login();
 		}
 
@@ -92,12 +92,12 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A new start of the game, signed out: the start program's scene (host/scene.json with the GUI), run until its
+		/// A new start of the game (signed out unless a platform is given): the start program's scene (host/scene.json with the GUI), run until its
 		/// Player is loaded. The tutorial that a new profile starts with is stopped, unless _tutorial.
 		/// </summary>
-		internal static Player Scene(int _frames = 5, bool _tutorial = false)
+		internal static Player Scene(int _frames = 5, ISocialPlatform _platform = null, bool _tutorial = false)
 		{
-			NewProcess();
+			NewProcess(_platform);
 			Engine.ResourcesFolder = Resources();
 			// As the start program: the game's load methods run before the scene is built.
 			Engine.Start(typeof(Player).Assembly);
@@ -112,14 +112,15 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The next start of the game on this device: what was saved is kept, all else goes, and the scene is built again.
+		/// The next start of the game on this device: what was saved and the platform's account are kept, all else goes,
+		/// and the scene is built again.
 		/// </summary>
 		internal static Player Restart(int _frames = 5)
 		{
 			PlayerPrefs.Save();
 			Engine.Reset();
 			Engine.DataFolder = Engine.DataFolder;
-			return Scene(_frames);
+			return Scene(_frames, Social.Active);
 		}
 
 		/// <summary>

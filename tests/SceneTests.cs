@@ -53,9 +53,12 @@ namespace Tests
 			Assert.True(north.Unlocked);
 			Assert.Equal(100, player.Items.ItemCount(coins));
 
-			// The zone beyond it stays locked: its level is not reached.
+			// The zone beyond it asks for level 2 first: it stays locked and its price is not taken.
+			player.Items.AddItem(coins, 900);
 			Tap(AreaManager.instance[2].Center);
+			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("buttonConfirmPart")).Button.onClick.Invoke();
 			Assert.False(AreaManager.instance[2].Unlocked);
+			Assert.Equal(1000, player.Items.ItemCount(coins));
 
 			player.Save();
 			GameStart.Restart();
@@ -68,10 +71,9 @@ namespace Tests
 		{
 			Player player = GameStart.Scene(20);
 
-			// The default town (with its garbage, coin bush and hall of fame) stands on the map's grid with its views: each
-			// map object holds its nodes and can be tapped.
-			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null);
-			Assert.Equal(12, onMap.Count);
+			// The default town (with its garbage, coin bush and hall of fame) stands on the map's grid with its views: each map object holds its nodes and can be tapped.
+			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null && !(e is EntityCitizen));
+			Assert.Equal(19, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -94,7 +96,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(13, player.Entities.GetEntities().Count);
+			Assert.Equal(20, player.Entities.GetEntities(e => !e.IsTemporary).Count);
 		}
 	}
 }
