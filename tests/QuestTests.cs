@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -39,7 +41,7 @@ namespace Tests
 			Assert.Same(act, order.Active);
 			int updates = 0;
 			CBQuestManager.OnQuestUpdateProgress = (_act, _logic) => updates++;
-			EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, player.Entities);
+			EntityBase farm = player.Entities.GetEntities(e => e.EntityData.name == "farm").Single();
 			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
 			Assert.Equal(1, updates);
 			Assert.Equal(1, act.GetObjectives()[0].Progress);
@@ -47,11 +49,11 @@ namespace Tests
 			Assert.False(order.TakeReward());
 
 			player.Save();
-			Object.DestroyImmediate(player.gameObject);
-			Assert.False(act.IsPlaying);
 
-			// The next load goes on from the saved progress.
-			Player second = GameStart.StartPlayer(1);
+			// The next start goes on from the saved progress.
+			Player second = GameStart.Restart(1);
+			order = QuestActionsOrder.Existing.Find(q => q.OwnerQuest.id == "wheat");
+			act = order.Acts[0];
 			Assert.Same(act, order.Active);
 			Assert.Equal(1, act.GetObjectives()[0].Progress);
 			int coins = second.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
@@ -67,10 +69,24 @@ namespace Tests
 			CBQuestManager.OnQuestUpdateProgress = null;
 		}
 
-		[Fact]
-		public void AStoryQuestShowsInTheActiveListAndItsRewardIsTakenThroughTheQuestWindow()
+		private static void Click(Component _owner, string _button)
 		{
-			Player player = GameStart.Scene();
+			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+		}
+
+		private static void Tap(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		[Fact]
+		public void AStoryQuestShowsInTheActiveListProgressesByProductionAndItsRewardIsTakenInItsWindow()
+		{
+			Player player = GameStart.Scene(20);
 			// The scene's two story quests of level 1, both new.
 			UiActiveQuestButton[] buttons = HUD.instance.GetComponentsInChildren<UiActiveQuestButton>();
 			Assert.Equal(2, buttons.Length);
@@ -78,24 +94,31 @@ namespace Tests
 			UiActiveQuestButton button = buttons[0];
 
 			// A tap on the quest opens its window: one step, 0 of 2, no reward to take yet.
-			button.GetComponentInChildren<Button>().onClick.Invoke();
+			Click(button, "button");
 			QuestsInterface window = GUIManager.Instance.GetWindow<QuestsInterface>();
 			Assert.True(window.IsOpened);
 			Assert.Equal("Grow wheat", window.transform.Find("title").GetComponent<Text>().text);
 			Assert.False(button.currentIsNew);
 			QuestObjectiveItem step = window.GetComponentInChildren<QuestObjectiveItem>();
 			Assert.Equal("0/2", step.transform.Find("progress").GetComponent<Text>().text);
-			Button take = window.transform.Find("takeButton").GetComponent<Button>();
-			Assert.False(take.gameObject.activeSelf);
+			Assert.False(window.transform.Find("takeButton").gameObject.activeSelf);
 
-			// Producing wheat twice completes it; the window shows the reward's button, which pays 50 coins.
-			EntityBase farm = EntityBase.Create(EntityDatabase.instance[2], new Vector3(3, 0, 5), null, player.Entities);
-			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
-			farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+			// The step's hint closes the window and shows the farm, whose window starts wheat twice.
+			Click(step, "hintButton");
+			Assert.False(window.IsOpened);
+			EntityBase farm = player.Entities.GetEntities(e => e.EntityData.name == "farm").Single();
+			Tap(farm.ViewObjectWorldPosition);
+			Tap(farm.ViewObjectWorldPosition);
+			RecipePrefab wheat = GUIManager.Instance.GetWindow<UIProduceInterface>().GetComponentsInChildren<RecipePrefab>().Single();
+			Click(wheat, "button");
+			Click(wheat, "button");
+
+			// Back in the quest's window, the reward's button pays 50 coins and the quest leaves the list.
+			Click(button, "button");
+			Assert.True(window.IsOpened);
 			Assert.Equal("2/2", step.transform.Find("progress").GetComponent<Text>().text);
-			Assert.True(take.gameObject.activeSelf);
 			int coins = player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
-			take.onClick.Invoke();
+			Click(window, "takeButton");
 			Assert.Equal(coins + 50, player.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
 			Assert.False(window.IsOpened);
 			Engine.Step(0.02f);
