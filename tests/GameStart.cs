@@ -115,12 +115,12 @@ namespace Tests
 		/// The next start of the game on this device: what was saved and the platform's account are kept, all else goes,
 		/// and the scene is built again.
 		/// </summary>
-		internal static Player Restart(int _frames = 5)
+		internal static Player Restart(int _frames = 5, bool _tutorial = false)
 		{
 			PlayerPrefs.Save();
 			Engine.Reset();
 			Engine.DataFolder = Engine.DataFolder;
-			return Scene(_frames, Social.Active);
+			return Scene(_frames, Social.Active, _tutorial);
 		}
 
 		/// <summary>

@@ -3,8 +3,8 @@ using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -49,18 +49,18 @@ namespace Tests
 			Assert.Equal(saved, PlayerPrefs.GetString("data_0"));
 
 			// The welcome dialog's Next; the cutscene plays out by itself; the animation window waits for its OK.
-			UITutorialInterface.NextButton.onClick.Invoke();
+			UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
 			Frames();
 			UITraningAnim animation = GUIManager.Instance.GetWindow<UITraningAnim>();
 			Assert.True(animation.IsOpened);
 			Assert.Equal("Drag the map to look around.", animation.TitleText.text);
-			animation.okButton.onClick.Invoke();
+			animation.okButton.OnPointerClick(new PointerEventData(null));
 			Frames();
 			Assert.False(animation.IsOpened);
 
 			// The last dialog's Next ends the tutorial and frees the controls.
 			Assert.True(dialog.IsOpened);
-			UITutorialInterface.NextButton.onClick.Invoke();
+			UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
 			Frames();
 			Assert.False(Tutorials.IsPlaying(intro));
 			Assert.Equal(GameCamera.Restrictions.None, GameCamera.GetRestrictions());
@@ -69,8 +69,8 @@ namespace Tests
 			// Its play is saved: the next load does not start it again.
 			player.Save();
 			Assert.NotEqual(saved, PlayerPrefs.GetString("data_0"));
-			Object.DestroyImmediate(player.gameObject);
-			GameStart.StartPlayer();
+			GameStart.Restart(_tutorial: true);
+			intro = Tutorial.Existing.Find(t => t.SavegameKey == "intro");
 			Assert.Equal(1, Tutorials.PlayCount(intro));
 			Assert.False(Tutorials.IsPlaying(intro));
 		}
