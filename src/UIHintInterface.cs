@@ -3,7 +3,8 @@ using Mimenia.SDK.GUI;
 using UnityEngine.UI;
 
 /// <summary>
-/// Window listing population against its limit, with a warning when the limit is reached.
+/// The city's window: its name, which the player gives here, and its population against its limit,
+/// with a warning when the limit is reached.
 /// </summary>
 public class UIHintInterface : WindowBase
 {
@@ -21,6 +22,8 @@ public class UIHintInterface : WindowBase
 	private Text attentionText;
 	[SerializeField]
 	private SpriteToggle attentionImage;
+	[SerializeField]
+	private InputField nameField;
 
 	public static UIHintInterface Instance;
 
@@ -44,11 +47,20 @@ public class UIHintInterface : WindowBase
 		{
 			titleText.text = CityBillboard.Instance.CityName;
 			titleText.enabled = true;
+			// The city is named here: the name typed in is given once the field is left.
+			nameField.text = CityBillboard.Instance.CityName;
+			nameField.onEndEdit.RemoveAllListeners();
+			nameField.onEndEdit.AddListener(_name =>
+			{
+				CityBillboard.Instance.SetName(_name);
+				titleText.text = CityBillboard.Instance.CityName;
+			});
 		}
 		else
 		{
 			titleText.enabled = false;
 		}
+		nameField.gameObject.SetActive(CityBillboard.Instance != null);
 
 		// Counted population includes the incomplete population, so the warning can show before
 		// housing is actually filled.

@@ -124,5 +124,40 @@ namespace Tests
 			Engine.Step(0.02f);
 			Assert.Single(HUD.instance.GetComponentsInChildren<UiActiveQuestButton>());
 		}
+
+		[Fact]
+		public void TheCityIsNamedInTheWindowThatItsBillboardOpensAndItsQuestCompletes()
+		{
+			Player player = GameStart.Scene(20);
+			// The quest of level 2 is given at the level up.
+			player.Items.AddItem(ItemDatabase.instance.expId, 100);
+			Engine.Step(0.02f);
+			GUIManager.Instance.CloseAllWindows(true);
+			Engine.Step(0.02f);
+			QuestActionsOrder quest = QuestActionsOrder.Existing.Find(q => q.OwnerQuest.id == "city");
+			Assert.NotNull(quest.Active);
+			Assert.True(CityBillboard.IsDefaultName);
+
+			// The first tap selects the billboard, the second opens the city's window, where the name is typed.
+			EntityBase billboard = player.Entities.GetEntities(e => e.EntityData.name == "Billboard").Single();
+			Tap(billboard.ViewObjectWorldPosition);
+			Tap(billboard.ViewObjectWorldPosition);
+			UIHintInterface window = GUIManager.Instance.GetWindow<UIHintInterface>();
+			Assert.True(window.IsOpened);
+			InputField field = window.GetComponentInChildren<InputField>();
+			Assert.Equal("Hometown", field.text);
+			field.OnPointerDown(new PointerEventData(null));
+			field.text = "Rivertown";
+			field.OnSubmit(new BaseEventData(null));
+			Assert.Equal("Rivertown", window.transform.Find("titleText").GetComponent<Text>().text);
+			Assert.True(quest.Active.IsComplete);
+			Assert.True(quest.TakeReward());
+
+			// The name is kept with the profile.
+			player.Save();
+			GameStart.Restart(20);
+			Assert.False(CityBillboard.IsDefaultName);
+			Assert.Equal("Rivertown", CityBillboard.Instance.CityName);
+		}
 	}
 }

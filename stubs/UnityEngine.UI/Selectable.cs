@@ -85,6 +85,7 @@ namespace UnityEngine.UI
 		protected InputField() { }
 
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public ContentType contentType { get; set; }
 		public Graphic placeholder { get; set; }
 		public bool readOnly { get; set; }
