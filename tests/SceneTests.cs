@@ -71,7 +71,7 @@ namespace Tests
 		{
 			Player player = GameStart.Scene(20);
 
-			// The default town (with its garbage, coin bush and hall of fame) stands on the map's grid with its views: each map object holds its nodes and can be tapped.
+			// The default town (with its garbage, coin bush, hall of fame and billboard) stands on the map's grid with its views: each map object holds its nodes and can be tapped.
 			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null && !(e is EntityCitizen));
 			Assert.Equal(20, onMap.Count);
 			foreach (EntityBase entity in onMap)
