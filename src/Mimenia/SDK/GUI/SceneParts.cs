@@ -78,6 +78,7 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.sellButton", "dragPanel" },
 			{ "TaskItem.image", "jobFrame" },
 			{ "TaskItem.speedUpButton", "buyFrame" },
+			{ "AchievementLine.progressSlider", "progressPanel" },
 		};
 
 		/// <summary>
