@@ -112,7 +112,7 @@ namespace Tests
 
 			Buy(1);
 			Frames(2);
-			PutDown(new Vector3(-3.5f, 0f, 8.5f));
+			PutDown(new Vector3(-0.5f, 0f, 6.5f));
 			Assert.Equal(0, (int)player.Items.Coins.Count);
 			Assert.Equal(2, player.Entities.GetEntities<EntityBuilder>().Count);
 
@@ -122,7 +122,7 @@ namespace Tests
 			Frames(20, 1f);
 			Assert.Empty(player.Entities.GetEntities<EntityBuilder>());
 			Assert.Equal(new Vector3(-10f, 0f, 8f), player.Entities.GetEntities(EntityDatabase.instance[1]).Last().ViewObjectPosition);
-			Assert.Equal(new Vector3(-3.5f, 0f, 8.5f), player.Entities.GetEntities(EntityDatabase.instance[2]).Last().ViewObjectPosition);
+			Assert.Equal(new Vector3(-0.5f, 0f, 6.5f), player.Entities.GetEntities(EntityDatabase.instance[2]).Last().ViewObjectPosition);
 			Assert.Equal(experience + 15, (int)player.Items.Experience.Count);
 		}
 
@@ -298,7 +298,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ASitePutDownOnAnotherBuildingStaysInTheDrag()
+		public void ASitePutDownOnAnotherBuildingOrInALockedZoneStaysInTheDrag()
 		{
 			var player = GameStart.Scene();
 			player.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 100);
@@ -306,6 +306,9 @@ namespace Tests
 			Buy(0);
 			Frames(2);
 			PutDown(house.ViewObjectWorldPosition);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			// Nor in a zone that is not open yet.
+			PutDown(new Vector3(12f, 0f, 6f));
 			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
 			Assert.Equal(100, (int)player.Items.Coins.Count);
 		}

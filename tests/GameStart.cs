@@ -91,6 +91,8 @@ namespace Tests
 			Engine.Step(0.02f);
 		}
 
+		private static bool loadMethodsRan;
+
 		/// <summary>
 		/// A new start of the game (signed out unless a platform is given): the start program's scene (host/scene.json with the GUI), run until its
 		/// Player is loaded. The tutorial that a new profile starts with is stopped, unless _tutorial.
@@ -99,14 +101,19 @@ namespace Tests
 		{
 			NewProcess(_platform);
 			Engine.ResourcesFolder = Resources();
-			// As the start program: the game's load methods run before the scene is built.
-			Engine.Start(typeof(Player).Assembly);
+			// As the start program: the game's load methods run before the scene is built, once in the process (the
+			// handlers that they add to the game's static events stay).
+			if (!loadMethodsRan)
+				Engine.Start(typeof(Player).Assembly);
+			loadMethodsRan = true;
 			Program.BuildScene();
 			Player player = Load((Player)UnityEngine.Object.FindObjectOfType(typeof(Player)), _frames);
 			if (!_tutorial)
 			{
 				Mimenia.SDK.Tutorial.Tutorial.Existing.ForEach(t => t.Stop());
-				Engine.Step(0.02f);
+				// The stopped tutorial's panel goes with it.
+				UITutorialInterface.Hide();
+				RunUntil(() => !Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UITutorialInterface>().gameObject.activeSelf);
 			}
 			return player;
 		}
@@ -115,12 +122,12 @@ namespace Tests
 		/// The next start of the game on this device: what was saved and the platform's account are kept, all else goes,
 		/// and the scene is built again.
 		/// </summary>
-		internal static Player Restart(int _frames = 5)
+		internal static Player Restart(int _frames = 5, bool _tutorial = false)
 		{
 			PlayerPrefs.Save();
 			Engine.Reset();
 			Engine.DataFolder = Engine.DataFolder;
-			return Scene(_frames, Social.Active);
+			return Scene(_frames, Social.Active, _tutorial);
 		}
 
 		/// <summary>
