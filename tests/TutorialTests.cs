@@ -5,6 +5,7 @@ using Mimenia.SDK.Tutorial;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -57,6 +58,17 @@ namespace Tests
 			animation.okButton.OnPointerClick(new PointerEventData(null));
 			Frames();
 			Assert.False(animation.IsOpened);
+
+			// Three sheaves of wheat lie on the map: a tap picks them up.
+			ItemObject wheat = (ItemObject)Object.FindObjectOfType(typeof(ItemObject));
+			Assert.Equal(0, player.Items.ItemCount(4));
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(wheat.transform.position));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Frames();
+			Assert.Equal(3, player.Items.ItemCount(4));
+			Assert.Null((ItemObject)Object.FindObjectOfType(typeof(ItemObject)));
 
 			// The last dialog's Next ends the tutorial and frees the controls.
 			Assert.True(dialog.IsOpened);
