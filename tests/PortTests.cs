@@ -46,6 +46,7 @@ namespace Tests
 				FestivalTests.Click(repair, "okButton");
 				Assert.True(quests.ShipIsRepaired);
 				Assert.True(repaired);
+				Assert.True(Wharf.Instance.transform.Find("Ship Repaired").gameObject.activeSelf);
 				Assert.Equal(0, player.Items.ItemCount(quests.ShipRepairItems[0].id));
 			}
 			finally
@@ -53,15 +54,17 @@ namespace Tests
 				CBQuestManager.OnShipRepaired -= onRepaired;
 			}
 
-			// A tap on the wharf sends the docked ship; it is away for its wait time.
+			// The repaired ship comes to the wharf; a tap on the wharf sends it, and it is away for its wait time.
+			GameStart.RunUntil(() => Steamship.instance.available, 0.5f);
 			FestivalTests.TapBuilding(wharf);
 			Assert.True(quests.currentShipTimer > 0);
+			Assert.False(Steamship.instance.available);
 			// What the ship's tourists buy in town is paid out at the wharf once the ship is back.
 			quests.ShipRewardItem.Count = 12;
 			GameObject bubble = Wharf.Instance.transform.Find("WharfBubble").gameObject;
 			Engine.Step(quests.ShipWaitTime);
-			Engine.Step(0.02f);
-			Assert.Equal(0, quests.currentShipTimer);
+			GameStart.RunUntil(() => quests.currentShipTimer == 0, 0.5f);
+			Assert.True(Steamship.instance.available);
 			Assert.True(bubble.activeSelf);
 
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
@@ -85,6 +88,9 @@ namespace Tests
 			FestivalTests.TapBuilding(hotel);
 			Assert.True(window.IsOpened);
 			FestivalTests.Click(window, "upgradeButton");
+			var upgrade = GUIManager.Instance.GetWindow<UIUpgradeHotelInterface>();
+			Assert.True(upgrade.IsOpened);
+			FestivalTests.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			foreach (Item item in quests.HotelUpgradeItems)
@@ -93,9 +99,42 @@ namespace Tests
 			// Without the goods nothing is paid: the shortage is offered instead.
 			FestivalTests.TapBuilding(hotel);
 			FestivalTests.Click(window, "upgradeButton");
+			FestivalTests.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			Assert.True(GUIManager.Instance.GetWindow<UINeedResourcesInterface>().IsOpened);
+		}
+
+		[Fact]
+		public void TheTouristShopsUpgradesPayForMoreTouristsAndCoins()
+		{
+			Player player = GameStart.Scene();
+			CBQuestManager quests = player.Quests;
+			EntityBase shop = player.Entities.GetEntity("TouristShop");
+			var window = GUIManager.Instance.GetWindow<UIUpgradeTouristShopInterface>();
+			Item price = quests.TouristShopUpgradeItems[0];
+			int capacity = quests.currentShipCapacity, wait = quests.ShipWaitTime;
+			player.Items.AddItem(price.id, (int)price.Count * 3);
+
+			FestivalTests.TapBuilding(shop);
+			Assert.True(window.IsOpened);
+			FestivalTests.Click(window, "coinsButton");
+			Assert.Equal(2, quests.ShipCoinsPerSale);
+			FestivalTests.Click(window, "serviceTimeButton");
+			Assert.Equal(wait / 2, quests.ShipWaitTime);
+			// More tourists: the boat's window shows the capacity and takes the price.
+			FestivalTests.Click(window, "touristButton");
+			var boat = GUIManager.Instance.GetWindow<UIUpgradeTouristBoatInterface>();
+			Assert.True(boat.IsOpened);
+			FestivalTests.Click(boat, "upgradeButton");
+			Assert.Equal(capacity + 1, quests.currentShipCapacity);
+			Assert.Equal(0, player.Items.ItemCount(price.id));
+
+			// Sales pay the coins that the shop's upgrades give.
+			quests.ShipRewardItem.Count = 3;
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			quests.CollectShipReward();
+			Assert.Equal(coins + 6, player.Items.ItemCount(player.Items.Coins.id));
 		}
 	}
 }

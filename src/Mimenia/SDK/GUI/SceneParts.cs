@@ -43,6 +43,15 @@ namespace Mimenia.SDK.GUI
 		};
 
 		/// <summary>
+		/// Rows of parts ("Owner.field") that the code reads by index, by their length in the scene.
+		/// </summary>
+		public static readonly Dictionary<string, int> Rows = new Dictionary<string, int>
+		{
+			{ "UIOrderItem.rewardLabels", 2 },
+			{ "UIOrderItem.rewardIcons", 2 },
+		};
+
+		/// <summary>
 		/// Components that the scene puts beside a part ("Owner.field"), by type name, where the
 		/// code fetches them with GetComponent.
 		/// </summary>
@@ -118,6 +127,8 @@ namespace Mimenia.SDK.GUI
 
 		private const int Depth = 5;
 
+		private static readonly Font BlankFont = new Font("blank");
+
 		/// <summary>
 		/// The GUI root with GUIManager and every window of the game, awake; call Engine.Step once
 		/// afterwards so that GUIManager hides the closed windows.
@@ -153,6 +164,16 @@ namespace Mimenia.SDK.GUI
 			Add(typeof(ResourceIndicator), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(UIActiveQuest), root.GetComponentInChildren<HUD>(true).transform);
 			Add(typeof(ShopButton), root.GetComponentInChildren<HUD>(true).transform);
+			// The GUI's texts: their fonts are swapped by language and their glyphs prepared ahead (FontPrecache
+			// collects them as the editor's Reset does when the component is added).
+			var texts = root.GetComponentsInChildren<UnityEngine.UI.Text>(true);
+			// A text's font is art: a blank one.
+			foreach (var text in texts)
+				text.font = text.font ?? BlankFont;
+			var swapper = root.AddComponent<LanguageFontSwapper>();
+			typeof(LanguageFontSwapper).GetField("possibleTargets", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swapper, texts);
+			var precache = root.AddComponent<FontPrecache>();
+			typeof(FontPrecache).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(precache, null);
 			root.SetActive(true);
 			return manager;
 		}
@@ -237,6 +258,9 @@ namespace Mimenia.SDK.GUI
 					if (fieldType.IsArray)
 					{
 						var array = (Array)field.GetValue(_component);
+						int rows;
+						if (array == null && Rows.TryGetValue(type.Name + "." + field.Name, out rows))
+							field.SetValue(_component, array = Array.CreateInstance(fieldType.GetElementType(), rows));
 						for (int i = 0; array != null && i < array.Length; i++)
 						{
 							if (array.GetValue(i) == null || array.GetValue(i).Equals(null))
