@@ -114,6 +114,14 @@ public class RailwayStation : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// A station that is gone (its town unloaded) waits for no repair.
+    /// </summary>
+    void OnDestroy()
+    {
+        CBQuestManager.OnTrainRepaired -= Init;
+    }
+
     void Awake()
     {
         EntityView ev = transform.GetComponent<EntityView>();
