@@ -72,6 +72,15 @@ public class Steamship : Vehicle
         Player.OnLoaded += OnLoad;
     }
 
+    /// <summary>
+    /// A ship that is gone (its scene unloaded) answers no more loads.
+    /// </summary>
+    private void OnDestroy()
+    {
+        Player.OnLoaded -= OnLoad;
+        Wharf.OnWharfLoad -= PathDone;
+    }
+
     public void SendShip(EventHandler onReturn = null)
     {
         // Only a docked, repaired ship can be sent.
