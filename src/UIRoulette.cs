@@ -160,7 +160,9 @@ public class UIRoulette : WindowBase
             Mimenia.SDK.Player.Current.Items.AddItem(won.myItem, won.gameObject, Mimenia.SDK.Plugins.StatisticTag.VIRTUALWINS, ProcessMethod.Final);
             won.myItem = null;
         }
-        var prizes = ItemDatabase.instance.entries.ConvertAll(e => e as ItemData).FindAll(d => d != null && d.BasicPrice > 0);
+        // Before the databases load there is nothing to win.
+        var prizes = ItemDatabase.instance == null ? new System.Collections.Generic.List<ItemData>()
+            : ItemDatabase.instance.entries.ConvertAll(e => e as ItemData).FindAll(d => d != null && d.BasicPrice > 0);
         foreach (var sector in roll.GetComponentsInChildren<UIRouletteSector>(true))
         {
             if (!change && sector.myItem != null || prizes.Count == 0)
