@@ -160,6 +160,9 @@ public class CBQuestManager : PlayerStored
 			return false;
 		ShipIsRepaired = true;
 		OnShipRepaired.Execute();
+		// The repaired ship comes to the wharf.
+		if (Steamship.instance != null)
+			Steamship.instance.SummonShip();
 		return true;
 	}
 
@@ -251,13 +254,30 @@ public class CBQuestManager : PlayerStored
 			Wharf.Instance.ShowBubble();
 	}
 
-	/// <summary> Pays what the ship's tourists bought (ShipRewardItem) into the player's coins. </summary>
+	[Tooltip("What one upgrade of the tourist shop costs")]
+	public List<Item> TouristShopUpgradeItems = new List<Item>();
+
+	/// <summary> Coins paid for each sale to the ship's tourists. </summary>
+	public int ShipCoinsPerSale = 1;
+
+	/// <summary> Experience given for each sale to the ship's tourists. </summary>
+	public int ShipExpPerSale;
+
+	/// <summary> Pays the sales to the ship's tourists (ShipRewardItem counts them) in coins and experience. </summary>
 	public void CollectShipReward()
 	{
 		if (ShipRewardItem.Count <= 0)
 			return;
-		Player.Items.AddItem(new Item(ItemDatabase.instance.basicCurrencyId, (int)ShipRewardItem.Count), null, StatisticTag.boat);
+		Player.Items.AddItem(new Item(ItemDatabase.instance.basicCurrencyId, (int)ShipRewardItem.Count * ShipCoinsPerSale), null, StatisticTag.boat);
+		if (ShipExpPerSale > 0)
+			Player.Items.AddItem(new Item(ItemDatabase.instance.expId, (int)ShipRewardItem.Count * ShipExpPerSale), null, StatisticTag.boat);
 		ShipRewardItem.Count = 0;
+	}
+
+	/// <summary> Pays TouristShopUpgradeItems (offering the shortage for gems), then upgrades what _upgrade changes. </summary>
+	public void UpgradeTouristShop(Action _upgrade)
+	{
+		Payment.Pay(TouristShopUpgradeItems, StatisticTag.boat, () => _upgrade());
 	}
 
 	/// <summary> Pays HotelUpgradeItems (offering the shortage for gems) and upgrades the hotel: the ship brings one tourist more. </summary>
@@ -268,6 +288,12 @@ public class CBQuestManager : PlayerStored
 			HotelLevel++;
 			currentShipCapacity++;
 		});
+	}
+
+	/// <summary> Pays _items (offering the shortage for gems) and raises the ship's capacity by one tourist. </summary>
+	public void UpgradeShip(IList<Item> _items)
+	{
+		Payment.Pay(_items, StatisticTag.boat, () => currentShipCapacity++);
 	}
 
 	[Tooltip("What repairing the delivery station costs")]
@@ -462,7 +488,7 @@ public class CBQuestManager : PlayerStored
 		// The ship's trip is over: it comes back (on its path, where the scene holds the ship) and lands its tourists.
 		if (currentShipTimer > 0 && currentShipTimer + ShipWaitTime <= Clocks.time && Player.IsCurrent())
 		{
-			if (Steamship.instance == null)
+			if (Steamship.instance == null || Steamship.instance.available)
 			{
 				ShipReturn();
 			}
@@ -511,6 +537,9 @@ public class CBQuestManager : PlayerStored
 			{ "sc", (int)ShipRewardItem.Count },
 			{ "hl", HotelLevel },
 			{ "cap", currentShipCapacity },
+			{ "wt", ShipWaitTime },
+			{ "cs", ShipCoinsPerSale },
+			{ "es", ShipExpPerSale },
 			{ "fq", SerializeFestivalQuest() },
 			{ "sq", SerializeStoryQuests() }
 		};
@@ -550,6 +579,9 @@ public class CBQuestManager : PlayerStored
 		ShipRewardItem = new Item(ItemDatabase.instance.basicCurrencyId, _data.Get("sc", 0));
 		HotelLevel = _data.Get("hl", 0);
 		currentShipCapacity = _data.Get("cap", currentShipCapacity);
+		ShipWaitTime = _data.Get("wt", ShipWaitTime);
+		ShipCoinsPerSale = _data.Get("cs", ShipCoinsPerSale);
+		ShipExpPerSale = _data.Get("es", ShipExpPerSale);
 		storyQuests = _data.Get("sq", new JsonObject());
 		festivalQuest = null;
 		JsonArray festivalTasks = _data.Get("fq", new JsonArray());
