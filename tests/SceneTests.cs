@@ -73,7 +73,7 @@ namespace Tests
 
 			// The default town (with its garbage, coin bush, hall of fame and billboard) stands on the map's grid with its views: each map object holds its nodes and can be tapped.
 			var onMap = player.Entities.GetEntities(e => e.GetData<ComponentMapObjectData>() != null && !(e is EntityCitizen));
-			Assert.Equal(20, onMap.Count);
+			Assert.Equal(21, onMap.Count);
 			foreach (EntityBase entity in onMap)
 			{
 				MapObject view = entity.ViewGameObject.GetComponent<MapObject>();
@@ -96,7 +96,7 @@ namespace Tests
 			player = GameStart.Restart();
 			Assert.False(player.IsNewProfile);
 			Assert.Equal(had + 75, player.Items.ItemCount(coins));
-			Assert.Equal(21, player.Entities.GetEntities(e => !e.IsTemporary).Count);
+			Assert.Equal(22, player.Entities.GetEntities(e => !e.IsTemporary).Count);
 		}
 	}
 }
