@@ -35,6 +35,16 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Half-second frames of game time until done (a minute of game time at most).
+		/// </summary>
+		internal static void Until(Func<bool> _done)
+		{
+			for (int i = 0; i < 120 && !_done(); i++)
+				Engine.Step(0.5f);
+			Assert.True(_done());
+		}
+
+		/// <summary>
 		/// A tap on the screen where the camera shows the point.
 		/// </summary>
 		internal static void Tap(Vector3 _point)
