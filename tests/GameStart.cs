@@ -57,8 +57,6 @@ namespace Tests
 			typeof(SocialManager).GetField("OnLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(GameCamera).GetField("OnEmptyClick", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			// Its entities (the delivery station, the quests) kept their handlers of the level.
-			typeof(Player).GetField("OnLevelUp", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Social.Active = _platform ?? new Local();
 			SocialManager.Login();
 		}
