@@ -8,16 +8,17 @@ namespace Tests
     [Collection("Engine")]
     public class ItemsTests
     {
-        private static void LoadData()
+        private static Player Start()
         {
             Engine.Reset();
-            GameStart.Data(false);
+            GameStart.NewDevice();
+            return GameStart.Scene();
         }
 
         [Fact]
         public void DatabasesLoadFromResources()
         {
-            LoadData();
+            Start();
             ItemData flour = ItemDatabase.instance[5];
             Assert.Equal("flour", flour.name);
             Assert.Same(ItemDatabase.instance[4], flour.Recipe.Components[0].Data);
@@ -29,27 +30,29 @@ namespace Tests
         [Fact]
         public void ItemsPastTheStorageSizeAreRefused()
         {
-            LoadData();
-            PlayerItems items = new GameObject("Player").AddComponent<Player>().Items;
-            items.Deserialize(null);
+            PlayerItems items = Start().Items;
+            int flour = items.ItemCount(5), planks = items.ItemCount(7), coins = items.ItemCount(1);
 
-            Assert.True(items.AddItem(4, items.Size - 10));
+            Assert.True(items.AddItem(4, items.Size - items.StorageItemsCount() - 10));
             Assert.False(items.AddItems(new[] { new Item(5, 6), new Item(7, 5) }));
             Assert.False(items.AddItem(7, 11));
 
-            Assert.Equal(items.Size - 10, items.ItemCount(4));
-            Assert.Equal(0, items.ItemCount(5));
-            Assert.Equal(0, items.ItemCount(7));
+            Assert.Equal(items.Size - 10, items.StorageItemsCount());
+            Assert.Equal(flour, items.ItemCount(5));
+            Assert.Equal(planks, items.ItemCount(7));
             Assert.True(items.AddItem(1, 1000));
+            Assert.Equal(coins + 1000, items.ItemCount(1));
         }
 
         [Fact]
         public void ExperiencePastALevelRaisesItOnceWithItsReward()
         {
-            LoadData();
-            Player player = new GameObject("Player").AddComponent<Player>();
-            player.Items.Deserialize(null);
-            int need = PlayerExperience.maxExp;
+            Player player = Start();
+            Assert.Equal(1, player.level);
+            int need = PlayerExperience.maxExp - player.Items.ItemCount(ItemDatabase.instance.expId);
+            var had = new System.Collections.Generic.Dictionary<int, int>();
+            foreach (Item reward in DataManager.levelData.levels[1].reward)
+                had[reward.id] = player.Items.ItemCount(reward.id);
             int levels = 0;
             PlayerLevelHandler count = () => levels++;
             PlayerExperience.LevelUpEvent += count;
@@ -61,7 +64,7 @@ namespace Tests
             Assert.Equal(1, levels);
             Assert.Equal(30, player.Items.ItemCount(ItemDatabase.instance.expId));
             foreach (Item reward in DataManager.levelData.levels[1].reward)
-                Assert.Equal((int)reward.Count, player.Items.ItemCount(reward.id));
+                Assert.Equal(had[reward.id] + (int)reward.Count, player.Items.ItemCount(reward.id));
         }
     }
 }
