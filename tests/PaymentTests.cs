@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Payment in goods through the game's own Player, with the GUI that SceneParts builds as the scene would.
+	/// Payment in goods by the Player of the start's scene, through its GUI.
 	/// </summary>
 	[Collection("Engine")]
 	public class PaymentTests : IDisposable
@@ -20,12 +20,8 @@ namespace Tests
 		public PaymentTests()
 		{
 			Engine.Reset();
-			GameStart.Data(false);
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
-			player = new GameObject("Player").AddComponent<Player>();
-			player.Items.Deserialize(null);
-			Assert.Same(player, Player.Current);
+			GameStart.NewDevice();
+			player = GameStart.Scene();
 		}
 
 		public void Dispose()
