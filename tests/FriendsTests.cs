@@ -14,8 +14,8 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Friend visits: the friends window lists the signed-in account's friends, and Players visits a friend's town
-	/// loaded from the server stand-in and returns home.
+	/// Friend visits from the main interface: the friends window lists the signed-in account's friends, and a tap on one
+	/// visits the friend's town loaded from the server stand-in; the home button returns.
 	/// </summary>
 	[Collection("Engine")]
 	public class FriendsTests : IDisposable
@@ -23,9 +23,6 @@ namespace Tests
 		public FriendsTests()
 		{
 			Engine.Reset();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
-			GameStart.Data();
 		}
 
 		public void Dispose()
@@ -44,30 +41,31 @@ namespace Tests
 				{
 					// The friend's device: a level 5 town, uploaded by a signed-in start.
 					GameStart.NewDevice();
-					Player friendsOwn = GameStart.StartPlayer();
+					Player friendsOwn = GameStart.Scene();
 					friendsOwn.level = 5;
 					friendsOwn.Save();
-					Object.DestroyImmediate(friendsOwn.gameObject);
 					((Local)Social.Active).SignIn("friend-5", "Bob");
 					SocialManager.Login();
-					Player uploader = GameStart.StartPlayer();
+					Player uploader = GameStart.Restart();
 					Player.CloudInfo info = null;
 					GameStart.RunUntil(() =>
 					{
 						uploader.CheckUploadedProfile(_info => info = _info);
 						return info != null;
 					});
-					Object.DestroyImmediate(uploader.gameObject);
 
 					// This device: a level 3 town, signed in with an account that has Bob as a friend.
+					Engine.Reset();
 					GameStart.NewDevice();
-					Player home = GameStart.StartPlayer();
+					Player home = GameStart.Scene();
 					home.level = 3;
-					new GameObject("Players").AddComponent<Players>();
+					var hud = HUD.instance;
+					var homeButton = hud.transform.Find("homeButton").gameObject;
+					Assert.False(homeButton.activeSelf);
 					var window = GUIManager.Instance.GetWindow<UIFriendsInterface>();
 					// The login button stands in a row of its own, which the window hides once signed in.
 					var row = window.transform.Find("loginRow").gameObject;
-					UIFriendsInterface.Show();
+					hud.transform.Find("friendsButton").GetComponent<Button>().onClick.Invoke();
 					Assert.True(window.IsOpened);
 					Assert.Empty(window.GetComponentsInChildren<FriendsIcon>());
 					((Local)Social.Active).SignIn("ann-3", "Ann");
@@ -79,7 +77,7 @@ namespace Tests
 					Assert.Equal("Bob", icon.GetComponentInChildren<Text>().text);
 					icon.GetComponentInChildren<Button>().onClick.Invoke();
 					GameStart.RunUntil(() => Player.Active != home && Player.Active.Loaded);
-					// The visit ends a few frames after Loaded; until then ReturnHome refuses.
+					// The visit ends a few frames after Loaded; until then the way home is refused.
 					for (int frame = 0; frame < 5; frame++)
 						Engine.Step(0.02f);
 					Assert.Equal(5, Player.Active.level);
@@ -87,9 +85,12 @@ namespace Tests
 					Assert.Same(home, Player.Current);
 					Assert.False(window.IsOpened);
 
-					Players.ReturnHome();
+					hud.transform.Find("homeButton").GetComponent<Button>().onClick.Invoke();
 					GameStart.RunUntil(() => Player.Active == home && home.Loaded);
 					Assert.Equal(3, home.level);
+					for (int frame = 0; frame < 5; frame++)
+						Engine.Step(0.02f);
+					Assert.False(homeButton.activeSelf);
 				}
 				finally
 				{

@@ -1,17 +1,12 @@
 using System;
 using System.Linq;
-using GameServer;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Networking;
-using Mimenia.SDK.SocialPlatforms;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -245,60 +240,6 @@ namespace Tests
 			GameStart.Restart();
 			var counters = HUD.instance.GetComponentsInChildren<UIItemCountSlider>();
 			Assert.Equal(new[] { "100", "1", "30" }, counters.Select(c => c.GetComponentInChildren<Text>().text));
-		}
-
-		[Fact]
-		public void ThePlayerVisitsAFriendFromTheFriendsButtonAndComesHome()
-		{
-			string address = ServerConfig.uServer;
-			using (ProfileServer server = new ProfileServer())
-			{
-				ServerConfig.uServer = server.Url;
-				try
-				{
-					// The friend's town, level 5, uploaded from the friend's device.
-					GameStart.NewDevice();
-					GameStart.Data();
-					Player friend = GameStart.StartPlayer();
-					friend.level = 5;
-					friend.Save();
-					Object.DestroyImmediate(friend.gameObject);
-					((Local)Social.Active).SignIn("friend-5", "Bob");
-					SocialManager.Login();
-					Player uploader = GameStart.StartPlayer();
-					Player.CloudInfo info = null;
-					GameStart.RunUntil(() =>
-					{
-						uploader.CheckUploadedProfile(_info => info = _info);
-						return info != null;
-					});
-					Engine.Reset();
-
-					GameStart.NewDevice();
-					Player home = GameStart.Scene();
-					((Local)Social.Active).SignIn("ann-3", "Ann");
-					((Local)Social.Active).AddFriend("friend-5", "Bob");
-					SocialManager.Login();
-					var hud = HUD.instance;
-					Assert.False(hud.transform.Find("homeButton").gameObject.activeSelf);
-					Click(hud, "friendsButton");
-					var window = GUIManager.Instance.GetWindow<UIFriendsInterface>();
-					Assert.False(window.transform.Find("loginRow").gameObject.activeSelf);
-					window.GetComponentsInChildren<FriendsIcon>().Single().GetComponentInChildren<Button>().OnPointerClick(new PointerEventData(null));
-					GameStart.RunUntil(() => Player.Active != home && Player.Active.Loaded);
-					Frames(5);
-					Assert.Equal(5, Player.Active.level);
-
-					Click(hud, "homeButton");
-					GameStart.RunUntil(() => Player.Active == home && home.Loaded);
-					Frames(5);
-					Assert.False(hud.transform.Find("homeButton").gameObject.activeSelf);
-				}
-				finally
-				{
-					ServerConfig.uServer = address;
-				}
-			}
 		}
 	}
 }
