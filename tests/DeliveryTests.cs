@@ -30,35 +30,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ACarOrderIsGeneratedFilledWithGoodsAndRewarded()
-		{
-			GameStart.Town();
-			Player player = GameStart.StartPlayer(0);
-
-			QuestInfo quest = player.CitizenQuests.GenerateQuest(TaskDatabase.instance[1]);
-			var order = new CarQuestInfo { quest = quest, tasks = new OtherQuestTask[quest.tasks.Count] };
-			for (int i = 0; i < quest.tasks.Count; i++)
-				order.tasks[i] = new OtherQuestTask(order, quest.tasks[i].Item, _QuestHelper.ToItems(quest.rewards));
-			Assert.InRange(order.tasks.Length, 1, 2);
-			Assert.False(order.IsReady());
-
-			foreach (OtherQuestTask task in order.tasks)
-				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
-			Assert.True(order.IsReady());
-			int coins = player.Items.ItemCount(player.Items.Coins.id);
-			Assert.True(order.GetCoinReward() > 0);
-
-			Assert.True(player.CitizenQuests.complete(quest));
-			foreach (OtherQuestTask task in order.tasks)
-			{
-				Assert.Equal(0, player.Items.ItemCount(task.Item.id));
-				player.Items.AddItems(task.RewardItems, null, Mimenia.SDK.Plugins.StatisticTag.DELIVERY_REWARD);
-			}
-			Assert.False(order.IsReady());
-			Assert.Equal(coins + order.GetCoinReward(), player.Items.ItemCount(player.Items.Coins.id));
-		}
-
-		[Fact]
 		public void TheStationSendsAFilledOrderShowsItsCooldownAndPaysWhenTheCarIsBack()
 		{
 			Player player = GameStart.Scene();
@@ -70,8 +41,11 @@ namespace Tests
 			var board = GUIManager.Instance.GetWindow<UICarQuests>();
 			Assert.True(board.IsOpened);
 			CarQuestInfo order = station.CarQuests[0];
+			Assert.InRange(order.tasks.Length, 1, 2);
+			Assert.False(order.IsReady());
 			foreach (OtherQuestTask task in order.tasks)
 				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
+			Assert.True(order.IsReady());
 			board.Open();
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
 			board.transform.Find("sendButton").GetComponent<Button>().onClick.Invoke();
@@ -90,6 +64,7 @@ namespace Tests
 			GameStart.RunUntil(() => station.CanTakeReward, 0.5f);
 			FestivalTests.Tap(roof);
 			Assert.Null(station.ActiveCarQuest);
+			Assert.True(order.GetCoinReward() > 0);
 			Assert.Equal(coins + order.GetCoinReward(), player.Items.ItemCount(player.Items.Coins.id));
 		}
 	}
