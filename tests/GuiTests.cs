@@ -16,8 +16,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 5: windows and dialogs, through the game's own classes on the GUI that SceneParts builds
-	/// as the scene would.
+	/// Issue 5: windows and dialogs of the start's scene, through the game's own classes.
 	/// </summary>
 	[Collection("Engine")]
 	public class GuiTests : IDisposable
@@ -25,8 +24,7 @@ namespace Tests
 		public GuiTests()
 		{
 			Engine.Reset();
-			SceneParts.BuildGUI();
-			Engine.Step(0.02f);
+			GameStart.NewDevice();
 		}
 
 		public void Dispose()
@@ -42,6 +40,7 @@ namespace Tests
 		[Fact]
 		public void WindowOpenedThroughManagerIsListedAndClosesWithEvent()
 		{
+			GameStart.Scene();
 			var window = GUIManager.Instance.OpenWindow<UISystemInfo>();
 			Assert.True(window.IsOpened);
 			Assert.True(window.gameObject.activeInHierarchy);
@@ -67,7 +66,8 @@ namespace Tests
 		[Fact]
 		public void WindowWhoseTryCloseRefusesStaysOpen()
 		{
-			UIRoulette.Show();
+			GameStart.Scene();
+			HUD.instance.transform.Find("rouletteButton").GetComponent<Button>().onClick.Invoke();
 			var window = GUIManager.Instance.GetWindow<UIRoulette>();
 			Assert.True(window.IsOpened);
 
@@ -88,6 +88,7 @@ namespace Tests
 		[Fact]
 		public void QueuedDialogsShowOneAfterAnotherAndButtonsRunTheirAction()
 		{
+			GameStart.Scene();
 			bool first = false, second = false;
 			UIDialog.ShowQueued("first", "one", new UIDialog.ButtonBlue("ok", () => first = true));
 			UIDialog.ShowQueued("second", "two", new UIDialog.ButtonRed("ok", () => second = true));
@@ -141,7 +142,6 @@ namespace Tests
 				try
 				{
 					// A level 6 profile reaches the server: saved, then uploaded by a signed-in start.
-					GameStart.NewDevice();
 					Player first = GameStart.Scene();
 					first.level = 6;
 					first.Save();
@@ -185,8 +185,6 @@ namespace Tests
 		[Fact]
 		public void ItemDropShowsAndATapSendsItsParticlesToTheHudCounterThenTheNextDropShows()
 		{
-			Engine.Reset();
-			GameStart.NewDevice();
 			Player player = GameStart.Scene();
 			int gems = ItemDatabase.instance.bankCurrencyId, had = player.Items.ItemCount(gems);
 			var counter = HUD.instance.GetComponentsInChildren<UIItemCountSlider>().Single(c => c.ItemId == gems);
