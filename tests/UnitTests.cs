@@ -1,3 +1,5 @@
+using System.Linq;
+using Mimenia.SDK;
 using Pathfinding;
 using UnityEngine;
 using Xunit;
@@ -11,39 +13,37 @@ namespace Tests
         public void ATownUnitWalksRoundAWallToItsPointAndStops()
         {
             Engine.Reset();
-            new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            var astar = new GameObject("A*").AddComponent<AstarPath>();
-            astar.astarData.gridGraph = new GridGraph { width = 10, depth = 10 };
-            astar.Scan();
-            // A wall across x = 0.5 with one gap in the last row (z = 4.5).
-            GridGraph graph = astar.astarData.gridGraph;
-            for (int z = 0; z < 9; z++) graph.nodes[z * 10 + 5].Walkable = false;
-
-            var go = new GameObject("Citizen");
-            go.AddComponent<Animator>();
-            go.AddComponent<UnitAppearance2D>();
-            var unit = go.AddComponent<TownUnit>();
-            unit.InitManual();
+            GameStart.NewDevice();
+            Player player = GameStart.Scene();
+            // A walking citizen of the town, stopped as a tutorial stops it to lead it itself.
+            TownUnit unit = null;
+            EntityCitizen citizen = null;
+            GameStart.RunUntil(() => (citizen = player.Entities.GetEntities<EntityCitizen>().FirstOrDefault(c => c.ViewObject != null
+                && (unit = c.ViewObject.GetComponent<TownUnit>()).IsMoving && c.ViewObjectWorldPosition.x < -1f)) != null);
+            citizen.TutorialMoveBegin();
+            // A wall across the map's grid at x = 0.5 with one gap in the last row (z = 11.5).
+            GridGraph graph = AstarPath.active.astarData.gridGraph;
+            for (int z = 0; z < graph.depth - 1; z++) graph.nodes[z * graph.width + 18].Walkable = false;
+            Vector3 from = unit.Trans.position, to = new Vector3(3, 0, from.z);
             unit.Speed = 2f;
-            unit.Trans.position = new Vector3(-3, 0, -3);
             int stops = 0;
             float maxZ = float.MinValue;
             unit.OnStop += u => stops++;
-            unit.OnMove += (u, d) => maxZ = Mathf.Max(maxZ, u.Trans.position.z);
+            unit.OnMove += (u, d) => maxZ = stops == 0 ? Mathf.Max(maxZ, u.Trans.position.z) : maxZ;
 
-            Assert.True(unit.Move(new Vector3(3, 0, -3)));
+            Assert.True(unit.Move(to));
             Assert.True(unit.IsMoving);
-            Engine.Run(30f, 0.05f);
+            GameStart.RunUntil(() => stops > 0, 0.05f);
 
-            Assert.Equal(new Vector3(3, 0, -3), unit.Trans.position);
+            Assert.True(Vector3.Distance(to, unit.Trans.position) < 0.01f);
             Assert.False(unit.IsMoving);
             Assert.Equal(1, stops);
-            Assert.True(maxZ > 4.4f);
+            Assert.True(maxZ > 11.4f);
 
             // With the gap closed the point cannot be reached: the request fails and the unit stays.
-            graph.nodes[9 * 10 + 5].Walkable = false;
-            Assert.False(unit.Move(new Vector3(-3, 0, -3)));
-            Assert.Equal(new Vector3(3, 0, -3), unit.Trans.position);
+            graph.nodes[(graph.depth - 1) * graph.width + 18].Walkable = false;
+            Assert.False(unit.Move(from));
+            Assert.True(Vector3.Distance(to, unit.Trans.position) < 0.01f);
         }
     }
 }
