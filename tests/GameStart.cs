@@ -70,29 +70,6 @@ namespace Tests
 			NewProcess();
 		}
 
-		/// <summary>
-		/// The databases from resources/, and the map's areas unless not wanted.
-		/// </summary>
-		internal static void Data(bool _areas = true)
-		{
-			ForgetPopulation();
-			Engine.ResourcesFolder = Resources();
-			new GameObject("DataManager").AddComponent<DataManager>();
-			if (_areas)
-				new GameObject("Areas").AddComponent<AreaManager>();
-		}
-
-		/// <summary>
-		/// Signed out, with the databases, areas and GUI, one frame on.
-		/// </summary>
-		internal static void Town()
-		{
-			NewProcess();
-			Data();
-			Mimenia.SDK.GUI.SceneParts.BuildGUI();
-			Engine.Step(0.02f);
-		}
-
 		private static bool loadMethodsRan;
 
 		/// <summary>
@@ -155,14 +132,6 @@ namespace Tests
 			for (int frame = 0; frame < _frames; frame++)
 				Engine.Step(0.02f);
 			return _player;
-		}
-
-		/// <summary>
-		/// A new Player, loaded.
-		/// </summary>
-		internal static Player StartPlayer(int _frames = 5)
-		{
-			return Load(new GameObject("Player").AddComponent<Player>(), _frames);
 		}
 	}
 }
