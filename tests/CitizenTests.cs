@@ -38,20 +38,20 @@ namespace Tests
 		/// <summary>
 		/// The first tap on a map object selects it, the second acts on it.
 		/// </summary>
-		private static void TapTwice(EntityBase _entity)
+		internal static void TapTwice(EntityBase _entity)
 		{
 			FestivalTests.Tap(Above(_entity));
 			FestivalTests.Tap(Above(_entity));
 		}
 
 		/// <summary>
-		/// A citizen with a request, standing in the clear: a tap on it reaches it.
+		/// A citizen (or tourist, by _name) with a request, standing in the clear: a tap on it reaches it.
 		/// </summary>
-		private static EntityCitizen Asking(Player _player)
+		internal static EntityCitizen Asking(Player _player, string _name = "citizen")
 		{
 			EntityCitizen asking = null;
 			GameStart.RunUntil(() => (asking = _player.Entities.GetEntities<EntityCitizen>().Find(c => c.Quest != null && c.ViewObject != null
-				&& c.EntityData.name == "citizen" && Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(Above(c))), out RaycastHit hit, 500)
+				&& c.EntityData.name == _name && Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(Above(c))), out RaycastHit hit, 500)
 				&& hit.transform == c.ViewObject.Transform)) != null, 0.05f);
 			return asking;
 		}

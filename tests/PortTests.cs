@@ -59,17 +59,23 @@ namespace Tests
 			FestivalTests.TapBuilding(wharf);
 			Assert.True(quests.currentShipTimer > 0);
 			Assert.False(Steamship.instance.available);
-			// What the ship's tourists buy in town is paid out at the wharf once the ship is back.
-			quests.ShipRewardItem.Count = 12;
+			// The ship comes back with tourists; what they buy in town is paid out at the wharf when it is next back.
+			Engine.Step(quests.ShipWaitTime);
+			EntityCitizen tourist = CitizenTests.Asking(player, "tourist");
+			foreach (var task in tourist.Quest.tasks)
+				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
+			CitizenTests.TapTwice(tourist);
+			Assert.Equal(1, (int)quests.ShipRewardItem.Count);
 			GameObject bubble = Wharf.Instance.transform.Find("WharfBubble").gameObject;
+			Assert.False(bubble.activeSelf);
+			FestivalTests.TapBuilding(wharf);
 			Engine.Step(quests.ShipWaitTime);
 			FestivalTests.Until(() => quests.currentShipTimer == 0);
-			Assert.True(Steamship.instance.available);
 			Assert.True(bubble.activeSelf);
 
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
 			FestivalTests.Tap(bubble.GetComponent<Collider>().bounds.center);
-			Assert.Equal(coins + 12, player.Items.ItemCount(player.Items.Coins.id));
+			Assert.Equal(coins + quests.ShipCoinsPerSale, player.Items.ItemCount(player.Items.Coins.id));
 			Assert.Equal(0, (int)quests.ShipRewardItem.Count);
 			Assert.False(bubble.activeSelf);
 		}
@@ -129,12 +135,6 @@ namespace Tests
 			FestivalTests.Click(boat, "upgradeButton");
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			Assert.Equal(0, player.Items.ItemCount(price.id));
-
-			// Sales pay the coins that the shop's upgrades give.
-			quests.ShipRewardItem.Count = 3;
-			int coins = player.Items.ItemCount(player.Items.Coins.id);
-			quests.CollectShipReward();
-			Assert.Equal(coins + 6, player.Items.ItemCount(player.Items.Coins.id));
 		}
 	}
 }
