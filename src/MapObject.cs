@@ -424,6 +424,11 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		{
 			Map.ApplyNavArea ( BoundingBox, this, forceClear: _forceClear );
 		}
+		// A house's fence is laid around it where it now stands.
+		if ( bld == null && category == EntityCategory.House )
+		{
+			Mimenia.SDK.Fences.HouseFenceBuilder.Instance.ReBuild ( data.Entity.ID );
+		}
 	}
 	#endregion
 

@@ -184,9 +184,35 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AHousesFenceStandsAroundItAndFollowsItWhenMoved()
+		{
+			var player = GameStart.Scene();
+			var house = BuildHouse(player, new Vector3(-10f, 0f, 8f));
+			// The map takes the new house a moment after it stands.
+			Frames(10);
+			var fences = Mimenia.SDK.Fences.HouseFenceBuilder.Instance;
+			Assert.All(player.Entities.GetEntities(EntityCategory.House), _h => Assert.True(fences.FenceExists(_h.ID)));
+			// The 12 nodes of the ring around the 2 x 2 house, centred on it.
+			var tiles = fences.Fences.Find(f => f.HouseId == house.ID).FenceTiles;
+			Assert.Equal(12, tiles.Count);
+			Assert.Equal(new Vector3(-10f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.go.transform.position) / 12f);
+
+			Press(new Vector3(-10f, 0f, 8f), 1f);
+			PutDown(new Vector3(-14f, 0f, 8f));
+			Assert.Equal(new Vector3(-14f, 0f, 8f), house.ViewObjectPosition);
+			tiles = fences.Fences.Find(f => f.HouseId == house.ID).FenceTiles;
+			Assert.Equal(12, tiles.Count);
+			Assert.Equal(new Vector3(-14f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.go.transform.position) / 12f);
+
+			Restart(player);
+			Frames(2);
+			Assert.True(Mimenia.SDK.Fences.HouseFenceBuilder.Instance.FenceExists(house.ID));
+		}
+
+		[Fact]
 		public void ASoldBuildingPaysThreeQuartersOfItsPriceAndLeaves()
 		{
-			// One of the town's first houses.
+			// One of the town's first houses, with its fence: 12 tiles at 5 coins.
 			var player = GameStart.Scene();
 			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
 			ushort id = house.ID;
@@ -195,23 +221,24 @@ namespace Tests
 			Click(HUD.instance, "dragPanel/sellButton");
 			var sale = GUIManager.Instance.GetWindow<UISaleBuilding>();
 			Assert.True(sale.IsOpened);
-			Assert.Equal("75", sale.transform.Find("priceText").GetComponent<Text>().text);
+			Assert.Equal("120", sale.transform.Find("priceText").GetComponent<Text>().text);
 			Click(sale, "okButton");
 			Frames(2);
-			Assert.Equal(75, (int)player.Items.Coins.Count);
+			Assert.Equal(120, (int)player.Items.Coins.Count);
 			Assert.Null(player.Entities.GetEntityByID(id));
+			Assert.False(Mimenia.SDK.Fences.HouseFenceBuilder.Instance.FenceExists(id));
 			Assert.Equal(population - 5, player.Population.Value);
 
 			player = Restart(player);
 			Assert.Null(player.Entities.GetEntityByID(id));
-			Assert.Equal(75, (int)player.Items.Coins.Count);
+			Assert.Equal(120, (int)player.Items.Coins.Count);
 			Assert.Equal(population - 5, player.Population.Value);
 		}
 
 		[Fact]
 		public void AStoredBuildingLeavesTheMapAndComesBackFromTheStorage()
 		{
-			// One of the town's first houses.
+			// One of the town's first houses, with its fence: 12 tiles at 5 coins.
 			var player = GameStart.Scene();
 			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
 			ushort id = house.ID;
