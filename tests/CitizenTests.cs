@@ -40,8 +40,25 @@ namespace Tests
 		/// </summary>
 		private static void TapTwice(EntityBase _entity)
 		{
+			TapInTheClear(_entity);
+			TapInTheClear(_entity);
+		}
+
+		/// <summary>
+		/// A walker moves and others pass in front of it: the tap comes when a ray at its current place reaches it, once it
+		/// has grown out of the ground or got over the squash of the tap before (0.3 s).
+		/// </summary>
+		private static void TapInTheClear(EntityBase _entity)
+		{
+			Frames(4);
+			GameStart.RunUntil(() => InTheClear(_entity));
 			FestivalTests.Tap(Above(_entity));
-			FestivalTests.Tap(Above(_entity));
+		}
+
+		private static bool InTheClear(EntityBase _entity)
+		{
+			return _entity.ViewObject != null && Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(Above(_entity))), out RaycastHit hit, 500)
+				&& hit.transform == _entity.ViewObject.Transform;
 		}
 
 		/// <summary>
@@ -51,14 +68,16 @@ namespace Tests
 		{
 			EntityCitizen asking = null;
 			GameStart.RunUntil(() => (asking = _player.Entities.GetEntities<EntityCitizen>().Find(c => c.Quest != null && c.ViewObject != null
-				&& c.EntityData.name == "citizen" && Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(Above(c))), out RaycastHit hit, 500)
-				&& hit.transform == c.ViewObject.Transform)) != null, 0.05f);
+				&& c.EntityData.name == "citizen" && InTheClear(c))) != null, 0.05f);
 			return asking;
 		}
 
+		/// <summary>
+		/// The middle of the walker's collider, which grows out of the ground as it appears and squashes when it is selected.
+		/// </summary>
 		private static Vector3 Above(EntityBase _entity)
 		{
-			return _entity.ViewObject.Transform.position + Vector3.up * 0.5f;
+			return _entity.ViewObject.Transform.GetComponent<Collider>().bounds.center;
 		}
 
 		[Fact]
@@ -159,6 +178,31 @@ namespace Tests
 			Assert.Equal(quests.currentShipCapacity, tourists.Count);
 			Assert.All(tourists, t => Assert.NotNull(t.ViewObject));
 			Assert.Contains(tourists, t => t.Quest != null);
+		}
+
+		[Fact]
+		public void TheGirlsLostCatIsCaughtByATapAndHandedToHerForHerReward()
+		{
+			Player player = GameStart.Scene();
+			EntityCat cat = null;
+			GameStart.RunUntil(() => (cat = player.Entities.GetEntity<EntityCat>()) != null && cat.ViewObject != null, 0.05f);
+			var girl = player.Entities.GetEntity<EntityGirl>();
+			QuestInfo request = girl.Quest;
+			Assert.Equal(EntityState.BROKEN, girl.CurrentEntityState);
+			Assert.Equal(new[] { player.Items.GetItem("cat").id }, request.tasks.Select(t => t.Item.id));
+
+			// The sitting cat is caught: the player holds it and it leaves the map.
+			TapTwice(cat);
+			Assert.Equal(1, player.Items.ItemCount(player.Items.GetItem("cat").id));
+			Assert.Null(player.Entities.GetEntity<EntityCat>());
+
+			// Handed to the girl, it fulfils her request for its reward, and she is happy again.
+			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			TapTwice(girl);
+			Assert.Null(girl.Quest);
+			Assert.Equal(0, player.Items.ItemCount(player.Items.GetItem("cat").id));
+			Assert.Equal(coins + request.rewards.Find(r => r.itemID == player.Items.Coins.id).itemCount, player.Items.ItemCount(player.Items.Coins.id));
+			Assert.Equal(EntityState.Normal, girl.CurrentEntityState);
 		}
 	}
 }
