@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -32,15 +33,6 @@ namespace Tests
 		{
 			for (int i = 0; i < _count; i++)
 				Engine.Step(0.02f);
-		}
-
-		private static void Tap(Vector3 _world)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
 		}
 
 		[Fact]

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -27,14 +28,6 @@ namespace Tests
 		public void Dispose()
 		{
 			Engine.Reset();
-		}
-
-		/// <summary>
-		/// A click as the pointer gives it: only an active, interactable button answers.
-		/// </summary>
-		private static void Click(Component _owner, string _button)
-		{
-			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
 		}
 
 		private static void Frames(int _count, float _frame = 0.02f)

@@ -52,7 +52,7 @@ namespace Tests
 		{
 			Frames(4);
 			GameStart.RunUntil(() => InTheClear(_entity));
-			FestivalTests.Tap(Above(_entity));
+			GameStart.Tap(Above(_entity));
 		}
 
 		private static bool InTheClear(EntityBase _entity)
@@ -135,8 +135,8 @@ namespace Tests
 			Vector3 tent = pet.ViewObject.Transform.position + Vector3.up * 0.5f;
 
 			// Without the wheat that it costs, the dialog offers it for gems or for a video; with it, taming starts.
-			FestivalTests.Tap(tent);
-			FestivalTests.Tap(tent);
+			GameStart.Tap(tent);
+			GameStart.Tap(tent);
 			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 			Assert.True(dialog.IsOpened);
 			Assert.Equal(Language.Get("tame_pet"), dialog.transform.Find("title").GetComponent<Text>().text);
@@ -151,8 +151,8 @@ namespace Tests
 			Assert.True(pet.IsRepaired);
 			Assert.True(pet.ViewObject.GetComponent<TentGenerator>().RibbonVisible);
 			int experience = player.Items.ItemCount(player.Items.Experience.id);
-			FestivalTests.Tap(tent);
-			FestivalTests.Tap(tent);
+			GameStart.Tap(tent);
+			GameStart.Tap(tent);
 			Assert.Equal(experience + 20, player.Items.ItemCount(player.Items.Experience.id));
 			Assert.False(pet.IsRepairing);
 		}
@@ -166,7 +166,7 @@ namespace Tests
 			foreach (var item in quests.ShipRepairItems)
 				player.Items.AddItem(item.id, (int)item.Count);
 			FestivalTests.TapBuilding(wharf);
-			FestivalTests.Click(GUIManager.Instance.GetWindow<UIRepairShip>(), "okButton");
+			GameStart.Click(GUIManager.Instance.GetWindow<UIRepairShip>(), "okButton");
 			FestivalTests.TapBuilding(wharf);
 			Assert.True(quests.currentShipTimer > 0);
 			Assert.Empty(player.Entities.GetEntities<EntityTourist>());

@@ -36,8 +36,8 @@ namespace Tests
 			var station = player.Entities.GetEntity<EntityDelivery>();
 			Vector3 roof = station.ViewObject.Transform.position + Vector3.up;
 
-			FestivalTests.Tap(roof);
-			FestivalTests.Tap(roof);
+			GameStart.Tap(roof);
+			GameStart.Tap(roof);
 			var board = GUIManager.Instance.GetWindow<UICarQuests>();
 			Assert.True(board.IsOpened);
 			CarQuestInfo order = station.CarQuests[0];
@@ -55,14 +55,14 @@ namespace Tests
 
 			// While the car is away, a tap shows the time left.
 			CitizenTests.Frames(20);
-			FestivalTests.Tap(roof);
+			GameStart.Tap(roof);
 			var progress = GUIManager.Instance.GetWindow<UIProgressDelivery>();
 			Assert.True(progress.IsOpened);
 			Assert.Equal(Mimenia.SDK.Tools.Clocks.SecToTime(station.GetData<ComponentJobQueueData>().GetCurrentJob().Timer),
 				progress.transform.Find("timeText").GetComponent<Text>().text);
 
 			GameStart.RunUntil(() => station.CanTakeReward, 0.5f);
-			FestivalTests.Tap(roof);
+			GameStart.Tap(roof);
 			Assert.Null(station.ActiveCarQuest);
 			Assert.True(order.GetCoinReward() > 0);
 			Assert.Equal(coins + order.GetCoinReward(), player.Items.ItemCount(player.Items.Coins.id));

@@ -5,6 +5,7 @@ using Mimenia.SDK.GUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -27,14 +28,6 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A click as the pointer gives it: only an active, interactable button answers.
-		/// </summary>
-		internal static void Click(Component _owner, string _button)
-		{
-			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
-		}
-
-		/// <summary>
 		/// Half-second frames of game time until done (a minute of game time at most).
 		/// </summary>
 		internal static void Until(Func<bool> _done)
@@ -42,18 +35,6 @@ namespace Tests
 			for (int i = 0; i < 120 && !_done(); i++)
 				Engine.Step(0.5f);
 			Assert.True(_done());
-		}
-
-		/// <summary>
-		/// A tap on the screen where the camera shows the point.
-		/// </summary>
-		internal static void Tap(Vector3 _point)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_point));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
 		}
 
 		/// <summary>

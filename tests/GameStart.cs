@@ -133,5 +133,25 @@ namespace Tests
 				Engine.Step(0.02f);
 			return _player;
 		}
+
+		/// <summary>
+		/// The pointer pressed and released over a point of the map, a frame each.
+		/// </summary>
+		internal static void Tap(Vector3 _world)
+		{
+			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		/// <summary>
+		/// A click on a window's button as the pointer gives it: only an active, interactable button answers.
+		/// </summary>
+		internal static void Click(Component _owner, string _button)
+		{
+			_owner.transform.Find(_button).GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+		}
 	}
 }

@@ -43,7 +43,7 @@ namespace Tests
 				FestivalTests.TapBuilding(wharf);
 				var repair = GUIManager.Instance.GetWindow<UIRepairShip>();
 				Assert.True(repair.IsOpened);
-				FestivalTests.Click(repair, "okButton");
+				GameStart.Click(repair, "okButton");
 				Assert.True(quests.ShipIsRepaired);
 				Assert.True(repaired);
 				Assert.True(Wharf.Instance.transform.Find("Ship Repaired").gameObject.activeSelf);
@@ -74,7 +74,7 @@ namespace Tests
 			Assert.True(bubble.activeSelf);
 
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
-			FestivalTests.Tap(bubble.GetComponent<Collider>().bounds.center);
+			GameStart.Tap(bubble.GetComponent<Collider>().bounds.center);
 			Assert.Equal(coins + quests.ShipCoinsPerSale, player.Items.ItemCount(player.Items.Coins.id));
 			Assert.Equal(0, (int)quests.ShipRewardItem.Count);
 			Assert.False(bubble.activeSelf);
@@ -93,10 +93,10 @@ namespace Tests
 				player.Items.AddItem(item.id, (int)item.Count);
 			FestivalTests.TapBuilding(hotel);
 			Assert.True(window.IsOpened);
-			FestivalTests.Click(window, "upgradeButton");
+			GameStart.Click(window, "upgradeButton");
 			var upgrade = GUIManager.Instance.GetWindow<UIUpgradeHotelInterface>();
 			Assert.True(upgrade.IsOpened);
-			FestivalTests.Click(upgrade, "upgradeButton");
+			GameStart.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			foreach (Item item in quests.HotelUpgradeItems)
@@ -104,8 +104,8 @@ namespace Tests
 
 			// Without the goods nothing is paid: the shortage is offered instead.
 			FestivalTests.TapBuilding(hotel);
-			FestivalTests.Click(window, "upgradeButton");
-			FestivalTests.Click(upgrade, "upgradeButton");
+			GameStart.Click(window, "upgradeButton");
+			GameStart.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			Assert.True(GUIManager.Instance.GetWindow<UINeedResourcesInterface>().IsOpened);
@@ -124,15 +124,15 @@ namespace Tests
 
 			FestivalTests.TapBuilding(shop);
 			Assert.True(window.IsOpened);
-			FestivalTests.Click(window, "coinsButton");
+			GameStart.Click(window, "coinsButton");
 			Assert.Equal(2, quests.ShipCoinsPerSale);
-			FestivalTests.Click(window, "serviceTimeButton");
+			GameStart.Click(window, "serviceTimeButton");
 			Assert.Equal(wait / 2, quests.ShipWaitTime);
 			// More tourists: the boat's window shows the capacity and takes the price.
-			FestivalTests.Click(window, "touristButton");
+			GameStart.Click(window, "touristButton");
 			var boat = GUIManager.Instance.GetWindow<UIUpgradeTouristBoatInterface>();
 			Assert.True(boat.IsOpened);
-			FestivalTests.Click(boat, "upgradeButton");
+			GameStart.Click(boat, "upgradeButton");
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
 			Assert.Equal(0, player.Items.ItemCount(price.id));
 		}

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -28,27 +29,10 @@ namespace Tests
 			Engine.Reset();
 		}
 
-		private static void Click(Component _owner, string _button)
-		{
-			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
-		}
-
 		private static void Frames(int _count)
 		{
 			for (int i = 0; i < _count; i++)
 				Engine.Step(0.02f);
-		}
-
-		/// <summary>
-		/// Presses and releases the pointer over the point of the map.
-		/// </summary>
-		private static void Tap(Vector3 _world)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Frames(1);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Frames(1);
 		}
 
 		private static T Producer<T>(Player _player, string _name) where T : EntityBase

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
+using static Tests.GameStart;
 namespace Tests
 {
 	/// <summary>
@@ -67,20 +68,6 @@ namespace Tests
 			Assert.Null(order.Active);
 			Assert.False(order.TakeReward());
 			CBQuestManager.OnQuestUpdateProgress = null;
-		}
-
-		private static void Click(Component _owner, string _button)
-		{
-			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
-		}
-
-		private static void Tap(Vector3 _world)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
 		}
 
 		[Fact]

@@ -6,6 +6,7 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Road;
 using UnityEngine;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -24,18 +25,6 @@ namespace Tests
 		public void Dispose()
 		{
 			Engine.Reset();
-		}
-
-		/// <summary>
-		/// A tap as the player gives it: pressed and let go over the world point, a frame each.
-		/// </summary>
-		private static void Tap(Vector3 _world)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
 		}
 
 		[Fact]

@@ -13,6 +13,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -183,15 +184,6 @@ namespace Tests
 			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
 		}
 	
-		private static void Tap(Vector3 _world)
-		{
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(_world));
-			UnityEngine.Input.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Engine.Step(0.02f);
-		}
-
 		[Fact]
 		public void TheVideoButtonOfALockedZonePlaysTheAdAndGivesItsItem()
 		{

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.GameStart;
 
 namespace Tests
 {
@@ -27,14 +28,6 @@ namespace Tests
 			Engine.Reset();
 		}
 
-		/// <summary>
-		/// A click as the pointer gives it: only an active, interactable button answers.
-		/// </summary>
-		private static void Click(Component _owner, string _button)
-		{
-			_owner.transform.Find(_button).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
-		}
-
 		private static void Frames(int _count)
 		{
 			for (int i = 0; i < _count; i++)
@@ -47,15 +40,6 @@ namespace Tests
 		private static void Point(Vector3 _world)
 		{
 			UnityEngine.Input.SetMousePosition(GameCamera.CameraActive.WorldToScreenPoint(_world));
-		}
-
-		private static void Tap(Vector3 _world)
-		{
-			Point(_world);
-			UnityEngine.Input.SetMouseButton(0, true);
-			Frames(1);
-			UnityEngine.Input.SetMouseButton(0, false);
-			Frames(1);
 		}
 
 		/// <summary>

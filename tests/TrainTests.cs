@@ -44,14 +44,14 @@ namespace Tests
 			FestivalTests.TapBuilding(railway);
 			var repair = GUIManager.Instance.GetWindow<UIRepairRailway>();
 			Assert.True(repair.IsOpened);
-			FestivalTests.Click(repair, "okButton");
+			GameStart.Click(repair, "okButton");
 			Assert.True(quests.TrainIsRepaired);
 			Assert.True(railway.IsRepaired);
 			Assert.Equal(0, player.Items.ItemCount(quests.TrainRepairItems[0].id));
 
 			// The first train comes in empty; its tap takes the first reward, and it leaves and comes back with orders.
 			FestivalTests.Until(() => train.IsAvailable);
-			FestivalTests.Tap(Train.instance.GetComponent<Collider>().bounds.center);
+			GameStart.Tap(Train.instance.GetComponent<Collider>().bounds.center);
 			Assert.False(railway.IsFirst);
 			FestivalTests.Until(() => train.IsAvailable && train.Requests.Length > 0 && train.Requests.All(r => r != null && !r.IsComplete));
 			Assert.Equal(train.Requests.Length, quests.TrainQuest.tasks.Length);
@@ -66,7 +66,7 @@ namespace Tests
 				reward += request.Rewards.Where(r => r.id == player.Items.Coins.id).Sum(r => (long)r.Count);
 			}
 			foreach (Carriage wagon in Train.instance.Carriages.ToArray())
-				FestivalTests.Tap(wagon.MyCollider.bounds.center);
+				GameStart.Tap(wagon.MyCollider.bounds.center);
 			Assert.All(train.Requests, r => Assert.True(r.IsComplete));
 			Assert.Equal(0, player.Items.ItemCount(train.Requests[0].BaseQuest.tasks[0].Item.id));
 			Assert.True(train.SecondsTillArrival > 0);
@@ -75,7 +75,7 @@ namespace Tests
 			// It returns on its timer with the boxes; a tap on it pays the orders' rewards.
 			Engine.Step(railway.Cooldown);
 			FestivalTests.Until(() => train.IsAvailable);
-			FestivalTests.Tap(Train.instance.GetComponent<Collider>().bounds.center);
+			GameStart.Tap(Train.instance.GetComponent<Collider>().bounds.center);
 			Assert.All(train.Requests, r => Assert.Null(r));
 			// The orders' coins, and those of the levels that their experience reaches.
 			Assert.True(reward > 0);
