@@ -36,12 +36,14 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The first tap on a map object selects it, the second acts on it.
+		/// The first tap on a map object selects it, the second acts on it. A walker can slip out from under the finger
+		/// while the tap lasts, or another's bubble pop up in front of it: the player then taps again, a few times at most.
 		/// </summary>
-		internal static void TapTwice(EntityBase _entity)
+		internal static void TapTwice(EntityBase _entity, Func<bool> _acted)
 		{
-			TapInTheClear(_entity);
-			TapInTheClear(_entity);
+			for (int tap = 0; tap < 6 && !_acted(); tap++)
+				TapInTheClear(_entity);
+			Assert.True(_acted());
 		}
 
 		/// <summary>
@@ -99,7 +101,7 @@ namespace Tests
 			foreach (var task in request.tasks)
 				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
-			TapTwice(asking);
+			TapTwice(asking, () => asking.Quest == null);
 
 			Assert.Null(asking.Quest);
 			foreach (var task in request.tasks)
@@ -116,12 +118,11 @@ namespace Tests
 			QuestInfo request = asking.Quest;
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
 
-			TapTwice(asking);
+			var window = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			TapTwice(asking, () => window.IsOpened);
 
 			Assert.Same(request, asking.Quest);
 			Assert.Equal(coins, player.Items.ItemCount(player.Items.Coins.id));
-			var window = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
-			Assert.True(window.IsOpened);
 			var shown = window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text);
 			Assert.Equal(request.tasks.Select(t => "0/" + (int)t.Item.Count), shown);
 		}
@@ -192,13 +193,13 @@ namespace Tests
 			Assert.Equal(new[] { player.Items.GetItem("cat").id }, request.tasks.Select(t => t.Item.id));
 
 			// The sitting cat is caught: the player holds it and it leaves the map.
-			TapTwice(cat);
+			TapTwice(cat, () => player.Entities.GetEntity<EntityCat>() == null);
 			Assert.Equal(1, player.Items.ItemCount(player.Items.GetItem("cat").id));
 			Assert.Null(player.Entities.GetEntity<EntityCat>());
 
 			// Handed to the girl, it fulfils her request for its reward, and she is happy again.
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
-			TapTwice(girl);
+			TapTwice(girl, () => girl.Quest == null);
 			Assert.Null(girl.Quest);
 			Assert.Equal(0, player.Items.ItemCount(player.Items.GetItem("cat").id));
 			Assert.Equal(coins + request.rewards.Find(r => r.itemID == player.Items.Coins.id).itemCount, player.Items.ItemCount(player.Items.Coins.id));

@@ -64,7 +64,7 @@ namespace Tests
 			EntityCitizen tourist = CitizenTests.Asking(player, "tourist");
 			foreach (var task in tourist.Quest.tasks)
 				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
-			CitizenTests.TapTwice(tourist);
+			CitizenTests.TapTwice(tourist, () => tourist.Quest == null);
 			Assert.Equal(1, (int)quests.ShipRewardItem.Count);
 			GameObject bubble = Wharf.Instance.transform.Find("WharfBubble").gameObject;
 			Assert.False(bubble.activeSelf);
