@@ -56,6 +56,16 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A long press on the building at _at starts its drag; a walker that passes under the finger takes the press,
+		/// and the player presses again.
+		/// </summary>
+		private static void LongPress(Vector3 _at)
+		{
+			for (int press = 0; press < 3 && Map.instance.currentMode != Map.MapControlMode.Drag; press++)
+				Press(_at, 1f);
+		}
+
+		/// <summary>
 		/// The building that is placed (or moved) is put down at _to with the drag panel's button.
 		/// </summary>
 		private static void PutDown(Vector3 _to)
@@ -167,7 +177,7 @@ namespace Tests
 		{
 			var player = GameStart.Scene();
 			var house = BuildHouse(player, new Vector3(-10f, 0f, 8f));
-			Press(new Vector3(-10f, 0f, 8f), 1f);
+			LongPress(new Vector3(-10f, 0f, 8f));
 			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
 			PutDown(new Vector3(-14f, 0f, 8f));
 			Assert.Equal(new Vector3(-14f, 0f, 8f), house.ViewObjectPosition);
@@ -190,7 +200,7 @@ namespace Tests
 			Assert.Equal(12, tiles.Count);
 			Assert.Equal(new Vector3(-10f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.go.transform.position) / 12f);
 
-			Press(new Vector3(-10f, 0f, 8f), 1f);
+			LongPress(new Vector3(-10f, 0f, 8f));
 			PutDown(new Vector3(-14f, 0f, 8f));
 			Assert.Equal(new Vector3(-14f, 0f, 8f), house.ViewObjectPosition);
 			tiles = fences.Fences.Find(f => f.HouseId == house.ID).FenceTiles;
@@ -210,7 +220,7 @@ namespace Tests
 			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
 			ushort id = house.ID;
 			int population = player.Population.Value;
-			Press(house.ViewObjectWorldPosition, 1f);
+			LongPress(house.ViewObjectWorldPosition);
 			Click(HUD.instance, "dragPanel/sellButton");
 			var sale = GUIManager.Instance.GetWindow<UISaleBuilding>();
 			Assert.True(sale.IsOpened);
@@ -236,7 +246,7 @@ namespace Tests
 			var house = player.Entities.GetEntities(EntityDatabase.instance[1]).First();
 			ushort id = house.ID;
 			int population = player.Population.Value;
-			Press(house.ViewObjectWorldPosition, 1f);
+			LongPress(house.ViewObjectWorldPosition);
 			Click(HUD.instance, "dragPanel/storeButton");
 			var window = GUIManager.Instance.GetWindow<UIMoveBuildingsInStorage>();
 			Assert.True(window.IsOpened);
