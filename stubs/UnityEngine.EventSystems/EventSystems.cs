@@ -26,11 +26,6 @@ namespace UnityEngine.EventSystems
 		public bool used { get; private set; }
 		public void Use() { used = true; }
 		public void Reset() { used = false; }
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set { m_EventSystem?.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public class PointerEventData : BaseEventData

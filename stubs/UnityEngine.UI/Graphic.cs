@@ -147,17 +147,6 @@ namespace UnityEngine.UI
 		public TextAnchor alignment { get; set; }
 		public bool resizeTextForBestFit { get; set; }
 
-		// Estimated from the text: half an em per character on the longest line, one line height per line.
-		public virtual float preferredWidth
-		{
-			get
-			{
-				int longest = 0;
-				foreach (string line in m_Text.Split('\n')) longest = Math.Max(longest, line.Length);
-				return longest * m_FontSize * 0.5f;
-			}
-		}
-
 		// No glyphs are rasterized here, so text adds no geometry.
 		protected override void OnPopulateMesh(VertexHelper toFill) { toFill.Clear(); }
 	}

@@ -17,17 +17,6 @@ namespace UnityEngine
 		public int sortingLayerID { get; set; }
 		public float referencePixelsPerUnit { get; set; } = 100f;
 
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (Transform t = transform != null ? transform.parent : null; t != null; t = t.parent)
-					if (t.GetComponent<Canvas>() is Canvas c && c) root = c;
-				return root;
-			}
-		}
-
 		public static void ForceUpdateCanvases()
 		{
 			willRenderCanvases?.Invoke();

@@ -525,7 +525,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; } }
 		public static float unscaledTime { get { return (float)s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return s_SmoothDeltaTime; } }
 		public static float timeScale
 		{
 			get { return s_TimeScale; }

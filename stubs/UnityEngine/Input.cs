@@ -40,7 +40,6 @@ namespace UnityEngine
 			s_Held[button] = pressed;
 		}
 		/// <summary>Adds to the scroll wheel movement seen by the next frame.</summary>
-		public static void SetMouseScroll(Vector2 delta) { s_PendingScroll = new Vector2(s_PendingScroll.x + delta.x, s_PendingScroll.y + delta.y); }
 		public static void SetKey(KeyCode key, bool pressed)
 		{
 			if (pressed && s_Keys.Add(key)) s_KeyPress.Add(key);
@@ -48,7 +47,6 @@ namespace UnityEngine
 		}
 		/// <summary>The fingers now on the screen (fingerId, position). Phases Began/Moved/Stationary are worked out per frame,
 		/// and a finger that is no longer given is reported Ended for one frame. A given Ended or Canceled phase is kept.</summary>
-		public static void SetTouches(params Touch[] touches) { s_Touches = touches ?? new Touch[0]; }
 		/// <summary>Sets the value that GetAxis/GetAxisRaw return for an axis (added to what the keys and mouse give).</summary>
 		public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
 

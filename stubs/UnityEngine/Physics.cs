@@ -175,14 +175,11 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 	}
 
 	public class Joint : Component
 	{
 		public Vector3 anchor { get; set; }
-		public Vector3 connectedAnchor { get; set; }
 	}
 
 }

@@ -17,9 +17,7 @@ namespace UnityEngine.SceneManagement
 		public int handle { get { return m_Handle; } }
 		public string name { get { return Data?.Name; } }
 		public string path { get { return Data?.Path; } }
-		public int buildIndex { get { return Data?.BuildIndex ?? -1; } }
 		public bool isLoaded { get { return Data?.Loaded ?? false; } }
-		public bool IsValid() { return Data != null; }
 		public GameObject[] GetRootGameObjects()
 		{
 			int h = m_Handle;
@@ -47,7 +45,6 @@ namespace UnityEngine.SceneManagement
 		internal const string FirstSceneName = "Main";
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
 		public static event Action<Scene, Scene> activeSceneChanged;
 
 		static SceneManager() { ResetScenes(); }

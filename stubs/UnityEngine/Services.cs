@@ -147,20 +147,6 @@ namespace UnityEngine
 			set { s_Reachability = value; }
 		}
 
-		public static SystemLanguage systemLanguage
-		{
-			get
-			{
-				CultureInfo c = CultureInfo.CurrentUICulture;
-				if (c.Name == "zh-TW" || c.Name == "zh-HK" || c.Name.StartsWith("zh-Hant")) return SystemLanguage.ChineseTraditional;
-				if (c.TwoLetterISOLanguageName == "zh") return SystemLanguage.ChineseSimplified;
-				string english = c.TwoLetterISOLanguageName == "iv" ? "" : c.Parent.EnglishName;
-				foreach (SystemLanguage l in Enum.GetValues(typeof(SystemLanguage)))
-					if (english.Length > 0 && l.ToString() == english.Split(' ')[0]) return l;
-				return SystemLanguage.Unknown;
-			}
-		}
-
 		public static void Quit() { Engine.s_QuitRequested = true; }
 		/// <summary>No browser or store app here: the address is logged.</summary>
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }

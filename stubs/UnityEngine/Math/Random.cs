@@ -43,24 +43,6 @@ namespace UnityEngine
 			return maxExclusive + 1 + NextInt((long)minInclusive - maxExclusive);
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Value01() * Mathf.PI * 2f, r = Mathf.Sqrt(Value01());
-				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Value01() * 2f - 1f, angle = Value01() * Mathf.PI * 2f, r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-			}
-		}
-
 		public static Quaternion rotation
 		{
 			get
