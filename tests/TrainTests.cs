@@ -56,6 +56,18 @@ namespace Tests
 			FestivalTests.Until(() => train.IsAvailable && train.Requests.Length > 0 && train.Requests.All(r => r != null && !r.IsComplete));
 			Assert.Equal(train.Requests.Length, quests.TrainQuest.tasks.Length);
 
+			// Each wagon shows its order's goods; a tap without them shows what is missing, and nothing is loaded.
+			foreach (Carriage wagon in Train.instance.Carriages)
+				Assert.Same(train.Requests[wagon.Index].BaseQuest.tasks[0].Item.Data.icon,
+					Bubbles.Get(Bubbles.GetBubbleNode(wagon.transform), "icon").GetComponentInChildren<SpriteRenderer>().sprite);
+			Item goods = train.Requests[0].BaseQuest.tasks[0].Item;
+			var missing = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			GameStart.Tap(Train.instance.Carriages[0].MyCollider.bounds.center);
+			Assert.True(missing.IsOpened);
+			Assert.Equal(player.Items.ItemCount(goods.id) + "/" + (int)goods.Count, missing.GetComponentInChildren<ItemPrefab>().GetComponentInChildren<UnityEngine.UI.Text>().text);
+			Assert.False(train.Requests[0].IsComplete);
+			GameStart.Click(missing, "closeButton");
+
 			// Each wagon's tap loads its goods; the full train leaves.
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
 			long reward = 0;
