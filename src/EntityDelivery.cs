@@ -307,6 +307,8 @@ public class EntityDelivery : EntityBase {
             EnabledNames.Add(ActiveCarQuest.Name);
             ActiveCarQuest = null;
             CanTakeReward = false;
+            // A new order takes the paid one's place on the board.
+            Player.Quests.EndCarQuest();
         }
     }
 

@@ -11,7 +11,7 @@ namespace Tests
 {
 	/// <summary>
 	/// A car order is drawn from the delivery generator (Tasks.json id 1), becomes ready once the goods are held,
-	/// takes them when completed and pays its coin reward.
+	/// takes them when completed and pays its coin reward; a new order takes its place on the board.
 	/// </summary>
 	[Collection("Engine")]
 	public class DeliveryTests : IDisposable
@@ -41,6 +41,7 @@ namespace Tests
 			var board = GUIManager.Instance.GetWindow<UICarQuests>();
 			Assert.True(board.IsOpened);
 			CarQuestInfo order = station.CarQuests[0];
+			Assert.Equal(2, station.CarQuests.Count);
 			Assert.InRange(order.tasks.Length, 1, 2);
 			Assert.False(order.IsReady());
 			foreach (OtherQuestTask task in order.tasks)
@@ -66,6 +67,9 @@ namespace Tests
 			Assert.Null(station.ActiveCarQuest);
 			Assert.True(order.GetCoinReward() > 0);
 			Assert.Equal(coins + order.GetCoinReward(), player.Items.ItemCount(player.Items.Coins.id));
+			// A new order takes the paid one's place on the board.
+			Assert.Equal(2, station.CarQuests.Count);
+			Assert.DoesNotContain(order, station.CarQuests);
 		}
 	}
 }
