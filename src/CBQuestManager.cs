@@ -139,12 +139,12 @@ public class CBQuestManager : PlayerStored
 	}
 
 	/// <summary>
-	/// Repairs the railway: pays TrainRepairItems unless _free; false (nothing paid) if the player lacks any of them.
+	/// Repairs the railway: pays TrainRepairItems unless _free (TryPay); false while it is not repaired.
 	/// </summary>
 	public bool TryRepairTrain(bool _free)
 	{
-		if (!_free && !TryPay(TrainRepairItems, StatisticTag.BUILDING))
-			return false;
+		if (!_free)
+			return TryPay(TrainRepairItems, StatisticTag.BUILDING, () => TryRepairTrain(true));
 		TrainIsRepaired = true;
 		EntityRailway railway = Player.Entities.GetEntity<EntityRailway>();
 		if (railway != null)
@@ -153,11 +153,11 @@ public class CBQuestManager : PlayerStored
 		return true;
 	}
 
-	/// <summary> Pays ShipRepairItems and repairs the ship; false (nothing paid) if the player lacks any of them. </summary>
-	public bool TryRepairShip()
+	/// <summary> Pays ShipRepairItems unless _free (TryPay) and repairs the ship; false while it is not repaired. </summary>
+	public bool TryRepairShip(bool _free = false)
 	{
-		if (!TryPay(ShipRepairItems, StatisticTag.boat))
-			return false;
+		if (!_free)
+			return TryPay(ShipRepairItems, StatisticTag.boat, () => TryRepairShip(true));
 		ShipIsRepaired = true;
 		OnShipRepaired.Execute();
 		// The repaired ship comes to the wharf.
@@ -166,17 +166,15 @@ public class CBQuestManager : PlayerStored
 		return true;
 	}
 
-	/// <summary> Takes all the items, or none when the player lacks any of them. </summary>
-	private bool TryPay(List<Item> _items, StatisticTag _tag)
+	/// <summary>
+	/// Takes all the items, then repairs by _repair; what the player lacks is offered for gems first, as for the
+	/// upgrades (declined, nothing is taken). True when it is repaired at once.
+	/// </summary>
+	private bool TryPay(List<Item> _items, StatisticTag _tag, Func<bool> _repair)
 	{
-		foreach (Item item in _items)
-		{
-			if (!Player.Items.CanRemoveItem(item))
-				return false;
-		}
-		foreach (Item item in _items)
-			Player.Items.RemoveItem(item, null, _tag);
-		return true;
+		bool repaired = false;
+		Payment.Pay(_items, _tag, () => repaired = _repair());
+		return repaired;
 	}
 
 	private void WatchTrain()
@@ -511,13 +509,13 @@ public class CBQuestManager : PlayerStored
 	}
 
 	/// <summary>
-	/// Pays FestivalRepairItems and repairs the festival; false (nothing paid) if the player lacks any of them.
+	/// Pays FestivalRepairItems unless _free (TryPay) and repairs the festival; false while it is not repaired.
 	/// </summary>
-	public bool TryRepairFestival()
+	public bool TryRepairFestival(bool _free = false)
 	{
-		if (!TryPay(FestivalRepairItems, StatisticTag.Festival))
+		if (!_free)
 		{
-			return false;
+			return TryPay(FestivalRepairItems, StatisticTag.Festival, () => TryRepairFestival(true));
 		}
 		FestivalIsRepaired = true;
 		OnFestivalRepaired.Execute();

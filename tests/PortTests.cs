@@ -1,16 +1,19 @@
 using System;
+using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
 	/// <summary>
 	/// The port of the start's town: the ship is repaired and sent from the wharf, comes back on its timer, and what its
-	/// tourists bought is collected from the wharf's bubble; the hotel is upgraded for its goods.
+	/// tourists bought is collected from the wharf's bubble; the hotel's windows show its level, capacity and price, and it
+	/// is upgraded for its goods.
 	/// </summary>
 	[Collection("Engine")]
 	public class PortTests : IDisposable
@@ -37,11 +40,20 @@ namespace Tests
 			CBQuestManager.OnShipRepaired += onRepaired;
 			try
 			{
-				// The broken ship's repair is offered at the wharf, for its items.
-				foreach (Item item in quests.ShipRepairItems)
-					player.Items.AddItem(item.id, (int)item.Count);
-				FestivalTests.TapBuilding(wharf);
+				// The broken ship's repair is offered at the wharf, for its items; short of them, the shortage is
+				// offered, and declined, nothing is taken.
 				var repair = GUIManager.Instance.GetWindow<UIRepairShip>();
+				var offer = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+				player.Items.AddItem(quests.ShipRepairItems[0].id, 1);
+				FestivalTests.TapBuilding(wharf);
+				GameStart.Click(repair, "okButton");
+				Assert.True(offer.IsOpened);
+				GameStart.Click(offer, "closeButton");
+				Assert.False(quests.ShipIsRepaired);
+				Assert.Equal(1, player.Items.ItemCount(quests.ShipRepairItems[0].id));
+
+				player.Items.AddItem(quests.ShipRepairItems[0].id, (int)quests.ShipRepairItems[0].Count - 1);
+				FestivalTests.TapBuilding(wharf);
 				Assert.True(repair.IsOpened);
 				GameStart.Click(repair, "okButton");
 				Assert.True(quests.ShipIsRepaired);
@@ -80,6 +92,11 @@ namespace Tests
 			Assert.False(bubble.activeSelf);
 		}
 
+		private static string Text(Component _window, string _name)
+		{
+			return _window.transform.Find(_name).GetComponent<Text>().text;
+		}
+
 		[Fact]
 		public void TheHotelIsUpgradedForItsGoodsAndRefusedWithoutThem()
 		{
@@ -93,9 +110,14 @@ namespace Tests
 				player.Items.AddItem(item.id, (int)item.Count);
 			FestivalTests.TapBuilding(hotel);
 			Assert.True(window.IsOpened);
+			// The hotel's window shows its level and the ship's capacity; the upgrade's, the capacity after it and its price.
+			Assert.Equal(new[] { "Hotel level 1", "Capacity: 5" }, new[] { "levelText", "capacityText" }.Select(t => Text(window, t)));
 			GameStart.Click(window, "upgradeButton");
 			var upgrade = GUIManager.Instance.GetWindow<UIUpgradeHotelInterface>();
 			Assert.True(upgrade.IsOpened);
+			Assert.Equal(new[] { "Capacity: 5", "Upgrade to 6" }, new[] { "currentLevel", "nextLevel" }.Select(t => Text(upgrade, t)));
+			Assert.Equal(quests.HotelUpgradeItems.Select(i => (int)i.Count + "/" + (int)i.Count),
+				upgrade.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text));
 			GameStart.Click(upgrade, "upgradeButton");
 			Assert.Equal(1, quests.HotelLevel);
 			Assert.Equal(capacity + 1, quests.currentShipCapacity);
