@@ -54,8 +54,10 @@ public class EntityPet : EntityRepairable
                     }
                     else
                     {
-                        // Job still running: show its progress instead.
-                        GUIElement<WindowBase>.GetElement<UIProgressInterface>().Open(this);
+                        // Job still running: show its progress instead (a speed-up short of gems opens the bank).
+                        var job = Job.GetCurrentJob();
+                        GUIElement<WindowBase>.GetElement<UIProgressInterface>().Open(job.endingTime, job.Length, Language.Get("tame_pet"),
+                            () => { if (!Job.SpeedUp()) UIBank.ShowGem(Mimenia.SDK.Plugins.StatisticTag.SPENDIAMONDS); }, () => GamePricing.SpeedUpPrice(Job));
                     }
                     return false;
                 }

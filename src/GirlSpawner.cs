@@ -33,6 +33,13 @@ public class GirlSpawner : MonoBehaviour
 			if (!IsTutorial() && Player.Active.IsCurrent())
 				DoSpawn();
 		};
+		// Whether her cat ran away, and when, is kept with the profile.
+		PlayerData.SerializationSubscribe<JsonObject>("girl", _player =>
+		{
+			JsonObject node = new JsonObject();
+			Serialize(ref node);
+			return node;
+		}, (_player, _data) => Deserialize(_data ?? new JsonObject()));
 	}
 
 	public bool IsTutorial()

@@ -50,6 +50,20 @@ public class TouristSpawner : MonoBehaviour
 			CleanupMobs();
 		};
 		AllOnTheBoat += Player.Current.Quests.SendShip;
+		// The tourists ashore are kept with the profile and land again when it loads.
+		PlayerData.SerializationSubscribe<JsonObject>("tourists", _player =>
+		{
+			JsonObject node = new JsonObject();
+			Serialize(ref node);
+			return node;
+		}, (_player, _data) =>
+		{
+			if (!_player.IsCurrent())
+				return;
+			Deserialize(_data ?? new JsonObject());
+			if (serializedTourists.Count > 0)
+				DoSpawn(_player);
+		});
 	}
 
 	public event Action AllOnTheBoat;
@@ -237,7 +251,7 @@ public class TouristSpawner : MonoBehaviour
 		jsonObject.Add("tourists", jsonArray);
 	}
 
-	Dictionary<int, int> serializedTourists = new Dictionary<int, int>();
+	List<KeyValuePair<int, int>> serializedTourists = new List<KeyValuePair<int, int>>();
 	public void Deserialize(JsonObject _data)
 	{
 		serializedTourists.Clear();
@@ -251,7 +265,7 @@ public class TouristSpawner : MonoBehaviour
 
 				int iC = JSONHelper.Get(data, "ic", 0);
 				// Tourists with a count of zero are not restored.
-				if (iC > 0) serializedTourists.Add(iD, iC);
+				if (iC > 0) serializedTourists.Add(new KeyValuePair<int, int>(iD, iC));
 			}
 		}
 	}

@@ -70,6 +70,9 @@ public class UINeedResourcesInterface : UINeedItem
 
 
         priceText.text = gems.ToString();
+        // Without a gem price (goods that are not for sale) only what is missing shows.
+        okButton.gameObject.SetActive(gems >= 0);
+        priceText.gameObject.SetActive(gems >= 0);
 
     }
 

@@ -147,6 +147,15 @@ namespace Tests
 			Assert.Equal(0, player.Items.ItemCount(4));
 			Assert.True(pet.IsRepairing);
 
+			// While it is tamed, a tap shows the time left, and the window stays until then.
+			var progress = GUIManager.Instance.GetWindow<UIProgressInterface>();
+			TapTwice(pet, () => progress.IsOpened);
+			Frames(2);
+			Assert.True(progress.IsOpened);
+			var job = pet.GetData<ComponentJobQueueData>().GetCurrentJob();
+			Assert.Equal(Mimenia.SDK.Tools.Clocks.SecToTime(job.endingTime - Mimenia.SDK.Tools.Clocks.time), progress.transform.Find("timeText").GetComponent<Text>().text);
+			Assert.Equal(Language.Get("tame_pet"), progress.transform.Find("titleText").GetComponent<Text>().text);
+
 			// Tamed after its time: the tent's ribbon shows and a tap takes the experience.
 			Frames(31, 1f);
 			Assert.True(pet.IsRepaired);
@@ -159,13 +168,21 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TouristsLandWhenTheShipReturnsAndAskForGoods()
+		public void TouristsLandWhenTheShipReturnsAsManyAsItCarriesAndStayAfterARestart()
 		{
 			Player player = GameStart.Scene();
 			CBQuestManager quests = player.Quests;
 			EntityBase wharf = player.Entities.GetEntity("Wharf");
-			foreach (var item in quests.ShipRepairItems)
+			foreach (var item in quests.ShipRepairItems.Concat(quests.HotelUpgradeItems).Concat(quests.TouristShopUpgradeItems))
 				player.Items.AddItem(item.id, (int)item.Count);
+			// The hotel's and the boat's upgrades: the ship carries two tourists more.
+			FestivalTests.TapBuilding(player.Entities.GetEntity("Hotel"));
+			GameStart.Click(GUIManager.Instance.GetWindow<UIHotelInterface>(), "upgradeButton");
+			GameStart.Click(GUIManager.Instance.GetWindow<UIUpgradeHotelInterface>(), "upgradeButton");
+			FestivalTests.TapBuilding(player.Entities.GetEntity("TouristShop"));
+			GameStart.Click(GUIManager.Instance.GetWindow<UIUpgradeTouristShopInterface>(), "touristButton");
+			GameStart.Click(GUIManager.Instance.GetWindow<UIUpgradeTouristBoatInterface>(), "upgradeButton");
+			Assert.Equal(7, quests.currentShipCapacity);
 			FestivalTests.TapBuilding(wharf);
 			GameStart.Click(GUIManager.Instance.GetWindow<UIRepairShip>(), "okButton");
 			FestivalTests.TapBuilding(wharf);
@@ -174,11 +191,19 @@ namespace Tests
 
 			// The ship comes back after its wait and its tourists come ashore one after another, each with a request.
 			Engine.Step(quests.ShipWaitTime);
-			Frames(30, 1f);
+			Frames(40, 1f);
 			var tourists = player.Entities.GetEntities<EntityTourist>();
-			Assert.Equal(quests.currentShipCapacity, tourists.Count);
+			Assert.Equal(7, tourists.Count);
 			Assert.All(tourists, t => Assert.NotNull(t.ViewObject));
 			Assert.Contains(tourists, t => t.Quest != null);
+
+			// Saved with the profile, they are ashore again at the next start.
+			player.Save();
+			player = GameStart.Restart();
+			Frames(40, 1f);
+			tourists = player.Entities.GetEntities<EntityTourist>();
+			Assert.Equal(7, tourists.Count);
+			Assert.All(tourists, t => Assert.NotNull(t.ViewObject));
 		}
 
 		[Fact]
@@ -191,6 +216,13 @@ namespace Tests
 			QuestInfo request = girl.Quest;
 			Assert.Equal(EntityState.BROKEN, girl.CurrentEntityState);
 			Assert.Equal(new[] { player.Items.GetItem("cat").id }, request.tasks.Select(t => t.Item.id));
+
+			// Without her cat, her tap shows it missing, with no offer of it for gems.
+			var missing = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			TapTwice(girl, () => missing.IsOpened);
+			Assert.Equal(new[] { "0/1" }, missing.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text));
+			Assert.False(missing.transform.Find("okButton").gameObject.activeSelf);
+			GameStart.Click(missing, "closeButton");
 
 			// The sitting cat is caught: the player holds it and it leaves the map.
 			TapTwice(cat, () => player.Entities.GetEntity<EntityCat>() == null);

@@ -10,8 +10,8 @@ namespace Mimenia.SDK
 	/// <summary>
 	/// Pays prices in goods from the current player's items. What the player lacks is offered for
 	/// gems in UINeedResourcesInterface, at the goods' BasicPrice in coins over the coin value of a
-	/// gem (the gems' own BasicPrice); when the gems do not suffice, or the lack is gems or goods
-	/// without a price, the purchase fails and the gem bank opens for a payment.
+	/// gem (the gems' own BasicPrice); goods without a price are only shown missing. When the gems
+	/// do not suffice, or the lack is gems, the purchase fails and the gem bank opens for a payment.
 	/// </summary>
 	public static class Payment
 	{
@@ -70,7 +70,8 @@ namespace Mimenia.SDK
 			PlayerItems playerItems = Player.Current.Items;
 			List<Item> shortage = new List<Item>(playerItems.NotEnought(new List<Item>(price)));
 			int gems = GemPrice(shortage);
-			if (gems < 0)
+			// Lacking gems, the bank opens; goods without a price are shown missing, with no offer for gems.
+			if (gems < 0 && shortage.Exists(item => item.id == ItemDatabase.instance.bankCurrencyId))
 			{
 				onNotPaid();
 				return;
