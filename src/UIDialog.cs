@@ -62,6 +62,8 @@ public class UIDialog : WindowBase
 		onClosed = null;
 		foreach (var data in _data)
 		{
+			if (data is VideoButton && !AdsMimenia.RewardVideoReady())
+				continue;
 			var part = Instantiate(data.GetPart(this), content);
 			part.gameObject.SetActive(true);
 			parts.Add(part);
@@ -208,7 +210,7 @@ public class UIDialog : WindowBase
 	}
 
 	/// <summary>
-	/// Watch a rewarded video to get the item shown on the button.
+	/// Watch a rewarded video to get the item shown on the button; offered only while the ads say a video may be shown.
 	/// </summary>
 	public class VideoButton : UIDialogButton.Data
 	{
@@ -217,7 +219,7 @@ public class UIDialog : WindowBase
 			OnPressed = () => AdsMimenia.ShowRewardVideo(_isOk =>
 			{
 				if (_isOk)
-					Player.Current.Items.AddItem(_item, null, StatisticTag.VIRTUALWINS);
+					Player.Current.Items.AddItem(_item, null, StatisticTag.VIRTUALWINS, ProcessMethod.Final);
 			}, _actionID);
 		}
 

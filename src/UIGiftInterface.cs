@@ -22,7 +22,7 @@ public class UIGiftInterface : WindowBase
         this.gifts = gifts;
         items.Clear();
         for (int i = 0; i < gifts.Count; i++)
-            ((ItemPrefab)items.getElement(i, true)).Init(gifts[i]);
+            ((ItemPrefab)items.getElement(i, true)).Init(gifts[i].id, ((int)gifts[i].Count).ToString());
     }
 
     /// <summary>

@@ -135,13 +135,12 @@ namespace Tests
 			Assert.Equal("pet_dog", pet.ViewObject.GetComponent<IPet>().Name);
 			Vector3 tent = pet.ViewObject.Transform.position + Vector3.up * 0.5f;
 
-			// Without the wheat that it costs, the dialog offers it for gems or for a video; with it, taming starts.
+			// Without the wheat that it costs, the dialog offers it for gems; with it, taming starts.
 			GameStart.Tap(tent);
 			GameStart.Tap(tent);
 			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 			Assert.True(dialog.IsOpened);
 			Assert.Equal(Language.Get("tame_pet"), dialog.transform.Find("title").GetComponent<Text>().text);
-			Assert.Contains(dialog.GetComponentsInChildren<UIDialogButton>(), b => b.Text.text == Language.Get("watch_video"));
 			player.Items.AddItem(4, 3);
 			dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.Text.text == Language.Get("confirm")).Button.onClick.Invoke();
 			Assert.Equal(0, player.Items.ItemCount(4));

@@ -147,6 +147,7 @@ namespace Tests
 			var window = GUIManager.Instance.GetWindow<UIGiftInterface>();
 			GameStart.RunUntil(() => window.IsOpened);
 			Assert.False(present.gameObject.activeSelf);
+			Assert.Equal(new[] { "100", "2" }, window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text));
 
 			// A tap beside the window closes it and collects the gifts, once.
 			GUIManager.Instance.GetComponentInChildren<WindowBackground>(true).OnPointerClick(null);
@@ -184,24 +185,65 @@ namespace Tests
 			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
 		}
 	
-		[Fact]
-		public void TheVideoButtonOfALockedZonePlaysTheAdAndGivesItsItem()
+		/// <summary>
+		/// Experience up to the level that shows videos; the level-up windows closed.
+		/// </summary>
+		private static void LevelFive(Player _player)
 		{
-			var player = GameStart.Scene();
-			// The ad network's stand-in has a video a few seconds after the start.
+			while (_player.level < 5)
+			{
+				_player.Items.AddItem(ItemDatabase.instance.expId, 1000);
+				Frames(0.2f);
+			}
+			GUIManager.Instance.CloseAllWindows(true);
+			// The ad network's stand-in has a video a few seconds after the start or the last one.
 			Frames(6);
+		}
+
+		/// <summary>
+		/// Taps the locked zone; the video button of its dialog, or null when none is offered.
+		/// </summary>
+		private static UIDialogButton ZoneVideoButton()
+		{
 			var zone = GameObject.Find("Zone South");
 			Assert.False(zone.GetComponent<Area>().Unlocked);
-
 			Tap(zone.transform.position);
 			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 			Assert.True(dialog.IsOpened);
-			var video = dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("videoButtonPart"));
-			video.Button.onClick.Invoke();
+			return dialog.GetComponentsInChildren<UIDialogButton>().SingleOrDefault(b => b.name.StartsWith("videoButtonPart"));
+		}
+
+		[Fact]
+		public void TheVideoButtonOfALockedZoneGivesItsItemPastAFullStorage()
+		{
+			var player = GameStart.Scene();
+			LevelFive(player);
+			player.Items.AddItem(4, player.Items.Size - player.Items.StorageItemsCount());
+
+			ZoneVideoButton().Button.onClick.Invoke();
 			Frames(0.5f);
 
 			Assert.Equal(1, player.Items.ItemCount(7));
-			Assert.False(zone.GetComponent<Area>().Unlocked);
+			Assert.False(GameObject.Find("Zone South").GetComponent<Area>().Unlocked);
+		}
+
+		[Fact]
+		public void TheVideoButtonIsOfferedFromLevelFiveUntilThePoolOfVideosIsSpent()
+		{
+			var player = GameStart.Scene();
+			Frames(6);
+			Assert.Null(ZoneVideoButton());
+			GUIManager.Instance.CloseAllWindows(true);
+
+			// Three videos in the pool; each plank is spent before the next, so that the zone still lacks it.
+			LevelFive(player);
+			for (int video = 1; video <= 3; video++)
+			{
+				ZoneVideoButton().Button.onClick.Invoke();
+				Frames(6);
+				Assert.True(player.Items.RemoveItem(7, 1));
+			}
+			Assert.Null(ZoneVideoButton());
 		}
 	}
 }
