@@ -157,34 +157,40 @@ namespace Tests
 		}
 	
 		[Fact]
-		public void TheRouletteRollsStopsAndPaysThePrizeWhereItStopped()
+		public void TheRouletteRollsStopsAndPaysThePrizeUnderThePointer()
 		{
 			var player = GameStart.Scene();
 			HUD.instance.transform.Find("rouletteButton").GetComponent<Button>().onClick.Invoke();
 			var roulette = GUIManager.Instance.GetWindow<UIRoulette>();
 			Frames(0.5f);
 			Assert.True(roulette.IsOpened);
-			var prizes = roulette.GetComponentsInChildren<UIRouletteSector>().ToDictionary(s => s, s => s.myItem);
-			Assert.Equal(8, prizes.Count);
-			Assert.All(prizes.Values, item => Assert.True(item.Count > 0));
-			var before = prizes.Values.Select(i => i.id).Distinct().ToDictionary(id => id, id => player.Items.ItemCount(id));
+			var sectors = roulette.GetComponentsInChildren<UIRouletteSector>();
+			Assert.Equal(8, sectors.Length);
+			Assert.All(sectors, s => Assert.True(s.myItem.Count > 0));
+			var pointer = roulette.transform.Find("detector");
 
-			roulette.transform.Find("rollButton").GetComponent<Button>().onClick.Invoke();
-			Frames(0.5f);
-			Assert.True(UIRoulette.rolling);
-			// The window stays while the wheel spins.
-			roulette.transform.Find("closeButton").GetComponent<Button>().onClick.Invoke();
-			Frames(0.1f);
-			Assert.True(roulette.IsOpened);
-			GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
+			for (int roll = 0; roll < 5; roll++)
+			{
+				var prizes = sectors.ToDictionary(s => s, s => s.myItem);
+				var before = prizes.Values.Select(i => i.id).Distinct().ToDictionary(id => id, id => player.Items.ItemCount(id));
+				Click(roulette, "rollButton");
+				Frames(0.5f);
+				Assert.True(UIRoulette.rolling);
+				// The window stays while the wheel spins.
+				Click(roulette, "closeButton");
+				Frames(0.1f);
+				Assert.True(roulette.IsOpened);
+				GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
 
-			// The prize of the sector where the pointer stopped is paid, and a new one takes its place.
-			var won = prizes[UIRouletteSector.LastCollided];
-			Assert.Equal(before[won.id] + (int)won.Count, player.Items.ItemCount(won.id));
-			Assert.NotSame(won, UIRouletteSector.LastCollided.myItem);
-			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
+				// The prize of the sector under the pointer is paid, and a new one takes its place.
+				var under = sectors.OrderBy(s => Vector3.Distance(s.transform.position, pointer.position)).First();
+				var won = prizes[under];
+				Assert.Equal(before[won.id] + (int)won.Count, player.Items.ItemCount(won.id));
+				Assert.NotSame(won, under.myItem);
+				Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
+			}
 		}
-	
+
 		/// <summary>
 		/// Experience up to the level that shows videos; the level-up windows closed.
 		/// </summary>

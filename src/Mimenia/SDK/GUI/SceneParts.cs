@@ -180,7 +180,7 @@ namespace Mimenia.SDK.GUI
 
 		/// <summary>
 		/// The roulette's wheel as its prefab holds it: the wheel (roll) turns on its hinge as one body
-		/// (rollerCircle), with eight sectors around it, each with a peg on its edge, and the pointer
+		/// (rollerCircle), with eight sectors around it, each with a peg by its leading edge, and the pointer
 		/// (detector) at its top, which the pegs touch as they pass.
 		/// </summary>
 		private static void RouletteWheel(UIRoulette _roulette)
@@ -198,7 +198,11 @@ namespace Mimenia.SDK.GUI
 				float angle = i * 45f * Mathf.Deg2Rad;
 				var sector = Build<UIRouletteSector>(roll);
 				sector.transform.localPosition = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0f) * radius;
-				sector.gameObject.AddComponent<CircleCollider2D>().radius = peg;
+				// The wheel turns anticlockwise: the peg leaves the pointer just as the sector's leading edge passes under it.
+				float pegAngle = angle - Mathf.PI / 8f - 2f * (float)Math.Asin(peg / radius);
+				var collider = sector.gameObject.AddComponent<CircleCollider2D>();
+				collider.radius = peg;
+				collider.offset = new Vector2(Mathf.Sin(pegAngle) - Mathf.Sin(angle), Mathf.Cos(pegAngle) - Mathf.Cos(angle)) * radius;
 			}
 		}
 
