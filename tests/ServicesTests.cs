@@ -147,6 +147,7 @@ namespace Tests
 			var window = GUIManager.Instance.GetWindow<UIGiftInterface>();
 			GameStart.RunUntil(() => window.IsOpened);
 			Assert.False(present.gameObject.activeSelf);
+			Assert.Equal(new[] { "100", "2" }, window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text));
 
 			// A tap beside the window closes it and collects the gifts, once.
 			GUIManager.Instance.GetComponentInChildren<WindowBackground>(true).OnPointerClick(null);
@@ -156,52 +157,99 @@ namespace Tests
 		}
 	
 		[Fact]
-		public void TheRouletteRollsStopsAndPaysThePrizeWhereItStopped()
+		public void TheRouletteRollsStopsAndPaysThePrizeUnderThePointer()
 		{
 			var player = GameStart.Scene();
 			HUD.instance.transform.Find("rouletteButton").GetComponent<Button>().onClick.Invoke();
 			var roulette = GUIManager.Instance.GetWindow<UIRoulette>();
 			Frames(0.5f);
 			Assert.True(roulette.IsOpened);
-			var prizes = roulette.GetComponentsInChildren<UIRouletteSector>().ToDictionary(s => s, s => s.myItem);
-			Assert.Equal(8, prizes.Count);
-			Assert.All(prizes.Values, item => Assert.True(item.Count > 0));
-			var before = prizes.Values.Select(i => i.id).Distinct().ToDictionary(id => id, id => player.Items.ItemCount(id));
+			var sectors = roulette.GetComponentsInChildren<UIRouletteSector>();
+			Assert.Equal(8, sectors.Length);
+			Assert.All(sectors, s => Assert.True(s.myItem.Count > 0));
+			var pointer = roulette.transform.Find("detector");
 
-			roulette.transform.Find("rollButton").GetComponent<Button>().onClick.Invoke();
-			Frames(0.5f);
-			Assert.True(UIRoulette.rolling);
-			// The window stays while the wheel spins.
-			roulette.transform.Find("closeButton").GetComponent<Button>().onClick.Invoke();
-			Frames(0.1f);
-			Assert.True(roulette.IsOpened);
-			GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
+			for (int roll = 0; roll < 5; roll++)
+			{
+				var prizes = sectors.ToDictionary(s => s, s => s.myItem);
+				var before = prizes.Values.Select(i => i.id).Distinct().ToDictionary(id => id, id => player.Items.ItemCount(id));
+				Click(roulette, "rollButton");
+				Frames(0.5f);
+				Assert.True(UIRoulette.rolling);
+				// The window stays while the wheel spins.
+				Click(roulette, "closeButton");
+				Frames(0.1f);
+				Assert.True(roulette.IsOpened);
+				GameStart.RunUntil(() => !UIRoulette.rolling, 0.1f);
 
-			// The prize of the sector where the pointer stopped is paid, and a new one takes its place.
-			var won = prizes[UIRouletteSector.LastCollided];
-			Assert.Equal(before[won.id] + (int)won.Count, player.Items.ItemCount(won.id));
-			Assert.NotSame(won, UIRouletteSector.LastCollided.myItem);
-			Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
+				// The prize of the sector under the pointer is paid, and a new one takes its place.
+				var under = sectors.OrderBy(s => Vector3.Distance(s.transform.position, pointer.position)).First();
+				var won = prizes[under];
+				Assert.Equal(before[won.id] + (int)won.Count, player.Items.ItemCount(won.id));
+				Assert.NotSame(won, under.myItem);
+				Assert.Equal(0, roulette.GetComponentInChildren<HingeJoint2D>().GetComponent<Rigidbody2D>().angularVelocity);
+			}
 		}
-	
-		[Fact]
-		public void TheVideoButtonOfALockedZonePlaysTheAdAndGivesItsItem()
+
+		/// <summary>
+		/// Experience up to the level that shows videos; the level-up windows closed.
+		/// </summary>
+		private static void LevelFive(Player _player)
 		{
-			var player = GameStart.Scene();
-			// The ad network's stand-in has a video a few seconds after the start.
+			while (_player.level < 5)
+			{
+				_player.Items.AddItem(ItemDatabase.instance.expId, 1000);
+				Frames(0.2f);
+			}
+			GUIManager.Instance.CloseAllWindows(true);
+			// The ad network's stand-in has a video a few seconds after the start or the last one.
 			Frames(6);
+		}
+
+		/// <summary>
+		/// Taps the locked zone; the video button of its dialog, or null when none is offered.
+		/// </summary>
+		private static UIDialogButton ZoneVideoButton()
+		{
 			var zone = GameObject.Find("Zone South");
 			Assert.False(zone.GetComponent<Area>().Unlocked);
-
 			Tap(zone.transform.position);
 			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
 			Assert.True(dialog.IsOpened);
-			var video = dialog.GetComponentsInChildren<UIDialogButton>().Single(b => b.name.StartsWith("videoButtonPart"));
-			video.Button.onClick.Invoke();
+			return dialog.GetComponentsInChildren<UIDialogButton>().SingleOrDefault(b => b.name.StartsWith("videoButtonPart"));
+		}
+
+		[Fact]
+		public void TheVideoButtonOfALockedZoneGivesItsItemPastAFullStorage()
+		{
+			var player = GameStart.Scene();
+			LevelFive(player);
+			player.Items.AddItem(4, player.Items.Size - player.Items.StorageItemsCount());
+
+			ZoneVideoButton().Button.onClick.Invoke();
 			Frames(0.5f);
 
 			Assert.Equal(1, player.Items.ItemCount(7));
-			Assert.False(zone.GetComponent<Area>().Unlocked);
+			Assert.False(GameObject.Find("Zone South").GetComponent<Area>().Unlocked);
+		}
+
+		[Fact]
+		public void TheVideoButtonIsOfferedFromLevelFiveUntilThePoolOfVideosIsSpent()
+		{
+			var player = GameStart.Scene();
+			Frames(6);
+			Assert.Null(ZoneVideoButton());
+			GUIManager.Instance.CloseAllWindows(true);
+
+			// Three videos in the pool; each plank is spent before the next, so that the zone still lacks it.
+			LevelFive(player);
+			for (int video = 1; video <= 3; video++)
+			{
+				ZoneVideoButton().Button.onClick.Invoke();
+				Frames(6);
+				Assert.True(player.Items.RemoveItem(7, 1));
+			}
+			Assert.Null(ZoneVideoButton());
 		}
 	}
 }
