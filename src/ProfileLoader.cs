@@ -34,6 +34,15 @@ public class ProfileLoader : MonoBehaviour {
     {
         if (!_b)
             return;
+        StartCoroutine(checkWhenLoaded());
+    }
+
+    /// <summary>
+    /// The cloud profile is compared with the local one once that is loaded (a sign-in can come before).
+    /// </summary>
+    private IEnumerator checkWhenLoaded() {
+        while (!Player.Current.Loaded)
+            yield return null;
         Player.Current.CheckUploadedProfile(CheckProfileTime);
     }
 
@@ -42,8 +51,9 @@ public class ProfileLoader : MonoBehaviour {
             return;
 
         // A newer save time or a higher level on the server is enough to offer the cloud profile,
-        // as is a new local profile.
-        if (Player.Current.IsNewProfile || _info.SaveTime > Player.Current.LastSave || _info.Level > Player.Current.level) {
+        // as is a new local profile. The server's times are whole seconds and its clock's shift is measured over the
+        // request, so a save time within seconds of the local one is this profile's own.
+        if (Player.Current.IsNewProfile || _info.SaveTime > Player.Current.LastSave.AddSeconds(5) || _info.Level > Player.Current.level) {
             // if server's Profile is newer, load it
 
             levelOnServer = _info.Level;

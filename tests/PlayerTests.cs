@@ -104,7 +104,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheServerCheckReportsANewerProfileUploadedThere()
+		public void TheServerCheckReportsANewerProfileUploadedThereToAnotherDeviceOnly()
 		{
 			string address = ServerConfig.uServer;
 			using (ProfileServer server = new ProfileServer())
@@ -121,6 +121,14 @@ namespace Tests
 					SignIn("player-6");
 					Player.CloudInfo info = WaitForUpload(GameStart.Restart());
 					Assert.Equal(6, info.Level);
+
+					// The next start signs in as the start program does, after the scene: its own upload is not offered to it as a newer save.
+					Player again = GameStart.Restart();
+					SocialManager.Login();
+					Assert.Equal(6, AskServer(again).Level);
+					for (int frame = 0; frame < 10; frame++)
+						Engine.Step(0.02f);
+					Assert.False(Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UIDialog>().IsOpened);
 
 					// The same account on a device without that save: a new profile, then the sign-in.
 					Engine.Reset();

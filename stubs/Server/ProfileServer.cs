@@ -1,7 +1,8 @@
 // Stands in for the game's profile server (not part of this code): an HTTP listener on 127.0.0.1 that keeps the uploaded
 // profile zips by user id and answers the requests that ServerDataTransfer/zipLoader/Player make, in the forms they read.
 // Form field "action" is the ServerModeName; the user id comes as "id", "userid" or "mode" (as the callers send it).
-//   SAVE: keeps the "file" part (the zip) with the time it came and the level read from it -> "OK"
+//   SAVE: keeps the "file" part (the zip) with the save time and the level read from it (the time it came when the zip
+//         holds no save time) -> "OK"
 //   LOAD: the kept zip, or "-" when there is none
 //   ProfileExistLoad: "serverTime:saveTime:level" in Unix seconds, or "-" when there is none
 // A GET answers with a file of its content folder (the banner list and pictures: stubs/Server/files, copied beside the
@@ -49,9 +50,8 @@ namespace GameServer
 				Directory.CreateDirectory(folder);
 				foreach (string file in Directory.GetFiles(folder, "*.zip"))
 				{
-					byte[] zip = File.ReadAllBytes(file);
 					string id = Path.GetFileNameWithoutExtension(file);
-					profiles[id] = new Profile { Zip = zip, Time = File.GetLastWriteTimeUtc(file), Level = ReadLevel(zip, id) };
+					profiles[id] = Read(File.ReadAllBytes(file), id, File.GetLastWriteTimeUtc(file));
 				}
 			}
 			Url = "http://127.0.0.1:" + _port + "/cb/";
@@ -110,7 +110,7 @@ namespace GameServer
 					{
 						throw new InvalidDataException("SAVE needs a user id and a file");
 					}
-					profile = new Profile { Zip = zip, Time = DateTime.UtcNow, Level = ReadLevel(zip, id) };
+					profile = Read(zip, id, DateTime.UtcNow);
 					lock (profiles)
 					{
 						profiles[id] = profile;
@@ -150,8 +150,21 @@ namespace GameServer
 			return _form.TryGetValue(_name, out value) ? Encoding.UTF8.GetString(value) : null;
 		}
 
-		/// <summary>The "lvl" entry of a profile zip, opened as zipLoader opens it (with its password, names in code page 437).</summary>
-		private static int ReadLevel(byte[] _zip, string _id)
+		/// <summary>A profile zip with its save time ("last", else the time it came) and its level ("lvl").</summary>
+		private static Profile Read(byte[] _zip, string _id, DateTime _came)
+		{
+			long last;
+			int level;
+			return new Profile
+			{
+				Zip = _zip,
+				Time = long.TryParse(ReadEntry(_zip, _id, "last"), out last) ? DateTime.FromBinary(last).ToUniversalTime() : _came,
+				Level = int.TryParse(ReadEntry(_zip, _id, "lvl"), out level) ? level : 0
+			};
+		}
+
+		/// <summary>An entry of a profile zip, opened as zipLoader opens it (with its password, names in code page 437).</summary>
+		private static string ReadEntry(byte[] _zip, string _id, string _name)
 		{
 			using (Pathfinding.Ionic.Zip.ZipInputStream zip = new Pathfinding.Ionic.Zip.ZipInputStream(new MemoryStream(_zip)))
 			{
@@ -159,14 +172,13 @@ namespace GameServer
 				Ionic.Zip.ZipEntry entry;
 				while ((entry = zip.GetNextEntry()) != null)
 				{
-					if (entry.FileName == "lvl")
+					if (entry.FileName == _name)
 					{
-						int level;
-						return int.TryParse(new StreamReader(zip).ReadToEnd(), out level) ? level : 0;
+						return new StreamReader(zip).ReadToEnd();
 					}
 				}
 			}
-			return 0;
+			return null;
 		}
 
 		/// <summary>Reads an url-encoded or multipart form into name -> bytes.</summary>

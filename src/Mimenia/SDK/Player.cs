@@ -910,7 +910,8 @@ namespace Mimenia.SDK
 					}
 				}
 				PlayerPrefs.Save();
-				if (SocialManager.player != null && !string.IsNullOrEmpty(SocialManager.player.id))
+				// A new profile has nothing of its own to upload: its empty data would stand on the server as the account's save.
+				if (gotProfile && SocialManager.player != null && !string.IsNullOrEmpty(SocialManager.player.id))
 				{
 					string uIServer = ServerDataTransfer.UIDatServer;
 					Dictionary<string, string> _param2 = new Dictionary<string, string>(param);
