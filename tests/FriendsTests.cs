@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GameServer;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Networking;
 using Mimenia.SDK.SocialPlatforms;
@@ -59,6 +60,8 @@ namespace Tests
 					GameStart.NewDevice();
 					Player home = GameStart.Scene();
 					home.level = 3;
+					EntityBase house = home.Entities.GetEntity("house");
+					int views = home.Entities.GetEntities(e => !e.IsTemporary && e.ViewObject != null).Count;
 					var hud = HUD.instance;
 					var homeButton = hud.transform.Find("homeButton").gameObject;
 					Assert.False(homeButton.activeSelf);
@@ -84,6 +87,10 @@ namespace Tests
 					Assert.Equal("friend-5", Player.Active.UserId);
 					Assert.Same(home, Player.Current);
 					Assert.False(window.IsOpened);
+					// Only the friend's town shows and answers taps, where the home town has its own house too.
+					Assert.All(home.Entities.GetEntities(e => e.ViewObject != null), e => Assert.False(e.ViewGameObject.activeInHierarchy));
+					GameStart.Tap(house.ViewObjectWorldPosition + Vector3.up * 0.5f);
+					Assert.Same(Player.Active, Map.instance.Selected.data.Entity.Player);
 
 					hud.transform.Find("homeButton").GetComponent<Button>().onClick.Invoke();
 					GameStart.RunUntil(() => Player.Active == home && home.Loaded);
@@ -91,6 +98,9 @@ namespace Tests
 					for (int frame = 0; frame < 5; frame++)
 						Engine.Step(0.02f);
 					Assert.False(homeButton.activeSelf);
+					// Home comes back whole, and shows again.
+					Assert.Equal(views, home.Entities.GetEntities(e => !e.IsTemporary && e.ViewObject != null).Count);
+					Assert.All(home.Entities.GetEntities(e => e.ViewObject != null), e => Assert.True(e.ViewGameObject.activeInHierarchy));
 				}
 				finally
 				{

@@ -242,6 +242,22 @@ namespace Mimenia.SDK
 			_entity.Destroy();
 		}
 
+		/// <summary>
+		/// The town's views (under this folder) show and answer taps again.
+		/// </summary>
+		public override void OnActivated()
+		{
+			gameObject.SetActive(true);
+		}
+
+		/// <summary>
+		/// While another player's town is visited, this one's views are hidden.
+		/// </summary>
+		public override void OnDeactivated()
+		{
+			gameObject.SetActive(false);
+		}
+
 		public override JsonObject Serialize()
 		{
 			JsonArray saved = new JsonArray(entities.Count);
