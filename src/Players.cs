@@ -48,7 +48,7 @@ public class Players : MonoBehaviour {
         player = Player.Create();
         player.name = name ?? _id;
         isLoading = true;
-        Instance.StartCoroutine(WaitForLoad(player.Load(_id)));
+        Instance.StartCoroutine(WaitForLoad(player.Load(_id), _id));
     }
     
     public static void LoadFriend(SocialManager.SocialData pFriend) {
@@ -84,13 +84,14 @@ public class Players : MonoBehaviour {
         Instance.StartCoroutine(WaitForLoad(player.Load()));
     }
     
-    private static IEnumerator WaitForLoad(Coroutine _loadingRoutine) {
+    private static IEnumerator WaitForLoad(Coroutine _loadingRoutine, string _id = null) {
         yield return _loadingRoutine;
         
         isLoading = false;
         if (!player.Loaded) {
-            var id = player.UserId;
-            UIDialog.ShowQueued(Extensions.Localize("Error"), Extensions.Localize("friend_missing"), new[] {
+            // A failed load never took the friend's id, so the reminder goes to the id that was asked for.
+            var id = _id ?? player.UserId;
+            UIDialog.Show(Extensions.Localize("Error"), Extensions.Localize("friend_missing"), new[] {
                 new UIDialog.ButtonDefault(Extensions.Localize("friend_remind"), () => {
                     SocialManager.FacebookPostFriendReminder(id);
                 }),
