@@ -42,7 +42,11 @@ public class Replay : ISerializable<JsonObject>
         // playback can reseed at the same point.
         RandomSeed = global::Random.seed;
         Revision = Mimenia.SDK.Config.CurrentBundle.revision;
-        Savedata = PlayerPrefs.GetString("data_0");
+        // The save without its replays, which hold the saves before it: a recording plays back on the town alone.
+        zipLoader save = new zipLoader();
+        save.loadFromPref("CityBuilderFile", "data_0");
+        save.loaded.Remove(ReplayManager.NameShort);
+        Savedata = Convert.ToBase64String(save.getZip("CityBuilderFile", save.loaded));
         PlayTime = Clocks.totalTimeInGame;
     }
 

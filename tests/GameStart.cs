@@ -41,6 +41,8 @@ namespace Tests
 		internal static void NewProcess(ISocialPlatform _platform = null)
 		{
 			((IDictionary)typeof(ServerDataTransfer).GetField("cached", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			// The quit of the last start.
+			Player.IsQuitting = false;
 			// Its entities and managers kept their handlers of the level-ups.
 			typeof(Player).GetField("OnLevelUp", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			// The tutorials that ran in the last start, and what they blocked.

@@ -46,6 +46,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheSaveKeepsItsSizeFromStartToStart()
+		{
+			GameStart.Scene().Save();
+			// Each start records a replay, which the quit's save keeps with the two before it.
+			List<int> sizes = new List<int>();
+			for (int start = 0; start < 6; start++)
+			{
+				GameStart.Restart();
+				Engine.Quit();
+				sizes.Add(PlayerPrefs.GetString("data_0").Length);
+			}
+			Assert.InRange(sizes[5], sizes[3] * 0.95, sizes[3] * 1.05);
+
+			// The oldest kept replay still plays back on the town that it started from.
+			ReplayManager replays = GameStart.Restart().GetComponent<ReplayManager>();
+			Assert.Equal(3, replays.Replays.Count);
+			replays.Play(replays.Replays[2]);
+			Assert.True(replays.IsPlaying);
+			GameStart.RunUntil(() => !replays.IsPlaying);
+		}
+
+		[Fact]
 		public void APlayedBackRecordingGivesTheRecordedInputAndRandomNumbers()
 		{
 			Player first = GameStart.Scene();
