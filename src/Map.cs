@@ -284,6 +284,17 @@ public class Map : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Where the entity is saved: one that is dragged stays at its place before the drag until its drop is confirmed.
+	/// </summary>
+	public static Vector3 SavedPosition(Mimenia.SDK.Entities.EntityBase _entity)
+	{
+		MapObject dragged = instance != null ? instance.CurrenltyDragged : null;
+		if (dragged == null || dragged.data == null || dragged.data.Entity != _entity)
+			return _entity.ViewObjectPosition;
+		return dragged.transform.parent.InverseTransformPoint(instance.dragStart);
+	}
+
+	/// <summary>
 	/// The dragged object changed its footprint (a flip): it is snapped to the grid again.
 	/// </summary>
 	public void SwitchDrag(MapObject _object)

@@ -132,6 +132,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AQuitDuringARefusedDropRestartsWithTheHouseAtItsOldCell()
+		{
+			var player = GameStart.Scene(20);
+			MapObject house = View(player, "house"), other = View(player, "house", 1);
+			var id = house.data.Entity.ID;
+			Vector3 start = house.data.Entity.ViewObjectPosition;
+			LongPress(house);
+			DragTo(other.transform.position);
+			Click(HUD.instance.transform.Find("dragPanel"), "confirmDragButton");
+			Frames(10);
+			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
+			Assert.NotEqual(start, house.data.Entity.ViewObjectPosition);
+
+			Engine.Quit();
+			player = GameStart.Restart(20);
+			Assert.Equal(start, player.Entities.GetEntityByID(id).ViewObjectPosition);
+		}
+
+		[Fact]
 		public void TheDraggedHouseGoesIntoStorageAndTheDragEnds()
 		{
 			var player = GameStart.Scene(20);

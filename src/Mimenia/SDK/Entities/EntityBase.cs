@@ -425,7 +425,7 @@ namespace Mimenia.SDK.Entities
             // are rebuilt from their ID), x/z the position (only when it differs from Defaults),
             // st the state (only when not Normal), and cm holds components keyed by short name
             // (only those returning non-null).
-            Vector3 pos = ViewObjectPosition;
+            Vector3 pos = Map.SavedPosition(this);
             
             JsonObject data = new JsonObject()
             {
