@@ -45,6 +45,9 @@ public class GirlSpawner : MonoBehaviour
 
 	private void DoSpawn()
 	{
+		// One girl to a town: a reload keeps hers (citizens stay through loads).
+		if (Player.Current.Entities.GetEntity<EntityGirl>() != null)
+			return;
 		// A restarted spawn replaces any pending one, so repeated loads never queue two girls.
 		if (loading != null)
 			StopCoroutine(loading);
