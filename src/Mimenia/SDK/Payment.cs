@@ -58,11 +58,11 @@ namespace Mimenia.SDK
 
 		/// <summary>
 		/// Offers what the player lacks of the price for gems: bought, retry runs; when it cannot be
-		/// paid, cancel runs. Declining the offer runs neither.
+		/// paid, cancel runs; declined, declined runs (a cancel that only undoes is given for both).
 		/// </summary>
-		public static void PurchaseShortage(IList<Item> price, StatisticTag phase, Action retry, Action cancel)
+		public static void PurchaseShortage(IList<Item> price, StatisticTag phase, Action retry, Action cancel, Action declined = null)
 		{
-			Offer(price, phase, () => retry(), () => cancel(), null);
+			Offer(price, phase, () => retry(), () => cancel(), () => declined?.Invoke());
 		}
 
 		private static void Offer(IList<Item> price, StatisticTag phase, EventHandler onBought, EventHandler onNotPaid, EventHandler onDeclined)

@@ -27,14 +27,14 @@ namespace Mimenia.SDK.Road
 		/// <summary>
 		/// Takes the price of cost tiles and returns true. When the player lacks it, false: the
 		/// shortage is offered for gems; once bought the price is taken and retry runs, and when it
-		/// cannot be paid, cancel runs.
+		/// cannot be paid or is declined, cancel runs.
 		/// </summary>
 		public bool TakeMoney(int cost, Action retry, Action cancel)
 		{
 			Item price = new Item(Pack.itemType, cost * Pack.price);
 			if (Player.Items.RemoveItem(price, null, StatisticTag.BUILD))
 				return true;
-			Payment.PurchaseShortage(new List<Item> { price }, StatisticTag.BUILD, () => { if (TakeMoney(cost, retry, cancel)) retry(); }, cancel);
+			Payment.PurchaseShortage(new List<Item> { price }, StatisticTag.BUILD, () => { if (TakeMoney(cost, retry, cancel)) retry(); }, cancel, cancel);
 			return false;
 		}
 	}

@@ -114,7 +114,7 @@ namespace Mimenia.SDK.Road
                     // deleted.
                     DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick = () => {
                         UIConfirmAction.Instance.Init(
-                            () => { (this).StartCoroutine(Delete()); },
+                            () => { (this).StartCoroutine(Delete()); DeleteButton.gameObject.SetActive(false); },
                             ()=> { DeleteButton.gameObject.SetActive(false); },
                             DeleteRoadTag);
                         UIConfirmAction.Instance.Open();
