@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Road;
 using UnityEngine;
 
 /// <summary>
-/// The shop, opened on one category: a cell per building of it with the building's price; a tap on a
-/// cell buys the building, which is then placed on the map. The main interface's shop button opens it
+/// The shop, opened on one category: a cell per building of it and of its sub-categories with the building's
+/// price; a tap on a cell buys the building, which is then placed on the map (the road builder's starts the road). The main interface's shop button opens it
 /// on its categories (ShopCategory), which the tile's next and previous buttons go through.
 /// </summary>
 public class ShopWindow : WindowBase
@@ -47,6 +48,9 @@ public class ShopWindow : WindowBase
 		var entries = new List<DatabaseEntry>();
 		foreach (EntityCategory category in shown.Category)
 			entries.AddRange(EntityDatabase.instance.GetByCategory(category));
+		foreach (ShopSubCategory sub in shown.SubCategories)
+			foreach (int id in sub.entetys)
+				entries.Add(EntityDatabase.instance[id]);
 		Fill(entries);
 		Open();
 	}
@@ -100,6 +104,12 @@ public class ShopWindow : WindowBase
 			return;
 		}
 		Close();
+		// The road builder lays no building: the next tap on open ground starts the road there.
+		if (_entity.GetBehaviour() == typeof(EntityRoadBuilder))
+		{
+			TheRoad.Instance.AddOnTap = true;
+			return;
+		}
 		EntityBuilder.Place(_entity, GameCamera.instance.ScreenPointToNavCoord(new Vector2(Screen.width, Screen.height) * 0.5f));
 	}
 

@@ -110,8 +110,10 @@ namespace Mimenia.SDK.GUI
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
 			{ "UIRoulette", "{\"colors\":[{\"r\":1,\"g\":1,\"b\":1,\"a\":1},{\"r\":1,\"g\":0.8,\"b\":0.2,\"a\":1},{\"r\":1,\"g\":1,\"b\":1,\"a\":1},{\"r\":1,\"g\":0.3,\"b\":0.3,\"a\":1}]}" },
-			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"]},"
-				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"]}]}" },
+			{ "ShopWindow", "{\"categories\":[{\"name\":\"Houses\",\"Category\":[\"House\",\"MaxPopulation\"],\"SubCategories\":[]},"
+				+ "{\"name\":\"Farms\",\"Category\":[\"Farm\",\"Factory\",\"Work\"],\"SubCategories\":[]},{\"name\":\"Decorations\",\"Category\":[\"Decoration\",\"Fence\"],"
+				+ "\"SubCategories\":[{\"name\":\"Roads\",\"entetys\":[7]}]}]}" },
+			{ "UIRoadEditInterface", "{\"Settings\":9}" },
 		};
 
 		/// <summary>

@@ -17,6 +17,10 @@ namespace Mimenia.SDK.Road
         public RoadFlag[] Flags;
         public BubbleGroup DeleteButton;
         /// <summary>
+        /// Set when the shop's road builder is chosen: the next tap on open ground starts the road to that cell.
+        /// </summary>
+        public bool AddOnTap { get; set; }
+        /// <summary>
         /// Cells with exactly one road neighbour, i.e. the open ends of a line; a lone cell with
         /// none is not included.
         /// </summary>
@@ -105,6 +109,12 @@ namespace Mimenia.SDK.Road
             // road part.
             if ((obj == null) && !Physics.Raycast(ray, out hit, 500, (int)LayersManager.clickable))
             {
+                if (AddOnTap)
+                {
+                    AddOnTap = false;
+                    AddPoint(GameCamera.instance.ScreenPointToNavCoord());
+                    return;
+                }
                 SelectRoadPart();
                 if (CurrentPoint != null && (!CurrentPoint.NotDeleted))
                 {
