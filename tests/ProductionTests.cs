@@ -182,6 +182,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AtAFullStorageATapOnTheReadyDropLeavesTheExtendWindowOpenAndItExtendsForItsPlanks()
+		{
+			var player = GameStart.Scene();
+			var farm = FarmAtWork(player);
+			Engine.Run(21, 1f);
+			player.Items.AddItem(7, 1);
+			player.Items.AddItem(5, player.Items.Size - player.Items.StorageItemsCount());
+
+			Tap(farm.ViewObjectWorldPosition);
+			var extend = GUIManager.Instance.GetWindow<UIExtendStorageInterface>();
+			Assert.True(extend.IsOpened);
+			Assert.False(GUIManager.Instance.GetWindow<UIProduceInterface>().IsOpened);
+			Assert.True(farm.jobs.GotDrop());
+
+			// One plank of the two: the shortage is offered and the storage stays.
+			Click(extend, "extendButton");
+			var need = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			Assert.True(need.IsOpened);
+			Assert.Equal(50, player.Items.Size);
+			need.Close();
+
+			player.Items.RemoveItem(5, 1);
+			player.Items.AddItem(7, 1);
+			Tap(farm.ViewObjectWorldPosition);
+			Assert.True(extend.IsOpened);
+			Click(extend, "extendButton");
+			Assert.Equal(75, player.Items.Size);
+			Assert.Equal(0, player.Items.ItemCount(7));
+		}
+
+		[Fact]
 		public void ATapOnTheDropBubbleThatBringsTheLevelsExperienceShowsTheLevelUpWindow()
 		{
 			var player = GameStart.Scene();

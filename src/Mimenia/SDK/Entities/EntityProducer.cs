@@ -44,11 +44,14 @@ namespace Mimenia.SDK.Entities
         }
 
         /// <summary>
-        /// A tap on the producer itself claims all its drops, with its bonus and the festival's multiplier.
+        /// A tap on the producer itself claims all its drops, with its bonus and the festival's multiplier; a tap
+        /// that met a ready drop is taken by the claim, also when the full storage asked for its extension instead.
         /// </summary>
         protected override bool OnClick(ComponentJobQueueData _data, bool _isSelf)
         {
-            return _isSelf && _data.ClaimDropAll(true, GetBonusKoef());
+            if (!_isSelf || !_data.GotDrop()) return false;
+            _data.ClaimDropAll(true, GetBonusKoef());
+            return true;
         }
 
         public bool IsIdle()
