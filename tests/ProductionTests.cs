@@ -164,9 +164,10 @@ namespace Tests
 			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.Single(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
 
-			var dropBubble = Bubbles.Get(farm.BubbleNode, "ind");
 			Tap(farm.ViewObjectWorldPosition);
 			Assert.False(farm.jobs.GotDrop());
+			// The drop's bubble goes at the claim.
+			Assert.Null(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.Equal(1, player.Items.ItemCount(4));
 			Assert.Equal(1, (int)player.Items.Experience.Count);
 			Assert.Contains(HUD.instance.GetComponentsInChildren<DropText>(), t => t.GetComponentInChildren<Text>().text == "+1");
@@ -174,8 +175,7 @@ namespace Tests
 			Frames(3);
 			Assert.True(GUIManager.Instance.GetWindow<ItemDropInterface>().IsOpened);
 			Engine.Run(4, 0.1f);
-			// The drop's bubble is gone, and the idle farm shows its idle bubble.
-			Assert.True(dropBubble == null);
+			// The idle farm shows its idle bubble.
 			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.False(GUIManager.Instance.GetWindow<ItemDropInterface>().IsOpened);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(AttractedParticles)));

@@ -319,13 +319,13 @@ namespace Mimenia.SDK.Entities
                      ProcessMethod.SkipNotAllow);
             
             
-            OnDropClaimed?.Invoke(this, item);
-            OnGlobalDropClaimed?.Invoke(this, item);
-            anyItems = true;
-
             // Decrementing i after RemoveAt keeps the index on the element that moved into this
             // position.
             drop.RemoveAt(i--);
+
+            OnDropClaimed?.Invoke(this, item);
+            OnGlobalDropClaimed?.Invoke(this, item);
+            anyItems = true;
          }
 
          if (anyItems)
