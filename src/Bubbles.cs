@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Shows bubble groups over an entity's bubble node: one group per node and key, the group's
-/// bubbles parented under it. A group with a lifetime hides itself when it runs out.
+/// bubbles parented under it, side by side. A group stays until it is hidden; an icon shown for a time hides
+/// itself when it runs out.
 /// </summary>
 public static class Bubbles {
 	private static readonly Dictionary<Transform, Dictionary<string, BubbleGroup>> groups = new Dictionary<Transform, Dictionary<string, BubbleGroup>>();
@@ -118,7 +119,12 @@ public static class Bubbles {
 	/// One icon bubble at _node (key "icon") that hides itself after _time seconds.
 	/// </summary>
 	public static BubbleGroup ShowIcon(Transform _node, Sprite _icon, float _time) {
-		return ShowCustom(_node, "icon", _time, Icon(_icon, null));
+		BubbleGroup group = ShowCustom(_node, "icon", Icon(_icon, null));
+		// It stays in the lookup until it is gone.
+		if (group != null && _time > 0) {
+			Object.Destroy(group.gameObject, _time);
+		}
+		return group;
 	}
 
 	/// <summary>
@@ -144,14 +150,14 @@ public static class Bubbles {
 		return ShowCustom(_node, _key, 0, _bubbles);
 	}
 
-	public static BubbleGroup ShowCustom(Transform _node, float _time, params Bubble[] _bubbles) {
-		return ShowCustom(_node, string.Empty, _time, _bubbles);
+	public static BubbleGroup ShowCustom(Transform _node, float _spacing, params Bubble[] _bubbles) {
+		return ShowCustom(_node, string.Empty, _spacing, _bubbles);
 	}
 
 	/// <summary>
-	/// Replaces the group shown at _node under _key. _time is its lifetime in seconds; 0 keeps it.
+	/// Replaces the group shown at _node under _key: its bubbles stand in a row across the node, _spacing apart.
 	/// </summary>
-	public static BubbleGroup ShowCustom(Transform _node, string _key, float _time, params Bubble[] _bubbles) {
+	public static BubbleGroup ShowCustom(Transform _node, string _key, float _spacing, params Bubble[] _bubbles) {
 		// With no node (an entity without a view) nothing shows.
 		if (_node == null) {
 			foreach (Bubble bubble in _bubbles) {
@@ -163,19 +169,16 @@ public static class Bubbles {
 		BubbleGroup group = new GameObject("bubbles_" + _key).AddComponent<BubbleGroup>();
 		group.transform.SetParent(_node, false);
 		group.bubbles = _bubbles;
-		foreach (Bubble bubble in _bubbles) {
-			bubble.Owner = group;
-			bubble.transform.SetParent(group.transform, false);
+		for (int i = 0; i < _bubbles.Length; i++) {
+			_bubbles[i].Owner = group;
+			_bubbles[i].transform.SetParent(group.transform, false);
+			_bubbles[i].transform.localPosition += Vector3.right * ((i - (_bubbles.Length - 1) / 2f) * _spacing);
 		}
 		Dictionary<string, BubbleGroup> shown;
 		if (!groups.TryGetValue(_node, out shown)) {
 			groups[_node] = shown = new Dictionary<string, BubbleGroup>();
 		}
 		shown[_key] = group;
-		// A group with a lifetime stays in the lookup until it is gone.
-		if (_time > 0) {
-			Object.Destroy(group.gameObject, _time);
-		}
 		return group;
 	}
 

@@ -47,11 +47,11 @@ namespace Tests
 				Frames(2);
 			}
 			GUIManager.Instance.CloseAllWindows(true);
-			Frames(5);
+			Engine.Run(3, 0.1f);
 			Achievement treasurer = achievements.Achivements.Single(a => a.name == "achievement_coins");
 			Assert.True(treasurer.done);
 
-			// The bubble over the hall of fame opens the window; its lines come one by one.
+			// The bubble over the hall of fame waits for its tap and opens the window; its lines come one by one.
 			var hall = player.Entities.GetEntities(e => e.EntityData.name == "hall_of_fame").Single();
 			IconBubble bubble = hall.ViewObject.BubbleNode.GetComponentInChildren<IconBubble>();
 			Tap(bubble.transform.position);

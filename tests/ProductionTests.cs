@@ -159,8 +159,8 @@ namespace Tests
 		{
 			var player = GameStart.Scene();
 			var farm = FarmAtWork(player);
-			Engine.Run(21, 1f);
-			// The bubble keeps its 2 s of life, and the table on the farm shows the wheat.
+			Engine.Run(25, 1f);
+			// The ready drop keeps its bubble, and the table on the farm shows the wheat.
 			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.Single(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
 
