@@ -166,8 +166,9 @@ namespace Tests
 
 			Tap(farm.ViewObjectWorldPosition);
 			Assert.False(farm.jobs.GotDrop());
-			// The drop's bubble goes at the claim.
+			// The drop's bubble goes at the claim, and its icon from the table.
 			Assert.Null(Bubbles.Get(farm.BubbleNode, "ind"));
+			Assert.DoesNotContain(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
 			Assert.Equal(1, player.Items.ItemCount(4));
 			Assert.Equal(1, (int)player.Items.Experience.Count);
 			Assert.Contains(HUD.instance.GetComponentsInChildren<DropText>(), t => t.GetComponentInChildren<Text>().text == "+1");

@@ -319,6 +319,8 @@ namespace Mimenia.SDK.Entities
                      ProcessMethod.SkipNotAllow);
             
             
+            // The claimed drop has no count left, as in ClaimDrop.
+            item.Count = 0;
             // Decrementing i after RemoveAt keeps the index on the element that moved into this
             // position.
             drop.RemoveAt(i--);
