@@ -112,21 +112,25 @@ public class HUD : MonoBehaviour
 
 	/// <summary>
 	/// Sends _count of the item as particles from _from (a point in the HUD's space) to
-	/// the item's counter, or to the first counter when none shows it. The counter shows _oldCount
+	/// the item's counter, or to the storage's button when no counter shows it. The counter shows _oldCount
 	/// until the particles arrive, then runs to the player's count.
 	/// </summary>
 	public void SetupResourceParticles(int _id, Vector3 _from, int _count, int _oldCount)
 	{
-		var counters = GetComponentsInChildren<UIItemCountSlider>(true);
-		var counter = Array.Find(counters, c => c.ItemId == _id) ?? counters[0];
-		counter.Hold(_oldCount);
+		var counter = Array.Find(GetComponentsInChildren<UIItemCountSlider>(true), c => c.ItemId == _id);
+		AttractedParticles.EventHandler run = null;
+		if (counter != null)
+		{
+			counter.Hold(_oldCount);
+			run = counter.Run;
+		}
 
 		if (particles == null)
 			PoolManager.Pools.Create("HUD").CreatePrefabPool(particles = new PrefabPool(particlesPrefab.transform));
 		// The particles fly in front of the map camera, where AttractedParticles pulls them.
 		Vector2 screen = RectTransformUtility.WorldToScreenPoint(Camera, transform.TransformPoint(_from));
 		var effect = particles.SpawnInstance(GameCamera.CameraActive.ScreenPointToRay(screen).GetPoint(100), Quaternion.identity);
-		effect.GetComponent<AttractedParticles>().Set(counter.transform, default(Vector3), _count, counter.Run, counter.Run);
+		effect.GetComponent<AttractedParticles>().Set(counter != null ? counter.transform : storageButton.transform, default(Vector3), _count, run, run);
 	}
 
 	/// <summary>
