@@ -292,9 +292,9 @@ namespace Mimenia.SDK.Items
         public override JsonObject Serialize()
         {
             var counts = new JsonObject();
+            // An item had once is kept at 0, so that its next gain is not its first.
             foreach (var pair in storage)
-                if (pair.Value.Count != 0)
-                    counts.Add(pair.Key.ToString(), (int)pair.Value.Count);
+                counts.Add(pair.Key.ToString(), (int)pair.Value.Count);
             return new JsonObject { { "size", Size }, { "items", counts } };
         }
 
