@@ -46,6 +46,8 @@ public class TaskItem : MonoBehaviour
         }
         // EmptyText
         emptyText.gameObject.SetActive(active);
+        // The job frame shows once a job fills the slot.
+        image.transform.parent.gameObject.SetActive(false);
     }
 
     /// <summary>

@@ -19,6 +19,8 @@ public class TaskPanel : MonoBehaviour
     {
         data = jobData;
         gameObject.SetActive(true);
+        // The running job's cell is always open.
+        currentItem.OpenSlot(true);
         // Init slots
         int slotCount = jobData.GetQueueSlots();
         // Clamped to four because only four extra slots are wired; 5 or more becomes 4.

@@ -243,13 +243,21 @@ namespace Tests
 				Click(recipe, "button");
 			Assert.Equal(3, farm.jobs.GetJobs().Count);
 
-			var locked = window.GetComponentInChildren<TaskPanel>().transform.Find("slots2");
+			// The running job's cell shows its job, the locked slot only its price.
+			var panel = window.GetComponentInChildren<TaskPanel>().transform;
+			Assert.True(panel.Find("currentItem/jobFrame").gameObject.activeSelf);
+			Assert.False(panel.Find("currentItem/buyFrame").gameObject.activeSelf);
+			var locked = panel.Find("slots2");
+			Assert.False(locked.Find("jobFrame").gameObject.activeSelf);
 			Assert.Equal("10", locked.Find("buttonText").GetComponent<Text>().text);
 			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 10);
 			Click(locked.Find("buyFrame"), "speedUpButton");
 			Assert.Equal(3, farm.jobs.GetQueueSlots());
 			Assert.Equal(0, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+			// The bought slot shows itself free.
 			Assert.False(locked.Find("buyFrame").gameObject.activeSelf);
+			Assert.False(locked.Find("jobFrame").gameObject.activeSelf);
+			Assert.True(locked.Find("emptyText").gameObject.activeSelf);
 
 			Click(recipe, "button");
 			Assert.Equal(4, farm.jobs.GetJobs().Count);
