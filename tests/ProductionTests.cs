@@ -159,14 +159,16 @@ namespace Tests
 		{
 			var player = GameStart.Scene();
 			var farm = FarmAtWork(player);
-			Engine.Run(21, 1f);
-			// The bubble keeps its 2 s of life, and the table on the farm shows the wheat.
+			Engine.Run(25, 1f);
+			// The ready drop keeps its bubble, and the table on the farm shows the wheat.
 			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.Single(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
 
-			var dropBubble = Bubbles.Get(farm.BubbleNode, "ind");
 			Tap(farm.ViewObjectWorldPosition);
 			Assert.False(farm.jobs.GotDrop());
+			// The drop's bubble goes at the claim, and its icon from the table.
+			Assert.Null(Bubbles.Get(farm.BubbleNode, "ind"));
+			Assert.DoesNotContain(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
 			Assert.Equal(1, player.Items.ItemCount(4));
 			Assert.Equal(1, (int)player.Items.Experience.Count);
 			Assert.Contains(HUD.instance.GetComponentsInChildren<DropText>(), t => t.GetComponentInChildren<Text>().text == "+1");
@@ -174,11 +176,41 @@ namespace Tests
 			Frames(3);
 			Assert.True(GUIManager.Instance.GetWindow<ItemDropInterface>().IsOpened);
 			Engine.Run(4, 0.1f);
-			// The drop's bubble is gone, and the idle farm shows its idle bubble.
-			Assert.True(dropBubble == null);
+			// The idle farm shows its idle bubble.
 			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.False(GUIManager.Instance.GetWindow<ItemDropInterface>().IsOpened);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(AttractedParticles)));
+		}
+
+		[Fact]
+		public void AtAFullStorageATapOnTheReadyDropLeavesTheExtendWindowOpenAndItExtendsForItsPlanks()
+		{
+			var player = GameStart.Scene();
+			var farm = FarmAtWork(player);
+			Engine.Run(21, 1f);
+			player.Items.AddItem(7, 1);
+			player.Items.AddItem(5, player.Items.Size - player.Items.StorageItemsCount());
+
+			Tap(farm.ViewObjectWorldPosition);
+			var extend = GUIManager.Instance.GetWindow<UIExtendStorageInterface>();
+			Assert.True(extend.IsOpened);
+			Assert.False(GUIManager.Instance.GetWindow<UIProduceInterface>().IsOpened);
+			Assert.True(farm.jobs.GotDrop());
+
+			// One plank of the two: the shortage is offered and the storage stays.
+			Click(extend, "extendButton");
+			var need = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
+			Assert.True(need.IsOpened);
+			Assert.Equal(50, player.Items.Size);
+			need.Close();
+
+			player.Items.RemoveItem(5, 1);
+			player.Items.AddItem(7, 1);
+			Tap(farm.ViewObjectWorldPosition);
+			Assert.True(extend.IsOpened);
+			Click(extend, "extendButton");
+			Assert.Equal(75, player.Items.Size);
+			Assert.Equal(0, player.Items.ItemCount(7));
 		}
 
 		[Fact]
@@ -211,13 +243,21 @@ namespace Tests
 				Click(recipe, "button");
 			Assert.Equal(3, farm.jobs.GetJobs().Count);
 
-			var locked = window.GetComponentInChildren<TaskPanel>().transform.Find("slots2");
+			// The running job's cell shows its job, the locked slot only its price.
+			var panel = window.GetComponentInChildren<TaskPanel>().transform;
+			Assert.True(panel.Find("currentItem/jobFrame").gameObject.activeSelf);
+			Assert.False(panel.Find("currentItem/buyFrame").gameObject.activeSelf);
+			var locked = panel.Find("slots2");
+			Assert.False(locked.Find("jobFrame").gameObject.activeSelf);
 			Assert.Equal("10", locked.Find("buttonText").GetComponent<Text>().text);
 			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 10);
 			Click(locked.Find("buyFrame"), "speedUpButton");
 			Assert.Equal(3, farm.jobs.GetQueueSlots());
 			Assert.Equal(0, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+			// The bought slot shows itself free.
 			Assert.False(locked.Find("buyFrame").gameObject.activeSelf);
+			Assert.False(locked.Find("jobFrame").gameObject.activeSelf);
+			Assert.True(locked.Find("emptyText").gameObject.activeSelf);
 
 			Click(recipe, "button");
 			Assert.Equal(4, farm.jobs.GetJobs().Count);
