@@ -119,12 +119,18 @@ namespace Tests
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
 
 			var window = GUIManager.Instance.GetWindow<UINeedResourcesInterface>();
-			TapTwice(asking, () => window.IsOpened);
+			var missing = request.tasks.Select(t => "0/" + (int)t.Item.Count);
+			// A tap that meets the girl's bubble in front shows her missing cat: that window is closed and the tap is made again.
+			TapTwice(asking, () =>
+			{
+				bool shown = window.IsOpened && window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text).SequenceEqual(missing);
+				if (window.IsOpened && !shown)
+					window.Close();
+				return shown;
+			});
 
 			Assert.Same(request, asking.Quest);
 			Assert.Equal(coins, player.Items.ItemCount(player.Items.Coins.id));
-			var shown = window.GetComponentsInChildren<ItemPrefab>().Select(c => c.GetComponentInChildren<Text>().text);
-			Assert.Equal(request.tasks.Select(t => "0/" + (int)t.Item.Count), shown);
 		}
 
 		[Fact]
