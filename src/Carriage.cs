@@ -75,7 +75,7 @@ public class Carriage : MonoBehaviour, IClickable
 			return;
 		if (!request.BaseQuest.ready)
 		{
-			Payment.PurchaseShortage(request.BaseQuest.tasks.ConvertAll(_task => _task.Item), Mimenia.SDK.Plugins.StatisticTag.QUEST, OnTap, () => { });
+			Payment.PurchaseShortage(request.BaseQuest.tasks.ConvertAll(_task => _task.Item), Mimenia.SDK.Plugins.StatisticTag.QUEST, OnTap, () => UIBank.ShowGem(Mimenia.SDK.Plugins.StatisticTag.QUEST));
 			return;
 		}
 		request.IsComplete = true;

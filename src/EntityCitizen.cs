@@ -192,7 +192,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
         if (!TryCompleteQuest())
             Payment.PurchaseShortage(Quest.tasks.ConvertAll(_task => _task.Item), Mimenia.SDK.Plugins.StatisticTag.QUEST,
-                () => TryCompleteQuest(), () => { });
+                () => TryCompleteQuest(), () => UIBank.ShowGem(Mimenia.SDK.Plugins.StatisticTag.QUEST));
         return true;
     }
 

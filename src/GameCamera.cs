@@ -292,7 +292,7 @@ public class GameCamera : MonoBehaviour {
 	/// </summary>
 	public float LongPressTime = 0.6f;
 
-	private Vector3 pressPosition;
+	private Vector3 pressPosition, dragPosition;
 
 	private bool dragging, longPressed;
 
@@ -304,7 +304,7 @@ public class GameCamera : MonoBehaviour {
 	/// </summary>
 	private void Update() {
 		if (Input.GetMouseButtonDown(0)) {
-			pressPosition = Input.mousePosition;
+			pressPosition = dragPosition = Input.mousePosition;
 			dragging = longPressed = false;
 			pressTime = 0f;
 			if (preClick != null) {
@@ -342,6 +342,16 @@ public class GameCamera : MonoBehaviour {
 			Transform dragged = null;
 			if (dragging && onTryObjectDrag != null) {
 				onTryObjectDrag(ref dragged);
+			}
+			// A drag that no object takes moves the camera with the finger (the ground under it stays under it), unless
+			// the restrictions hold the camera.
+			if (dragging && dragged == null && (restrictions & ~Restrictions.Clicks) == 0) {
+				StopFollow();
+				Vector3 shift = ScreenPointToNavCoord(dragPosition) - ScreenPointToNavCoord();
+				transform.position += new Vector3(shift.x, 0f, shift.z);
+			}
+			if (dragging) {
+				dragPosition = Input.mousePosition;
 			}
 			MapObject moved = dragging && Map.instance != null ? Map.instance.CurrenltyDragged : null;
 			if (moved != null && moved.transform.position != dragCell) {

@@ -105,9 +105,19 @@ public class UIProduceInterface : UILoadGoods, ITargetedWindow
 		{
 			dragger = Instantiate(draggerPrefab);
 			dragger.OnDragEnd += OnDragEnd;
+			GameCamera.instance.onTryObjectDrag += TakeDrag;
 		}
 		dragger.Init(_recipe.Item.id, _eventData);
 		UIEventManager.ProducerDragStart(entity);
+	}
+
+	/// <summary>
+	/// The carried recipe takes the map's drag, so the camera stays.
+	/// </summary>
+	private void TakeDrag(ref Transform _dragged)
+	{
+		if (_dragged == null && dragger != null && dragger.IsDrag)
+			_dragged = dragger.transform;
 	}
 
 	/// <summary>

@@ -129,6 +129,11 @@ namespace Tests
 				return shown;
 			});
 
+			// Bought with too few gems, the offer opens the bank; closed, nothing is taken.
+			GameStart.Click(window, "okButton");
+			var bank = GUIManager.Instance.GetWindow<UIBank>();
+			Assert.True(bank.IsOpened);
+			GameStart.Click(bank, "closeButton");
 			Assert.Same(request, asking.Quest);
 			Assert.Equal(coins, player.Items.ItemCount(player.Items.Coins.id));
 		}

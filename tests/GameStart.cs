@@ -149,6 +149,24 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// The pointer pressed over a point of the map, moved on by _by (screen pixels) over five frames and released.
+		/// </summary>
+		internal static void Drag(Vector3 _world, Vector3 _by)
+		{
+			Vector3 from = Camera.main.WorldToScreenPoint(_world);
+			UnityEngine.Input.SetMousePosition(from);
+			UnityEngine.Input.SetMouseButton(0, true);
+			Engine.Step(0.02f);
+			for (int step = 1; step <= 5; step++)
+			{
+				UnityEngine.Input.SetMousePosition(from + _by * step / 5f);
+				Engine.Step(0.02f);
+			}
+			UnityEngine.Input.SetMouseButton(0, false);
+			Engine.Step(0.02f);
+		}
+
+		/// <summary>
 		/// A click on a window's button as the pointer gives it: only an active, interactable button answers.
 		/// </summary>
 		internal static void Click(Component _owner, string _button)

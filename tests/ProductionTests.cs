@@ -65,14 +65,18 @@ namespace Tests
 			Assert.Single(farm.jobs.GetJobs());
 			Assert.True(window.transform.Find("speedUpButton").gameObject.activeSelf);
 
-			// The recipe carried over the map and let go over the farm.
+			// The recipe carried from the window over the map and let go over the farm; the view stays.
+			Vector3 view = GameCamera.instance.transform.position, onFarm = Camera.main.WorldToScreenPoint(farm.ViewObjectWorldPosition);
+			UnityEngine.Input.SetMousePosition(onFarm + new Vector3(200, -150, 0));
 			UnityEngine.Input.SetMouseButton(0, true);
+			Frames(1);
 			recipe.OnBeginDrag(new PointerEventData(null));
-			UnityEngine.Input.SetMousePosition(Camera.main.WorldToScreenPoint(farm.ViewObjectWorldPosition));
+			UnityEngine.Input.SetMousePosition(onFarm);
 			Frames(2);
 			UnityEngine.Input.SetMouseButton(0, false);
 			Frames(2);
 			Assert.Equal(2, farm.jobs.GetJobs().Count);
+			Assert.Equal(view, GameCamera.instance.transform.position);
 		}
 
 		[Fact]
@@ -160,11 +164,18 @@ namespace Tests
 			var player = GameStart.Scene();
 			var farm = FarmAtWork(player);
 			Engine.Run(25, 1f);
-			// The ready drop keeps its bubble, and the table on the farm shows the wheat.
+			// The drop ready at the quit shows its bubble at the next start, and the table on the farm shows the wheat.
+			Engine.Quit();
+			player = GameStart.Restart();
+			farm = Producer<EntityFarm>(player, "farm");
 			Assert.NotNull(Bubbles.Get(farm.BubbleNode, "ind"));
 			Assert.Single(farm.ViewObject.GetComponentsInChildren<TableItem>(), t => t.Drop != null);
 
-			Tap(farm.ViewObjectWorldPosition);
+			// A tap on the bubble selects the farm, as a map object's first tap does; the next one claims the drop.
+			Vector3 bubble = Bubbles.Get(farm.BubbleNode, "ind").GetComponentInChildren<IconBubble>().transform.position;
+			Tap(bubble);
+			Assert.True(farm.jobs.GotDrop());
+			Tap(bubble);
 			Assert.False(farm.jobs.GotDrop());
 			// The drop's bubble goes at the claim, and its icon from the table.
 			Assert.Null(Bubbles.Get(farm.BubbleNode, "ind"));
@@ -249,7 +260,8 @@ namespace Tests
 			Assert.False(panel.Find("currentItem/buyFrame").gameObject.activeSelf);
 			var locked = panel.Find("slots2");
 			Assert.False(locked.Find("jobFrame").gameObject.activeSelf);
-			Assert.Equal("10", locked.Find("buttonText").GetComponent<Text>().text);
+			Assert.Equal("10", locked.Find("buyFrame/buttonText").GetComponent<Text>().text);
+			Assert.DoesNotContain(panel.GetComponentsInChildren<Text>(), t => t.text == "0");
 			player.Items.AddItem(ItemDatabase.instance.bankCurrencyId, 10);
 			Click(locked.Find("buyFrame"), "speedUpButton");
 			Assert.Equal(3, farm.jobs.GetQueueSlots());

@@ -93,8 +93,10 @@ namespace Tests
 			foreach (RoadPoint point in road.Points.Values)
 				Assert.Equal(9, point.GetPointNodes().Count);
 			Assert.Equal((5 * price).ToString(), UIRoadEditInterface.Instance.PaymentText.text);
-			// The flag at (3, 9) dragged two cells on lays (3, 12) and (3, 15).
+			// The flag at (3, 9) dragged two cells on lays (3, 12) and (3, 15); the view stays.
+			Vector3 view = GameCamera.instance.transform.position;
 			DragFlag(2);
+			Assert.Equal(view, GameCamera.instance.transform.position);
 			Assert.True(road.HavePoint(new Vector2(3, 15)));
 			Assert.Equal(7, road.UnconfirmedPoints.Count);
 			Assert.Equal((7 * price).ToString(), UIRoadEditInterface.Instance.PaymentText.text);

@@ -89,15 +89,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ADragOnOpenGroundMovesTheViewWithTheFingerAndATapAfterItStillSelects()
+		{
+			var player = GameStart.Scene(20);
+			MapObject farm = View(player, "farm");
+			Vector3 ground = farm.transform.position + new Vector3(0, 0, -4), view = GameCamera.instance.transform.position;
+			Assert.False(Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(ground)), 500));
+			Vector3 from = Camera.main.WorldToScreenPoint(ground);
+
+			// The ground under the finger stays under it.
+			GameStart.Drag(ground, new Vector3(150, 100, 0));
+			Assert.NotEqual(view, GameCamera.instance.transform.position);
+			Assert.True((GameCamera.instance.ScreenPointToNavCoord(from + new Vector3(150, 100, 0)) - ground).magnitude < 0.01f);
+			Assert.Null(Map.instance.Selected);
+
+			Tap(farm.transform.position + Vector3.up * 0.5f);
+			Assert.Same(farm, Map.instance.Selected);
+		}
+
+		[Fact]
 		public void ALongPressDragsAHouseToAFreeCellWhereItStays()
 		{
 			var player = GameStart.Scene(20);
 			MapObject house = View(player, "house");
 			var id = house.data.Entity.ID;
+			Vector3 view = GameCamera.instance.transform.position;
 			LongPress(house);
 			Assert.Equal(Map.MapControlMode.Drag, Map.instance.currentMode);
 			DragTo(new Vector3(-10, 0, -10));
 			Frames(1);
+			// The house is dragged, not the view.
+			Assert.Equal(view, GameCamera.instance.transform.position);
 			Assert.True(HUD.instance.transform.Find("dragPanel").gameObject.activeSelf);
 			Click(HUD.instance.transform.Find("dragPanel"), "confirmDragButton");
 

@@ -66,7 +66,12 @@ namespace Tests
 			Assert.True(missing.IsOpened);
 			Assert.Equal(player.Items.ItemCount(goods.id) + "/" + (int)goods.Count, missing.GetComponentInChildren<ItemPrefab>().GetComponentInChildren<UnityEngine.UI.Text>().text);
 			Assert.False(train.Requests[0].IsComplete);
-			GameStart.Click(missing, "closeButton");
+			// Bought with too few gems, the offer opens the bank; closed, nothing is loaded.
+			GameStart.Click(missing, "okButton");
+			var bank = GUIManager.Instance.GetWindow<UIBank>();
+			Assert.True(bank.IsOpened);
+			GameStart.Click(bank, "closeButton");
+			Assert.False(train.Requests[0].IsComplete);
 
 			// Each wagon's tap loads its goods; the full train leaves.
 			int coins = player.Items.ItemCount(player.Items.Coins.id);

@@ -42,6 +42,10 @@ namespace Tests
 			Assert.True(Tutorials.IsPlaying(intro));
 			Assert.Equal(GameCamera.Restrictions.Everything, GameCamera.GetRestrictions());
 			Assert.True(dialog.IsOpened);
+			// The held camera stays under a drag.
+			Vector3 view = GameCamera.instance.transform.position;
+			GameStart.Drag(Vector3.zero, new Vector3(150, 100, 0));
+			Assert.Equal(view, GameCamera.instance.transform.position);
 
 			// A running tutorial keeps the profile from saving.
 			string saved = PlayerPrefs.GetString("data_0");
@@ -58,6 +62,9 @@ namespace Tests
 			animation.okButton.OnPointerClick(new PointerEventData(null));
 			Frames();
 			Assert.False(animation.IsOpened);
+			// Freed, it moves with the drag that the animation asked for.
+			GameStart.Drag(Vector3.zero, new Vector3(150, 100, 0));
+			Assert.NotEqual(view, GameCamera.instance.transform.position);
 
 			// Three sheaves of wheat lie on the map: a tap picks them up.
 			ItemObject wheat = (ItemObject)Object.FindObjectOfType(typeof(ItemObject));

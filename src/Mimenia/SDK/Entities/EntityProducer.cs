@@ -38,6 +38,15 @@ namespace Mimenia.SDK.Entities
             queue.OnDropsClaimed += (_data) => CheckIdle();
         }
 
+        /// <summary>
+        /// A drop that waits when the view comes (loaded with the save) shows its bubble, as one that comes during play.
+        /// </summary>
+        protected override void OnViewEnable()
+        {
+            base.OnViewEnable();
+            if (IsReady()) OnReady?.Invoke(this);
+        }
+
         void CheckIdle()
         {
             if (IsIdle()) OnIdle?.Invoke(this);

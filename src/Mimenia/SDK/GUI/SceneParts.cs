@@ -78,6 +78,7 @@ namespace Mimenia.SDK.GUI
 			{ "HUD.sellButton", "dragPanel" },
 			{ "TaskItem.image", "jobFrame" },
 			{ "TaskItem.speedUpButton", "buyFrame" },
+			{ "TaskItem.buttonText", "buyFrame" },
 			{ "AchievementLine.progressSlider", "progressPanel" },
 		};
 
