@@ -94,8 +94,8 @@ namespace Tests
 			var player = GameStart.Scene(20);
 			MapObject farm = View(player, "farm");
 			Vector3 ground = farm.transform.position + new Vector3(0, 0, -4), view = GameCamera.instance.transform.position;
-			Assert.False(Physics.Raycast(Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(ground)), 500));
 			Vector3 from = Camera.main.WorldToScreenPoint(ground);
+			Assert.False(Physics.Raycast(Camera.main.ScreenPointToRay(from), 500));
 
 			// The ground under the finger stays under it.
 			GameStart.Drag(ground, new Vector3(150, 100, 0));
