@@ -161,7 +161,7 @@ public class InterstitialAdMimenia : MonoBehaviour
         {
             instance.interstitialAd.Show();
         }
-        else
+        else if (instance != null)
         {
             instance.HandleShowResult(false);
         }

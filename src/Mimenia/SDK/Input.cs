@@ -65,7 +65,7 @@ namespace Mimenia.SDK
             if (ManualInputMode)
                 return mouseButton[_button];
             else
-                return UnityEngine.Input.GetMouseButton(0) ? UnityEngine.Input.GetMouseButtonDown(0) ? MouseState.Down : MouseState.Held : UnityEngine.Input.GetMouseButtonUp(0) ? MouseState.Up : MouseState.NotPressed;
+                return UnityEngine.Input.GetMouseButton(_button) ? UnityEngine.Input.GetMouseButtonDown(_button) ? MouseState.Down : MouseState.Held : UnityEngine.Input.GetMouseButtonUp(_button) ? MouseState.Up : MouseState.NotPressed;
         }
 
         public static bool GetMouseButton(int _button)

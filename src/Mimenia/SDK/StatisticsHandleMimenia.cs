@@ -129,6 +129,8 @@ namespace Mimenia.SDK
         }
 
         static Coroutine sendCoroutine;
+        // The batch of the post in flight; null before the post begins and after it ends.
+        static List<string> sentEvents;
 
         IEnumerator SendEventsRoutine()
         {
@@ -139,7 +141,7 @@ namespace Mimenia.SDK
 
             // The batch is copied and the queue cleared before the request is awaited, so events
             // queued during the post are kept apart and not lost on success.
-            var sentEvents = new List<string>(pendingEvents);
+            sentEvents = new List<string>(pendingEvents);
 
             pendingEvents.Clear();
 
@@ -154,6 +156,19 @@ namespace Mimenia.SDK
             }
 
             sendCoroutine = null;
+            sentEvents = null;
+        }
+
+        void OnDestroy()
+        {
+            // A destroy stops the post in flight: its batch goes back to the queue and the next
+            // SendEvents posts again.
+            if (sendCoroutine != null)
+            {
+                if (sentEvents != null) pendingEvents.AddRange(sentEvents);
+                sentEvents = null;
+                sendCoroutine = null;
+            }
         }
 
         public override void Deserialize(JsonObject _data)

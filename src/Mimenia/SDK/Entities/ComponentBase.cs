@@ -178,10 +178,13 @@ namespace Mimenia.SDK.Entities
             unsubscriptor += t => Objects.Remove(t);
 
             // The ComponentUpdate attribute picks which update lists receive data; with no
-            // attribute, data only goes into Objects.
+            // attribute, data only goes into Objects and OnInit still runs.
             object[] ca = GetType().GetCustomAttributes(typeof(ComponentUpdate), true);
             if (ca.Length == 0)
+            {
+                OnInit();
                 return;
+            }
 
             ComponentUpdate attrib = (ComponentUpdate)ca[0];
 

@@ -198,6 +198,10 @@ namespace Mimenia.SDK.Entities
       public void ClearJobs()
       {
          if (jobs != null) jobs.Clear();
+         // The update returns early on an empty queue, so the chain and the busy state are reset
+         // here.
+         lastAddedJob = null;
+         if (Entity.CurrentEntityState == EntityState.BUSY) Entity.StateReset(this);
       }
 
       /// <summary>

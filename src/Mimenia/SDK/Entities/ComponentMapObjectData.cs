@@ -32,8 +32,10 @@ namespace Mimenia.SDK.Entities
             }
             set
             {
-                // A value equal to the settings size clears the override, so Serialize writes no
-                // size for it.
+                // A value read while flipped is swapped back first. A value equal to the settings
+                // size clears the override, so Serialize writes no size for it.
+                if (IsFlipped)
+                    value = new Vector3(value.z, value.y, value.x);
                 if (Settings.Size == value)
                     CustomMapSize = null;
                 else

@@ -563,9 +563,10 @@ namespace Mimenia.SDK.Entities
 
             viewGameObject.name = _entity.name;
 
-            // Unity's fake-null from GetComponent does not trigger ??, so AddComponent may be
-            // skipped even when the component is absent.
-            EntityView entityView = viewGameObject.GetComponent<EntityView>() ?? viewGameObject.AddComponent<EntityView>();
+            // Unity's fake-null from GetComponent does not trigger ??, so the missing component is
+            // checked with == null.
+            EntityView entityView = viewGameObject.GetComponent<EntityView>();
+            if (entityView == null) entityView = viewGameObject.AddComponent<EntityView>();
             entityView.transform.localPosition = ViewObjectPosition;
             entityView.Entity = this;
 
@@ -690,9 +691,9 @@ namespace Mimenia.SDK.Entities
                 return;
             }
 
-            // Stores the world position into the local cache. This matches only when the parent
-            // transform is identity.
-            ViewObjectPosition = ViewObject.Transform.position;
+            // Stores the local position into the local cache, so the view is recreated at the same
+            // spot.
+            ViewObjectPosition = ViewObject.Transform.localPosition;
 
             OnThisEntityVisibility.Execute(ViewObject, false);
             OnEntityVisibility.Execute(ViewObject, false);

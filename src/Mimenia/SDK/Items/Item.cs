@@ -157,9 +157,10 @@ namespace Mimenia.SDK.Items
                 return null;
             }
 
-            // Without cloning, the given array is boosted in place and returned.
+            // Without cloning, the given array is boosted in place and returned; with cloning, the
+            // copies are made even when the boost is zero or less.
             var arr = (_clone) ? new Item[_items.Length] : _items;
-            if (_items.Length == 0 || _boost <= 0f)
+            if (_items.Length == 0 || (_boost <= 0f && !_clone))
             {
                 return arr;
             }
@@ -180,9 +181,9 @@ namespace Mimenia.SDK.Items
             }
 
             // With cloning, a new list is filled in the same order; otherwise the given list is
-            // changed in place.
+            // changed in place. Copies are made even when the boost is zero or less.
             var arr = (_clone) ? new List<Item>() : _items;
-            if (_items.Count == 0 || _boost <= 0f)
+            if (_items.Count == 0 || (_boost <= 0f && !_clone))
             {
                 return arr;
             }

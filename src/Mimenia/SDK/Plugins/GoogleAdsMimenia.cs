@@ -125,10 +125,11 @@ namespace Mimenia.SDK.Plugins
         {
 
             base.showRewardVideo(pOnAdsShowComplete, _actionID);
+            // Only one pending callback is held; a second show before a result replaces it. It is
+            // held before the check, so a show with no video loaded reports its failure to it.
+            OnAdsShowComplete = pOnAdsShowComplete;
             if (rewardBasedVideo.IsLoaded())
             {
-                // Only one pending callback is held; a second show before a result replaces it.
-                OnAdsShowComplete = pOnAdsShowComplete;
                 rewardBasedVideo.Show();
 
             }
@@ -183,7 +184,8 @@ namespace Mimenia.SDK.Plugins
 
         private void HandleRewardBasedVideoLeftApplication(object sender, EventArgs args)
         {
-            HandleShowResult(false, args.ToString(), 0);
+            // Leaving the app ends no show: the reward or the close that follows reports the
+            // result.
         }
 
         #endregion

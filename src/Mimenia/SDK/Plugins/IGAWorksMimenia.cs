@@ -82,7 +82,12 @@ namespace Mimenia.SDK.Plugins
         }
 
         void OnDestroy() {
-            instance = null;
+            // A duplicate destroyed in Awake leaves the live instance in place.
+            if (instance == this)
+            {
+                instance = null;
+                Player.OnLevelUp -= OnLevelUp;
+            }
         }
 
         System.Collections.IEnumerator WaitForWindow()
