@@ -51,6 +51,19 @@ namespace Tests
             Engine.Run(41, 1f);
             Assert.Equal(3, loadedJobs.GetDrop().Length);
             Assert.Equal(EntityState.Normal, loaded.CurrentEntityState);
+
+            // A busy farm whose jobs are cleared is idle again.
+            loadedJobs.AddJob(ItemDatabase.instance[4]);
+            loadedJobs.ClearJobs();
+            Engine.Run(2, 1f);
+            Assert.Equal(EntityState.Normal, loaded.CurrentEntityState);
+
+            // The view of a child of the farm, taken down, keeps its place under the farm.
+            EntityBase tree = player.Entities.GetEntity("tree");
+            tree.Parent = loaded;
+            Vector3 place = tree.ViewObjectPosition;
+            tree.ViewObjectDestroy();
+            Assert.Equal(place, tree.ViewObjectPosition);
             Engine.Reset();
         }
     }

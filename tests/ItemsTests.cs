@@ -42,6 +42,11 @@ namespace Tests
             Assert.Equal(planks, items.ItemCount(7));
             Assert.True(items.AddItem(1, 1000));
             Assert.Equal(coins + 1000, items.ItemCount(1));
+
+            // Copies boosted by nothing keep their counts.
+            var given = new[] { new Item(5, 6), new Item(7, 5) };
+            foreach (var copies in new[] { Item.BoostItems(given, 0f, true), Item.BoostItems(new System.Collections.Generic.List<Item>(given), 0f, true).ToArray() })
+                Assert.Equal(new[] { 6, 5 }, System.Array.ConvertAll(copies, _item => _item == null ? -1 : (int)_item.Count));
         }
 
         [Fact]

@@ -87,6 +87,7 @@ namespace Tests
 			// A drag, then a tap elsewhere.
 			Mouse(0f, 0f, false, 0.02f);
 			Mouse(120f, 80f, true, 0.03f);
+			Assert.Equal(Mimenia.SDK.Input.MouseState.NotPressed, Mimenia.SDK.Input.GetMouseButtonState(1));
 			Mouse(150f, 95f, true, 0.02f);
 			Mouse(200f, 140f, true, 0.04f);
 			Mouse(200f, 140f, false, 0.02f);

@@ -223,6 +223,12 @@ namespace Tests
 		public void TheVideoButtonOfALockedZoneGivesItsItemPastAFullStorage()
 		{
 			var player = GameStart.Scene();
+			// A show with no video loaded reports its failure (a video left loaded is spent first).
+			bool? shown = null;
+			AdsMimenia.ShowRewardVideo(null, "none");
+			AdsMimenia.ShowRewardVideo(_ok => shown = _ok, "none");
+			Frames(0.2f);
+			Assert.Equal(false, shown);
 			LevelFive(player);
 			player.Items.AddItem(4, player.Items.Size - player.Items.StorageItemsCount());
 
@@ -250,6 +256,22 @@ namespace Tests
 				Assert.True(player.Items.RemoveItem(7, 1));
 			}
 			Assert.Null(ZoneVideoButton());
+		}
+
+		[Fact]
+		public void AnalyticsEventsOfAPostCutOffByADestroyAreSentByTheNextHandle()
+		{
+			GameStart.Scene();
+			var handle = (StatisticsHandleMimenia)UnityEngine.Object.FindObjectOfType(typeof(StatisticsHandleMimenia));
+			Func<StatisticsHandleMimenia, string> pending = _handle => _handle.Serialize()?.ToString() ?? "";
+			handle.SetEvent("cut");
+			// The event leaves the queue for the post (the server's stand-in refuses it, so it would come back).
+			GameStart.RunUntil(() => { handle.SendEvents(); return !pending(handle).Contains("cut"); });
+			UnityEngine.Object.DestroyImmediate(handle.gameObject);
+
+			var next = new GameObject("Statistics").AddComponent<StatisticsHandleMimenia>();
+			Assert.Contains("cut", pending(next));
+			GameStart.RunUntil(() => { next.SendEvents(); return !pending(next).Contains("cut"); });
 		}
 	}
 }
