@@ -198,9 +198,7 @@ namespace Mimenia.SDK.Entities
       public void ClearJobs()
       {
          if (jobs != null) jobs.Clear();
-         // The update returns early on an empty queue, so the chain and the busy state are reset
-         // here.
-         lastAddedJob = null;
+         // The update returns early on an empty queue, so the busy state is reset here.
          if (Entity.CurrentEntityState == EntityState.BUSY) Entity.StateReset(this);
       }
 
