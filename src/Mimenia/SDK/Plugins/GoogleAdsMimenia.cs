@@ -184,8 +184,7 @@ namespace Mimenia.SDK.Plugins
 
         private void HandleRewardBasedVideoLeftApplication(object sender, EventArgs args)
         {
-            // Leaving the app ends no show: the reward or the close that follows reports the
-            // result.
+            HandleShowResult(false, args.ToString(), 0);
         }
 
         #endregion
