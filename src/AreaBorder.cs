@@ -91,8 +91,8 @@ public class AreaBorder : MonoBehaviour
                 for (int i = Dependencies.Length - 1; i >= 0; i--)
                 {
                     // A closed-zone fence hides as soon as any dependency is unlocked or has a
-                    // running timer.
-                    if (Dependencies[i].Unlocked || AreaManager.instance.AreasInProgress.Contains(Dependencies[i]))
+                    // running timer; empty slots are skipped, as in Awake.
+                    if (Dependencies[i] != null && (Dependencies[i].Unlocked || AreaManager.instance.AreasInProgress.Contains(Dependencies[i])))
                     {
                         _show = false;
                         break;
@@ -106,7 +106,7 @@ public class AreaBorder : MonoBehaviour
                 {
                     // Only the first openable dependency found, scanning from the end, decides
                     // visibility.
-                    if (Dependencies[i].EnabledForOpen)
+                    if (Dependencies[i] != null && Dependencies[i].EnabledForOpen)
                     {
                         _show = !Dependencies[i].Unlocked && !AreaManager.instance.AreasInProgress.Contains(Dependencies[i]);
                         break;

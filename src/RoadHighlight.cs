@@ -133,6 +133,8 @@ public class RoadHighlight : MonoBehaviour
 
   public void Hide()
   {
+    // No cell stays highlighted, so the next request for any cell is drawn again.
+    currentPoint = null;
     // The sprite is hidden only once the reverse fade has finished.
     alphaTweener.onFinished = new List<EventDelegate>()
     {

@@ -247,14 +247,15 @@ public class TiledAreaBase : MonoBehaviour
             }
         }
 
-        // The prefab is static and shared by all instances. It is created and parented by the
-        // first instance to wake, and it copies that instance's material.
+        // The prefab is static and shared by all instances. It is created by the first instance
+        // to wake but kept apart from it, so it outlives that instance, and it copies that
+        // instance's material.
         if (HighlightPrefab == null)
         {
             HighlightPrefab = new GameObject();
             HighlightPrefab.name = "Copy";
             HighlightPrefab.SetActive(false);
-            HighlightPrefab.transform.SetParent(transform);
+            DontDestroyOnLoad(HighlightPrefab);
             HighlightPrefab.transform.position = transform.position;
             HighlightPrefab.AddComponent<MeshFilter>().sharedMesh = null;
             MeshRenderer matRenderer = HighlightPrefab.AddComponent<MeshRenderer>();
@@ -371,10 +372,10 @@ public class TiledAreaBase : MonoBehaviour
         bool back, front, left, right;
 
         back = cachedX <= 0 || Get(cachedX - 1, cachedY)[0].Pattern == PatternType.Empty;
-        front = cachedX >= widthReal || Get(cachedX + 1, cachedY)[0].Pattern == PatternType.Empty;
+        front = cachedX >= widthReal - 1 || Get(cachedX + 1, cachedY)[0].Pattern == PatternType.Empty;
 
         left = cachedY <= 0 || Get(cachedX, cachedY - 1)[0].Pattern == PatternType.Empty;
-        right = cachedY >= depthReal || Get(cachedX, cachedY + 1)[0].Pattern == PatternType.Empty;
+        right = cachedY >= depthReal - 1 || Get(cachedX, cachedY + 1)[0].Pattern == PatternType.Empty;
 
         // Each side that touches an empty cell sets one bit: 4 for x-1, 1 for x+1, 2 for y-1, 8
         // for y+1. Two bits make a corner, and all four make Empty. For example, empty cells at
@@ -737,8 +738,9 @@ public class TiledAreaBase : MonoBehaviour
                         case OptimizationType.OptimizedRepeat:
 
                             // Repeat mode stretches the UVs so the texture repeats once per Ratio
-                            // cells. For example, YScale 4 with Ratio 2 gives a UV factor of 2.
-                            uvChange = new Vector2(Mathf.Round((float)grid.YScale / cachedPattern.Ratio), 1);
+                            // cells. For example, YScale 4 with Ratio 2 gives a UV factor of 2, and
+                            // never less than 1.
+                            uvChange = new Vector2(Mathf.Max(1, Mathf.Round((float)grid.YScale / cachedPattern.Ratio)), 1);
                             break;
 
                         case OptimizationType.OptimizedTiled:
@@ -755,7 +757,7 @@ public class TiledAreaBase : MonoBehaviour
                     switch (OptimizeSides)
                     {
                         case OptimizationType.OptimizedRepeat:
-                            uvChange = new Vector2(Mathf.Round((float)grid.XScale / cachedPattern.Ratio), 1);
+                            uvChange = new Vector2(Mathf.Max(1, Mathf.Round((float)grid.XScale / cachedPattern.Ratio)), 1);
                             break;
 
                         case OptimizationType.OptimizedTiled:

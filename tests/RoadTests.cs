@@ -166,6 +166,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ADeletedLineStopsAtAProtectedCellAndTheResetKeepsTheStartCells()
+		{
+			GameStart.Scene();
+			TheRoad road = TheRoad.Instance;
+			Mimenia.SDK.Road.Path path = Mimenia.SDK.Road.Path.Instance;
+			// The end cell (9, 0) is kept from deletion, and the scene has no footpath.
+			road.Points.Values.Single(p => p.Point == new Vector2(9, 0)).NotDeleted = true;
+			Mimenia.SDK.Road.Path.Instance = null;
+			TapCell(new Vector2(-6, 0), () => road.DeleteButton.gameObject.activeSelf);
+			TapCell(new Vector2(-6, 0), () => UIConfirmAction.Instance.IsOpened, 2f);
+			Click(UIConfirmAction.Instance, "ConfirmButton");
+			Engine.Step(0.02f);
+			Assert.Equal(new[] { new Vector2(9, 0) }, road.Points.Values.Select(p => p.Point));
+
+			// The reset to the start cells keeps the tags of the start cell that stayed.
+			road.DeleteAll();
+			Assert.Equal(8, road.Points.Count);
+			Assert.Equal(1u, new RoadPoint(new Vector2(9, 0), road).GetPointNodes()[4].Tag);
+
+			// A footpath cell whose only neighbour lies on a road cell has no footpath neighbour.
+			((RoadBase)path).AddPoint(new RoadPoint(new Vector2(-5, -1), path));
+			Assert.False(path.HaveNeiberhoods(new RoadPoint(new Vector2(-5, 0), path)));
+			((RoadBase)path).AddPoint(new RoadPoint(new Vector2(-5, 0), path));
+			Assert.True(path.HaveNeiberhoods(new RoadPoint(new Vector2(-5, 1), path)));
+		}
+
+		[Fact]
 		public void AHousesFenceLeavesOutTheCellWhereARoadIsLaid()
 		{
 			Player player = GameStart.Scene();

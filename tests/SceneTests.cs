@@ -34,6 +34,11 @@ namespace Tests
 			Area north = AreaManager.instance[1];
 			int coins = player.Items.Coins.id;
 			player.Items.AddItem(coins, 600);
+			// A fence that shows while the zone is closed; its list has an empty slot.
+			GameObject fence = new GameObject("Fence");
+			fence.SetActive(false);
+			fence.AddComponent<AreaBorder>().Dependencies = new[] { north, null };
+			fence.SetActive(true);
 
 			Tap(north.Center);
 			var dialog = GUIManager.Instance.GetWindow<UIDialog>();
@@ -41,6 +46,7 @@ namespace Tests
 			dialog.GetComponentsInChildren<UIDialogButton>().Single().Button.onClick.Invoke();
 			Assert.True(north.Unlocked);
 			Assert.Equal(100, player.Items.ItemCount(coins));
+			Assert.False(fence.activeSelf);
 
 			// The zone beyond it asks for level 2 first: it stays locked and its price is not taken.
 			player.Items.AddItem(coins, 900);

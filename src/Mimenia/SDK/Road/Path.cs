@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
@@ -536,34 +537,31 @@ namespace Mimenia.SDK.Road
 
         /// <summary>
         /// True when any of the four neighbour cells is a path point that does not overlap a road
-        /// cell; with no road at all, the result is false.
+        /// cell; with no road object, the result is false.
         /// </summary>
         public override bool HaveNeiberhoods(RoadPoint pathPoint)
         {
             if (TheRoad.Instance == null || TheRoad.Instance.Points == null)
                 return false;
-            foreach(RoadPoint roadPoint in TheRoad.Instance.Points.Values)
+            string _a = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
+            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
             {
-                string _a = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
-                {
-                    return true;
-                }
-                _a = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
-                {
-                    return true;
-                }
-                _a = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
-                {
-                    return true;
-                }
-                _a = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
-                {
-                    return true;
-                }
+                return true;
+            }
+            _a = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
+            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
+            {
+                return true;
+            }
+            _a = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
+            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
+            {
+                return true;
+            }
+            _a = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
+            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
+            {
+                return true;
             }
 
             return false;

@@ -103,20 +103,21 @@ namespace Mimenia.SDK.Road
         point = new RoadPoint(roadPoint.Point + Vector2.left * CellWidth, this);
 
         // The walk stops at a missing cell, a NotDeleted point, or a cell with a side branch, so
-        // branch cells are left out of the run.
-        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.up * CellHeight) &&
+        // branch cells are left out of the run; the stored points are read and collected, as
+        // only they carry NotDeleted.
+        while (HavePoint(point.Point) && !Points[PointAddress(point.Point)].NotDeleted && !HavePoint(point.Point + Vector2.up * CellHeight) &&
                !HavePoint(point.Point + Vector2.down * CellHeight))
         {
-          result.Add(point);
+          result.Add(Points[PointAddress(point.Point)]);
           point = new RoadPoint(point.Point + Vector2.left * CellWidth, this);
         }
 
         point = new RoadPoint(roadPoint.Point + Vector2.right * CellWidth, this);
 
-        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.up * CellHeight) &&
+        while (HavePoint(point.Point) && !Points[PointAddress(point.Point)].NotDeleted && !HavePoint(point.Point + Vector2.up * CellHeight) &&
                !HavePoint(point.Point + Vector2.down * CellHeight))
         {
-          result.Add(point);
+          result.Add(Points[PointAddress(point.Point)]);
           point = new RoadPoint(point.Point + Vector2.right * CellWidth, this);
         }
       }
@@ -126,19 +127,19 @@ namespace Mimenia.SDK.Road
 
         point = new RoadPoint(roadPoint.Point + Vector2.up * CellHeight, this);
 
-        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.right * CellWidth) &&
+        while (HavePoint(point.Point) && !Points[PointAddress(point.Point)].NotDeleted && !HavePoint(point.Point + Vector2.right * CellWidth) &&
                !HavePoint(point.Point + Vector2.left * CellWidth))
         {
-          result.Add(point);
+          result.Add(Points[PointAddress(point.Point)]);
           point = new RoadPoint(point.Point + Vector2.up * CellHeight, this);
         }
 
         point = new RoadPoint(roadPoint.Point + Vector2.down * CellHeight, this);
 
-        while (HavePoint(point.Point) && !point.NotDeleted && !HavePoint(point.Point + Vector2.right * CellWidth) &&
+        while (HavePoint(point.Point) && !Points[PointAddress(point.Point)].NotDeleted && !HavePoint(point.Point + Vector2.right * CellWidth) &&
                !HavePoint(point.Point + Vector2.left * CellWidth))
         {
-          result.Add(point);
+          result.Add(Points[PointAddress(point.Point)]);
           point = new RoadPoint(point.Point + Vector2.down * CellHeight, this);
         }
       }

@@ -249,20 +249,23 @@ namespace Mimenia.SDK.Road
         }
 
         /// <summary>
-        /// Clears tags on cells that differ from an init point, then resets the road to InitPoints.
+        /// Clears tags on cells that match no init point, then resets the road to InitPoints.
         /// </summary>
         public void DeleteAll()
         {
             CurrentPoint = null;
             foreach (var point in Points.Values)
             {
+                bool isInit = false;
                 foreach (var initPoint in InitPoints)
                 {
-                    if (initPoint.Point != point.Point) 
+                    if (initPoint.Point == point.Point) 
                     {
-                        DeleteTags(point);
+                        isInit = true;
                     }
                 }
+                if (!isInit)
+                    DeleteTags(point);
             }
             Init(InitPoints);
             ReBuild();
@@ -482,11 +485,14 @@ namespace Mimenia.SDK.Road
                 }
                 node.Tag = 0;
             }
-            foreach (var p in Path.Instance.Points.Values)
+            if (Path.Instance != null)
             {
-                if (roadPoint.NodesContainPoint(p))
+                foreach (var p in Path.Instance.Points.Values)
                 {
-                    p.GetPointNodes().First().Tag = 3;
+                    if (roadPoint.NodesContainPoint(p))
+                    {
+                        p.GetPointNodes().First().Tag = 3;
+                    }
                 }
             }
         }
@@ -551,7 +557,8 @@ namespace Mimenia.SDK.Road
                     }
                 }
             }
-            Path.Instance.ReBuild();
+            if (Path.Instance != null)
+                Path.Instance.ReBuild();
             EditModeOff();
             ReBuild();
         }
