@@ -193,6 +193,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AWholeRoadDeletedIsLaidAgainFromTheShop()
+		{
+			GameStart.Scene();
+			TheRoad road = TheRoad.Instance;
+			TapCell(new Vector2(-6, 0), () => road.DeleteButton.gameObject.activeSelf);
+			TapCell(new Vector2(-6, 0), () => UIConfirmAction.Instance.IsOpened, 2f);
+			Click(UIConfirmAction.Instance, "ConfirmButton");
+			Engine.Step(0.02f);
+			Assert.Empty(road.Points);
+			// With no cell to route from, the tapped cell is laid alone.
+			StartRoad(new Vector2(3, 9), 2);
+			Assert.Equal(new[] { new Vector2(3, 9) }, road.UnconfirmedPoints.Select(p => p.Point));
+		}
+
+		[Fact]
 		public void AHousesFenceLeavesOutTheCellWhereARoadIsLaid()
 		{
 			Player player = GameStart.Scene();

@@ -358,8 +358,12 @@ namespace Mimenia.SDK.Road
 
       nearestPoint = sortedPoints.First(default(RoadPoint));
 
-      RoadSearcher search = new RoadSearcher(this, nearestPoint);
-      result = search.FindPath(CurrentPoint);
+      // With no point yet there is nothing to route to, so CurrentPoint is placed alone.
+      if (nearestPoint != null)
+      {
+        RoadSearcher search = new RoadSearcher(this, nearestPoint);
+        result = search.FindPath(CurrentPoint);
+      }
 
       if (nearestPoint != null && result.Contains(nearestPoint))
         result.Remove(nearestPoint);

@@ -259,7 +259,7 @@ namespace Mimenia.SDK.Road
                 bool isInit = false;
                 foreach (var initPoint in InitPoints)
                 {
-                    if (initPoint.Point == point.Point) 
+                    if (initPoint.Point == point.Point)
                     {
                         isInit = true;
                     }
