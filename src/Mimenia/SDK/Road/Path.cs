@@ -536,32 +536,35 @@ namespace Mimenia.SDK.Road
         #region Support Function
 
         /// <summary>
-        /// True when any of the four neighbour cells is a path point that does not overlap a road
-        /// cell; with no road object, the result is false.
+        /// True when any of the four neighbour cells is a path point that overlaps no road cell;
+        /// with no road at all, the result is false.
         /// </summary>
         public override bool HaveNeiberhoods(RoadPoint pathPoint)
         {
             if (TheRoad.Instance == null || TheRoad.Instance.Points == null)
                 return false;
-            string _a = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
-            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
+            foreach(RoadPoint roadPoint in TheRoad.Instance.Points.Values)
             {
-                return true;
-            }
-            _a = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
-            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
-            {
-                return true;
-            }
-            _a = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
-            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
-            {
-                return true;
-            }
-            _a = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
-            if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[_a])))
-            {
-                return true;
+                string _a = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                {
+                    return true;
+                }
+                _a = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                {
+                    return true;
+                }
+                _a = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                {
+                    return true;
+                }
+                _a = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                {
+                    return true;
+                }
             }
 
             return false;
