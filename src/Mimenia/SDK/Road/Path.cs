@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Mimenia.SDK.GUI;
 using Pathfinding;
 using UnityEngine;
@@ -535,8 +536,8 @@ namespace Mimenia.SDK.Road
         #region Support Function
 
         /// <summary>
-        /// True when any of the four neighbour cells is a path point that does not overlap a road
-        /// cell; with no road at all, the result is false.
+        /// True when any of the four neighbour cells is a path point that overlaps no road cell;
+        /// with no road at all, the result is false.
         /// </summary>
         public override bool HaveNeiberhoods(RoadPoint pathPoint)
         {
@@ -545,22 +546,22 @@ namespace Mimenia.SDK.Road
             foreach(RoadPoint roadPoint in TheRoad.Instance.Points.Values)
             {
                 string _a = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
                 {
                     return true;
                 }
                 _a = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
                 {
                     return true;
                 }
                 _a = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
                 {
                     return true;
                 }
                 _a = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
-                if (Points.ContainsKey(_a) && !roadPoint.NodesContainPoint(Points[_a]))
+                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
                 {
                     return true;
                 }
