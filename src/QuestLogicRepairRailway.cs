@@ -8,7 +8,7 @@ public class QuestLogicRepairRailway : QuestLogic {
 
     protected override void OnBegin() {
 		// Completing with no railway prevents a quest that could never finish. In that case
-		// entityRailway stays null, and OnEnd and GetObjectivesInfo would dereference it.
+		// entityRailway stays null, which OnEnd and GetObjectivesInfo allow for.
 		entityRailway = Player.Current.Entities.GetEntity<EntityRailway>();
 		if (entityRailway == null) {
 			UnityEngine.Debug.LogError("Railway is not found");
@@ -36,12 +36,13 @@ public class QuestLogicRepairRailway : QuestLogic {
 
 	protected override void OnEnd()
 	{
-		entityRailway.OnRepaired -= OnRepaired;
+		if (entityRailway != null)
+			entityRailway.OnRepaired -= OnRepaired;
 	}
 
 	public override QuestActions.Objective GetObjectivesInfo()
 	{
-		return new QuestActions.Objective(this, "QuestRailwayRepair".Localize(), entityRailway.IsRepaired);
+		return new QuestActions.Objective(this, "QuestRailwayRepair".Localize(), entityRailway != null && entityRailway.IsRepaired);
 	}
 
 	public override void Show() {

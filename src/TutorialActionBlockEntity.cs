@@ -23,7 +23,7 @@ public class TutorialActionBlockEntity : TutorialAction {
 		// when the tutorial stops.
 		var list = Maps.GetOrNew(Root);
 		foreach (var target in Owner.Targets) {
-			var md = target.GetData<ComponentMapObjectData>();
+			var md = target != null ? target.GetData<ComponentMapObjectData>() : null;
 			if (md == null) {
 				continue;
 			}

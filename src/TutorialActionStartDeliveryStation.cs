@@ -27,13 +27,15 @@ public class TutorialActionStartDeliveryStation : TutorialAction
         {
             delivery.OnReturn += Complete;
             delivery.ForceStart(Complete);
-            // Following begins one second after the forced start.
+            // Following begins one second after the forced start, unless the step has ended.
             this.CallTimeout(FollowCar, 1f);
         }
     }
 
     private void FollowCar()
     {
+        if (delivery == null)
+            return;
         Owner.UITargets.Add(delivery.Vehicle.gameObject);
         GameCamera.UpdateRestrictions();
         GameCamera.instance.Follow(delivery.Vehicle.transform);

@@ -45,13 +45,14 @@ public class TutorialConditionEvent : TutorialCondition
         else if (typeof(EntityBase).IsAssignableFrom(TargetType)) {
             // The type must match exactly, so a subclass of TargetType is not subscribed.
             foreach (EntityBase target in Owner.Targets)
-                if (target.GetType() == TargetType.Type)
+                if (target != null && target.GetType() == TargetType.Type)
                     InvokeTargets.Add(target);
         } else if (typeof(iComponentData).IsAssignableFrom(TargetType)) {
             foreach (EntityBase target in Owner.Targets) {
-                // GetData may find no data on a target, and the result is added without a check.
-                iComponentData ts = target.GetData(TargetType);
-                InvokeTargets.Add(ts);
+                // A target with no data of the type has nothing to subscribe to and is skipped.
+                iComponentData ts = target != null ? target.GetData(TargetType) : null;
+                if (ts != null)
+                    InvokeTargets.Add(ts);
             }
         } else if (typeof(Mimenia.SDK.PlayerStored).IsAssignableFrom(TargetType)) {
             InvokeTargets.Add(Mimenia.SDK.Player.Current.GetComponent(TargetType));

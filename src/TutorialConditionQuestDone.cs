@@ -60,8 +60,9 @@ public class TutorialConditionQuestDone : TutorialCondition
         // End also runs after the early "no targets" exit, when customers is still null.
         Player.Current.Items.ItemsUpdatedEvent -= ItemsCheck;
         
-        foreach (EntityCustomer customer in customers) 
-            customer.OnArrived -= CustomerCheck;
+        if (customers != null)
+            foreach (EntityCustomer customer in customers) 
+                customer.OnArrived -= CustomerCheck;
 
         customers = null;
     }

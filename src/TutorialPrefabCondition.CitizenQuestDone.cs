@@ -55,10 +55,13 @@ public class TutorialConditionCitizenQuestDone : TutorialCondition
 	protected override void End()
 	{
 		
-		// Relies on Begin having filled the list; an early exit there leaves it null.
-		foreach (var customer in citizens)
+		// An early exit of Begin leaves the list null.
+		if (citizens != null)
 		{
-			customer.OnSold -= citizen_OnSold;
+			foreach (var customer in citizens)
+			{
+				customer.OnSold -= citizen_OnSold;
+			}
 		}
 		citizens = null;
 	}

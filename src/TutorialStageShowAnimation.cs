@@ -18,4 +18,11 @@ public class TutorialStageShowAnimation : TutorialAction
         // The step completes only when the player closes the animation window.
         UITraningAnim.instance.OnThisClosed += base.Complete;
     }
+
+    protected override void End()
+    {
+        // Undoes Begin, so a later close does not complete this step again.
+        UITraningAnim.instance.OnThisClosed -= base.Complete;
+        GameCamera.Disallow(this);
+    }
 }

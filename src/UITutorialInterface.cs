@@ -64,16 +64,17 @@ public class UITutorialInterface : WindowBase {
 
     /// <summary>
     /// Deferred by two frames so a close request raised during input handling finishes before the
-    /// window hides; OnNext runs after the silent close and is then cleared so it fires at most
-    /// once.
+    /// window hides; OnNext is taken and cleared before the silent close and runs after it, so it
+    /// fires at most once and a popup that it shows keeps its own OnNext.
     /// </summary>
     private IEnumerator TimeoutClose() {
         yield return null;
         yield return null;
 
-        Close(silent: true);
-        OnNext?.Execute();
+        var next = OnNext;
         OnNext = null;
+        Close(silent: true);
+        next?.Execute();
         CloseRoutine = null;
     }
 
@@ -108,8 +109,10 @@ public class UITutorialInterface : WindowBase {
 
     private void NextStep() {
         Close();
-        OnNext?.Execute();
+        // Cleared before it runs, so a popup that it shows keeps its own OnNext.
+        var next = OnNext;
         OnNext = null;
+        next?.Execute();
     }
 
     [SerializeField]
@@ -167,7 +170,7 @@ public class UITutorialInterface : WindowBase {
 
     /// <summary>
     /// OnNext runs here too, so closing by click or Hide still advances the tutorial; it is cleared
-    /// afterwards so NextStep cannot fire it twice.
+    /// before it runs so NextStep cannot fire it twice and a popup that it shows keeps its own.
     /// </summary>
     public override void OnClose() {
         if (speakerMob != null) {
@@ -177,8 +180,9 @@ public class UITutorialInterface : WindowBase {
 
         GameCamera.OnClick -= OnClick;
 
-        OnNext?.Execute();
+        var next = OnNext;
         OnNext = null;
+        next?.Execute();
 
         onTutorialClose?.Execute(this);
     }

@@ -20,8 +20,8 @@ public class UiActiveQuestButton : GUIItem
 
     public void Init(QuestActionsOrder _questActionsOrder, bool isNew)
     {
-        // Subscribes on every Init call, so a button initialised twice gets each progress event
-        // twice.
+        // Removing first keeps a single subscription when the button is initialised again.
+        CBQuestManager.OnQuestUpdateProgress -= CBQuestManager_OnQuestUpdateProgress;
         CBQuestManager.OnQuestUpdateProgress += CBQuestManager_OnQuestUpdateProgress;
         image.sprite = _questActionsOrder.OwnerQuest.icon;
         this._questActionsOrder = _questActionsOrder;
@@ -51,6 +51,11 @@ public class UiActiveQuestButton : GUIItem
             HideIndicators();
             QuestsInterface.Show(_questActionsOrder, true);
         });
+    }
+
+    private void OnDestroy()
+    {
+        CBQuestManager.OnQuestUpdateProgress -= CBQuestManager_OnQuestUpdateProgress;
     }
 
     private void HideAllIndicators()

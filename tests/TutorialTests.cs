@@ -1,5 +1,9 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Tutorial;
 using UnityEngine;
@@ -92,6 +96,92 @@ namespace Tests
 			intro = Tutorial.Existing.Find(t => t.SavegameKey == "intro");
 			Assert.Equal(1, Tutorials.PlayCount(intro));
 			Assert.False(Tutorials.IsPlaying(intro));
+
+			// A run that is broken off does not count as played.
+			intro.Begin();
+			Assert.Equal(2, Tutorials.PlayCount(intro));
+			intro.Break();
+			Assert.Equal(1, Tutorials.PlayCount(intro));
+		}
+
+		[Fact]
+		public void StagesEndCleanlyAndThePanelKeepsTheNextStep()
+		{
+			Player player = GameStart.Scene();
+			EntityBase farm = player.Entities.GetEntities(e => e.EntityData.name == "farm").Single();
+			EntityBase tree = player.Entities.GetEntities(e => e.EntityData.name == "tree").Single();
+			Assert.Null(tree.GetData<ComponentJobQueueData>());
+			var log = new StringWriter();
+			TextWriter stdout = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				// Quest conditions with no targets complete at once; the animation waits for its OK.
+				var tutorial = new GameObject("tutorial").AddComponent<TutorialBase>();
+				tutorial.Stages.Add(tutorial.gameObject.AddComponent<TutorialConditionQuestDone>());
+				tutorial.Stages.Add(tutorial.gameObject.AddComponent<TutorialConditionCitizenQuestDone>());
+				tutorial.Stages.Add(tutorial.gameObject.AddComponent<TutorialStageShowAnimation>());
+				var block = tutorial.gameObject.AddComponent<TutorialActionBlockEntity>();
+				tutorial.Stages.Add(block);
+				var produced = tutorial.gameObject.AddComponent<TutorialConditionEvent>();
+				typeof(TypeSerialized).GetField("typeName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(produced.TargetType, typeof(ComponentJobQueueData).FullName);
+				produced.EventName = "OnProduceEnqueue";
+				produced.Type = TutorialConditionEvent.EventType.AnyTarget;
+				tutorial.Stages.Add(produced);
+				tutorial.RefreshLinks();
+				tutorial.Begin();
+				Assert.Same(tutorial.Stages[2], tutorial.Stage);
+				Assert.Equal(GameCamera.Restrictions.Everything, GameCamera.GetRestrictions());
+
+				// Its OK frees the camera; a null target is passed over, the farm is blocked, the tree has no job queue.
+				tutorial.Targets.AddRange(new[] { null, farm, tree });
+				UITraningAnim.instance.okButton.OnPointerClick(new PointerEventData(null));
+				Frames();
+				Assert.Equal(GameCamera.Restrictions.None, GameCamera.GetRestrictions());
+				Assert.Same(produced, tutorial.Stage);
+				Assert.False(farm.GetData<ComponentMapObjectData>().IsClickable);
+				farm.GetData<ComponentJobQueueData>().AddJob(ItemDatabase.instance[4]);
+				Assert.False(tutorial.IsPlaying());
+				Assert.True(farm.GetData<ComponentMapObjectData>().IsClickable);
+
+				// The delivery step ends on the car's return within its second; its camera follow is not made after.
+				var station = player.Entities.GetEntity<EntityDelivery>();
+				station.Vehicle.Send();
+				Frames();
+				Assert.False(station.Vehicle.available);
+				tutorial.Stages.Clear();
+				tutorial.Stages.Add(tutorial.gameObject.AddComponent<TutorialActionStartDeliveryStation>());
+				tutorial.RefreshLinks();
+				tutorial.Begin();
+				station.Return();
+				Assert.False(tutorial.IsPlaying());
+				Frames(75);
+
+				// A repair of the railway that the player does not own completes and ends.
+				player.Entities.RemoveEntity(player.Entities.GetEntity<EntityRailway>(), false);
+				tutorial.Stages.Clear();
+				var railway = tutorial.gameObject.AddComponent<QuestLogicRepairRailway>();
+				tutorial.Stages.Add(railway);
+				tutorial.RefreshLinks();
+				tutorial.Begin();
+				Assert.False(tutorial.IsPlaying());
+				Assert.True(railway.GetObjectivesInfo().IsComplete);
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+			}
+			Assert.DoesNotContain("[Exception]", log.ToString());
+
+			// The panel's Next runs its step once, and the popup that the step shows keeps its own step.
+			int first = 0, second = 0;
+			UITutorialInterface.Show("a", () => { if (++first == 1) UITutorialInterface.Show("b", () => second++); });
+			UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
+			Assert.Equal(1, first);
+			UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
+			Frames();
+			Assert.Equal(1, second);
+			Assert.False(UITutorialInterface.IsOpen());
 		}
 	}
 }

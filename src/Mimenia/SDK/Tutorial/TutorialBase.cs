@@ -214,7 +214,8 @@ namespace Mimenia.SDK.Tutorial
             if (!IsPlaying())
                 return;
 
-            // Setting weak first means a tutorial that is broken off does not keep its play count.
+            // Setting weak first means a tutorial that is broken off does not keep its play count;
+            // the field is cleared after, not the property, so the count is not given back.
             // OnStop is not called, so stop events never fire.
             IsWeak = true;
             FloatingGUI.SetActive();
@@ -223,7 +224,7 @@ namespace Mimenia.SDK.Tutorial
                 Stage.StageEnd();
             }
             Stage = null;
-            IsWeak = false;
+            isWeak = false;
             isPlaying = false;
             FloatingGUI.Hide(this); 
             GameCamera.Unblock(this);
