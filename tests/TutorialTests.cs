@@ -173,15 +173,20 @@ namespace Tests
 			}
 			Assert.DoesNotContain("[Exception]", log.ToString());
 
-			// The panel's Next runs its step once, and the popup that the step shows keeps its own step.
-			int first = 0, second = 0;
-			UITutorialInterface.Show("a", () => { if (++first == 1) UITutorialInterface.Show("b", () => second++); });
-			UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
-			Assert.Equal(1, first);
-			UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
-			Frames();
-			Assert.Equal(1, second);
-			Assert.False(UITutorialInterface.IsOpen());
+			// The panel's Next or its close runs its step once, and the popup that the step shows keeps its own step.
+			foreach (Action close in new Action[] { () => UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null)), () => UITutorialInterface.Hide(), () => GUIManager.Instance.CloseAllWindows(true) })
+			{
+				int first = 0, second = 0;
+				UITutorialInterface.Show("a", () => { if (++first == 1) UITutorialInterface.Show("b", () => second++); });
+				close();
+				Frames();
+				Assert.Equal(1, first);
+				Assert.Equal(0, second);
+				UITutorialInterface.NextButton.OnPointerClick(new PointerEventData(null));
+				Frames();
+				Assert.Equal(1, second);
+				Assert.False(UITutorialInterface.IsOpen());
+			}
 		}
 	}
 }
