@@ -110,6 +110,12 @@ namespace Tests
 			Assert.False(window.IsOpened);
 			Engine.Step(0.02f);
 			Assert.Single(HUD.instance.GetComponentsInChildren<UiActiveQuestButton>());
+
+			// The button, given the other quest, hears the progress once; destroyed, no more.
+			Assert.Single(CBQuestManager.OnQuestUpdateProgress.GetInvocationList(), d => d.Target == (object)button);
+			Object.Destroy(button.gameObject);
+			Engine.Step(0.02f);
+			Assert.DoesNotContain(CBQuestManager.OnQuestUpdateProgress.GetInvocationList(), d => d.Target == (object)button);
 		}
 
 		[Fact]
