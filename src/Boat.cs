@@ -37,6 +37,14 @@ public class Boat : Vehicle
         Mimenia.SDK.Player.OnLoaded += OnLoad;
     }
 
+    /// <summary>
+    /// A boat that is gone (its scene unloaded) answers no more loads.
+    /// </summary>
+    private void OnDestroy()
+    {
+        Mimenia.SDK.Player.OnLoaded -= OnLoad;
+    }
+
     protected void OnLoad(Mimenia.SDK.Player player, bool first)
     {
         //Stop

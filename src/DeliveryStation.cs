@@ -354,7 +354,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
         Player.Current.Quests.EndCarQuest();
     }
 
-	private void Destroy() {
+	private void OnDestroy() {
 		Player.Current.Items.ItemsUpdatedEvent -= OnItemsUpdated;
         Player.OnLevelUp -= OnLevelUp;
 

@@ -34,6 +34,8 @@ public class DeliveryTimer : MonoBehaviour
     public void ShowPanel(CarQuestInfo carQuestInfo)
     {
         currentQuestInfo = carQuestInfo;
+        // Read here too: the panel may be shown before OnEnable has ever run.
+        entityDelivery = Player.Current.Entities.GetEntity<EntityDelivery>();
         maxTime = entityDelivery.NewCarQuestTime;
         long timeLeft = entityDelivery.NewCarQuestTime - Clocks.time + entityDelivery.GetQuestDeletionTime(carQuestInfo);
         SetProgress(timeLeft);

@@ -173,11 +173,12 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         if (Quest == null || !Controller.Player.CitizenQuests.complete(Quest))
             return false;
 
-        // Reward items are granted before CompleteQuest, because CompleteQuest clears Quest.
+        // Reward items are granted, and the quest kept for the listeners, before CompleteQuest clears Quest.
         TakeReward();
+        var quest = Quest;
         CompleteQuest();
-        OnGlobalSold.Execute(this, Quest);
-        OnSold.Execute(this, Quest);
+        OnGlobalSold.Execute(this, quest);
+        OnSold.Execute(this, quest);
         return true;
     }
 
@@ -231,9 +232,11 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
         Controller.Player.CitizenQuests.forceReject(Quest);
 
+        // CompleteQuest clears Quest: the listeners get the rejected one.
+        var quest = Quest;
         CompleteQuest();
-        OnGlobalRejected.Execute(this, Quest);
-        OnRejected.Execute(this, Quest);
+        OnGlobalRejected.Execute(this, quest);
+        OnRejected.Execute(this, quest);
         return true;
     }
 
@@ -398,6 +401,8 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         return true;
     }
 
+    private readonly List<EntityBase> unreachable = new List<EntityBase>();
+
     protected virtual void StartMoving(EntityBase _target = null)
     {
         if (ViewObject == null || CurrentEntityState == EntityState.IDLE) return;
@@ -409,6 +414,8 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             // Excludes the current target, or the previous one when there is none, so the citizen
             // does not pick the same building twice in a row.
             list.Remove(target ? target : targetPrevious);
+            // Nor one whose path just failed.
+            list.RemoveAll(unreachable.Contains);
 
             Target = list.GetRandom(null);
         }
@@ -444,12 +451,19 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             else
                 oked = unit.Move(Target.ViewObjectPosition);
 
-            // A failed path request triggers a retry with a new random target.
+            // A failed path request triggers a retry with a new random target; each failed one is left out until
+            // a path is found or none is left.
             if (!oked)
+            {
+                unreachable.Add(Target);
                 StartMoving();
+            }
+            else
+                unreachable.Clear();
         }
         else
         {
+            unreachable.Clear();
             target = null;
             targetPrevious = null;
             // With no valid target, the citizen walks its waypoints, or else wanders within a 2x2 area around itself.
@@ -567,8 +581,10 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         }
 
         var citizen = prefabPool.SpawnInstance(Vector3.zero, Quaternion.identity);
-        // Pooled instances may already carry a TownUnit, so one is added only when missing.
-        unit = citizen.GetComponent<TownUnit>() ?? citizen.gameObject.AddComponent<TownUnit>();
+        // Pooled instances may already carry a TownUnit, so one is added only when missing (== null also sees the
+        // editor's stand-in for a missing component).
+        unit = citizen.GetComponent<TownUnit>();
+        if (unit == null) unit = citizen.gameObject.AddComponent<TownUnit>();
         unit.InitManual();
 
         ApplyOnStop();

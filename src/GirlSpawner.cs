@@ -26,13 +26,7 @@ public class GirlSpawner : MonoBehaviour
 	protected void Awake()
 	{
 		Instance = this;
-		// Spawns after every load of the active current player, unless the girl quest tutorial is
-		// still running.
-		Player.OnAfterLoaded += (player, b) =>
-		{
-			if (!IsTutorial() && Player.Active.IsCurrent())
-				DoSpawn();
-		};
+		Player.OnAfterLoaded += OnAfterLoaded;
 		// Whether her cat ran away, and when, is kept with the profile.
 		PlayerData.SerializationSubscribe<JsonObject>("girl", _player =>
 		{
@@ -40,6 +34,23 @@ public class GirlSpawner : MonoBehaviour
 			Serialize(ref node);
 			return node;
 		}, (_player, _data) => Deserialize(_data ?? new JsonObject()));
+	}
+
+	// Spawns after every load of the active current player, unless the girl quest tutorial is
+	// still running.
+	private void OnAfterLoaded(Player player, bool b)
+	{
+		if (!IsTutorial() && Player.Active.IsCurrent())
+			DoSpawn();
+	}
+
+	/// <summary>
+	/// A spawner that is gone (its scene unloaded) answers no more loads, and leaves the "girl" data to the next one.
+	/// </summary>
+	private void OnDestroy()
+	{
+		Player.OnAfterLoaded -= OnAfterLoaded;
+		PlayerData.SerializationUnsubscribe("girl");
 	}
 
 	public bool IsTutorial()

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK.Items;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 public class PromoFarmBarnAnimator : MonoBehaviour
 {
@@ -275,9 +276,8 @@ public class PromoFarmBarnAnimator : MonoBehaviour
                 foreach (var anim in units)
                 {
                     if (anim == this) continue;
-                    // This mixes local and world positions, so the push-apart is only accurate
-                    // when the parent sits at the world origin.
-                    var dst = trans.localPosition - anim.gameObject.transform.position;
+                    // Both local to the shared parent, as the destination check above.
+                    var dst = trans.localPosition - anim.gameObject.transform.localPosition;
                     dstFloat = dst.magnitude;
                     if (dstFloat < size)
                     {

@@ -43,9 +43,7 @@ public class Steamship : Vehicle
         if (unlocked && cooldown > 0)
         {
             transform.position = path[path.count - 1];
-            onReturnOnce = Player.Current.Quests.ShipReturn;
-            if (onReturnOnce != null)
-                onReturn += onReturnOnce;
+            SetReturnOnce(Player.Current.Quests.ShipReturn);
         }
         else
         {
@@ -85,9 +83,7 @@ public class Steamship : Vehicle
     {
         // Only a docked, repaired ship can be sent.
         if (!available || !unlocked) return;
-        onReturnOnce = onReturn;
-        if (onReturnOnce != null)
-            this.onReturn += onReturnOnce;
+        SetReturnOnce(onReturn);
         speed = defaultSpeed;
         Set(path2.nodes);
     }
@@ -96,9 +92,7 @@ public class Steamship : Vehicle
     {
         // Only a ship that is away can be summoned; any running tween is cut first.
         if (available || !unlocked) return;
-        onReturnOnce = onReturn;
-        if (onReturnOnce != null)
-            this.onReturn += onReturnOnce;
+        SetReturnOnce(onReturn);
         iTween.Stop(gameObject);
 
         smokeAnim.SetActive(false);

@@ -84,7 +84,8 @@ public class TownUnit : Unit
 	/// </summary>
 	private List<List<Vector3>> FindPaths(Vector3[] _points)
 	{
-		if (seeker == null) seeker = GetComponent<Seeker>() ?? gameObject.AddComponent<Seeker>();
+		if (seeker == null) seeker = GetComponent<Seeker>();
+		if (seeker == null) seeker = gameObject.AddComponent<Seeker>();
 
 		var legs = new List<List<Vector3>>();
 		var from = Trans.position;

@@ -180,9 +180,7 @@ public class Train : Vehicle, IEntityView, IClickable
 
 		IsGoingBack = true;
 
-		onReturnOnce = onReturn;
-		if (onReturnOnce != null)
-			this.onReturn += onReturnOnce;
+		SetReturnOnce(onReturn);
 		
 		speed = speedUp ? speedUpSpeed : defaultSpeed;
 
@@ -201,11 +199,7 @@ public class Train : Vehicle, IEntityView, IClickable
 		if (available || !unlocked)
 			return;
 		IsGoingBack = false;
-		if (onReturn != null)
-		{
-			onReturnOnce = onReturn;
-			this.onReturn += onReturnOnce;
-		}
+		SetReturnOnce(onReturn);
 
 		// Stops any running movement tween before the train is moved to the start of the new path.
 		iTween.Stop(gameObject);

@@ -133,7 +133,8 @@ public class Unit : MonoBehaviour
 		if (appearance != null) return;
 		appearanceNode = transform;
 		appearancePrefab = transform;
-		appearance = GetComponent<UnitAppearance>() ?? gameObject.AddComponent<UnitAppearance>();
+		appearance = GetComponent<UnitAppearance>();
+		if (appearance == null) appearance = gameObject.AddComponent<UnitAppearance>();
 	}
 
 	protected EntityView View
@@ -627,13 +628,15 @@ public class Unit : MonoBehaviour
 		MoveVector = Vector3.zero;
 		appearance.OnStop();
 
-		// onStop is cleared while handlers run so one that ends up here again does not call them a
-		// second time; it is restored afterwards.
-		var temp = onStop;
-		onStop = null;
-		temp.Execute(this);
-		onStop = temp;
+		// A handler that ends up here again does not call them a second time; handlers that remove
+		// themselves or add others while they run keep those changes.
+		if (stopping) return;
+		stopping = true;
+		onStop.Execute(this);
+		stopping = false;
 	}
+
+	private bool stopping;
 
 	protected virtual void OnDisable()
 	{

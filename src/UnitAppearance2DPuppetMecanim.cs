@@ -25,8 +25,9 @@ public class UnitAppearance2DPuppetMecanim : UnitAppearance
 
     public override void OnStop()
     {
-        // Throws when idleAnimationStates is empty or a name is unregistered.
-        TriggerState(customStateToHash[idleAnimationStates[Random.Range(0, idleAnimationStates.Count)]]);
+        // Random idle, when there is one; each name must be in customStateToHash or the lookup throws.
+        if (idleAnimationStates.Count > 0)
+            TriggerState(customStateToHash[idleAnimationStates[Random.Range(0, idleAnimationStates.Count)]]);
     }
     public override void OnDeath()
     {

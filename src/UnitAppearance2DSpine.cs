@@ -45,8 +45,9 @@ public class UnitAppearance2DSpine : UnitAppearance
 
     public override void OnStop()
     {
-        // Throws when idleAnimationStates is empty.
-        skeleton.AnimationName = idleAnimationStates[Random.Range(0, idleAnimationStates.Count)];
+        // Random idle, when there is one.
+        if (idleAnimationStates.Count > 0)
+            skeleton.AnimationName = idleAnimationStates[Random.Range(0, idleAnimationStates.Count)];
     }
     public override void OnDeath()
     {

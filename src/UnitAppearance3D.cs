@@ -58,9 +58,9 @@ public class UnitAppearance3D : UnitAppearance
             speedTweener.PlayReverse();
         }
 
-        // Picks a random idle state. idleAnimationStates must not be empty, since Range(0, 0)
-        // returns 0 and indexing an empty list throws.
-        TriggerState(UnitAppearance.customStateToHash[idleAnimationStates[UnityEngine.Random.Range(0, idleAnimationStates.Count)]]);
+        // Picks a random idle state, when there is one.
+        if (idleAnimationStates.Count > 0)
+            TriggerState(UnitAppearance.customStateToHash[idleAnimationStates[UnityEngine.Random.Range(0, idleAnimationStates.Count)]]);
     }
 
     public override void OnDeath()
@@ -118,14 +118,11 @@ public class UnitAppearance3D : UnitAppearance
         // close enough.
         while (targetRotation != transform.rotation)
         {
-            // Each frame covers deltaTime * 4 of the remaining angle, about 6.7% at 60 fps, so the
-            // turn eases out.
+            // Each frame covers deltaTime * 4 of the remaining angle toward the flattened target, about
+            // 6.7% at 60 fps, so the turn eases out.
             transform.rotation = Quaternion.Lerp(
                 transform.rotation,
-                Quaternion.LookRotation(
-                    target - transform.position,
-                    Vector3.up
-                ),
+                targetRotation,
                 Time.deltaTime * angularSpeed
             );
 

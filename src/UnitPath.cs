@@ -124,24 +124,26 @@ public class UnitPath
 		float distance;
 		BoxCollider nearest = null;
 
-		// Compares collider centres, which are local to each collider, with a world position, and
-		// skips only null From ends.
+		// Compares the colliders' world centres with the world position, and skips null ends.
 		foreach (var transition in WalkPath)
 		{
 			if (transition.From != null)
 			{
-				distance = (transition.From.center - _position).magnitude;
+				distance = (transition.From.GetPoint() - _position).magnitude;
 				if (distance < currentDistance)
 				{
 					currentDistance = distance;
 					nearest = transition.From;
 				}
 			}
-			distance = (transition.To.center - _position).magnitude;
-			if (distance < currentDistance)
+			if (transition.To != null)
 			{
-				currentDistance = distance;
-				nearest = transition.To;
+				distance = (transition.To.GetPoint() - _position).magnitude;
+				if (distance < currentDistance)
+				{
+					currentDistance = distance;
+					nearest = transition.To;
+				}
 			}
 		}
 

@@ -43,6 +43,18 @@ public class Vehicle : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A new one-shot handler takes the place of the one still waiting, so only one fires on the
+    /// return and is removed; without one, the waiting one stays.
+    /// </summary>
+    protected void SetReturnOnce(EventHandler _onReturn)
+    {
+        if (_onReturn == null) return;
+        onReturn -= onReturnOnce;
+        onReturnOnce = _onReturn;
+        onReturn += onReturnOnce;
+    }
+
     protected Easing.EaseFunction PathEasing = Easing.easeInOutSine;
 
     #region MATH
@@ -158,8 +170,7 @@ public class Vehicle : MonoBehaviour
         if (ReturnTime < 0) ReturnTime = Clocks.time + TimeInWay(path.reverseNodes);
         IsGoingBack = true;
 
-        onReturnOnce = onReturn;
-        if (onReturnOnce != null) this.onReturn += onReturnOnce;
+        SetReturnOnce(onReturn);
 
         if (reversePath == null) { IsPathReversed = true; }
         else { IsPathReversed = false; }
@@ -179,8 +190,7 @@ public class Vehicle : MonoBehaviour
         IsPathReversed = false;
         IsGoingBack = false;
         
-        onReturnOnce = onReturn;
-        if (onReturnOnce != null) this.onReturn += onReturnOnce;
+        SetReturnOnce(onReturn);
 
         if (skipPoints > 0)
         {
