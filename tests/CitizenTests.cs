@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
@@ -101,9 +102,17 @@ namespace Tests
 			foreach (var task in request.tasks)
 				player.Items.AddItem(task.Item.id, (int)task.Item.Count);
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			QuestInfo sold = null, soldToAll = null;
+			asking.OnSold += (c, q) => sold = q;
+			Action<EntityCitizen, QuestInfo> onGlobalSold = (c, q) => soldToAll = c == asking ? q : soldToAll;
+			EntityCitizen.OnGlobalSold += onGlobalSold;
 			TapTwice(asking, () => asking.Quest == null);
+			EntityCitizen.OnGlobalSold -= onGlobalSold;
 
 			Assert.Null(asking.Quest);
+			// The sale tells its listeners which request it was.
+			Assert.Same(request, sold);
+			Assert.Same(request, soldToAll);
 			foreach (var task in request.tasks)
 				Assert.Equal(0, player.Items.ItemCount(task.Item.id));
 			Assert.Equal(coins + request.rewards.Find(r => r.itemID == player.Items.Coins.id).itemCount, player.Items.ItemCount(player.Items.Coins.id));
@@ -136,6 +145,13 @@ namespace Tests
 			GameStart.Click(bank, "closeButton");
 			Assert.Same(request, asking.Quest);
 			Assert.Equal(coins, player.Items.ItemCount(player.Items.Coins.id));
+
+			// Held still, the citizen gives its request up, and tells its listeners which one it was.
+			QuestInfo rejected = null;
+			asking.OnRejected += (c, q) => rejected = q;
+			asking.StateChange(EntityState.IDLE);
+			Assert.Null(asking.Quest);
+			Assert.Same(request, rejected);
 		}
 
 		[Fact]
@@ -246,6 +262,13 @@ namespace Tests
 			Assert.Equal(0, player.Items.ItemCount(player.Items.GetItem("cat").id));
 			Assert.Equal(coins + request.rewards.Find(r => r.itemID == player.Items.Coins.id).itemCount, player.Items.ItemCount(player.Items.Coins.id));
 			Assert.Equal(EntityState.Normal, girl.CurrentEntityState);
+
+			// Her spawner, once gone (as its scene unloads), answers no more loads.
+			GirlSpawner spawner = GirlSpawner.Instance;
+			UnityEngine.Object.Destroy(spawner);
+			Frames(1);
+			var loaded = (Delegate)typeof(Player).GetField("OnAfterLoaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Assert.DoesNotContain(loaded?.GetInvocationList() ?? new Delegate[0], d => d.Target == (object)spawner);
 		}
 	}
 }

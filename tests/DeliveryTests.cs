@@ -49,6 +49,8 @@ namespace Tests
 			Assert.True(order.IsReady());
 			board.Open();
 			int coins = player.Items.ItemCount(player.Items.Coins.id);
+			int returns = 0;
+			station.OnReturn += () => returns++;
 			board.transform.Find("sendButton").GetComponent<Button>().onClick.Invoke();
 			Assert.Same(order, station.ActiveCarQuest);
 			foreach (OtherQuestTask task in order.tasks)
@@ -63,6 +65,9 @@ namespace Tests
 				progress.transform.Find("timeText").GetComponent<Text>().text);
 
 			GameStart.RunUntil(() => station.CanTakeReward, 0.5f);
+			// The car is back once, and told so once.
+			CitizenTests.Frames(10);
+			Assert.Equal(1, returns);
 			GameStart.Tap(roof);
 			Assert.Null(station.ActiveCarQuest);
 			Assert.True(order.GetCoinReward() > 0);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Mimenia.SDK;
 using Pathfinding;
@@ -44,6 +45,47 @@ namespace Tests
             graph.nodes[(graph.depth - 1) * graph.width + 18].Walkable = false;
             Assert.False(unit.Move(from));
             Assert.True(Vector3.Distance(to, unit.Trans.position) < 0.01f);
+
+            // A stop handler that leaves and puts another in its place while it runs: the next stop calls only the new one.
+            int once = 0, after = 0;
+            Action<Unit> first = null;
+            first = u => { once++; unit.OnStop -= first; unit.OnStop += u2 => after++; };
+            unit.OnStop += first;
+            graph.nodes[(graph.depth - 1) * graph.width + 18].Walkable = true;
+            Assert.True(unit.Move(from));
+            unit.Stop();
+            Assert.True(unit.Move(from));
+            unit.Stop();
+            Assert.Equal((3, 1, 1), (stops, once, after));
+
+            // With no building reachable the citizen gives up its targets and stays where it is.
+            foreach (GridNode node in graph.nodes) node.Walkable = false;
+            citizen.TutorialMoveEnd();
+            Assert.Null(citizen.Target);
+        }
+
+        [Fact]
+        public void UnitLooksWithoutIdleStatesStopAndA3DUnitTurnsLevelToAPointBelow()
+        {
+            Engine.Reset();
+            new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
+            // Looks whose inspector lists no idle state stop without one.
+            var puppet = new GameObject("Puppet");
+            puppet.AddComponent<Animator>();
+            puppet.AddComponent<UnitAppearance2DPuppetMecanim>().OnStop();
+            var spine = new GameObject("Spine");
+            spine.AddComponent<SkeletonAnimation>();
+            spine.AddComponent<UnitAppearance2DSpine>().OnStop();
+
+            // A 3D unit above the ground turns to the player's point on it without tilting, until it faces it.
+            var body = new GameObject("Body");
+            body.AddComponent<Animator>();
+            body.transform.position = new Vector3(0, 50, 0);
+            var look = body.AddComponent<UnitAppearance3D>();
+            look.TurnToPlayer();
+            for (int frame = 0; frame < 200; frame++) Engine.Step(0.05f);
+            Assert.True(Quaternion.Euler(0, 45, 0) == body.transform.rotation);
+            Assert.Equal(0f, body.transform.rotation.eulerAngles.x, 2);
         }
     }
 }
