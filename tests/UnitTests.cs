@@ -58,7 +58,7 @@ namespace Tests
             unit.Stop();
             Assert.Equal((3, 1, 1), (stops, once, after));
 
-            // With no building reachable the citizen gives up its targets and stays where it is.
+            // With no building reachable the citizen tries each once, then gives them up for a walk round.
             foreach (GridNode node in graph.nodes) node.Walkable = false;
             citizen.TutorialMoveEnd();
             Assert.Null(citizen.Target);
