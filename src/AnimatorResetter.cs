@@ -85,14 +85,6 @@ public partial class AnimatorResetter : MonoBehaviour
 		{
 			Init();
 		}
-		if (cache != null)
-		{
-			cache.Apply(base.transform);
-			if (Animator != null)
-			{
-				Animator.Rebind();
-			}
-		}
 		if (Animator != null)
 		{
 			foreach (KeyValuePair<int, AnimatorParameterValue> parameter in m_Parameters)
@@ -115,6 +107,16 @@ public partial class AnimatorResetter : MonoBehaviour
 				AnimatorStateInfo currentAnimatorStateInfo = Animator.GetCurrentAnimatorStateInfo(j);
 				m_LayerStates[j].m_ShortNameHash = currentAnimatorStateInfo.shortNameHash;
 				m_LayerStates[j].m_NormalizedTime = currentAnimatorStateInfo.normalizedTime;
+			}
+		}
+		// The parameters and layer states are read above, before Rebind resets them to their
+		// defaults, so OnEnable restores the state the object was disabled in.
+		if (cache != null)
+		{
+			cache.Apply(base.transform);
+			if (Animator != null)
+			{
+				Animator.Rebind();
 			}
 		}
 	}

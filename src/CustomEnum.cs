@@ -62,7 +62,8 @@ public class CustomEnum<T> : IConvertible
 
 	public override int GetHashCode ()
 	{
-		return base.GetHashCode();
+		// From the value, as Equals and == compare the values.
+		return Value != null ? Value.GetHashCode() : 0;
 	}
 
 	public TypeCode GetTypeCode ()

@@ -7,14 +7,17 @@ public class FilterSerializedLocalData<TClass> : FilterLocalData where TClass : 
     public TClass Target;
     [SerializeField]
     private object value;
+    // The target and field name that the cached value was read from.
+    private TClass valueTarget;
+    private string valueFieldName;
 
     public object Value
     {
         get
         {
-            // Cached after the first successful read; a null field value is looked up again on
-            // every access.
-            if (value == null)
+            // Cached after the first successful read, until the target or the global field name
+            // changes; a null field value is looked up again on every access.
+            if (value == null || (object)valueTarget != Target || (Globals != null && valueFieldName != ((FilterSerializedGlobalData)Globals).FieldName))
             {
                 if (Globals == null)
                 {
@@ -25,6 +28,8 @@ public class FilterSerializedLocalData<TClass> : FilterLocalData where TClass : 
 
                 // Throws if Target is null; searches public, private and static fields.
                 value = Target.GetFieldValue<object>(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+                valueTarget = Target;
+                valueFieldName = fieldName;
             }
 
             return value;

@@ -122,7 +122,15 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
         (bools ?? (bools = new List<bool>())).Clear();
         (floats ?? (floats = new List<float>())).Clear();
 
-        FilterValuesGlobalData globals = (FilterValuesGlobalData)Globals;
+        FilterValuesGlobalData globals = Globals as FilterValuesGlobalData;
+
+        // Without values global data no setting is declared, so no value is flattened; the refs are
+        // dropped with the lists so a later deserialize keeps the dictionary as it is.
+        if (globals == null)
+        {
+            refs = null;
+            return;
+        }
 
         // One slot per declared setting, by position; a slot stays null when its value is skipped,
         // and Deserialize then drops it because its key is empty.

@@ -11,7 +11,9 @@ public class LanguageFontSwapperSettings : MonoBehaviour
         // The last enabled instance wins the static slot; GetInfo returns null until one is
         // enabled.
         instance = this;
-        DontDestroyOnLoad(gameObject);
+        // Allowed in play mode only; the class also runs in edit mode.
+        if (Application.isPlaying)
+            DontDestroyOnLoad(gameObject);
     }
     static LanguageFontSwapperSettings instance;
     public static SwapInfo[] Swappers { get { return instance != null ? instance.swappers : null; } }

@@ -328,6 +328,8 @@ public class AchievementLine : GUIItem
 
 	public void Init(Achievement achieve, Action checkDone)
 	{
+		// Shown again, as the window's close hides every line.
+		Active = true;
 		myPos = base.transform.position;
 		this.checkDone = checkDone;
 		myAchieve = achieve;

@@ -155,7 +155,8 @@ public class PlayerData : PlayerStored {
         // With refresh, a registered serializer's live value is returned but not written back into
         // the stored data.
         var serializer = CustomSerializers.ContainsKey(_key) ? CustomSerializers[_key] : null;
-        if (serializer != null) {
+        // A key subscribed with only a deserialize hook has no live value, so the stored one is returned.
+        if (serializer != null && serializer.Serialize != null) {
             return serializer.Serialize(_player).Cast<T>();
         }
 
@@ -296,9 +297,9 @@ public class PlayerData : PlayerStored {
     }
 
     public static void ClearGlobalData(string _key = null) {
-        // With global data never loaded there is nothing to clear, and this avoids a PlayerPrefs
-        // read just to clear it.
-        if (_currentGlobalData == null) {
+        // With global data never loaded and none stored there is nothing to clear; stored data is
+        // loaded first, so the clear reaches the prefs at the next save.
+        if (_currentGlobalData == null && !PlayerPrefs.HasKey(GlobalKey)) {
             return;
         }
         if (_key != null) {

@@ -24,6 +24,10 @@ public class PortViewer : MonoBehaviour {
         CBQuestManager.OnShipRepaired += UpdateStatus;
 	}
 
+    void OnDestroy () {
+        CBQuestManager.OnShipRepaired -= UpdateStatus;
+    }
+
     /// <summary>
     /// Updates the appearance based on boat's reparation status
     /// </summary>

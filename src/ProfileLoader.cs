@@ -26,8 +26,14 @@ public class ProfileLoader : MonoBehaviour {
     private int levelOnServer;
 
     private void Awake() {
-        // Runs on every successful login; no matching unsubscribe appears here.
+        // Runs on every successful login until this loader is destroyed.
         SocialManager.OnLogin += ReturnProfileInfo;
+    }
+
+    private void OnDestroy() {
+        SocialManager.OnLogin -= ReturnProfileInfo;
+        // A preview still running ends with its loader, so saves are not blocked for good.
+        Unsubscribe();
     }
     
     private void ReturnProfileInfo(bool _b)

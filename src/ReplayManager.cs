@@ -48,11 +48,12 @@ public class ReplayManager : PlayerStoredOptional
     }
 
     /// <summary>
-    /// Saving is blocked during playback so the replayed state is never written over the real save.
+    /// Saving is blocked from playback on, until the player's own save is loaded again, so the
+    /// replayed state is never written over the real save.
     /// </summary>
     private void PlayerOnCanSave(ref bool _canSave)
     {
-        if (IsPlaying)
+        if (IsPlaying || replayPlaying != null)
             _canSave = false;
     }
 
@@ -79,7 +80,10 @@ public class ReplayManager : PlayerStoredOptional
     private void OnLoaded(Player _player, bool _b)
     {
         if (_player == Player && Player.IsCurrent() && !IsPlaying)
+        {
+            replayPlaying = null;
             StartRecording(false);
+        }
     }
 
     public override JsonObject Serialize()

@@ -49,8 +49,8 @@ public class SoaringText : MonoBehaviour
             text.text = Language.Get(needLevelKey).Replace("{0}", level.ToString());
             this.duration = duration;
 
-            StopCoroutine(WaitStart());
-            StartCoroutine(WaitStart());
+            StopCoroutine("WaitStart");
+            StartCoroutine("WaitStart");
         }
     }
 
@@ -68,8 +68,8 @@ public class SoaringText : MonoBehaviour
             text.color = Color.white;
             text.text = pText;
 
-            StopCoroutine(WaitStart());
-            StartCoroutine(WaitStart());
+            StopCoroutine("WaitStart");
+            StartCoroutine("WaitStart");
         }
     }
 
@@ -93,7 +93,8 @@ public class SoaringText : MonoBehaviour
         text.gameObject.SetActive(false);
         scaleTweener.enabled = false;
         colorTweener.enabled = false;
-        StopCoroutine(WaitStart());
+        // By name, as it was started, so the waiting routine itself is stopped.
+        StopCoroutine("WaitStart");
     }
 
     private void OnEnable()

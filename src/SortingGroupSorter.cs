@@ -61,7 +61,8 @@ public class SortingGroupSorter : MonoBehaviour
             
 		
 			foreach (var sg in childGroups)
-				sg.sortingOrder = Mathf.RoundToInt(Vector3.Dot(fwd, sg.transform.localPosition));
+				// Relative to this object, as a group found below a child is not a direct child.
+				sg.sortingOrder = Mathf.RoundToInt(Vector3.Dot(fwd, transform.InverseTransformPoint(sg.transform.position)));
 		}
 	}
 }

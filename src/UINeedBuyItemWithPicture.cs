@@ -19,7 +19,7 @@ public class UINeedBuyItemWithPicture : UINeedBuyItem
     
     public override void SetItems(IList<Item> items, bool _showOwned = true)
     {
-        base.SetItems(items);
+        base.SetItems(items, _showOwned);
 
         SetCurrentTitleAndImage();
     }

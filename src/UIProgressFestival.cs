@@ -85,6 +85,9 @@ public class UIProgressFestival : WindowBase
 
     void SpeedUp()
     {
+        // Without a running job there is nothing to speed up, so nothing is paid.
+        if (jobData == null || jobData.GetCurrentJob() == null)
+            return;
         if (CanSpeedUp())
         {
             // The remaining time is read before DoCurrentJob finishes the job, then carried over
@@ -101,8 +104,12 @@ public class UIProgressFestival : WindowBase
 
     public override void OnClose()
     {
-        jobData.OnProduceFinish -= JobFinish;
-        jobData.OnProduceUpdate -= OnUpdate;
+        // A failed Init leaves no job data to unsubscribe from.
+        if (jobData != null)
+        {
+            jobData.OnProduceFinish -= JobFinish;
+            jobData.OnProduceUpdate -= OnUpdate;
+        }
         gameObject.SetActive(false);
     }
 

@@ -7,12 +7,13 @@ public class UISystemInfo : WindowBase
 	[SerializeField] private Button closeButton;
 	[SerializeField] private Text infoText;
 
-	private void Awake()
+	protected override void Awake()
 	{
 		closeButton.onClick.AddListener(() =>
 		{
 			Close();
 		});
+		base.Awake();
 	}
 
 	/// <summary>

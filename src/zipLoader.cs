@@ -122,6 +122,7 @@ public class zipLoader
 
 		if( www.text == "+" )
 		{
+			working = false;
 			yield break;
 		}
 
