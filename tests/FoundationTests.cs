@@ -77,5 +77,32 @@ namespace Tests
             Assert.Equal("Level 7 needed", Language.Get("Level_needed", "7"));
             Assert.Equal("no_such_key", "no_such_key".Localize());
         }
+
+        [Fact]
+        public void FilterDataReadsItsCurrentTargetAndEnumWrappersMatchByValue()
+        {
+            // Two wrappers of one value are one key.
+            var keys = new System.Collections.Generic.HashSet<CustomEnum<int>> { new CustomEnum<int>(4) };
+            Assert.Contains(new CustomEnum<int>(4), keys);
+
+            // Values whose global settings are not assigned yet are copied, and kept.
+            var values = ScriptableObject.CreateInstance<FilterValuesLocalData>();
+            values.SetValue("level", 3);
+            UnityEngine.Object.Instantiate(values);
+            Assert.Equal(3, values.GetValue("level", 0));
+
+            // A quest filter reads the named field of its target, again when either changes.
+            var globals = ScriptableObject.CreateInstance<FilterSerializedGlobalData>();
+            globals.FieldName = "MinTasks";
+            var quest = ScriptableObject.CreateInstance<FilterQuestLocalData>();
+            quest.Globals = globals;
+            quest.Target = ScriptableObject.CreateInstance<TaskData>();
+            Assert.Equal(1, (int)quest.Value);
+            quest.Target = ScriptableObject.CreateInstance<TaskData>();
+            quest.Target.MinTasks = 4;
+            Assert.Equal(4, (int)quest.Value);
+            globals.FieldName = "MaxTasks";
+            Assert.Equal(2, (int)quest.Value);
+        }
     }
 }
