@@ -55,6 +55,16 @@ namespace Tests
 			var window = GUIManager.Instance.GetWindow<UIFestivalInterface>();
 			Assert.NotNull(Festival.Instance);
 
+			// Opened for a building without a queue, the progress window's speed-up takes no gems, and it closes.
+			var progress = GUIManager.Instance.GetWindow<UIProgressFestival>();
+			player.Items.AddItem(player.Items.Gems.id, quests.FestivalSpeedUp);
+			int gems = player.Items.ItemCount(player.Items.Gems.id);
+			WindowBase.Open<UIProgressFestival>(player.Entities.GetEntity("house"));
+			Click(progress, "speedUpButton");
+			Assert.Equal(gems, player.Items.ItemCount(player.Items.Gems.id));
+			Click(progress, "closeButton");
+			Assert.False(progress.IsOpened);
+
 			// Broken: the tap offers the repair for its items.
 			foreach (var item in quests.FestivalRepairItems)
 				player.Items.AddItem(item.id, (int)item.Count);
@@ -79,7 +89,6 @@ namespace Tests
 			// A second tap shows the festival running, with its bonus.
 			TapBuilding(festival);
 			Assert.False(window.IsOpened);
-			var progress = GUIManager.Instance.GetWindow<UIProgressFestival>();
 			Assert.True(progress.IsOpened);
 			Assert.Equal("+ 100%", progress.transform.Find("bonusText").GetComponent<Text>().text);
 			Click(progress, "closeButton");
@@ -101,6 +110,12 @@ namespace Tests
 			Engine.Step(0.02f);
 			Assert.False(quests.IsFestivalActive());
 			Assert.Equal(1f, CBQuestManager.currentFestivalMultiplier);
+
+			// With no festival running, the progress window's speed-up takes no gems.
+			gems = player.Items.ItemCount(player.Items.Gems.id);
+			WindowBase.Open<UIProgressFestival>(festival);
+			Click(progress, "speedUpButton");
+			Assert.Equal(gems, player.Items.ItemCount(player.Items.Gems.id));
 		}
 	}
 }
