@@ -72,6 +72,13 @@ namespace Tests
 			take.OnPointerClick(new PointerEventData(null));
 			treasurer.GetReward();
 			Assert.Equal(gems + 5, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+
+			// Closed and opened again without a scroll, its lines show.
+			Click(window, "closeButton");
+			Frames(1);
+			GUIManager.Instance.OpenWindow<UIAchievementInterface>();
+			Frames(50);
+			Assert.All(window.GetComponentsInChildren<AchievementLine>(), l => Assert.True(l.Active));
 		}
 	}
 }
