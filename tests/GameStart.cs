@@ -173,5 +173,14 @@ namespace Tests
 		{
 			_owner.transform.Find(_button).GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 		}
+
+		/// <summary>
+		/// Whether a static event of the game still holds a handler of a destroyed T.
+		/// </summary>
+		internal static bool HoldsDestroyed<T>(Type _type, string _event) where T : UnityEngine.Object
+		{
+			var handlers = (Delegate)_type.GetField(_event, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			return handlers != null && Array.Exists(handlers.GetInvocationList(), d => d.Target is T o && o == null);
+		}
 	}
 }

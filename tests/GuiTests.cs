@@ -174,6 +174,10 @@ namespace Tests
 					Press("Cancel");
 					Assert.False(dialog.IsOpened);
 					GameStart.RunUntil(() => device.Loaded && device.level == 2);
+					// The loader destroyed with its scene leaves the sign-in event.
+					UnityEngine.Object.Destroy(((ProfileLoader)UnityEngine.Object.FindObjectOfType(typeof(ProfileLoader))).gameObject);
+					Engine.Step(0.02f);
+					Assert.False(GameStart.HoldsDestroyed<ProfileLoader>(typeof(SocialManager), "OnLogin"));
 				}
 				finally
 				{

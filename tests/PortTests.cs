@@ -90,6 +90,10 @@ namespace Tests
 			Assert.Equal(coins + quests.ShipCoinsPerSale, player.Items.ItemCount(player.Items.Coins.id));
 			Assert.Equal(0, (int)quests.ShipRewardItem.Count);
 			Assert.False(bubble.activeSelf);
+
+			// The next start leaves no handler of this wharf's views on the repair event.
+			GameStart.Restart();
+			Assert.False(GameStart.HoldsDestroyed<PortViewer>(typeof(CBQuestManager), "OnShipRepaired"));
 		}
 
 		private static string Text(Component _window, string _name)
