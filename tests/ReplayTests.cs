@@ -109,6 +109,17 @@ namespace Tests
 			Assert.Equal(recorded, probe.Seen);
 			Assert.Equal(drawn, replays.randomValues[0].Select(_info => _info.Value));
 			Assert.False(Mimenia.SDK.Input.ManualInputMode);
+
+			// The replayed town is not saved over the player's own, until that is loaded again.
+			string saved = PlayerPrefs.GetString("data_0");
+			Engine.Step(0.2f);
+			player.Save();
+			Assert.Equal(saved, PlayerPrefs.GetString("data_0"));
+			player.Load((string)null);
+			GameStart.RunUntil(() => replays.IsRecording);
+			Engine.Step(0.2f);
+			player.Save();
+			Assert.NotEqual(saved, PlayerPrefs.GetString("data_0"));
 		}
 	}
 }
