@@ -41,6 +41,10 @@ namespace Tests
 		public void WindowOpenedThroughManagerIsListedAndClosesWithEvent()
 		{
 			GameStart.Scene();
+			// A hint shown as the window opens is hidden by it, once.
+			int hidden = 0;
+			SoaringText.instance.hideMessage += () => hidden++;
+			SoaringText.instance.Init("hint");
 			var window = GUIManager.Instance.OpenWindow<UISystemInfo>();
 			Assert.True(window.IsOpened);
 			Assert.True(window.gameObject.activeInHierarchy);
@@ -61,6 +65,8 @@ namespace Tests
 			Assert.DoesNotContain(window, GUIElement<WindowBase>.Opened);
 			Assert.Equal(1, closed);
 			Assert.False(GUIManager.Instance.AnyWindowsOpened());
+			Engine.Run(3, 0.1f);
+			Assert.Equal(1, hidden);
 		}
 
 		[Fact]
