@@ -84,6 +84,11 @@ namespace Tests
 			Assert.Equal(saved, PlayerPrefs.GetString("data_0"));
 
 			Assert.Equal(2, GameStart.Restart().level);
+
+			// A key subscribed for its load alone gives its stored value when read with a refresh.
+			PlayerData.Set("note", 4);
+			PlayerData.SerializationSubscribe<int>("note", null, (_player, _note) => { });
+			Assert.Equal(4, PlayerData.Get<int>("note", true));
 		}
 
 		[Fact]
