@@ -180,10 +180,19 @@ namespace Tests
 					Press("Cancel");
 					Assert.False(dialog.IsOpened);
 					GameStart.RunUntil(() => device.Loaded && device.level == 2);
-					// The loader destroyed with its scene leaves the sign-in event.
+					// The loader destroyed with its scene in a preview leaves the sign-in event, and the next start saves.
+					SignIn("player-6");
+					GameStart.RunUntil(() => dialog.IsOpened);
+					Press("Preview");
+					GameStart.RunUntil(() => device.Loaded && device.level == 6);
 					UnityEngine.Object.Destroy(((ProfileLoader)UnityEngine.Object.FindObjectOfType(typeof(ProfileLoader))).gameObject);
 					Engine.Step(0.02f);
 					Assert.False(GameStart.HoldsDestroyed<ProfileLoader>(typeof(SocialManager), "OnLogin"));
+					Player next = GameStart.Restart();
+					next.level = 3;
+					Engine.Step(0.2f);
+					next.Save();
+					Assert.Equal(3, GameStart.Restart().level);
 				}
 				finally
 				{
