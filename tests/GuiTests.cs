@@ -41,6 +41,10 @@ namespace Tests
 		public void WindowOpenedThroughManagerIsListedAndClosesWithEvent()
 		{
 			GameStart.Scene();
+			// A hint shown as the window opens is hidden by it, once.
+			int hidden = 0;
+			SoaringText.instance.hideMessage += () => hidden++;
+			SoaringText.instance.Init("hint");
 			var window = GUIManager.Instance.OpenWindow<UISystemInfo>();
 			Assert.True(window.IsOpened);
 			Assert.True(window.gameObject.activeInHierarchy);
@@ -61,6 +65,8 @@ namespace Tests
 			Assert.DoesNotContain(window, GUIElement<WindowBase>.Opened);
 			Assert.Equal(1, closed);
 			Assert.False(GUIManager.Instance.AnyWindowsOpened());
+			Engine.Run(3, 0.1f);
+			Assert.Equal(1, hidden);
 		}
 
 		[Fact]
@@ -174,6 +180,19 @@ namespace Tests
 					Press("Cancel");
 					Assert.False(dialog.IsOpened);
 					GameStart.RunUntil(() => device.Loaded && device.level == 2);
+					// The loader destroyed with its scene in a preview leaves the sign-in event, and the next start saves.
+					SignIn("player-6");
+					GameStart.RunUntil(() => dialog.IsOpened);
+					Press("Preview");
+					GameStart.RunUntil(() => device.Loaded && device.level == 6);
+					UnityEngine.Object.Destroy(((ProfileLoader)UnityEngine.Object.FindObjectOfType(typeof(ProfileLoader))).gameObject);
+					Engine.Step(0.02f);
+					Assert.False(GameStart.HoldsDestroyed<ProfileLoader>(typeof(SocialManager), "OnLogin"));
+					Player next = GameStart.Restart();
+					next.level = 3;
+					Engine.Step(0.2f);
+					next.Save();
+					Assert.Equal(3, GameStart.Restart().level);
 				}
 				finally
 				{
