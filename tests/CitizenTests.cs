@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
@@ -267,8 +266,7 @@ namespace Tests
 			GirlSpawner spawner = GirlSpawner.Instance;
 			UnityEngine.Object.Destroy(spawner);
 			Frames(1);
-			var loaded = (Delegate)typeof(Player).GetField("OnAfterLoaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			Assert.DoesNotContain(loaded?.GetInvocationList() ?? new Delegate[0], d => d.Target == (object)spawner);
+			Assert.False(GameStart.HoldsDestroyed<GirlSpawner>(typeof(Player), "OnAfterLoaded"));
 		}
 	}
 }
