@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
@@ -124,7 +123,7 @@ namespace Tests
 				var block = tutorial.gameObject.AddComponent<TutorialActionBlockEntity>();
 				tutorial.Stages.Add(block);
 				var produced = tutorial.gameObject.AddComponent<TutorialConditionEvent>();
-				typeof(TypeSerialized).GetField("typeName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(produced.TargetType, typeof(ComponentJobQueueData).FullName);
+				JsonUtility.FromJsonOverwrite("{\"typeName\":\"" + typeof(ComponentJobQueueData).FullName + "\"}", produced.TargetType);
 				produced.EventName = "OnProduceEnqueue";
 				produced.Type = TutorialConditionEvent.EventType.AnyTarget;
 				tutorial.Stages.Add(produced);
