@@ -163,25 +163,25 @@ public class TouristSpawner : MonoBehaviour
 	IEnumerator MobSpawnRoutine(Player _player)
 	{
 		// This is a copy, so kinds can be dropped once full without touching the serialized array.
-		List<MobKind> kndRandom = FilterMobs(_player, mobs);
+		List<MobKind> availableKinds = CopyMobs(_player, mobs);
 		yield return new WaitForSeconds(1);
 
 		// Restored tourists land at a random point on the border of an unlocked area and keep
 		// their purchase count. A fresh ship lands currentShipCapacity tourists at the wharf.
 		if (serializedTourists.Count > 0)
 		{
-			foreach (var tItems in serializedTourists)
+			foreach (var savedTourist in serializedTourists)
 			{
 				// Saved kinds missing from mobs are skipped without a wait.
-				MobKind mobType = kndRandom.Find(x => x.Entity.id == tItems.Key);
+				MobKind mobType = availableKinds.Find(x => x.Entity.id == savedTourist.Key);
 				if (mobType != null)
 				{
 					Vector3 point = AreaManager.instance.AreasUnlocked.GetRandom().ZoneBorder.GetRandomPoint();
 					EntityBase mob = CreateMob(mobType, _player, point);
 					if (mob != null)
 					{
-						if (mobType.Existing.Count >= mobType.MaxCount) kndRandom.Remove(mobType);
-						if (mob is EntityTourist) (mob as EntityTourist).ItemCounter = tItems.Value;
+						if (mobType.Existing.Count >= mobType.MaxCount) availableKinds.Remove(mobType);
+						if (mob is EntityTourist) (mob as EntityTourist).ItemCounter = savedTourist.Value;
 					}
 					yield return new WaitForSeconds(Random.Range(1f, 4f));
 				}
@@ -194,23 +194,23 @@ public class TouristSpawner : MonoBehaviour
 		{
 			for (int i = 0; i < _player.Quests.currentShipCapacity; i++)
 			{
-				MobKind mobType = kndRandom.GetRandom();
+				MobKind mobType = availableKinds.GetRandom();
 
 				EntityBase mob = CreateMob(mobType, _player, wharfPoint);
 
-				if (mob != null && mobType.Existing.Count >= mobType.MaxCount) kndRandom.Remove(mobType);
+				if (mob != null && mobType.Existing.Count >= mobType.MaxCount) availableKinds.Remove(mobType);
 				yield return new WaitForSeconds(Random.Range(1f, 4f));
 			}
 		}
 		loading = null;
 	}
 
-	private static List<MobKind> FilterMobs(Player _player, MobKind[] _list)
+	private static List<MobKind> CopyMobs(Player _player, MobKind[] _list)
 	{
 		List<MobKind> list = new List<MobKind>(_list.Length);
-		foreach (var mb in _list)
+		foreach (var kind in _list)
 		{
-			list.Add(mb);
+			list.Add(kind);
 		}
 
 		return list;
@@ -261,11 +261,11 @@ public class TouristSpawner : MonoBehaviour
 			for (int i = arr.Count - 1; i >= 0; i--)
 			{
 				JsonObject data = (JsonObject)arr[i];
-				int iD = JSONHelper.Get(data, "idt", 0);
+				int kindId = JSONHelper.Get(data, "idt", 0);
 
-				int iC = JSONHelper.Get(data, "ic", 0);
+				int itemCount = JSONHelper.Get(data, "ic", 0);
 				// Tourists with a count of zero are not restored.
-				if (iC > 0) serializedTourists.Add(new KeyValuePair<int, int>(iD, iC));
+				if (itemCount > 0) serializedTourists.Add(new KeyValuePair<int, int>(kindId, itemCount));
 			}
 		}
 	}
