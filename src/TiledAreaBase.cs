@@ -288,7 +288,7 @@ public class TiledAreaBase : MonoBehaviour
     /// <summary>
     /// Create new grid item.
     /// </summary>
-    public void UpdateGrid(Vector3 center, int onGridUpdatewidth, int depth)
+    public void UpdateGrid(Vector3 center, int _width, int depth)
     {
         var graph = AstarPath.active.astarData.gridGraph;
         gridDepth = BackgroundAsSubmesh ? 2 : 1;
@@ -300,20 +300,20 @@ public class TiledAreaBase : MonoBehaviour
 
         // Outside play mode both layers are always allocated, so the background layer exists
         // whatever the toggle says.
-        int cdepth = Application.isPlaying ? gridDepth : 2;
+        int layerCount = Application.isPlaying ? gridDepth : 2;
 
         grid = new GridElement[widthReal * depthReal][];
         for (int i = grid.Length - 1; i >= 0; --i)
         {
-            grid[i] = new GridElement[cdepth];
-            for (int j = cdepth - 1; j >= 0; --j)
+            grid[i] = new GridElement[layerCount];
+            for (int j = layerCount - 1; j >= 0; --j)
             {
                 grid[i][j] = new GridElement();
             }
         }
 
         startPosition = graph.center -
-            new Vector3((float)width * 0.5f, 0, (float)depth * 0.5f);
+            new Vector3(width * 0.5f, 0, depth * 0.5f);
 
         widthSize = new Vector3(1, 0);
         heightSize = new Vector3(0, 0, 1);
@@ -484,8 +484,8 @@ public class TiledAreaBase : MonoBehaviour
             {
                 GridElement[] elements = grid[n.NodeInGridIndex];
 
-                int row = n.NodeInGridIndex % widthReal;
-                int cln = n.NodeInGridIndex / widthReal;
+                int x = n.NodeInGridIndex % widthReal;
+                int y = n.NodeInGridIndex / widthReal;
 
                 for (int d = gridDepth - 1; d >= 0; --d)
                 {
@@ -523,7 +523,7 @@ public class TiledAreaBase : MonoBehaviour
                             // into this cell and clearing the neighbour. With cells visited left
                             // to right, three centre cells in a row end as Empty, Empty and one
                             // cell with XScale 3.
-                            var leftNode = GetSafe(row - 1, cln)[d];
+                            var leftNode = GetSafe(x - 1, y)[d];
                             // Out-of-grid neighbours return the shared emptyElement. A cell that
                             // gets this far never has the Empty pattern, so that shared entry is
                             // never matched or changed here.
@@ -541,8 +541,8 @@ public class TiledAreaBase : MonoBehaviour
 
             foreach (var n in currentList)
             {
-                int row = n.NodeInGridIndex % widthReal;
-                int cln = n.NodeInGridIndex / widthReal;
+                int x = n.NodeInGridIndex % widthReal;
+                int y = n.NodeInGridIndex / widthReal;
 
                 GridElement[] elements = grid[n.NodeInGridIndex];
 
@@ -573,15 +573,15 @@ public class TiledAreaBase : MonoBehaviour
                                     break;
                             }
 
-                            var transformableNode = GetSafe(row, cln - 1)[d];
+                            var prevRowNode = GetSafe(x, y - 1)[d];
                             // Cells only merge vertically when their horizontal widths match, so
                             // the result stays a rectangle. For example, a 3-wide run can only
                             // stack on another 3-wide run.
-                            if (transformableNode.Pattern == curNode.Pattern &&
-                                        transformableNode.XScale == curNode.XScale)
+                            if (prevRowNode.Pattern == curNode.Pattern &&
+                                        prevRowNode.XScale == curNode.XScale)
                             {
-                                transformableNode.Pattern = PatternType.Empty;
-                                curNode.YScale += transformableNode.YScale;
+                                prevRowNode.Pattern = PatternType.Empty;
+                                curNode.YScale += prevRowNode.YScale;
                             }
                             break;
                     }
