@@ -103,10 +103,10 @@ public class TutorialActionArrow : TutorialAction {
 				// Five points, with f = 0, π, 2π, 3π and 4π. X and Z swap sign on each step and Y
 				// follows cos(f/5), all scaled per axis by Side. A zero Side therefore puts every
 				// point on the target.
-				var tar = Owner.Targets.First<EntityBase>(null);
-				if (tar != null) {
+				var firstTarget = Owner.Targets.First<EntityBase>(null);
+				if (firstTarget != null) {
 					for (float f = 0f; f < Mathf.PI * 5f; f += Mathf.PI) {
-						FloatingGUI.HandAppend(Root, tar, Easing.easeInOutCirc, Vector3.Scale(new Vector3(Mathf.Cos(f - Mathf.PI/4f), Mathf.Cos(f / 5f), Mathf.Sin(f - Mathf.PI / 4f)), Side));
+						FloatingGUI.HandAppend(Root, firstTarget, Easing.easeInOutCirc, Vector3.Scale(new Vector3(Mathf.Cos(f - Mathf.PI/4f), Mathf.Cos(f / 5f), Mathf.Sin(f - Mathf.PI / 4f)), Side));
 					}
 				}
 				break;

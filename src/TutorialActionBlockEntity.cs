@@ -23,22 +23,22 @@ public class TutorialActionBlockEntity : TutorialAction {
 		// when the tutorial stops.
 		var list = Maps.GetOrNew(Root);
 		foreach (var target in Owner.Targets) {
-			var md = target != null ? target.GetData<ComponentMapObjectData>() : null;
-			if (md == null) {
+			var mapData = target != null ? target.GetData<ComponentMapObjectData>() : null;
+			if (mapData == null) {
 				continue;
 			}
-			list.Add(md);
+			list.Add(mapData);
 			switch (BlockMode) {
 			case Mode.Block:
 				// The override is keyed by the root object with priority 25, and IsClickableReset
 				// with the same key undoes it.
-				md.IsClickableSet((UnityEngine.Object)Root, false, 25);
+				mapData.IsClickableSet((UnityEngine.Object)Root, false, 25);
 				break;
 			case Mode.Unblock:
-				md.IsClickableSet((UnityEngine.Object)Root, true, 25);
+				mapData.IsClickableSet((UnityEngine.Object)Root, true, 25);
 				break;
 			case Mode.Clear:
-				md.IsClickableReset((UnityEngine.Object)Root);
+				mapData.IsClickableReset((UnityEngine.Object)Root);
 				break;
 			}
 		}

@@ -20,8 +20,8 @@ public class TutorialActionCameraMove : TutorialAction {
 				var showCount = ShowAll ? Owner.Targets.Count : 1;
 				for (int i = 0; i < showCount; i++) {
 					var t = Owner.Targets[i];
-					var md = t.GetData<ComponentMapObjectData>();
-					var mapObject = md != null ? md.mapObject : null;
+					var mapData = t.GetData<ComponentMapObjectData>();
+					var mapObject = mapData != null ? mapData.mapObject : null;
 					pos += t.ViewObjectWorldPosition + (mapObject != null ? GameCamera.instance.GetCenterOffset(mapObject) : Vector3.zero);
 				}
 				pos /= showCount;
@@ -29,11 +29,11 @@ public class TutorialActionCameraMove : TutorialAction {
 			} else if (Owner.Targets.Count == 1) {
 				GameCamera.instance.Follow(Owner.Targets[0].ViewObjectTransform);
 			} else {
-				var trs = new Transform[Owner.Targets.Count];
+				var transforms = new Transform[Owner.Targets.Count];
 				for (int i = Owner.Targets.Count - 1; i >= 0; i--) {
-					trs[i] = Owner.Targets[i].ViewObjectTransform;
+					transforms[i] = Owner.Targets[i].ViewObjectTransform;
 				}
-				GameCamera.instance.Follow(trs);
+				GameCamera.instance.Follow(transforms);
 			}
 			GameCamera.instance.Zoom(Zoom);
 			Complete();

@@ -142,9 +142,9 @@ public class TutorialActionSetTarget : TutorialAction
                         _list.AddRange(entities);
                     break;
                 case SortType.ByCategory:
-                    List<EntityBase> entities1 = Player.Current.Entities.GetEntities((EntityCategory) id);
-                    if (entities1 != null)
-                        _list.AddRange(entities1);
+                    List<EntityBase> categoryEntities = Player.Current.Entities.GetEntities((EntityCategory) id);
+                    if (categoryEntities != null)
+                        _list.AddRange(categoryEntities);
                     break;
             }
         }

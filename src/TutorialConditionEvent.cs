@@ -15,8 +15,8 @@ public class TutorialConditionEvent : TutorialCondition
     public string EventName;
     public EventType Type;
     
-    private EventInfo ev;
-    private Delegate del;
+    private EventInfo eventInfo;
+    private Delegate handler;
     private List<object> InvokeTargets = new List<object>();
     private byte invokeCount;
 
@@ -30,15 +30,15 @@ public class TutorialConditionEvent : TutorialCondition
         InvokeTargets.Clear();
         // The binding flags follow Type. Static looks up a static event, and both AnyTarget and
         // AllTargets look up an instance event.
-        ev = TargetType.Type.GetEvent(EventName, BindingFlags.Public | (Type == EventType.Static ? BindingFlags.Static : BindingFlags.Instance));
-        if (ev == null) {
+        eventInfo = TargetType.Type.GetEvent(EventName, BindingFlags.Public | (Type == EventType.Static ? BindingFlags.Static : BindingFlags.Instance));
+        if (eventInfo == null) {
             Debug.LogError("Event not found!");
             Complete();
             return;
         }
         // One delegate is built here and shared by every target, so the same instance can be
         // removed again in End.
-        del = Delegates.Make(ev, Invoked);
+        handler = Delegates.Make(eventInfo, Invoked);
         
         if (Type == EventType.Static)
             InvokeTargets.Add(null);
@@ -50,9 +50,9 @@ public class TutorialConditionEvent : TutorialCondition
         } else if (typeof(iComponentData).IsAssignableFrom(TargetType)) {
             foreach (EntityBase target in Owner.Targets) {
                 // A target with no data of the type has nothing to subscribe to and is skipped.
-                iComponentData ts = target != null ? target.GetData(TargetType) : null;
-                if (ts != null)
-                    InvokeTargets.Add(ts);
+                iComponentData data = target != null ? target.GetData(TargetType) : null;
+                if (data != null)
+                    InvokeTargets.Add(data);
             }
         } else if (typeof(Mimenia.SDK.PlayerStored).IsAssignableFrom(TargetType)) {
             InvokeTargets.Add(Mimenia.SDK.Player.Current.GetComponent(TargetType));
@@ -70,12 +70,12 @@ public class TutorialConditionEvent : TutorialCondition
         }
         
         foreach (object target in InvokeTargets) 
-            ev.AddEventHandler(target, del);
+            eventInfo.AddEventHandler(target, handler);
     }
 
     protected override void End() {
         for (int i = InvokeTargets.Count - 1; i >= 0; i--) {
-            ev.RemoveEventHandler(InvokeTargets[i], del);
+            eventInfo.RemoveEventHandler(InvokeTargets[i], handler);
         }
     }
 
