@@ -28,14 +28,14 @@ public class TutorialPrefabJobStart: TutorialPrefabJobAction
             var components = new List<Item>();
             foreach (var t in Owner.Targets)
             {
-                var r = t.GetData<ComponentJobQueueData>()?.Settings.GetRecipe(Item);
-                if (r == null)
+                var recipe = t.GetData<ComponentJobQueueData>()?.Settings.GetRecipe(Item);
+                if (recipe == null)
                 {
                     continue;
                 }
                 // Components are merged without duplicates, so a component shared by several
                 // recipes is counted once.
-                PlayerItems.AddItemsToListWithoutDuplicates(r.Components,components);
+                PlayerItems.AddItemsToListWithoutDuplicates(recipe.Components,components);
             }
 
             var lacking = Player.Current.Items.NotEnought(components);

@@ -161,11 +161,11 @@ public class TutorialPrefab : TutorialBranch<TutorialStage> {
 			// At the end of the list OnStageChangedLast may add stages. Repeat asks it again, and
 			// Stop keeps the branch paused rather than completing it.
 			if (stageIndex == Stages.Count) {
-				StateRes q;
+				StateRes result;
 				do {
-					q = OnStageChangedLast();
-				} while (q == StateRes.Repeat);
-				if (q == StateRes.Stop) {
+					result = OnStageChangedLast();
+				} while (result == StateRes.Repeat);
+				if (result == StateRes.Stop) {
 					paused = true;
 					return;
 				}

@@ -49,19 +49,19 @@ public class Tutorials : PlayerStored
 
     private static void PlayerOnCanSave(ref bool _canSave)
     {
-        var flag = true;
+        var allWeak = true;
         // Any one active tutorial that is not weak vetoes saving; weak tutorials never block it.
         for (int i = Active.Count-1; i >= 0; i--)
         {
             if (!Active[i].IsWeak)
             {
-                flag = false;
+                allWeak = false;
                 break;
             }
         }
         // AND-ed into the shared flag so this handler can only forbid a save, never re-allow one
         // another handler refused.
-        _canSave &= flag;
+        _canSave &= allWeak;
     }
 
     private void Awake()
