@@ -20,7 +20,7 @@ public class TaskItem : MonoBehaviour
     [SerializeField]
     TweenScale iconScaleTweener;
 
-    bool max;
+    bool isMaximized;
     public bool open = true;
     bool empty = true; // who does not have a task
     public EntityJob CurrentJob { get; private set; }
@@ -106,25 +106,25 @@ public class TaskItem : MonoBehaviour
     }
 
     /// <summary>
-    /// The max flag stops replaying the tween when the state is already reached.
+    /// The isMaximized flag stops replaying the tween when the state is already reached.
     /// </summary>
     protected void MaximazeIcon()
     {
-        if (max) return;
-        max = true;
+        if (isMaximized) return;
+        isMaximized = true;
         iconScaleTweener.PlayForward();
     }
 
     protected void MinIcon()
     {
-        if (!max) return;
-        max = false;
+        if (!isMaximized) return;
+        isMaximized = false;
         iconScaleTweener.PlayReverse();
     }
 
     void ScaleTweenerSettings()
     {
-        max = false;
+        isMaximized = false;
         iconScaleTweener.method = UITweener.Method.EaseInOut;
         iconScaleTweener.duration = 0.15f;
         iconScaleTweener.from = Vector3.one;

@@ -263,11 +263,11 @@ public class Train : Vehicle, IEntityView, IClickable
 		}
 		
 		int i = 0, count = Carriages.Count;
-		foreach (var r in Owner.Requests)
+		foreach (var request in Owner.Requests)
 		{
 			if (i < count)
 			{
-				Carriages[i].Init(r);
+				Carriages[i].Init(request);
 				i++;
 			}
 		}
