@@ -318,17 +318,17 @@ public class Unit : MonoBehaviour
 		}
 
 		float speed = GetSpeed();
-		int pnt = 0;
+		int pointIndex = 0;
 		
 		// Waits one frame before the first step.
 		yield return null;
 
-		while (pnt < _path.Length)
+		while (pointIndex < _path.Length)
 		{
             IsMoving = true;
-			var destination = _path[pnt];
+			var destination = _path[pointIndex];
 
-			if (pnt == 0)
+			if (pointIndex == 0)
 			{
 				MoveStart(destination);
 			}
@@ -345,7 +345,7 @@ public class Unit : MonoBehaviour
 			}
 
 			// The random wait comes only between points, never after the last one.
-			if (++pnt < _path.Length)
+			if (++pointIndex < _path.Length)
 			{
 				yield return new WaitForSeconds(UnityEngine.Random.Range(WaitMin, WaitMax));
 			}
@@ -467,8 +467,8 @@ public class Unit : MonoBehaviour
 	protected float? DoLocalAvoidance(List<Unit> _others, float _size)
 	{
 		// Returns the distance to the last nearby unit in list order, not the nearest one.
-		float dst = float.MaxValue;
-		bool flag = false;
+		float distance = float.MaxValue;
+		bool anyNearby = false;
 		float collisionSimulation = _size * 2;
 		// Triple the frame time, so the push grows with the frame rate.
 		float deltaTime = Time.deltaTime * 3;
@@ -480,17 +480,17 @@ public class Unit : MonoBehaviour
 			if (unit == null || unit == View.Entity) continue;
 
 			var len = Trans.localPosition - unit.Trans.localPosition;
-			dst = len.magnitude;
-			if (dst >= collisionSimulation) continue;
+			distance = len.magnitude;
+			if (distance >= collisionSimulation) continue;
 
-			flag = true;
+			anyNearby = true;
 
 			// Clamped at -0.35 so units heading straight at each other are not pushed out of
 			// proportion. Headings are unnormalized offsets, so the value depends on how far each
 			// unit is from its target.
 			float angleCos = Mathf.Max(-0.35f, Vector3.Dot(MoveVector, unit.MoveVector));
-			float sizeDiff = Mathf.Max(0, _size - dst) * deltaTime;
-			float forwardDiff = Mathf.Max(0, collisionSimulation - dst) * deltaTime * 0.5f;
+			float sizeDiff = Mathf.Max(0, _size - distance) * deltaTime;
+			float forwardDiff = Mathf.Max(0, collisionSimulation - distance) * deltaTime * 0.5f;
 
 			// Roughly opposite headings: push apart and sidestep along the perpendicular of the
 			// offset (z, 0, -x).
@@ -511,7 +511,7 @@ public class Unit : MonoBehaviour
 			}
 		}
 
-		return flag ? (float?) dst : null;
+		return anyNearby ? (float?) distance : null;
 	}
     
 	private IEnumerator WalkingRoutine(BoxCollider currentPoint, UnitPath _pathData)
@@ -561,15 +561,15 @@ public class Unit : MonoBehaviour
 
 				MoveStep(Trans, destination, speed);
 
-				var dstFloat = DoLocalAvoidance(units, size);
+				var nearbyDistance = DoLocalAvoidance(units, size);
 				// Failure time piles up while a neighbour stays as close or comes closer; after 1
 				// second in total the leg is dropped.
-				if (dstFloat != null && dstFloat.Value <= distPrev)
+				if (nearbyDistance != null && nearbyDistance.Value <= distPrev)
 				{
 					failTimeout += Time.deltaTime;
 				}
 
-				distPrev = dstFloat ?? float.MaxValue;
+				distPrev = nearbyDistance ?? float.MaxValue;
 				
 				if (failTimeout >= 1f)
 				{

@@ -120,7 +120,7 @@ public class UnitPath
 	[CanBeNull]
 	public BoxCollider GetNearest(Vector3 _position)
 	{
-		var currentDistance = float.MaxValue;
+		var nearestDistance = float.MaxValue;
 		float distance;
 		BoxCollider nearest = null;
 
@@ -130,18 +130,18 @@ public class UnitPath
 			if (transition.From != null)
 			{
 				distance = (transition.From.GetPoint() - _position).magnitude;
-				if (distance < currentDistance)
+				if (distance < nearestDistance)
 				{
-					currentDistance = distance;
+					nearestDistance = distance;
 					nearest = transition.From;
 				}
 			}
 			if (transition.To != null)
 			{
 				distance = (transition.To.GetPoint() - _position).magnitude;
-				if (distance < currentDistance)
+				if (distance < nearestDistance)
 				{
-					currentDistance = distance;
+					nearestDistance = distance;
 					nearest = transition.To;
 				}
 			}
