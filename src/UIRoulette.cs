@@ -22,7 +22,7 @@ public class UIRoulette : WindowBase
 
     public Transform roll;
 
-    HingeJoint2D joy;
+    HingeJoint2D hinge;
     public Rigidbody2D rollerCircle; 
     public Text muxText;
     public UILocale extraBtnText;
@@ -72,27 +72,27 @@ public class UIRoulette : WindowBase
         }
     }
 
-    float f;
-    int strt;
+    float lightTimer;
+    int lightShift;
     void Update()
     {
         // Lights step every 0.25 seconds; the spin check below also runs only on these ticks.
-        f -= Time.deltaTime;
-        if (f < 0)
+        lightTimer -= Time.deltaTime;
+        if (lightTimer < 0)
         {
-            f = 0.25f;
+            lightTimer = 0.25f;
         }
         else return;
-        strt++;
-        if (strt > 3)
+        lightShift++;
+        if (lightShift > 3)
         {
-            strt = 0;
+            lightShift = 0;
         }
 
         for (var i = 0; i < pointImages.Length; i++)
         {
             // Only the first four colours are used; each tick shifts the pattern one light along.
-            pointImages[i].color = colors[(strt + i) % 4];
+            pointImages[i].color = colors[(lightShift + i) % 4];
         }
 
         if (rolling)
@@ -133,8 +133,8 @@ public class UIRoulette : WindowBase
     protected override void Awake()
     {
         base.Awake();
-        joy = roll.GetComponent<HingeJoint2D>();
-        rollSpeed = joy.motor.motorSpeed;
+        hinge = roll.GetComponent<HingeJoint2D>();
+        rollSpeed = hinge.motor.motorSpeed;
         ReGenPoints();
     }
 
@@ -143,7 +143,7 @@ public class UIRoulette : WindowBase
         closeButton.onClick.AddListener(() => Close());
         rollButton.onClick.AddListener(doRoll);
         rollButton2.onClick.AddListener(doRoll);
-        joy.useMotor = false;
+        hinge.useMotor = false;
         rolling = false;
         ReFillPrizes();
     }
@@ -193,7 +193,7 @@ public class UIRoulette : WindowBase
     {
         if (rolling)
             return;
-        joy.motor = new JointMotor2D { motorSpeed = rollSpeed * Random.Range(0.75f, 1.25f), maxMotorTorque = joy.motor.maxMotorTorque };
+        hinge.motor = new JointMotor2D { motorSpeed = rollSpeed * Random.Range(0.75f, 1.25f), maxMotorTorque = hinge.motor.maxMotorTorque };
         StartCoroutine(roller());
     }
 
@@ -203,9 +203,9 @@ public class UIRoulette : WindowBase
     IEnumerator roller()
     {
         rolling = true;
-        joy.useMotor = true;
+        hinge.useMotor = true;
         yield return new WaitForSeconds(1);
-        joy.useMotor = false;
+        hinge.useMotor = false;
     }
 
     /// <summary>
