@@ -34,16 +34,16 @@ public class UnitAppearance2DSpineCar : UnitAppearance
     protected override void CheckAnimDirection(Vector3 targetPosition)
     {
         var diff = targetPosition - Transform.position;
-        float rh = Vector3.Dot(right, diff);
-        float rv = Vector3.Dot(up, diff);
+        float alongRight = Vector3.Dot(right, diff);
+        float alongUp = Vector3.Dot(up, diff);
         // Moves under 0.001 along both camera axes keep the last facing, so a unit standing on its
         // target does not flicker.
-        if (Mathf.Abs(rh) >= 0.001f || Mathf.Abs(rv) >= 0.001f)
+        if (Mathf.Abs(alongRight) >= 0.001f || Mathf.Abs(alongUp) >= 0.001f)
         {
-            isDown = rv < 0;
+            isDown = alongUp < 0;
             // Going down, the clip is flipped when heading right. Going up, it is flipped when
             // heading left or straight up.
-            Reverted = (rh > 0) ^ !isDown;
+            Reverted = (alongRight > 0) ^ !isDown;
         }
     }
 

@@ -119,7 +119,7 @@ public class Vehicle : MonoBehaviour
         PathDone();
     }
 
-    float mAngle = 0;
+    float tiltAngle = 0;
 
     #region PRESETS
     [SerializeField] protected float speed = 5;
@@ -236,11 +236,11 @@ public class Vehicle : MonoBehaviour
     {
         PathBegin();
 
-        var p = path[1].position;
+        var nextPoint = path[1].position;
         // The target keeps the vehicle's own height, so the turn is yaw only.
-        var targetRotation = Quaternion.LookRotation(new Vector3(p.x, transform.position.y, p.z) - transform.position);
+        var targetRotation = Quaternion.LookRotation(new Vector3(nextPoint.x, transform.position.y, nextPoint.z) - transform.position);
         Quaternion startRotation = transform.rotation;
-        float w = 0f;
+        float turnProgress = 0f;
 
         if (!FixedRotation)
         {
@@ -249,19 +249,19 @@ public class Vehicle : MonoBehaviour
             // was running, so it reads the new yaw as its baseline.
             ToggleTilt(false);
             yield return null;
-            transform.rotation = Quaternion.Euler(0, Mathf.LerpAngle(startRotation.eulerAngles.y, targetRotation.eulerAngles.y, w), 0);
+            transform.rotation = Quaternion.Euler(0, Mathf.LerpAngle(startRotation.eulerAngles.y, targetRotation.eulerAngles.y, turnProgress), 0);
 
             if (tiltEnabled)
             {
                 ToggleTilt(true);
             }
 
-            while (w != 1)
+            while (turnProgress != 1)
             {
                 yield return null;
                 // Advances 0.5 per second, so the turn toward the first leg takes about 2 s.
-                w = Mathf.Clamp01(w + Time.deltaTime * 0.5f);
-                transform.rotation = Quaternion.Euler(0, Mathf.LerpAngle(startRotation.eulerAngles.y, targetRotation.eulerAngles.y, w), 0);
+                turnProgress = Mathf.Clamp01(turnProgress + Time.deltaTime * 0.5f);
+                transform.rotation = Quaternion.Euler(0, Mathf.LerpAngle(startRotation.eulerAngles.y, targetRotation.eulerAngles.y, turnProgress), 0);
             }
         }
 
@@ -358,10 +358,10 @@ public class Vehicle : MonoBehaviour
     private static float SpringLerp(float from, float to, float strength, float deltaTime)
     {
         if (deltaTime > 1f) deltaTime = 1f;
-        int ms = Mathf.RoundToInt(deltaTime * 1000f);
+        int steps = Mathf.RoundToInt(deltaTime * 1000f);
         deltaTime = 0.001f * strength;
 
-        for (int i = 0; i < ms; ++i)
+        for (int i = 0; i < steps; ++i)
         {
             from = Mathf.Lerp(from, to, deltaTime);
         }
@@ -401,10 +401,10 @@ public class Vehicle : MonoBehaviour
             // the bank angle, which then springs back toward 0.
             float y = Mathf.DeltaAngle(transform.localRotation.eulerAngles.y, yRotation);
             yRotation = transform.localRotation.eulerAngles.y;
-            mAngle += y * tiltPower;
+            tiltAngle += y * tiltPower;
             // Slowly bring the angle back to 0
-            mAngle = SpringLerp(mAngle, 0f, 5f, Time.deltaTime);
-            tiltPivot.localRotation = Quaternion.Euler(0, 0, -mAngle);
+            tiltAngle = SpringLerp(tiltAngle, 0f, 5f, Time.deltaTime);
+            tiltPivot.localRotation = Quaternion.Euler(0, 0, -tiltAngle);
             yield return null;
         }
     }
