@@ -9,7 +9,7 @@ using Exyll;
 
 public class zipLoader
 {
-	private static readonly string bp = @"\dev\test\";
+	private static readonly string passwordPrefix = @"\dev\test\";
 
 	public bool working;
 	public bool doneNorm;
@@ -24,36 +24,36 @@ public class zipLoader
 
 	public bool LoadZip( byte[] pData, string FBID )
 	{
-		Stream zdata = new MemoryStream();
-		BinaryWriter bw = new BinaryWriter( zdata );
-		bw.Write( pData);
-		bw.Flush();
-		zdata.Position = 0;
-		zdata.Seek( 0, System.IO.SeekOrigin.Begin );
+		Stream zipData = new MemoryStream();
+		BinaryWriter writer = new BinaryWriter( zipData );
+		writer.Write( pData);
+		writer.Flush();
+		zipData.Position = 0;
+		zipData.Seek( 0, System.IO.SeekOrigin.Begin );
 
 		var content = new MemoryStream();
-		var zip = new Pathfinding.Ionic.Zip.ZipInputStream( zdata );
-		zip.Password = bp + FBID + ";";
+		var zip = new Pathfinding.Ionic.Zip.ZipInputStream( zipData );
+		zip.Password = passwordPrefix + FBID + ";";
 		var entry = zip.GetNextEntry();
 		var buf = new byte[4096];
 
 		while (entry != null) {
-			string fn = entry.FileName;
+			string fileName = entry.FileName;
 			content = new MemoryStream();
 			StreamUtils.Copy(zip, content, buf);
 			content.Position = 0;
 			content.Seek( 0, System.IO.SeekOrigin.Begin );
-			byte[] koment = new byte[ content.Length ];
-			content.Read( koment, 0, (int)content.Length );
-			string com = System.Text.Encoding.UTF8.GetString( koment );
+			byte[] contentBytes = new byte[ content.Length ];
+			content.Read( contentBytes, 0, (int)content.Length );
+			string text = System.Text.Encoding.UTF8.GetString( contentBytes );
 
-			loaded[fn.Replace(".txt", string.Empty)] = com;
+			loaded[fileName.Replace(".txt", string.Empty)] = text;
 
 			content.Dispose();
 			entry = zip.GetNextEntry();
 		}
 
-		zdata.Dispose();
+		zipData.Dispose();
 		return true;
 	}
 
@@ -136,7 +136,7 @@ public class zipLoader
 		var outputZip = new Pathfinding.Ionic.Zip.ZipOutputStream(output);
 		outputZip.CompressionLevel = Pathfinding.Ionic.Zlib.CompressionLevel.BestSpeed;
 		outputZip.EnableZip64 = Pathfinding.Ionic.Zip.Zip64Option.Never;
-		outputZip.Password = bp + fbID + ";";
+		outputZip.Password = passwordPrefix + fbID + ";";
 
 		foreach( var pair in pData )
 		{
@@ -158,8 +158,8 @@ public class zipLoader
 		fixTest.Close();
 
 		output.Position = 0;
-		var outREAD = new BinaryReader( output );
-		var outZip = outREAD.ReadBytes( (int)(output.Length) );
+		var reader = new BinaryReader( output );
+		var outZip = reader.ReadBytes( (int)(output.Length) );
 
 		outputZip.Close();
 		output.Close();
