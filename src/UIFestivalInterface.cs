@@ -21,10 +21,10 @@ public class UIFestivalInterface : UINeedQuestItem {
     static Action akh;
     private void StartFestival()
     {
-        ComponentJobQueueData sci = _festivalEntityBase.GetData<ComponentJobQueueData>();
+        ComponentJobQueueData queue = _festivalEntityBase.GetData<ComponentJobQueueData>();
         
         // Queues one job lasting festivalTime on the festival entity.
-        sci.AddJob(Player.Current.Quests.festivalTime);
+        queue.AddJob(Player.Current.Quests.festivalTime);
         Player.Current.Quests.StartFestival();
 
        

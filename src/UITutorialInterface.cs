@@ -381,10 +381,10 @@ public class UITutorialInterface : WindowBase {
         defaultMob = mob;
         offset = Vector3.up;
 
-        var col = mob.GetComponentInChildren<Collider>();
-        if (col == null) { return; }
+        var mobCollider = mob.GetComponentInChildren<Collider>();
+        if (mobCollider == null) { return; }
 
-        offset = col.bounds.min;
+        offset = mobCollider.bounds.min;
     }
 
     /// <summary>
@@ -452,9 +452,9 @@ public class UITutorialInterface : WindowBase {
 
         var transforms = newMob.GetComponentsInChildren<Transform>(true);
         newMob.layer = 5;
-        foreach (var transform1 in transforms) {
-            transform1.gameObject.layer = 5;
-            var spriteRenderer = transform1.GetComponent<SpriteRenderer>();
+        foreach (var child in transforms) {
+            child.gameObject.layer = 5;
+            var spriteRenderer = child.GetComponent<SpriteRenderer>();
             if (spriteRenderer != null) {
                 spriteRenderer.sortingLayerID = sortingLayerId;
             }

@@ -102,13 +102,13 @@ public class UiActiveQuestButton : GUIItem
     {
         var acts = _questActionsOrder.Acts;
 
-        foreach (var item in acts)
+        foreach (var act in acts)
         {
-            var objectives = item.GetObjectives();
+            var objectives = act.GetObjectives();
 
-            foreach (var item2 in objectives)
+            foreach (var objective in objectives)
             {
-                if (!item2.IsComplete)
+                if (!objective.IsComplete)
                 {
                     return false;
                 }
