@@ -80,51 +80,50 @@ namespace Mimenia.SDK.Road
                     // are its four edges.
                     if (rp.IsCross)
                     {
-                        foreach (RoadPoint pp in TheRoad.Instance.Points.Values)
+                        foreach (RoadPoint roadCell in TheRoad.Instance.Points.Values)
                         {
-                            if (pp.NodesContainPoint(rp))
+                            if (roadCell.NodesContainPoint(rp))
                             {
                                 // Only the first node under the path point is compared with the
                                 // road cell's edge nodes.
-                                GraphNode p = rp.GetPointNodes().First();
-                                int index = p.NodeIndex;
+                                int index = rp.GetPointNodes().First().NodeIndex;
 
-                                List<GraphNode> nodes = pp.GetPointNodes();
-                                if (pp.Type != RoadPointType.CrossLR)
+                                List<GraphNode> nodes = roadCell.GetPointNodes();
+                                if (roadCell.Type != RoadPointType.CrossLR)
                                 {
                                     if ((index == nodes[0].NodeIndex || index == nodes[1].NodeIndex ||
                                         index == nodes[2].NodeIndex) &&
-                                        !TheRoad.Instance.HavePoint(pp.Point + new Vector2(-TheRoad.Instance.CellWidth, 0)))
+                                        !TheRoad.Instance.HavePoint(roadCell.Point + new Vector2(-TheRoad.Instance.CellWidth, 0)))
                                     {
                                         rp.Type = RoadPointType.CrossRight;
                                         break;
                                     }
                                 }
-                                if (pp.Type != RoadPointType.CrossLR)
+                                if (roadCell.Type != RoadPointType.CrossLR)
                                 {
                                     if ((index == nodes[6].NodeIndex || index == nodes[7].NodeIndex ||
                                         index == nodes[8].NodeIndex) &&
-                                        !TheRoad.Instance.HavePoint(pp.Point + new Vector2(TheRoad.Instance.CellWidth, 0)))
+                                        !TheRoad.Instance.HavePoint(roadCell.Point + new Vector2(TheRoad.Instance.CellWidth, 0)))
                                     {
                                         rp.Type = RoadPointType.CrossLeft;
                                         break;
                                     }
                                 }
-                                if (pp.Type != RoadPointType.CrossTB)
+                                if (roadCell.Type != RoadPointType.CrossTB)
                                 {
                                     if ((index == nodes[0].NodeIndex || index == nodes[3].NodeIndex ||
                                         index == nodes[6].NodeIndex) &&
-                                        !TheRoad.Instance.HavePoint(pp.Point + new Vector2(0, -TheRoad.Instance.CellHeight)))
+                                        !TheRoad.Instance.HavePoint(roadCell.Point + new Vector2(0, -TheRoad.Instance.CellHeight)))
                                     {
                                         rp.Type = RoadPointType.CrossTop;
                                         break;
                                     }
                                 }
-                                if (pp.Type != RoadPointType.CrossTB)
+                                if (roadCell.Type != RoadPointType.CrossTB)
                                 {
                                     if ((index == nodes[2].NodeIndex || index == nodes[5].NodeIndex ||
                                         index == nodes[8].NodeIndex) &&
-                                        !TheRoad.Instance.HavePoint(pp.Point + new Vector2(0, TheRoad.Instance.CellHeight)))
+                                        !TheRoad.Instance.HavePoint(roadCell.Point + new Vector2(0, TheRoad.Instance.CellHeight)))
                                     {
                                         rp.Type = RoadPointType.CrossBottom;
                                         break;
@@ -148,10 +147,10 @@ namespace Mimenia.SDK.Road
 
         public void MapClickEdit(Vector2 worldPoint)
         {
-            RoadPoint _p = new RoadPoint(GameCamera.instance.ScreenPointToNavCoord(worldPoint), this);
-            if (_p.IsAvailible() && !HavePoint(_p.Point))
+            RoadPoint point = new RoadPoint(GameCamera.instance.ScreenPointToNavCoord(worldPoint), this);
+            if (point.IsAvailible() && !HavePoint(point.Point))
             {
-                CurrentPoint = _p;
+                CurrentPoint = point;
                 StartCoroutine(AutomaticBuild());
                 
             }
@@ -166,28 +165,28 @@ namespace Mimenia.SDK.Road
             Ray ray = GameCamera.instance.camera.MouseRay();
             RaycastHit hit;
             
-            bool cross = Physics.Raycast(ray, out hit, 500, (int)LayersManager.clickable); 
+            bool hitClickable = Physics.Raycast(ray, out hit, 500, LayersManager.clickable); 
             
-            if (!(cross && hit.transform == DeleteButton.bubbles[0].transform))
+            if (!(hitClickable && hit.transform == DeleteButton.bubbles[0].transform))
             {
                 DeleteButton.gameObject.SetActive(false);
             }
         }
 
-        void MapClick(Transform obj)
+        void MapClick(Transform clickedObject)
         {
             // Clicks count only for the current player and only while camera clicks are not
             // restricted.
             if (!Player.Active.IsCurrent()) return;
-            bool x = (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) == GameCamera.Restrictions.None;
-            if (!x) return;
+            bool clicksAllowed = (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) == GameCamera.Restrictions.None;
+            if (!clicksAllowed) return;
             
             Ray ray = GameCamera.instance.camera.MouseRay();
             RaycastHit hit;
 
-            bool cross = Physics.Raycast(ray, out hit, 500, (int) LayersManager.clickable); 
+            bool hitClickable = Physics.Raycast(ray, out hit, 500, LayersManager.clickable); 
             // Only a click on open map with no clickable object hit selects a path part.
-            if (obj == null && !cross)
+            if (clickedObject == null && !hitClickable)
             {
                 SelectRoadPart();
                 
@@ -234,7 +233,7 @@ namespace Mimenia.SDK.Road
             }
 
             Seeker seeker = gameObject.GetComponent<Seeker>() ?? gameObject.AddComponent<Seeker>();
-            seeker.StartPath(CurrentPoint.PointToWorld3D, endPoint.PointToWorld3D, (p) =>
+            seeker.StartPath(CurrentPoint.PointToWorld3D, endPoint.PointToWorld3D, (path) =>
             {
                 if (disabledNodes != null)
                 {
@@ -243,28 +242,27 @@ namespace Mimenia.SDK.Road
                         node.Walkable = true;
                     }
                 }
-                StartCoroutine(OnAfterPathFind(p));
+                StartCoroutine(OnAfterPathFind(path));
             });
         }
 
-        private IEnumerator OnAfterPathFind(Pathfinding.Path p)
+        private IEnumerator OnAfterPathFind(Pathfinding.Path path)
         {
             yield return null;
             // With no route found in edit mode, the clicked point is still placed on its own.
-            if (p.vectorPath.Count == 0 && EditMode)
+            if (path.vectorPath.Count == 0 && EditMode)
             {
-                p.vectorPath.Add(CurrentPoint.PointToWorld3D);
+                path.vectorPath.Add(CurrentPoint.PointToWorld3D);
             }
             
-            foreach (Vector3 v in p.vectorPath)
+            foreach (Vector3 v in path.vectorPath)
             {
                 RoadPoint point = new RoadPoint(v, this);
                 if (!HavePoint(point.Point) && point.IsAvailible())
                 {
-                    GraphNode n = point.GetPointNodes().First();
                     // A nonzero tag means the node is already marked by a road, so the new point
                     // becomes a crossing.
-                    if (n.Tag != 0)
+                    if (point.GetPointNodes().First().Tag != 0)
                     {
                         point.IsCross = true;
                     }
@@ -334,13 +332,12 @@ namespace Mimenia.SDK.Road
                 }
                 else
                 {
-                    List<GraphNode> nt = newPoint.GetPointNodes();
+                    List<GraphNode> nodes = newPoint.GetPointNodes();
                     // A point with no graph nodes under it, such as when no grid exists yet, is
                     // ignored.
-                    if (nt.Count == 0)
+                    if (nodes.Count == 0)
                         return;
-                    GraphNode n = nt.First();
-                    if (n.Tag != 0)
+                    if (nodes.First().Tag != 0)
                     {
                         newPoint.IsCross = true;
                     }
@@ -545,23 +542,23 @@ namespace Mimenia.SDK.Road
                 return false;
             foreach(RoadPoint roadPoint in TheRoad.Instance.Points.Values)
             {
-                string _a = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
-                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                string neighbourAddress = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
+                if (Points.ContainsKey(neighbourAddress) && !TheRoad.Instance.Points.Values.Any(road => road.NodesContainPoint(Points[neighbourAddress])))
                 {
                     return true;
                 }
-                _a = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
-                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                neighbourAddress = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
+                if (Points.ContainsKey(neighbourAddress) && !TheRoad.Instance.Points.Values.Any(road => road.NodesContainPoint(Points[neighbourAddress])))
                 {
                     return true;
                 }
-                _a = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
-                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                neighbourAddress = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
+                if (Points.ContainsKey(neighbourAddress) && !TheRoad.Instance.Points.Values.Any(road => road.NodesContainPoint(Points[neighbourAddress])))
                 {
                     return true;
                 }
-                _a = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
-                if (Points.ContainsKey(_a) && !TheRoad.Instance.Points.Values.Any(_r => _r.NodesContainPoint(Points[_a])))
+                neighbourAddress = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
+                if (Points.ContainsKey(neighbourAddress) && !TheRoad.Instance.Points.Values.Any(road => road.NodesContainPoint(Points[neighbourAddress])))
                 {
                     return true;
                 }
@@ -577,8 +574,8 @@ namespace Mimenia.SDK.Road
             
             // The candidates are all path points and the nine cells around each road cell, so a
             // route can end beside the road.
-            List<RoadPoint> _pt = new List<RoadPoint>();
-            _pt.AddRange(Points.Values);
+            List<RoadPoint> candidates = new List<RoadPoint>();
+            candidates.AddRange(Points.Values);
             if (TheRoad.Instance != null && TheRoad.Instance.Points != null)
             {
                 foreach (RoadPoint roadPoint in TheRoad.Instance.Points.Values)
@@ -589,7 +586,7 @@ namespace Mimenia.SDK.Road
                         {
                             Vector3 worldPoint = new Vector3(roadPoint.PointToWorld.x + x, 0,
                                 roadPoint.PointToWorld.y + y);
-                            _pt.Add(new RoadPoint(worldPoint, this));
+                            candidates.Add(new RoadPoint(worldPoint, this));
                         }
                     }
                 }
@@ -597,20 +594,20 @@ namespace Mimenia.SDK.Road
 
             // Bubble sort by distance to the given point, with the nearest first; the cost grows
             // with the square of the candidate count.
-            for (int i = 0; i < _pt.Count - 1; i++)
+            for (int i = 0; i < candidates.Count - 1; i++)
             {
-                for (int j = 0; j < _pt.Count - i - 1; j++)
+                for (int j = 0; j < candidates.Count - i - 1; j++)
                 {
-                    if (Vector2.Distance(_pt[j].Point, currentPoint.Point) >
-                        Vector2.Distance(_pt[j + 1].Point, currentPoint.Point))
+                    if (Vector2.Distance(candidates[j].Point, currentPoint.Point) >
+                        Vector2.Distance(candidates[j + 1].Point, currentPoint.Point))
                     {
-                        RoadPoint _t = _pt[j];
-                        _pt[j] = _pt[j + 1];
-                        _pt[j + 1] = _t;
+                        RoadPoint swapped = candidates[j];
+                        candidates[j] = candidates[j + 1];
+                        candidates[j + 1] = swapped;
                     }
                 }
             }
-            return _pt.ToArray();
+            return candidates.ToArray();
         }
 
         #endregion
@@ -622,11 +619,11 @@ namespace Mimenia.SDK.Road
         /// </summary>
         public override void SetTags(RoadPoint pPoint)
         {
-            List<GraphNode> n = pPoint.GetPointNodes();
-            if (n.Count == 1)
+            List<GraphNode> nodes = pPoint.GetPointNodes();
+            if (nodes.Count == 1)
             {
-                if (n[0].Tag != 2)
-                    n[0].Tag = 3;
+                if (nodes[0].Tag != 2)
+                    nodes[0].Tag = 3;
             }
         }
 
@@ -635,8 +632,8 @@ namespace Mimenia.SDK.Road
         /// </summary>
         protected override void DeleteTags(RoadPoint roadPoint)
         {            
-            List<GraphNode> n = roadPoint.GetPointNodes();
-            foreach (GraphNode graphNode in n)
+            List<GraphNode> nodes = roadPoint.GetPointNodes();
+            foreach (GraphNode graphNode in nodes)
             {
                 if (graphNode.Tag == 3)
                 {
@@ -652,13 +649,13 @@ namespace Mimenia.SDK.Road
         /// Removes path pieces under the new building, then tries from the entrance, and if that
         /// cell is blocked, from the first walkable one of the given nodes.
         /// </summary>
-        public IEnumerator BuildPathForHouse(List<GraphNode> disabledNodes, Vector3 entrace)
+        public IEnumerator BuildPathForHouse(List<GraphNode> disabledNodes, Vector3 entrance)
         {
             yield return null;
             // Удалить из старого пути узлы, которые закрываются новым зданием
             Delete(FindRoadInNodes(disabledNodes));
             // сделать попытку построить по входу
-            RoadPoint newPoint = new RoadPoint(entrace, this);
+            RoadPoint newPoint = new RoadPoint(entrance, this);
             // если не получается, то решить от любого проходимого узла
             if (!newPoint.IsAvailible())
             {
@@ -688,12 +685,12 @@ namespace Mimenia.SDK.Road
         /// </summary>
         public JsonObject Serialize(Player player)
         {
-            List<RoadPoint> rps = Points.Values.ToList();
+            List<RoadPoint> points = Points.Values.ToList();
             foreach (RoadPoint roadPoint in UnconfirmedPoints)
             {
-                rps.Remove(roadPoint);
+                points.Remove(roadPoint);
             }
-            return Serialize(rps.ToArray(), "pathPoints");
+            return Serialize(points.ToArray(), "pathPoints");
         }
 
         /// <summary>

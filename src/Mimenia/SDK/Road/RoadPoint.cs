@@ -34,35 +34,35 @@ namespace Mimenia.SDK.Road
             // Cells are counted from the road's local position, so rounding is relative to it.
             Vector2 road_local_pos = Road.transform.localPosition.xz();
 
-            float cellWidth = Road.CellWidth;
+            float cellSize = Road.CellWidth;
             Vector2 world_position = worldPoint.xz();
 
             // Steps k one cell at a time toward the point until it is within half a cell; with
             // width 2 and offset 0, x 4.9 gives k 2, so x becomes 4.
-            if ((world_position.x - road_local_pos.x) % cellWidth != 0)
+            if ((world_position.x - road_local_pos.x) % cellSize != 0)
             {
                 int k = 0;
-                while (Math.Abs(world_position.x - (road_local_pos.x + k * cellWidth)) > Road.CellWidth / 2)
+                while (Math.Abs(world_position.x - (road_local_pos.x + k * cellSize)) > Road.CellWidth / 2)
                 {
                     if (road_local_pos.x < world_position.x)
                         k += 1;
                     else
                         k -= 1;
                 }
-                world_position.x = road_local_pos.x + k * cellWidth;
+                world_position.x = road_local_pos.x + k * cellSize;
             }
-            cellWidth = Road.CellHeight;
-            if ((world_position.y - road_local_pos.y) % cellWidth != 0)
+            cellSize = Road.CellHeight;
+            if ((world_position.y - road_local_pos.y) % cellSize != 0)
             {
                 int k = 0;
-                while (Math.Abs(world_position.y - (road_local_pos.y + k * cellWidth)) > Road.CellHeight / 2)
+                while (Math.Abs(world_position.y - (road_local_pos.y + k * cellSize)) > Road.CellHeight / 2)
                 {
                     if (road_local_pos.y < world_position.y)
                         k += 1;
                     else
                         k -= 1;
                 }
-                world_position.y = road_local_pos.y + k * cellWidth;
+                world_position.y = road_local_pos.y + k * cellSize;
             }
 
             // Rounding to one decimal removes float drift, so the same cell always gives the same
@@ -104,9 +104,9 @@ namespace Mimenia.SDK.Road
 
         public bool IsAvailible()
         {
-            List<GraphNode> n = GetPointNodes();
+            List<GraphNode> pointNodes = GetPointNodes();
             bool result = true;
-            foreach (GraphNode graphNode in n)
+            foreach (GraphNode graphNode in pointNodes)
             {
                 // An untagged node that holds a map object or is outside any area cannot take a
                 // path.

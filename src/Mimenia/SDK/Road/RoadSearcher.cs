@@ -76,7 +76,7 @@ namespace Mimenia.SDK.Road
         public List<RoadPoint> FindPath(RoadPoint startPoint)
         {
             var queue = new List<RoadNode>();
-            var clossed = new List<RoadNode>();
+            var closed = new List<RoadNode>();
             var firstNode = new RoadNode()
             {
                 RoadPoint = startPoint,
@@ -112,36 +112,36 @@ namespace Mimenia.SDK.Road
                 else
                 {
                     queue.Remove(bestNode);
-                    clossed.Add(bestNode);
+                    closed.Add(bestNode);
                     // Caps the search at 100 expanded cells so a far or unreachable end point
                     // cannot stall the frame.
-                    if (clossed.Count > 100)
+                    if (closed.Count > 100)
                     {
                         Debug.Log("too long way for me");
                         return new List<RoadPoint>();
                     }
                     foreach (var neibour in GetNeibours(bestNode))
                     {
-                        bool closse = false;
-                        foreach (var closeNode in clossed)
+                        bool isClosed = false;
+                        foreach (var closeNode in closed)
                         {
                             if (closeNode.RoadPoint.Point == neibour.RoadPoint.Point)
                             {
-                                closse = true;
+                                isClosed = true;
                                 break;
                             }
                         }
-                        if (!closse)
+                        if (!isClosed)
                         {
-                            RoadNode _node = null;
+                            RoadNode queuedNode = null;
                             foreach (var item in queue)
                             {
                                 if (item.RoadPoint.Point == neibour.RoadPoint.Point)
                                 {
-                                    _node = item;
+                                    queuedNode = item;
                                 }
                             }
-                            if (_node == null)
+                            if (queuedNode == null)
                             {
                                 queue.Add(neibour);
                             }
@@ -149,10 +149,10 @@ namespace Mimenia.SDK.Road
                             {
                                 // A shorter route to a queued cell re-parents it; LengthToEnd
                                 // stays the same because the cell does not change.
-                                if(_node.LengthFromStart>neibour.LengthFromStart)
+                                if(queuedNode.LengthFromStart>neibour.LengthFromStart)
                                 {
-                                    _node.CameFrom = bestNode;
-                                    _node.LengthFromStart = neibour.LengthFromStart;
+                                    queuedNode.CameFrom = bestNode;
+                                    queuedNode.LengthFromStart = neibour.LengthFromStart;
                                 }
                             }
                         }

@@ -31,24 +31,24 @@ namespace Mimenia.SDK.Road
                 var endpoints = new List<RoadPoint>();
                 foreach (var item in Points.Values)
                 {
-                    int j = 0;
+                    int neighbourCount = 0;
                     if(HavePoint(item.Point + new Vector2(CellWidth, 0)))
                     {
-                        j++;
+                        neighbourCount++;
                     }
                     if (HavePoint(item.Point + new Vector2(-CellWidth, 0)))
                     {
-                        j++;
+                        neighbourCount++;
                     }
                     if (HavePoint(item.Point + new Vector2(0, -CellHeight)))
                     {
-                        j++;
+                        neighbourCount++;
                     }
                     if (HavePoint(item.Point + new Vector2(0, CellHeight)))
                     {
-                        j++;
+                        neighbourCount++;
                     }
-                    if (j == 1)
+                    if (neighbourCount == 1)
                         endpoints.Add(item);
                 }
                 return endpoints;
@@ -86,28 +86,28 @@ namespace Mimenia.SDK.Road
             Ray ray = GameCamera.instance.camera.MouseRay();
             RaycastHit hit;
             // Hides the delete bubble on any click that does not land on its own button.
-            if (!Physics.Raycast(ray, out hit, 500, (int)LayersManager.clickable)
+            if (!Physics.Raycast(ray, out hit, 500, LayersManager.clickable)
                 || hit.transform != DeleteButton.bubbles[0].transform)
             {
                 DeleteButton.gameObject.SetActive(false);
             }
         }
 
-        void MapClick(Transform obj)
+        void MapClick(Transform clickedObject)
         {
             if(!Player.Active.IsCurrent())
             {
                 return;
             }
             // Clicks are ignored while the camera restricts them.
-            bool cameraRest = (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) == 0;
-            if (!cameraRest)
+            bool clicksAllowed = (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) == 0;
+            if (!clicksAllowed)
                 return;
             Ray ray = GameCamera.instance.camera.MouseRay();
             RaycastHit hit;
             // Only a click on empty ground, with nothing clickable under the cursor, selects a
             // road part.
-            if ((obj == null) && !Physics.Raycast(ray, out hit, 500, (int)LayersManager.clickable))
+            if ((clickedObject == null) && !Physics.Raycast(ray, out hit, 500, LayersManager.clickable))
             {
                 if (AddOnTap)
                 {
