@@ -379,8 +379,6 @@ namespace Mimenia.SDK.Road
     /// </summary>
     public virtual void CancelChanges()
     {
-      RoadPoint[] points = new RoadPoint[Points.Count];
-      Points.Values.CopyTo(points, 0);
       foreach (RoadPoint point in UnconfirmedPoints)
       {
         Points.Remove(PointAddress(point.Point));
@@ -522,24 +520,17 @@ namespace Mimenia.SDK.Road
     protected JsonObject Serialize(RoadPoint[] points, string key)
     {
       JsonArray array = new JsonArray(points.Length);
-      int i = 0;
       foreach (var point in points)
       {
-        var pos = new float[]
-        {
-          point.Point.x, point.Point.y
-        };
-
         JsonArray data = new JsonArray
         {
-          pos[0],
-          pos[1],
+          point.Point.x,
+          point.Point.y,
           point.IsCross,
           point.NotDeleted
         };
 
         array.Add(data);
-        i++;
       }
 
       JsonObject serializedObject = new JsonObject();
@@ -569,15 +560,15 @@ namespace Mimenia.SDK.Road
 
           float x = point[0].Cast(0f);
           float y = point[1].Cast(0f);
-          var p = new RoadPoint(new Vector2(x, y), this);
-          p.IsCross = point[2].Cast(false);
+          var roadPoint = new RoadPoint(new Vector2(x, y), this);
+          roadPoint.IsCross = point[2].Cast(false);
 
           if (point.Count > 3)
           {
-            p.NotDeleted = point[3].Cast(false);
+            roadPoint.NotDeleted = point[3].Cast(false);
           }
 
-          AddPoint(p);
+          AddPoint(roadPoint);
         }
 
         // Points that match an InitPoints entry take its type and NotDeleted flag over the saved
