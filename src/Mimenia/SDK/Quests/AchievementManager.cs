@@ -138,9 +138,9 @@ namespace Mimenia.SDK.Quests
 					break;
 				case AchievementType.Destroy:
 					Func<EntityCollectable,  bool, bool> destroyed = null;
-					destroyed = (c, b) => {
+					destroyed = (collectable, forced) => {
 						// Always returns true so this handler never vetoes the collect.
-						if (!achievementData.entitiesIds.Contains(c.EntityData.id)) return true;
+						if (!achievementData.entitiesIds.Contains(collectable.EntityData.id)) return true;
 						var result = achievementData.SubmitProgress();
 						if (result && Player.Current.level >= appearLevel)
 							Notification();
@@ -159,12 +159,12 @@ namespace Mimenia.SDK.Quests
 			if (achievementBuilding.Entity is EntityRepairable && !(achievementBuilding.Entity as EntityRepairable).IsRepaired) return;
 			var next = -1;
 			for (var i = 0; i < Achivements.Count; i++) {
-				var achiv = Achivements[i];
-				if (achiv.RewardDone) continue;
-				if (!achiv.done) continue;
+				var achievement = Achivements[i];
+				if (achievement.RewardDone) continue;
+				if (!achievement.done) continue;
 				// Picks the highest tier among achievements that are done but not yet fully
 				// rewarded; that tier indexes the icon array.
-				next = Mathf.Max(next, achiv.level);
+				next = Mathf.Max(next, achievement.level);
 			}
 			if (next > -1) {
 				Bubbles.Hide(achievementBuilding.BubbleNode);
@@ -284,18 +284,18 @@ namespace Mimenia.SDK.Quests
 		/// shifts the ratio by 1 or 5.
 		/// </summary>
 		public static int compare(Achievement x, Achievement y) {
-			var xx = (float) x.progress / (float) x.maxProgress;
+			var xRank = (float) x.progress / x.maxProgress;
 			if (x.done)
-				xx += 1;
+				xRank += 1;
 			if (x.RewardDone)
-				xx -= 5;
-			var yy = (float) y.progress / (float) y.maxProgress;
+				xRank -= 5;
+			var yRank = (float) y.progress / y.maxProgress;
 			if (y.done)
-				yy += 1;
+				yRank += 1;
 			if (y.RewardDone)
-				yy -= 5;
-			if (xx > yy) return -1;
-			if (xx < yy) return 1;
+				yRank -= 5;
+			if (xRank > yRank) return -1;
+			if (xRank < yRank) return 1;
 			return 0;
 		}
 
