@@ -93,8 +93,8 @@ namespace Mimenia.SDK.Tutorial
             return result;
         }
 
-        private void OnTutorial(Tutorial _tutorial, int _i) {
-            if (_tutorial == Target && CheckCondition(_i))
+        private void OnTutorial(Tutorial _tutorial, int _playCount) {
+            if (_tutorial == Target && CheckCondition(_playCount))
                 Complete();
         }
         

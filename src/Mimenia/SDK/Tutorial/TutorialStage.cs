@@ -121,8 +121,8 @@ namespace Mimenia.SDK.Tutorial {
 		protected virtual string Autoname() {
 			// Reads the most derived constant Name through FlattenHierarchy. "Misc/Arrow" gives
 			// "Arrow".
-			var s = GetType().GetStaticFieldValue<string>("Name", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).Split('/');
-			return s[s.Length - 1];
+			var nameParts = GetType().GetStaticFieldValue<string>("Name", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).Split('/');
+			return nameParts[nameParts.Length - 1];
 		}
 
 		public new string name {

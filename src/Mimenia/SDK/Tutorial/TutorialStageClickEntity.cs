@@ -62,13 +62,13 @@ namespace Mimenia.SDK.Tutorial
             SubscribedTo = null;
         }
 
-        private bool OnFirstSelect(bool _b) {
+        private bool OnFirstSelect(bool _isMine) {
             Complete();
             // Passes the value through unchanged so the selection is handled as usual.
-            return _b;
+            return _isMine;
         }
         
-        private void OnSelect(bool _b) {
+        private void OnSelect(bool _isMine) {
             Complete();
         }
     }
