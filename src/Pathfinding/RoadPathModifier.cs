@@ -21,9 +21,7 @@ namespace Pathfinding
     {
       get
       {
-        ModifierData retval = ModifierData.VectorPath | ModifierData.StrictVectorPath;
-
-        return retval;
+        return ModifierData.VectorPath | ModifierData.StrictVectorPath;
       }
     }
 
@@ -37,14 +35,13 @@ namespace Pathfinding
         return;
       }
 
-      List<Vector3> path1 = null;
-      path1 = OffsetPath(p.vectorPath);
+      List<Vector3> offsetPath = OffsetPath(p.vectorPath);
 
       // The original list goes back to the pool only once it has been replaced.
-      if (path1 != p.vectorPath)
+      if (offsetPath != p.vectorPath)
       {
         Pathfinding.Util.ListPool<Vector3>.Release(p.vectorPath);
-        p.vectorPath = path1;
+        p.vectorPath = offsetPath;
       }
     }
 
@@ -54,11 +51,11 @@ namespace Pathfinding
     /// </summary>
     public List<Vector3> OffsetPath(List<Vector3> path)
     {
-      List<Vector3> path2 = Pathfinding.Util.ListPool<Vector3>.Claim();
+      List<Vector3> result = Pathfinding.Util.ListPool<Vector3>.Claim();
 
       // The first point is added unshifted and then again shifted, so the result is one point
       // longer than the input.
-      path2.Add(path[0]);
+      result.Add(path[0]);
 
       for (int i = 0; i < path.Count; i++)
       {
@@ -73,37 +70,37 @@ namespace Pathfinding
           dir = path[i] - path[i - 1];
         }
 
-        Vector3 dir1;
+        Vector3 aheadDir;
 
         if (i == 0)
         {
-          dir1= path.GetClamped(i + 1) - path.GetClamped(i);
+          aheadDir= path.GetClamped(i + 1) - path.GetClamped(i);
         }
         else
         {
           // Blends the direction ahead, 70% on the adjacent span and 30% on the span two ahead, to
           // smooth corners.
-          dir1 = (path.GetClamped(i + 2) - path.GetClamped(i)) * 0.3f
+          aheadDir = (path.GetClamped(i + 2) - path.GetClamped(i)) * 0.3f
                      + ((path.GetClamped(i + 1) - path.GetClamped(i - 1)) * 0.7f);
         }
         dir.Normalize();
-        dir1.Normalize();
+        aheadDir.Normalize();
         Vector3 normalFromDirection = new Vector3(dir.z, 0, -dir.x);
         // Shrinks the offset on turns: outward bends scale it by 3 and inward bends by 2, and
         // either can make it negative.
-        float fac = 1 - Mathf.Max(Vector3.Dot(normalFromDirection, dir1),0)*3
-                         - Mathf.Min(Vector3.Dot(normalFromDirection, dir1),0)*2;
+        float factor = 1 - Mathf.Max(Vector3.Dot(normalFromDirection, aheadDir),0)*3
+                         - Mathf.Min(Vector3.Dot(normalFromDirection, aheadDir),0)*2;
         dir =
-          (new Vector3(dir1.z,0,-dir1.x) // normal
+          (new Vector3(aheadDir.z,0,-aheadDir.x) // normal
           * Offset
-          * fac)
+          * factor)
         + AbsoluteOffsetX*Mathf.Abs(Vector3.Dot(dir, Vector3.right))
         + AbsoluteOffsetZ*Mathf.Abs(Vector3.Dot(dir, Vector3.forward));
 
-        path2.Add(path[i] + dir);
+        result.Add(path[i] + dir);
       }
 
-      return path2;
+      return result;
     }
   }
 }
