@@ -16,7 +16,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 5: windows and dialogs of the start's scene, through the game's own classes.
+	/// Windows and dialogs of the start's scene, through the game's own classes.
 	/// </summary>
 	[Collection("Engine")]
 	public class GuiTests : IDisposable
