@@ -111,13 +111,11 @@ namespace Mimenia.SDK.Quests
 		void SetupAchievement(Achievement achievementData) {
 			switch (achievementData.actionType) {
 				case AchievementType.Collect:
-					PlayerItemsHandler getResource = null;
 					// Ignores removals (count <= 0) and items outside itemIds.
-					getResource = (id, count, _statisticTag) => {
+					PlayerItemsHandler getResource = (id, count, _statisticTag) => {
 						if (count <= 0) return;
 						if (!achievementData.itemIds.Contains(id)) return;
-						var result = achievementData.SubmitProgress(count);
-						if (result && Player.Current.level >= appearLevel)
+						if (achievementData.SubmitProgress(count) && Player.Current.level >= appearLevel)
 							Notification();
 					};
 					// Remove-then-add keeps at most one copy of this delegate, but each call
@@ -126,23 +124,19 @@ namespace Mimenia.SDK.Quests
 					Player.Current.Items.ItemsUpdatedEvent += getResource;
 					break;
 				case AchievementType.Fulfill:
-					Action<QuestType> fulfilled = null;
-					fulfilled = questType => {
+					Action<QuestType> fulfilled = questType => {
 						if (achievementData.questTypeNeeded != questType) return;
-						var result = achievementData.SubmitProgress();
-						if (result && Player.Current.level >= appearLevel)
+						if (achievementData.SubmitProgress() && Player.Current.level >= appearLevel)
 							Notification();
 					};
 					QuestManagerBasic.OnCompleteQuestType -= fulfilled;
 					QuestManagerBasic.OnCompleteQuestType += fulfilled;
 					break;
 				case AchievementType.Destroy:
-					Func<EntityCollectable,  bool, bool> destroyed = null;
-					destroyed = (collectable, forced) => {
+					Func<EntityCollectable,  bool, bool> destroyed = (collectable, forced) => {
 						// Always returns true so this handler never vetoes the collect.
 						if (!achievementData.entitiesIds.Contains(collectable.EntityData.id)) return true;
-						var result = achievementData.SubmitProgress();
-						if (result && Player.Current.level >= appearLevel)
+						if (achievementData.SubmitProgress() && Player.Current.level >= appearLevel)
 							Notification();
 						return true;
 					};
