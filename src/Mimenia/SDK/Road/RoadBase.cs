@@ -413,9 +413,9 @@ namespace Mimenia.SDK.Road
       // The mesh is created once and then reused, and cleared on each rebuild.
       if (_mesh == null)
       {
-        var mf = GetComponent<MeshFilter>();
-        mf.sharedMesh = new Mesh();
-        _mesh = mf.sharedMesh;
+        var meshFilter = GetComponent<MeshFilter>();
+        meshFilter.sharedMesh = new Mesh();
+        _mesh = meshFilter.sharedMesh;
       }
 
       _mesh.Clear();

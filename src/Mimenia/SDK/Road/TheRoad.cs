@@ -172,16 +172,16 @@ namespace Mimenia.SDK.Road
         /// </summary>
         public static RoadPoint GetNearestRoad(Vector3 _point)
         {
-            var p = _point.xz();
+            var flatPoint = _point.xz();
             RoadPoint road = null;
-            float dist = float.MaxValue;
+            float nearestSqrDistance = float.MaxValue;
             foreach (var item in Instance.Points.Values)
             {
-                var d = (item.PointToWorld - p).sqrMagnitude;
-                if (d < dist)
+                var sqrDistance = (item.PointToWorld - flatPoint).sqrMagnitude;
+                if (sqrDistance < nearestSqrDistance)
                 {
                     road = item;
-                    dist = d;
+                    nearestSqrDistance = sqrDistance;
                 }
             }
             return road;
