@@ -360,11 +360,11 @@ namespace Mimenia.SDK
 			// types, which are created only if they are already present.
 			Serializers = ScriptInfo.Get(typeof(PlayerStored), false).Subtypes;
 			SerializersForced = new List<Type>(Serializers);
-			for (int num = SerializersForced.Count - 1; num >= 0; num--)
+			for (int i = SerializersForced.Count - 1; i >= 0; i--)
 			{
-				if (typeof(PlayerStoredOptional).IsAssignableFrom(SerializersForced[num]))
+				if (typeof(PlayerStoredOptional).IsAssignableFrom(SerializersForced[i]))
 				{
-					SerializersForced.RemoveAt(num);
+					SerializersForced.RemoveAt(i);
 				}
 			}
 			Player.CanSave += OnCanSave;
@@ -414,15 +414,15 @@ namespace Mimenia.SDK
 
 		private void CheckComponents()
 		{
-			// num is decremented after a removal because RemoveComponent shrinks Components, and
+			// i is decremented after a removal because RemoveComponent shrinks Components, and
 			// the next element has shifted into the current index.
-			for (int num = 0; num < Components.Count; num++)
+			for (int i = 0; i < Components.Count; i++)
 			{
-				Type type = Components[num].GetType();
+				Type type = Components[i].GetType();
 				if (!Serializers.Contains(type))
 				{
 					RemoveComponent(type);
-					num--;
+					i--;
 				}
 			}
 			foreach (Type item in SerializersForced)
@@ -465,8 +465,8 @@ namespace Mimenia.SDK
 			{
 				return null;
 			}
-			string staticFieldValue = _type.GetStaticFieldValue<string>("NameFull", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
-			Transform folder = GetFolder(staticFieldValue);
+			string nameFull = _type.GetStaticFieldValue<string>("NameFull", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
+			Transform folder = GetFolder(nameFull);
 			// Reuses a component that already exists on the folder object, so repeated validation
 			// does not add duplicates.
 			PlayerStored playerStored = (PlayerStored)(((Component)folder).gameObject.GetComponent(_type) ?? ((Component)folder).gameObject.AddComponent(_type));
@@ -491,17 +491,17 @@ namespace Mimenia.SDK
 
 		public static Player Create()
 		{
-			Player component;
+			Player player;
 			if (Current == null || Current.PlayerPrefab == null)
 			{
-				component = new GameObject().AddComponent<Player>();
+				player = new GameObject().AddComponent<Player>();
 			}
 			else
 			{
-				component = UnityEngine.Object.Instantiate(Current.PlayerPrefab).GetComponent<Player>();
+				player = UnityEngine.Object.Instantiate(Current.PlayerPrefab).GetComponent<Player>();
 			}
-			component.Transform.SetParent(Group);
-			return component;
+			player.Transform.SetParent(Group);
+			return player;
 		}
 
 		private void Awake()
@@ -669,19 +669,19 @@ namespace Mimenia.SDK
 			};
 			WWW www = new WWW(req, ServerDataTransfer.makeRequest(mode, args));
 			yield return www;
-			string[] array2 = www.text.Split(':');
-			int result;
-			int result2;
-			int result3;
-			if (array2.Length > 2 && int.TryParse(array2[0], out result) && int.TryParse(array2[1], out result2) && int.TryParse(array2[2], out result3))
+			string[] parts = www.text.Split(':');
+			int serverSeconds;
+			int saveSeconds;
+			int level;
+			if (parts.Length > 2 && int.TryParse(parts[0], out serverSeconds) && int.TryParse(parts[1], out saveSeconds) && int.TryParse(parts[2], out level))
 			{
 				// The values are Unix seconds: server time, save time and level, separated by ':'.
 				// The save time is shifted by the local-minus-server clock difference so it can be
 				// compared with DateTime.Now.
-				DateTime serverTime = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(result);
-				DateTime saveTime = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(result2);
+				DateTime serverTime = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(serverSeconds);
+				DateTime saveTime = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(saveSeconds);
 				CloudInfo cloudInfo = new CloudInfo();
-				cloudInfo.Level = result3;
+				cloudInfo.Level = level;
 				cloudInfo.SaveTime = saveTime + (DateTime.Now - serverTime);
 				Extensions.Execute(_onComplete, cloudInfo);
 				yield break;
@@ -733,17 +733,17 @@ namespace Mimenia.SDK
 			Extensions.Execute(Player.OnBeforeLoad, this, firstLoad);
 			yield return null;
 			IsNewProfile = !gotProfile;
-			string orDefault = _data.GetOrDefault("lvl", null);
-			_level = ((!string.IsNullOrEmpty(orDefault)) ? int.Parse(orDefault) : LevelDefault);
-			orDefault = _data.GetOrDefault("time", null);
-			if (!string.IsNullOrEmpty(orDefault))
+			string value = _data.GetOrDefault("lvl", null);
+			_level = ((!string.IsNullOrEmpty(value)) ? int.Parse(value) : LevelDefault);
+			value = _data.GetOrDefault("time", null);
+			if (!string.IsNullOrEmpty(value))
 			{
-				Clocks.totalTimeInGame = long.Parse(orDefault);
+				Clocks.totalTimeInGame = long.Parse(value);
 			}
-			orDefault = _data.GetOrDefault("ver", null);
-			if (!string.IsNullOrEmpty(orDefault))
+			value = _data.GetOrDefault("ver", null);
+			if (!string.IsNullOrEmpty(value))
 			{
-				VersionLoaded = new GameVersion(orDefault);
+				VersionLoaded = new GameVersion(value);
 			}
 			else
 			{
@@ -751,37 +751,37 @@ namespace Mimenia.SDK
 				// handling runs for it.
 				VersionLoaded = ((gotProfile && _userID == null) ? new GameVersion(1, 0) : VersionCurrent);
 			}
-			orDefault = _data.GetOrDefault("imei", null);
-			_IMEI = ((!string.IsNullOrEmpty(orDefault)) ? orDefault : null);
-			orDefault = _data.GetOrDefault("last", null);
+			value = _data.GetOrDefault("imei", null);
+			_IMEI = ((!string.IsNullOrEmpty(value)) ? value : null);
+			value = _data.GetOrDefault("last", null);
 			LastSaveUpdated = DateTime.Now;
-			if (!string.IsNullOrEmpty(orDefault))
+			if (!string.IsNullOrEmpty(value))
 			{
-				LastSave = DateTime.FromBinary(orDefault.Cast(DateTime.Now.ToBinary()));
-				float num3;
+				LastSave = DateTime.FromBinary(value.Cast(DateTime.Now.ToBinary()));
+				float daysSinceSave;
 				try
 				{
 					// Days since the 05:00 boundary that governs LastSave. Example: a save at
 					// 23:00 on the 1st counts from 05:00 on the 1st, so at 06:00 on the 2nd the
 					// value is 1.04. That gives IsDateChanged true, IsDaily true and
 					// OfflineDaysCount 1.
-					num3 = (float)(LastSaveUpdated - new DateTime(LastSave.Year, LastSave.Month, LastSave.Day, 5, 0, 0) + new TimeSpan((LastSave.Hour >= 5) ? 0 : 1, 0, 0, 0)).TotalDays;
+					daysSinceSave = (float)(LastSaveUpdated - new DateTime(LastSave.Year, LastSave.Month, LastSave.Day, 5, 0, 0) + new TimeSpan((LastSave.Hour >= 5) ? 0 : 1, 0, 0, 0)).TotalDays;
 				}
 				catch (Exception ex)
 				{
 					Debug.LogError("Date Parse Error! " + ex);
 					// The fallback of 1.1 counts as one day changed and still daily, with one
 					// offline day.
-					num3 = 1.1f;
+					daysSinceSave = 1.1f;
 				}
-				IsDateChanged = num3 >= 1f;
+				IsDateChanged = daysSinceSave >= 1f;
 				// Below 2 means the player returned within one boundary of the last save, which
 				// keeps the daily streak.
-				IsDaily = num3 < 2f;
-				OfflineDaysCount = Mathf.FloorToInt(num3);
+				IsDaily = daysSinceSave < 2f;
+				OfflineDaysCount = Mathf.FloorToInt(daysSinceSave);
 				// A negative value means the stored save time lies after now. This is only logged,
 				// and only for the local profile.
-				if (num3 < 0f && _userID == null)
+				if (daysSinceSave < 0f && _userID == null)
 				{
 					Debug.LogError("Clock is going backward. Probably a cheater");
 				}
@@ -801,10 +801,10 @@ namespace Mimenia.SDK
 			{
 				string nameShort = Components[i].GetNameShort();
 				JsonObject jsonObject = null;
-				orDefault = ServerDataTransfer.getCachedString(saveKey, nameShort);
-				if (!string.IsNullOrEmpty(orDefault))
+				value = ServerDataTransfer.getCachedString(saveKey, nameShort);
+				if (!string.IsNullOrEmpty(value))
 				{
-					jsonObject = JsonObject.FromJson(orDefault);
+					jsonObject = JsonObject.FromJson(value);
 				}
 				parsedProfile[i] = jsonObject;
 			}
@@ -817,42 +817,42 @@ namespace Mimenia.SDK
 				{
 					playerStored.BeforeDeserialize(parsedProfile[i]);
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					string text = "BeforeDeserialization error for component " + playerStored.GetNameFull() + ": ";
+					string errorPrefix = "BeforeDeserialization error for component " + playerStored.GetNameFull() + ": ";
 					try
 					{
-						errorMessages = errorMessages + text + ex2 + "\n";
+						errorMessages = errorMessages + errorPrefix + ex + "\n";
 					}
 					catch
 					{
-						Debug.LogError(text + "Failed to read error message");
+						Debug.LogError(errorPrefix + "Failed to read error message");
 					}
 				}
 			}
 			foreach (PlayerStored component in Components)
 			{
-				JsonObject jsonObject2 = null;
-				string nameShort2 = component.GetNameShort();
-				orDefault = _data.GetOrDefault(nameShort2, null);
-				if (!string.IsNullOrEmpty(orDefault))
+				JsonObject jsonObject = null;
+				string nameShort = component.GetNameShort();
+				value = _data.GetOrDefault(nameShort, null);
+				if (!string.IsNullOrEmpty(value))
 				{
-					jsonObject2 = JsonObject.FromJson(orDefault);
+					jsonObject = JsonObject.FromJson(value);
 				}
 				try
 				{
-					component.Deserialize(jsonObject2);
+					component.Deserialize(jsonObject);
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
-					string text2 = "Deserialization error for component " + component.GetNameFull() + ": ";
+					string errorPrefix = "Deserialization error for component " + component.GetNameFull() + ": ";
 					try
 					{
-						errorMessages = errorMessages + text2 + ex3 + "\n";
+						errorMessages = errorMessages + errorPrefix + ex + "\n";
 					}
 					catch
 					{
-						Debug.LogError(text2 + "Failed to read error message");
+						Debug.LogError(errorPrefix + "Failed to read error message");
 					}
 				}
 			}
@@ -898,15 +898,15 @@ namespace Mimenia.SDK
 			yield return null;
 			if (firstLoad)
 			{
-				int num;
+				int slot;
 				// Shifts slot 1 into slot 2, then slot 0 into slot 1, so the previous saves move
 				// down one place. Slot 0 is left for the next Save. The order is descending so
 				// that no slot is overwritten before it has been copied.
-				for (num = 1; num >= 0; num--)
+				for (slot = 1; slot >= 0; slot--)
 				{
-					if (PlayerPrefs.HasKey("data_" + num))
+					if (PlayerPrefs.HasKey("data_" + slot))
 					{
-						PlayerPrefs.SetString("data_" + (num + 1), PlayerPrefs.GetString("data_" + num));
+						PlayerPrefs.SetString("data_" + (slot + 1), PlayerPrefs.GetString("data_" + slot));
 					}
 				}
 				PlayerPrefs.Save();
@@ -914,15 +914,15 @@ namespace Mimenia.SDK
 				if (gotProfile && SocialManager.player != null && !string.IsNullOrEmpty(SocialManager.player.id))
 				{
 					string uIServer = ServerDataTransfer.UIDatServer;
-					Dictionary<string, string> _param2 = new Dictionary<string, string>(param);
-					MessageArgs _args2 = new MessageArgs
+					Dictionary<string, string> saveParams = new Dictionary<string, string>(param);
+					MessageArgs saveArgs = new MessageArgs
 					{
 						{
 							StoreParamName.Mode,
 							ServerDataTransfer.UIDatServer
 						}
 					};
-					StartCoroutine(ServerDataTransfer.SaveDataOnServer(uIServer, _param2, _args2));
+					StartCoroutine(ServerDataTransfer.SaveDataOnServer(uIServer, saveParams, saveArgs));
 				}
 			}
 		}
@@ -942,11 +942,11 @@ namespace Mimenia.SDK
 			}
 			if (_userID == null)
 			{
-				int num;
+				int slot;
 				// A profile exists if any of the SavesCount (3) slots exists.
-				for (num = 0; num < 3; num++)
+				for (slot = 0; slot < 3; slot++)
 				{
-					if (PlayerPrefs.HasKey("data_" + num))
+					if (PlayerPrefs.HasKey("data_" + slot))
 					{
 						gotProfile = true;
 						break;
@@ -954,15 +954,15 @@ namespace Mimenia.SDK
 				}
 				if (gotProfile)
 				{
-					int num2;
+					int loadSlot;
 					// Tries slot 0 first, then the older backups, and stops at the first slot that
 					// loads.
-					for (num2 = 0; num2 < 3; num2++)
+					for (loadSlot = 0; loadSlot < 3; loadSlot++)
 					{
 						bool dataFromPref;
 						try
 						{
-							dataFromPref = ServerDataTransfer.getDataFromPref("CityBuilderFile", "data_" + num2, string.Empty);
+							dataFromPref = ServerDataTransfer.getDataFromPref("CityBuilderFile", "data_" + loadSlot, string.Empty);
 						}
 						catch (Exception ex)
 						{
@@ -973,7 +973,7 @@ namespace Mimenia.SDK
 						{
 							break;
 						}
-						Debug.LogError("Failed to load Profile #" + num2);
+						Debug.LogError("Failed to load Profile #" + loadSlot);
 					}
 				}
 			}
@@ -992,11 +992,11 @@ namespace Mimenia.SDK
 					}
 					ret = loadRoutine.Current;
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					Debug.LogError("Error loading: " + ex2 + "\n" + ex2.StackTrace);
+					Debug.LogError("Error loading: " + ex + "\n" + ex.StackTrace);
 					Loaded = false;
-					ShowReportDialog(ex2 + "\n" + ex2.StackTrace, _useBackup: true);
+					ShowReportDialog(ex + "\n" + ex.StackTrace, _useBackup: true);
 					break;
 				}
 				yield return ret;
@@ -1021,7 +1021,7 @@ namespace Mimenia.SDK
 				// Rotates the slots forward: 1 becomes 0, 2 becomes 1, and the old slot 0 moves to
 				// slot 2. The next load therefore tries the older save first, and the failing save
 				// is kept last.
-				string @string = PlayerPrefs.GetString("data_0");
+				string newestSave = PlayerPrefs.GetString("data_0");
 				for (int i = 1; i < 3; i++)
 				{
 					if (PlayerPrefs.HasKey("data_" + i))
@@ -1029,7 +1029,7 @@ namespace Mimenia.SDK
 						PlayerPrefs.SetString("data_" + (i - 1), PlayerPrefs.GetString("data_" + i));
 					}
 				}
-				PlayerPrefs.SetString("data_" + 2, @string);
+				PlayerPrefs.SetString("data_" + 2, newestSave);
 				PlayerPrefs.Save();
 			}
 			Current.Load();
@@ -1115,9 +1115,9 @@ namespace Mimenia.SDK
 
 		public void Delete()
 		{
-			for (int num = 2; num >= 0; num--)
+			for (int slot = 2; slot >= 0; slot--)
 			{
-				PlayerPrefs.SetString("data_" + num, string.Empty);
+				PlayerPrefs.SetString("data_" + slot, string.Empty);
 			}
 			PlayerPrefs.Save();
 		}
