@@ -184,7 +184,7 @@ namespace Mimenia.SDK
 		{
 			get
 			{
-				return IsTimeReachedNow(5);
+				return IsTimeReachedNow(DateChangeHour);
 			}
 		}
 
@@ -646,7 +646,7 @@ namespace Mimenia.SDK
 			while (true)
 			{
 				// Matches AutosaveInterval: a save every 180 seconds while the app is not paused.
-				yield return new WaitForSeconds(180f);
+				yield return new WaitForSeconds(AutosaveInterval);
 				Save();
 			}
 		}
@@ -710,7 +710,7 @@ namespace Mimenia.SDK
 		{
 			get
 			{
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < SavesCount; i++)
 				{
 					if (PlayerPrefs.HasKey("data_" + i))
 					{
@@ -765,7 +765,7 @@ namespace Mimenia.SDK
 					// 23:00 on the 1st counts from 05:00 on the 1st, so at 06:00 on the 2nd the
 					// value is 1.04. That gives IsDateChanged true, IsDaily true and
 					// OfflineDaysCount 1.
-					daysSinceSave = (float)(LastSaveUpdated - new DateTime(LastSave.Year, LastSave.Month, LastSave.Day, 5, 0, 0) + new TimeSpan((LastSave.Hour >= 5) ? 0 : 1, 0, 0, 0)).TotalDays;
+					daysSinceSave = (float)(LastSaveUpdated - new DateTime(LastSave.Year, LastSave.Month, LastSave.Day, DateChangeHour, 0, 0) + new TimeSpan((LastSave.Hour >= DateChangeHour) ? 0 : 1, 0, 0, 0)).TotalDays;
 				}
 				catch (Exception ex)
 				{
@@ -944,7 +944,7 @@ namespace Mimenia.SDK
 			{
 				int slot;
 				// A profile exists if any of the SavesCount (3) slots exists.
-				for (slot = 0; slot < 3; slot++)
+				for (slot = 0; slot < SavesCount; slot++)
 				{
 					if (PlayerPrefs.HasKey("data_" + slot))
 					{
@@ -957,7 +957,7 @@ namespace Mimenia.SDK
 					int loadSlot;
 					// Tries slot 0 first, then the older backups, and stops at the first slot that
 					// loads.
-					for (loadSlot = 0; loadSlot < 3; loadSlot++)
+					for (loadSlot = 0; loadSlot < SavesCount; loadSlot++)
 					{
 						bool dataFromPref;
 						try
@@ -1022,7 +1022,7 @@ namespace Mimenia.SDK
 				// slot 2. The next load therefore tries the older save first, and the failing save
 				// is kept last.
 				string newestSave = PlayerPrefs.GetString("data_0");
-				for (int i = 1; i < 3; i++)
+				for (int i = 1; i < SavesCount; i++)
 				{
 					if (PlayerPrefs.HasKey("data_" + i))
 					{
