@@ -469,7 +469,7 @@ namespace Mimenia.SDK
 			Transform folder = GetFolder(nameFull);
 			// Reuses a component that already exists on the folder object, so repeated validation
 			// does not add duplicates.
-			PlayerStored playerStored = (PlayerStored)(((Component)folder).gameObject.GetComponent(_type) ?? ((Component)folder).gameObject.AddComponent(_type));
+			PlayerStored playerStored = (PlayerStored)(folder.gameObject.GetComponent(_type) ?? folder.gameObject.AddComponent(_type));
 			if (playerStored == null)
 			{
 				return null;
@@ -537,7 +537,7 @@ namespace Mimenia.SDK
 			CheckComponents();
 			foreach (Transform item in Transform)
 			{
-				PlayerStored playerStored = ((Component)item).GetComponent<PlayerStored>();
+				PlayerStored playerStored = item.GetComponent<PlayerStored>();
 				if (playerStored != null)
 				{
 					playerStored.Player = this;

@@ -111,9 +111,7 @@ namespace Mimenia.SDK
                 }
                 sb.Append("]");
 
-                string res = sb.ToString();
-
-                return res;
+                return sb.ToString();
             }
         }
 
