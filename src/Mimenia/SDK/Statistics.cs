@@ -20,7 +20,7 @@ namespace Mimenia.SDK
         [ShowInInspector, LabelWidth(100), HorizontalGroup("tags", 0.5f)]
         StatEvent normalTags = new StatEvent() { Value = StatEvent.Values.First() };
         [ShowInInspector, LabelWidth(100), HorizontalGroup("tags", 0.5f)]
-        StatPurchaseEvent purshaceTags = new StatPurchaseEvent() { Value = StatPurchaseEvent.Values.First() };
+        StatPurchaseEvent purchaseTags = new StatPurchaseEvent() { Value = StatPurchaseEvent.Values.First() };
 
         private static Dictionary<string, List<StatisticsHandle>> eventHandleSupport;
 

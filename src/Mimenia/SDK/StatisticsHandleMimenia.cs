@@ -177,9 +177,9 @@ namespace Mimenia.SDK
             var _p = JSONHelper.Get<JsonArray>(_data, "p");
             if (_p != null)
             {
-                foreach (var VARIABLE in _p)
+                foreach (var entry in _p)
                 {
-                    string jsonValue = VARIABLE.Cast<string>();
+                    string jsonValue = entry.Cast<string>();
                     if (string.IsNullOrEmpty(jsonValue) == false)
                         pendingEvents.Add(jsonValue);
                 }

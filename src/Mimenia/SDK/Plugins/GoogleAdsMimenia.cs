@@ -69,7 +69,7 @@ namespace Mimenia.SDK.Plugins
 
         private void OnDestroy()
         {
-            unSubscibeEvents();
+            UnsubscribeEvents();
         }
         Coroutine videoRequestRoutine;
         private void RequestVideo()
@@ -91,15 +91,15 @@ namespace Mimenia.SDK.Plugins
 
         AdRequest CreateAdRequest()
         {
-            AdRequest.Builder b = new AdRequest.Builder();
+            AdRequest.Builder builder = new AdRequest.Builder();
             var words = BundleManager.AdsKeywords;
             if (words != null)
             {
                 for (int i = words.Length - 1; i >= 0; i--)
-                    b.Keywords.Add(words[i]);
+                    builder.Keywords.Add(words[i]);
             }
 
-            return b.Build();
+            return builder.Build();
         }
 
         protected override bool rewardVideoReady()
@@ -200,7 +200,7 @@ namespace Mimenia.SDK.Plugins
             rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
             rewardBasedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
         }
-        private void unSubscibeEvents()
+        private void UnsubscribeEvents()
         {
             rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
             rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;

@@ -9,11 +9,11 @@ namespace Mimenia.SDK.Plugins {
         [SerializeField]
         private PlatformType platforms;
         private void Awake() {
-            int pl = (int)platforms;
-            int ct = (int)Mimenia.SDK.Config.CurrentBundle.platform;
+            int platformMask = (int)platforms;
+            int current = (int)Mimenia.SDK.Config.CurrentBundle.platform;
             // Bit n marks platform value n; bit 31 makes the int negative and fails.
-            bool on = ( pl & (1 << ct) ) > 0;
-            if (!on) {
+            bool enabled = ( platformMask & (1 << current) ) > 0;
+            if (!enabled) {
                 // Destroy waits until frame end; deactivating first stops the object running
                 // meanwhile.
                 this.gameObject.SetActive(false);

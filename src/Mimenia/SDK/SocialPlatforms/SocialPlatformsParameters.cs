@@ -19,10 +19,10 @@ namespace Mimenia.SDK.SocialPlatforms
 		/// Unknown keys return null, because TryGetValue sets result to default on a miss. A null
 		/// key throws ArgumentNullException.
 		/// </summary>
-		public static string GetAchievementIdByKey (string achevementKey)
+		public static string GetAchievementIdByKey (string achievementKey)
 		{
 			string result = string.Empty;
-			achievementsDictionary.TryGetValue(achevementKey,out result);
+			achievementsDictionary.TryGetValue(achievementKey,out result);
 			return result;
 		}
 
