@@ -71,11 +71,11 @@ namespace Mimenia.SDK.Entities
                 if (_existingSettings == null)
                 {
                     _existingSettings = new List<iComponentSettings>();
-                    IEnumerable<UnityEngine.Object> tSett = EditorTools.FindOfTypeAll<TSettings>(this);
+                    IEnumerable<UnityEngine.Object> found = EditorTools.FindOfTypeAll<TSettings>(this);
 
-                    foreach (UnityEngine.Object obj in tSett)
+                    foreach (UnityEngine.Object settings in found)
                     {
-                        _existingSettings.Add((TSettings)obj);
+                        _existingSettings.Add((TSettings)settings);
                     }
                 }
                 return _existingSettings;
@@ -179,14 +179,14 @@ namespace Mimenia.SDK.Entities
 
             // The ComponentUpdate attribute picks which update lists receive data; with no
             // attribute, data only goes into Objects and OnInit still runs.
-            object[] ca = GetType().GetCustomAttributes(typeof(ComponentUpdate), true);
-            if (ca.Length == 0)
+            object[] attributes = GetType().GetCustomAttributes(typeof(ComponentUpdate), true);
+            if (attributes.Length == 0)
             {
                 OnInit();
                 return;
             }
 
-            ComponentUpdate attrib = (ComponentUpdate)ca[0];
+            ComponentUpdate attrib = (ComponentUpdate)attributes[0];
 
             if ((attrib.events & UpdateEvent.FrameUpdate) > 0)
             {
@@ -304,9 +304,9 @@ namespace Mimenia.SDK.Entities
 
         public iComponentData MakeData(EntityBase _entity)
         {
-            TData dat = new TData();
-            dat.Init(_entity, this);
-            return dat;
+            TData data = new TData();
+            data.Init(_entity, this);
+            return data;
         }
     }
 }

@@ -82,14 +82,14 @@ namespace Mimenia.SDK.Entities
         private List<Type> GetRequirements()
         {
             Type t = GetType();
-            object[] data = t.GetCustomAttributes(typeof(RequireComponent), true);
+            object[] attributes = t.GetCustomAttributes(typeof(RequireComponent), true);
             List<Type> result = new List<Type>();
-            foreach (RequireComponent rc in data)
+            foreach (RequireComponent requirement in attributes)
             {
                 // RequireComponent holds up to three types; unused slots are null and skipped.
                 Type[] types = new Type[3]
                 {
-                    rc.m_Type0, rc.m_Type1, rc.m_Type2
+                    requirement.m_Type0, requirement.m_Type1, requirement.m_Type2
                 };
 
                 foreach (Type type in types)

@@ -66,9 +66,9 @@ namespace Mimenia.SDK.Entities
         public override JsonObject Serialize()
         {
             // The base returns no object (null), so the id starts a new one.
-            JsonObject obj = base.Serialize() ?? new JsonObject();
-            obj.Add("id", Id);
-            return obj;
+            JsonObject json = base.Serialize() ?? new JsonObject();
+            json.Add("id", Id);
+            return json;
         }
 
         public override void Deserialize(JsonObject _data)

@@ -89,11 +89,11 @@ namespace Mimenia.SDK.Entities
       /// <summary>
       /// Добавляет новое задание по рецепту
       /// </summary>
-      /// <param name="_receipe"> Рецепт - объект с описанием предмета, времени создания и т.д. </param>
+      /// <param name="_recipe"> Рецепт - объект с описанием предмета, времени создания и т.д. </param>
       /// <returns> В случае успеха добавит задание и вернет созданное задание: в ином случае вернет null </returns>
-      public EntityJob AddJob(ItemCraftData _receipe)
+      public EntityJob AddJob(ItemCraftData _recipe)
       {
-         var job = AddJob(_receipe.Time, _receipe.Item.id, (int)_receipe.Item.Count);
+         var job = AddJob(_recipe.Time, _recipe.Item.id, (int)_recipe.Item.Count);
 
          return job;
       }

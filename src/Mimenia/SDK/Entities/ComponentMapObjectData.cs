@@ -79,10 +79,10 @@ namespace Mimenia.SDK.Entities
             public readonly bool IsClickable;
             public readonly byte Priority;
 
-            public ClickableInfo(bool _isClickable, byte _priorty)
+            public ClickableInfo(bool _isClickable, byte _priority)
             {
                 IsClickable = _isClickable;
-                Priority = _priorty;
+                Priority = _priority;
             }
         }
 
@@ -155,12 +155,12 @@ namespace Mimenia.SDK.Entities
         /// Each blocker holds one entry, and a second call from the same blocker replaces its
         /// earlier state. The default priority is 5.
         /// </summary>
-        public void IsClickableSet(Object _blocker, bool _isClickable, byte _priorty = 5)
+        public void IsClickableSet(Object _blocker, bool _isClickable, byte _priority = 5)
         {
             if (clickableMap == null)
                 clickableMap = new Dictionary<Object, ClickableInfo>();
 
-            clickableMap.Replace(_blocker, new ClickableInfo(_isClickable, _priorty));
+            clickableMap.Replace(_blocker, new ClickableInfo(_isClickable, _priority));
 
             IsClickableUpdate();
         }

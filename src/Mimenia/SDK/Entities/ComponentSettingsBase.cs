@@ -78,8 +78,8 @@ namespace Mimenia.SDK.Entities
                 {
                     // Throws if the name does not start with "def" or an integer id.
                     int id = int.Parse(nameParts[0]);
-                    EntityData data = EntityDatabase.instance[id];
-                    categoryKey = data.Category.ToString();
+                    EntityData entity = EntityDatabase.instance[id];
+                    categoryKey = entity.Category.ToString();
                 }
             }
 

@@ -14,7 +14,7 @@ namespace Mimenia.SDK.Entities
     {
         private ushort _ID;
         protected EntityType entityType;
-        private EntityData _mEntityData;
+        private EntityData entityData;
 
         private EntityState m_currentEntityState;
 
@@ -176,9 +176,9 @@ namespace Mimenia.SDK.Entities
         /// Virtual so subclasses can substitute data, while EntityDataActual always returns the
         /// data passed to Create.
         /// </summary>
-        public virtual EntityData EntityData => _mEntityData;        
+        public virtual EntityData EntityData => entityData;        
 
-        public EntityData EntityDataActual => _mEntityData;
+        public EntityData EntityDataActual => entityData;
 
         /// <summary>
         /// Entity state to elect the main behaviour: hidden in server, gift, whatever else
@@ -274,7 +274,7 @@ namespace Mimenia.SDK.Entities
             }
 
             EntityBase entity = (EntityBase) CreateInstance(_behaviour ?? _data.GetBehaviour());
-            entity._mEntityData = _data;
+            entity.entityData = _data;
 
             entity.ID = _id ?? 0;
             
@@ -287,10 +287,10 @@ namespace Mimenia.SDK.Entities
             _position = _controller.Transform.worldToLocalMatrix.MultiplyVector(_position);
             entity.ViewObjectPosition = _position;
 
-            List<ScriptableObject> cm = _data.ComponentList();
-            entity.components = cm;
-            entity.componentData = new List<iComponentData>(cm.Count);
-            foreach (iComponent component in cm)
+            List<ScriptableObject> componentList = _data.ComponentList();
+            entity.components = componentList;
+            entity.componentData = new List<iComponentData>(componentList.Count);
+            foreach (iComponent component in componentList)
             {
                 entity.componentData.Add(component.MakeData(entity));
             }
@@ -336,14 +336,14 @@ namespace Mimenia.SDK.Entities
 
             if (entity == null)
             {
-                EntityData item = EntityDatabase.instance[_data.Get("sId", -1)];
-                if (item == null)
+                EntityData entityData = EntityDatabase.instance[_data.Get("sId", -1)];
+                if (entityData == null)
                 {
                     return null;
                 }
 
                 // A building site ("bId") stands for the entity that it builds.
-                entity = Create(item, position, id, _controller, _data.Get("bId", -1) >= 0 ? typeof(EntityBuilder) : null);
+                entity = Create(entityData, position, id, _controller, _data.Get("bId", -1) >= 0 ? typeof(EntityBuilder) : null);
             }
             else
             {

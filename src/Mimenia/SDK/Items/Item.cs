@@ -71,23 +71,23 @@ namespace Mimenia.SDK.Items
         public override bool Equals(object obj)
         {
             if (obj == null && Data == null) return true;
-            var _obj = obj as Item;
-            return _obj != null && Data == _obj.Data;
+            var other = obj as Item;
+            return other != null && Data == other.Data;
         }
 
         /// <summary>
         /// Equality compares resource kind only and ignores Count. The casts to object keep the
         /// null checks from calling this operator again.
         /// </summary>
-        public static bool operator ==(Item f1, Item f2)
+        public static bool operator ==(Item _left, Item _right)
         {
-            if (((object)f1 == null) || ((object)f2 == null))
-                return ((object)f1 == null) && ((object)f2 == null);
+            if (((object)_left == null) || ((object)_right == null))
+                return ((object)_left == null) && ((object)_right == null);
 
-            return (f1.Data == f2.Data);
+            return (_left.Data == _right.Data);
         }
 
-        public static bool operator !=(Item f1, Item f2) => !(f1 == f2);
+        public static bool operator !=(Item _left, Item _right) => !(_left == _right);
 
         /// <summary>
         /// Both arithmetic operators change and return the left operand, so "a + b" also alters a.
@@ -118,15 +118,15 @@ namespace Mimenia.SDK.Items
             return _left;
         }
 
-        public static Item operator +(Item _i1, int _value)
+        public static Item operator +(Item _item, int _value)
         {
-            _i1.Count = _i1.Count + _value;
-            return _i1;
+            _item.Count = _item.Count + _value;
+            return _item;
         }
-        public static Item operator -(Item _i1, int _value)
+        public static Item operator -(Item _item, int _value)
         {
-            _i1.Count = _i1.Count - _value;
-            return _i1;
+            _item.Count = _item.Count - _value;
+            return _item;
         }
 
         public override int GetHashCode() => base.GetHashCode();
