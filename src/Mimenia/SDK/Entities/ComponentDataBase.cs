@@ -44,7 +44,7 @@ namespace Mimenia.SDK.Entities
 
         public iComponent GetOwner
         {
-            get { return (iComponent) owner; }
+            get { return owner; }
         }
 
         public TSettings Settings
@@ -57,7 +57,7 @@ namespace Mimenia.SDK.Entities
 
         public iComponentSettings GetSettings
         {
-            get { return (iComponentSettings) settings; }
+            get { return settings; }
         }
 
         /// <summary>
@@ -114,10 +114,10 @@ namespace Mimenia.SDK.Entities
             {
                 // Searches the whole view hierarchy, inactive children included, and adds the
                 // missing component only to the view root.
-                Component[] children = ((Component)Entity.ViewObject).GetComponentsInChildren(type, true);
+                Component[] children = Entity.ViewObject.GetComponentsInChildren(type, true);
                 if (children.Length == 0)
                 {
-                    ((Component)View).gameObject.AddComponent(type);
+                    View.gameObject.AddComponent(type);
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace Mimenia.SDK.Entities
                 return default(TComp);
             }
 
-            return ((Component)View).gameObject.GetComponentInChildren<TComp>(true);
+            return View.gameObject.GetComponentInChildren<TComp>(true);
         }
 
 

@@ -93,9 +93,7 @@ namespace Mimenia.SDK.Entities
       /// <returns> В случае успеха добавит задание и вернет созданное задание: в ином случае вернет null </returns>
       public EntityJob AddJob(ItemCraftData _recipe)
       {
-         var job = AddJob(_recipe.Time, _recipe.Item.id, (int)_recipe.Item.Count);
-
-         return job;
+         return AddJob(_recipe.Time, _recipe.Item.id, _recipe.Item.Count);
       }
 
       public EntityJob AddJob(ItemData _item)

@@ -588,8 +588,7 @@ namespace Mimenia.SDK.Entities
         /// </summary>
         private EntityView ViewObjectCreate(EntityData _entity, EntityView _view)
         {
-            EntityView view = _view;
-            if (view == null)
+            if (_view == null)
             {
                 IsInitializing = false;
                 return null;
@@ -602,7 +601,7 @@ namespace Mimenia.SDK.Entities
                 data.OnViewEnable(ViewObject);
             }
 
-            foreach (IEntityView viewInterface in view.ViewInterfaces)
+            foreach (IEntityView viewInterface in _view.ViewInterfaces)
             {
                 viewInterface.Init(this, _entity);
             }

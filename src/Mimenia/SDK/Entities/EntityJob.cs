@@ -23,7 +23,7 @@ namespace Mimenia.SDK.Entities
       {
          this.AsItem = _item.Item.Data;
          this.ID = AsItem.id;
-         this.Count = (int)_item.Item.Count;
+         this.Count = _item.Item.Count;
       }
 
       public EntityJob(int _id, int _count, long _endingTime) : this(_endingTime)

@@ -26,7 +26,7 @@ namespace Mimenia.SDK.Entities
       {
          AsItem = _data.Item.Data;
          ID = AsItem.id;
-         Count = (int)_data.Item.Count;
+         Count = _data.Item.Count;
       }
 
       public static implicit operator Item(EntityProduction _prod)
