@@ -198,14 +198,14 @@ namespace Tests
 			// The 12 nodes of the ring around the 2 x 2 house, centred on it.
 			var tiles = fences.Fences.Find(f => f.HouseId == house.ID).FenceTiles;
 			Assert.Equal(12, tiles.Count);
-			Assert.Equal(new Vector3(-10f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.go.transform.position) / 12f);
+			Assert.Equal(new Vector3(-10f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.GameObject.transform.position) / 12f);
 
 			LongPress(new Vector3(-10f, 0f, 8f));
 			PutDown(new Vector3(-14f, 0f, 8f));
 			Assert.Equal(new Vector3(-14f, 0f, 8f), house.ViewObjectPosition);
 			tiles = fences.Fences.Find(f => f.HouseId == house.ID).FenceTiles;
 			Assert.Equal(12, tiles.Count);
-			Assert.Equal(new Vector3(-14f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.go.transform.position) / 12f);
+			Assert.Equal(new Vector3(-14f, 0f, 8f), tiles.Aggregate(Vector3.zero, (_sum, _t) => _sum + _t.GameObject.transform.position) / 12f);
 
 			Restart(player);
 			Frames(2);

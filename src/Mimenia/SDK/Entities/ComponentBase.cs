@@ -16,8 +16,8 @@ namespace Mimenia.SDK.Entities
         where TData : iComponentData, new()
     {
         #region Data
-        private Action<TData> subscriptor;
-        private Action<TData> unsubscriptor;
+        private Action<TData> onSubscribe;
+        private Action<TData> onUnsubscribe;
 
         [SerializeField] private Database owner;
 
@@ -174,8 +174,8 @@ namespace Mimenia.SDK.Entities
         /// </summary>
         public void Init()
         {
-            subscriptor += t => Objects.Add(t);
-            unsubscriptor += t => Objects.Remove(t);
+            onSubscribe += t => Objects.Add(t);
+            onUnsubscribe += t => Objects.Remove(t);
 
             // The ComponentUpdate attribute picks which update lists receive data; with no
             // attribute, data only goes into Objects and OnInit still runs.
@@ -190,14 +190,14 @@ namespace Mimenia.SDK.Entities
 
             if ((attrib.events & UpdateEvent.FrameUpdate) > 0)
             {
-                subscriptor += t => { listUpdateFrame.Add(t); };
-                unsubscriptor += t => { listUpdateFrame.Remove(t); };
+                onSubscribe += t => { listUpdateFrame.Add(t); };
+                onUnsubscribe += t => { listUpdateFrame.Remove(t); };
             }
 
             if ((attrib.events & UpdateEvent.SecondUpdate) > 0)
             {
-                subscriptor += t => { listUpdateSecond.Add(t); };
-                unsubscriptor += t => { listUpdateSecond.Remove(t); };
+                onSubscribe += t => { listUpdateSecond.Add(t); };
+                onUnsubscribe += t => { listUpdateSecond.Remove(t); };
             }
 
             OnInit();
@@ -237,14 +237,14 @@ namespace Mimenia.SDK.Entities
 
         public void Subscribe(iComponentData _data)
         {
-            if (subscriptor != null)
-                subscriptor((TData)_data);
+            if (onSubscribe != null)
+                onSubscribe((TData)_data);
         }
 
         public void Unsubscribe(iComponentData _data)
         {
-            if (unsubscriptor != null)
-                unsubscriptor((TData)_data);
+            if (onUnsubscribe != null)
+                onUnsubscribe((TData)_data);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Mimenia.SDK.Entities
         protected EntityType entityType;
         private EntityData entityData;
 
-        private EntityState m_currentEntityState;
+        private EntityState currentEntityState;
 
         /// <summary>
         /// Cached local position; it is the only position source while no view object exists, and
@@ -185,7 +185,7 @@ namespace Mimenia.SDK.Entities
         /// </summary>
         public EntityState CurrentEntityState
         {
-            get { return m_currentEntityState; }
+            get { return currentEntityState; }
             set { StateChange(value); }
         }
 
@@ -204,9 +204,9 @@ namespace Mimenia.SDK.Entities
                 data.OnStateChanged((byte) _newState);
             }
 
-            m_currentEntityState = _newState;
+            currentEntityState = _newState;
             OnAfterStateChanged(_newState);
-            OnStateChangedEvent.Execute(this, m_currentEntityState);
+            OnStateChangedEvent.Execute(this, currentEntityState);
         }
 
         /// StateChange from iComponentData

@@ -10,7 +10,7 @@ namespace Mimenia.SDK.Fences {
 
         public Direction Direction { get; set; }
 
-        public GameObject go { get; set; }
+        public GameObject GameObject { get; set; }
 
         public FenceView View { get; set; }
 

@@ -63,7 +63,7 @@ namespace Mimenia.SDK.Fences {
                     GameObject go = new GameObject("Fence " + direction);
                     go.transform.SetParent(transform, false);
                     go.transform.position = position;
-                    fence.FenceTiles.Add(new FenceTile { Node = node, Direction = direction, go = go, View = go.AddComponent<FenceView>(), Fence = fence });
+                    fence.FenceTiles.Add(new FenceTile { Node = node, Direction = direction, GameObject = go, View = go.AddComponent<FenceView>(), Fence = fence });
                 }
             }
         }
@@ -80,7 +80,7 @@ namespace Mimenia.SDK.Fences {
         public void DeleteFence(ushort houseId) {
             foreach (HouseFence fence in Fences.FindAll(f => f.HouseId == houseId)) {
                 foreach (FenceTile tile in fence.FenceTiles)
-                    Destroy(tile.go);
+                    Destroy(tile.GameObject);
                 Fences.Remove(fence);
             }
         }
