@@ -16,8 +16,8 @@ namespace Mimenia.SDK.Entities
         where TData : iComponentData, new()
     {
         #region Data
-        private Action<TData> subscriptor;
-        private Action<TData> unsubscriptor;
+        private Action<TData> onSubscribe;
+        private Action<TData> onUnsubscribe;
 
         [SerializeField] private Database owner;
 
@@ -71,11 +71,11 @@ namespace Mimenia.SDK.Entities
                 if (_existingSettings == null)
                 {
                     _existingSettings = new List<iComponentSettings>();
-                    IEnumerable<UnityEngine.Object> tSett = EditorTools.FindOfTypeAll<TSettings>(this);
+                    IEnumerable<UnityEngine.Object> found = EditorTools.FindOfTypeAll<TSettings>(this);
 
-                    foreach (UnityEngine.Object obj in tSett)
+                    foreach (UnityEngine.Object settings in found)
                     {
-                        _existingSettings.Add((TSettings)obj);
+                        _existingSettings.Add((TSettings)settings);
                     }
                 }
                 return _existingSettings;
@@ -174,30 +174,30 @@ namespace Mimenia.SDK.Entities
         /// </summary>
         public void Init()
         {
-            subscriptor += t => Objects.Add(t);
-            unsubscriptor += t => Objects.Remove(t);
+            onSubscribe += t => Objects.Add(t);
+            onUnsubscribe += t => Objects.Remove(t);
 
             // The ComponentUpdate attribute picks which update lists receive data; with no
             // attribute, data only goes into Objects and OnInit still runs.
-            object[] ca = GetType().GetCustomAttributes(typeof(ComponentUpdate), true);
-            if (ca.Length == 0)
+            object[] attributes = GetType().GetCustomAttributes(typeof(ComponentUpdate), true);
+            if (attributes.Length == 0)
             {
                 OnInit();
                 return;
             }
 
-            ComponentUpdate attrib = (ComponentUpdate)ca[0];
+            ComponentUpdate attrib = (ComponentUpdate)attributes[0];
 
             if ((attrib.events & UpdateEvent.FrameUpdate) > 0)
             {
-                subscriptor += t => { listUpdateFrame.Add(t); };
-                unsubscriptor += t => { listUpdateFrame.Remove(t); };
+                onSubscribe += t => { listUpdateFrame.Add(t); };
+                onUnsubscribe += t => { listUpdateFrame.Remove(t); };
             }
 
             if ((attrib.events & UpdateEvent.SecondUpdate) > 0)
             {
-                subscriptor += t => { listUpdateSecond.Add(t); };
-                unsubscriptor += t => { listUpdateSecond.Remove(t); };
+                onSubscribe += t => { listUpdateSecond.Add(t); };
+                onUnsubscribe += t => { listUpdateSecond.Remove(t); };
             }
 
             OnInit();
@@ -237,14 +237,14 @@ namespace Mimenia.SDK.Entities
 
         public void Subscribe(iComponentData _data)
         {
-            if (subscriptor != null)
-                subscriptor((TData)_data);
+            if (onSubscribe != null)
+                onSubscribe((TData)_data);
         }
 
         public void Unsubscribe(iComponentData _data)
         {
-            if (unsubscriptor != null)
-                unsubscriptor((TData)_data);
+            if (onUnsubscribe != null)
+                onUnsubscribe((TData)_data);
         }
 
         /// <summary>
@@ -304,9 +304,9 @@ namespace Mimenia.SDK.Entities
 
         public iComponentData MakeData(EntityBase _entity)
         {
-            TData dat = new TData();
-            dat.Init(_entity, this);
-            return dat;
+            TData data = new TData();
+            data.Init(_entity, this);
+            return data;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Mimenia.SDK.Entities
 
         public iComponent GetOwner
         {
-            get { return (iComponent) owner; }
+            get { return owner; }
         }
 
         public TSettings Settings
@@ -57,7 +57,7 @@ namespace Mimenia.SDK.Entities
 
         public iComponentSettings GetSettings
         {
-            get { return (iComponentSettings) settings; }
+            get { return settings; }
         }
 
         /// <summary>
@@ -82,14 +82,14 @@ namespace Mimenia.SDK.Entities
         private List<Type> GetRequirements()
         {
             Type t = GetType();
-            object[] data = t.GetCustomAttributes(typeof(RequireComponent), true);
+            object[] attributes = t.GetCustomAttributes(typeof(RequireComponent), true);
             List<Type> result = new List<Type>();
-            foreach (RequireComponent rc in data)
+            foreach (RequireComponent requirement in attributes)
             {
                 // RequireComponent holds up to three types; unused slots are null and skipped.
                 Type[] types = new Type[3]
                 {
-                    rc.m_Type0, rc.m_Type1, rc.m_Type2
+                    requirement.m_Type0, requirement.m_Type1, requirement.m_Type2
                 };
 
                 foreach (Type type in types)
@@ -114,10 +114,10 @@ namespace Mimenia.SDK.Entities
             {
                 // Searches the whole view hierarchy, inactive children included, and adds the
                 // missing component only to the view root.
-                Component[] children = ((Component)Entity.ViewObject).GetComponentsInChildren(type, true);
+                Component[] children = Entity.ViewObject.GetComponentsInChildren(type, true);
                 if (children.Length == 0)
                 {
-                    ((Component)View).gameObject.AddComponent(type);
+                    View.gameObject.AddComponent(type);
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace Mimenia.SDK.Entities
                 return default(TComp);
             }
 
-            return ((Component)View).gameObject.GetComponentInChildren<TComp>(true);
+            return View.gameObject.GetComponentInChildren<TComp>(true);
         }
 
 

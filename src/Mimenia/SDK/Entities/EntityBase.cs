@@ -14,9 +14,9 @@ namespace Mimenia.SDK.Entities
     {
         private ushort _ID;
         protected EntityType entityType;
-        private EntityData _mEntityData;
+        private EntityData entityData;
 
-        private EntityState m_currentEntityState;
+        private EntityState currentEntityState;
 
         /// <summary>
         /// Cached local position; it is the only position source while no view object exists, and
@@ -176,16 +176,16 @@ namespace Mimenia.SDK.Entities
         /// Virtual so subclasses can substitute data, while EntityDataActual always returns the
         /// data passed to Create.
         /// </summary>
-        public virtual EntityData EntityData => _mEntityData;        
+        public virtual EntityData EntityData => entityData;        
 
-        public EntityData EntityDataActual => _mEntityData;
+        public EntityData EntityDataActual => entityData;
 
         /// <summary>
         /// Entity state to elect the main behaviour: hidden in server, gift, whatever else
         /// </summary>
         public EntityState CurrentEntityState
         {
-            get { return m_currentEntityState; }
+            get { return currentEntityState; }
             set { StateChange(value); }
         }
 
@@ -204,9 +204,9 @@ namespace Mimenia.SDK.Entities
                 data.OnStateChanged((byte) _newState);
             }
 
-            m_currentEntityState = _newState;
+            currentEntityState = _newState;
             OnAfterStateChanged(_newState);
-            OnStateChangedEvent.Execute(this, m_currentEntityState);
+            OnStateChangedEvent.Execute(this, currentEntityState);
         }
 
         /// StateChange from iComponentData
@@ -274,7 +274,7 @@ namespace Mimenia.SDK.Entities
             }
 
             EntityBase entity = (EntityBase) CreateInstance(_behaviour ?? _data.GetBehaviour());
-            entity._mEntityData = _data;
+            entity.entityData = _data;
 
             entity.ID = _id ?? 0;
             
@@ -287,10 +287,10 @@ namespace Mimenia.SDK.Entities
             _position = _controller.Transform.worldToLocalMatrix.MultiplyVector(_position);
             entity.ViewObjectPosition = _position;
 
-            List<ScriptableObject> cm = _data.ComponentList();
-            entity.components = cm;
-            entity.componentData = new List<iComponentData>(cm.Count);
-            foreach (iComponent component in cm)
+            List<ScriptableObject> componentList = _data.ComponentList();
+            entity.components = componentList;
+            entity.componentData = new List<iComponentData>(componentList.Count);
+            foreach (iComponent component in componentList)
             {
                 entity.componentData.Add(component.MakeData(entity));
             }
@@ -336,14 +336,14 @@ namespace Mimenia.SDK.Entities
 
             if (entity == null)
             {
-                EntityData item = EntityDatabase.instance[_data.Get("sId", -1)];
-                if (item == null)
+                EntityData entityData = EntityDatabase.instance[_data.Get("sId", -1)];
+                if (entityData == null)
                 {
                     return null;
                 }
 
                 // A building site ("bId") stands for the entity that it builds.
-                entity = Create(item, position, id, _controller, _data.Get("bId", -1) >= 0 ? typeof(EntityBuilder) : null);
+                entity = Create(entityData, position, id, _controller, _data.Get("bId", -1) >= 0 ? typeof(EntityBuilder) : null);
             }
             else
             {
@@ -588,8 +588,7 @@ namespace Mimenia.SDK.Entities
         /// </summary>
         private EntityView ViewObjectCreate(EntityData _entity, EntityView _view)
         {
-            EntityView view = _view;
-            if (view == null)
+            if (_view == null)
             {
                 IsInitializing = false;
                 return null;
@@ -602,7 +601,7 @@ namespace Mimenia.SDK.Entities
                 data.OnViewEnable(ViewObject);
             }
 
-            foreach (IEntityView viewInterface in view.ViewInterfaces)
+            foreach (IEntityView viewInterface in _view.ViewInterfaces)
             {
                 viewInterface.Init(this, _entity);
             }
