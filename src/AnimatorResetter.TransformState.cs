@@ -30,22 +30,22 @@ public partial class AnimatorResetter : MonoBehaviour
 			Scale = _trans.localScale;
 			Rotation = _trans.localRotation;
 			Enabled = _trans.gameObject.activeSelf;
-			SpriteRenderer component = _trans.GetComponent<SpriteRenderer>();
-			if (component != null)
+			SpriteRenderer spriteRenderer = _trans.GetComponent<SpriteRenderer>();
+			if (spriteRenderer != null)
 			{
 				gotRnd = true;
-				UsedSprite = component.sprite;
+				UsedSprite = spriteRenderer.sprite;
 			}
-			AnimatableSortingOrder component2 = _trans.GetComponent<AnimatableSortingOrder>();
-			if (component2 != null)
+			AnimatableSortingOrder sortingOrder = _trans.GetComponent<AnimatableSortingOrder>();
+			if (sortingOrder != null)
 			{
 				gotOrder = true;
-				Order = component2.sortingLayer;
+				Order = sortingOrder.sortingLayer;
 			}
 			Substates = new TransformState[_trans.childCount];
-			for (int num = Substates.Length - 1; num >= 0; num--)
+			for (int childIndex = Substates.Length - 1; childIndex >= 0; childIndex--)
 			{
-				Substates[num] = new TransformState(_trans.GetChild(num));
+				Substates[childIndex] = new TransformState(_trans.GetChild(childIndex));
 			}
 		}
 
@@ -59,24 +59,24 @@ public partial class AnimatorResetter : MonoBehaviour
 				_tran.gameObject.SetActive(Enabled);
 				if (gotRnd)
 				{
-					SpriteRenderer component = _tran.GetComponent<SpriteRenderer>();
-					if (component != null)
+					SpriteRenderer spriteRenderer = _tran.GetComponent<SpriteRenderer>();
+					if (spriteRenderer != null)
 					{
-						component.sprite = UsedSprite;
+						spriteRenderer.sprite = UsedSprite;
 					}
 				}
 				if (gotOrder)
 				{
-					AnimatableSortingOrder component2 = _tran.GetComponent<AnimatableSortingOrder>();
-					if (component2 != null)
+					AnimatableSortingOrder sortingOrder = _tran.GetComponent<AnimatableSortingOrder>();
+					if (sortingOrder != null)
 					{
-						component2.sortingLayer = Order;
+						sortingOrder.sortingLayer = Order;
 					}
 				}
 			}
-			for (int num = Substates.Length - 1; num >= 0; num--)
+			for (int childIndex = Substates.Length - 1; childIndex >= 0; childIndex--)
 			{
-				Substates[num].Apply(_tran.GetChild(num));
+				Substates[childIndex].Apply(_tran.GetChild(childIndex));
 			}
 		}
 	}

@@ -30,11 +30,11 @@ public partial class AnimatorResetter : MonoBehaviour
 			{
 				if (parameter.type != AnimatorControllerParameterType.Trigger)
 				{
-					AnimatorParameterValue val = new AnimatorParameterValue
+					AnimatorParameterValue parameterValue = new AnimatorParameterValue
 					{
 						m_Type = parameter.type
 					};
-					m_Parameters.Add(parameter.nameHash, val);
+					m_Parameters.Add(parameter.nameHash, parameterValue);
 				}
 			}
 			m_LayerStates = new AnimatorLayerState[Animator.layerCount];

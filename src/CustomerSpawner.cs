@@ -79,13 +79,13 @@ public class CustomerSpawner : MonoBehaviour
 
     void OnDrawGizmosSelected()
     {
-        foreach (var ct in Pathes)
+        foreach (var pathInfo in Pathes)
         {
             // The gizmo uses the same start-point choice as FillData, so the green line shows
             // where a customer really begins.
-            BoxCollider startPoint = (ct.CustomQuestPoint != null && !ct.CustomQuestPoint.IsEmtpy()) ? ct.CustomQuestPoint.GetFirst() : PlayerBase.GetFirst();
+            BoxCollider startPoint = (pathInfo.CustomQuestPoint != null && !pathInfo.CustomQuestPoint.IsEmtpy()) ? pathInfo.CustomQuestPoint.GetFirst() : PlayerBase.GetFirst();
 
-            BoxCollider endPoint = ct.Path.GetFirst();
+            BoxCollider endPoint = pathInfo.Path.GetFirst();
 
             if (startPoint != null && endPoint != null)
             {
@@ -94,7 +94,7 @@ public class CustomerSpawner : MonoBehaviour
                 Gizmos.DrawLine(startPoint.GetPoint(), endPoint.GetPoint());
             }
 
-            ct.Path.DrawGizmos();
+            pathInfo.Path.DrawGizmos();
         }
     }
 }

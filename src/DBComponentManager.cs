@@ -42,11 +42,11 @@ public class DBComponentManager : ScriptableObject
             return (iComponent)cached.Component;
         }
 
-        ComponentLink c = new ComponentLink(this, _type);
-        _components.Add(c);
+        ComponentLink link = new ComponentLink(this, _type);
+        _components.Add(link);
         EditorTools.SetDirtySafe(this);
 
-        return (iComponent)c.Component;
+        return (iComponent)link.Component;
     }
 
     public void RemoveComponent<TComp>() where TComp : iComponent
@@ -118,8 +118,8 @@ public class DBComponentManager : ScriptableObject
     public TComp GetComponent<TComp>()
         where TComp : ScriptableObject, iComponent
     {
-        ComponentLink c = _GetComponent<TComp>();
-        return (TComp)(c?.Component);
+        ComponentLink link = _GetComponent<TComp>();
+        return (TComp)(link?.Component);
     }
 
     /// <summary>
@@ -127,13 +127,13 @@ public class DBComponentManager : ScriptableObject
     /// </summary>
     public iComponent RequestComponent(Type _type)
     {
-        ComponentLink c = _GetComponent(_type);
-        if (c == null)
+        ComponentLink link = _GetComponent(_type);
+        if (link == null)
         {
             return AddComponent(_type);
         }
 
-        return (iComponent)c.Component;
+        return (iComponent)link.Component;
     }
 
     [System.Serializable]
@@ -152,13 +152,13 @@ public class DBComponentManager : ScriptableObject
             Component = (ScriptableObject)CreateInstance(_componentType);
 
             Component.hideFlags = HideFlags.HideInHierarchy;
-            iComponent cmp = (iComponent)Component;
-            Component.name = cmp.NameShort();
+            iComponent created = (iComponent)Component;
+            Component.name = created.NameShort();
             EditorTools.SetDirtySafe(Component);
-            Debug.Log("Component " + cmp.NameFull() + " created.");
+            Debug.Log("Component " + created.NameFull() + " created.");
             // The component is embedded in the owner asset before OnCreate runs.
             EditorTools.AddObjectToAsset(Component, _owner); //Add new node to db asset
-            cmp.OnCreate();
+            created.OnCreate();
         }
 
         public Type ComponentType

@@ -29,11 +29,11 @@ public class DeliveryItemPrefab : ItemPrefab {
     /// The mark shows once the player holds at least the ordered count; the count is truncated to
     /// an int before comparing.
     /// </summary>
-    public override void Init(Item component) {
-        Item = component;
-        int need = (int) component.Count;
-        int have = Player.Current.Items.ItemCount(component.id);
+    public override void Init(Item _item) {
+        Item = _item;
+        int need = (int) _item.Count;
+        int have = Player.Current.Items.ItemCount(_item.id);
         Mark.SetActive(have >= need);
-        base.Init(component);
+        base.Init(_item);
     }
 }
