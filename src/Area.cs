@@ -159,9 +159,9 @@ public class Area : MonoBehaviour
     public static System.Action<Area> OnTimerEnd;
 
 
-    public static Area GetDefaultArea(ushort _istanceId)
+    public static Area GetDefaultArea(ushort _entityId)
     {
-        return entity2area.GetOrDefault(_istanceId);
+        return entity2area.GetOrDefault(_entityId);
     }
 
     public enum AreaMode
@@ -268,7 +268,7 @@ public class Area : MonoBehaviour
     /// <summary>
     /// Включаем коллайдеры
     /// </summary>
-    private static void ReenableEntities(Area _area, bool _b)
+    private static void ReenableEntities(Area _area, bool _unlocked)
     {
         EntitiesController _entitiesController = Player.Active.Entities;
         foreach (ushort entityId in _area.OwnedEntities)
@@ -278,7 +278,7 @@ public class Area : MonoBehaviour
             ComponentMapObjectData _entityMapData = _entityBase.GetData<ComponentMapObjectData>();
             if (_entityMapData != null)
             {
-                _entityMapData.IsClickableSet(_area, _b);
+                _entityMapData.IsClickableSet(_area, _unlocked);
                 // Frozen zones keep their entities from being dragged whatever the lock state.
                 if (_area.Mode == AreaMode.Frozen)
                 {

@@ -225,13 +225,13 @@ public class AreaManager : AreaInfoController
         if (!Player.Active.IsCurrent()) return;
         Vector3 pos = GameCamera.instance.ScreenPointToNavCoord();
 
-        int _select = MapSimple.Instance.AreaGet(pos);
+        int _areaIndex = MapSimple.Instance.AreaGet(pos);
 
-        Area _selectedArea = this[_select];
+        Area _selectedArea = this[_areaIndex];
 
         if (_selectedArea != null && _selectedArea.IsClickable)
         {
-            Activate(_select);
+            Activate(_areaIndex);
 
             OnAreaSelect(_selectedArea);
         }
@@ -269,14 +269,14 @@ public class AreaManager : AreaInfoController
         {
             // Looks for a non-currency price item the player has too few of, to offer a video for
             // one of it.
-            Item _f = area.Price.Find(it => it.Category != ItemCategory.Currency && it.Count > Player.Current.Items.ItemCount(it.id));
+            Item _missingItem = area.Price.Find(it => it.Category != ItemCategory.Currency && it.Count > Player.Current.Items.ItemCount(it.id));
 
-            if (_f != null)
+            if (_missingItem != null)
             {
                 UIDialog.Show(Language.Get("area"),
                     new UIDialog.Label(Extensions.Localize("expand_territory_text")),
                     new UIDialog.ItemListBuy(area.Price),
-                    new UIDialog.VideoButton(new Item(_f.id, 1), "item_area"),
+                    new UIDialog.VideoButton(new Item(_missingItem.id, 1), "item_area"),
                     new UIDialog.ButtonConfirm(() => { area.DoUnlock(); })
                 );
             }

@@ -7,33 +7,33 @@ public class ColorChanger : MonoBehaviour
 	public Color[] Colors;
 
 	public int timer;
-	float tm;
+	float colorTimeLeft;
 	public Image image;
 
 	public Animation animation;
-	int cno;
-	float tm2;
+	int colorIndex;
+	float animationTimeLeft;
 	void Update()
 	{
-		tm -= Time.deltaTime;
-		if (tm < 0)
+		colorTimeLeft -= Time.deltaTime;
+		if (colorTimeLeft < 0)
 		{
 			// Timer counts in whole seconds; the first colour shown is index 1 because the counter
 			// increments first.
-			tm = timer;
-			cno++;
-			if (cno >= Colors.Length)
+			colorTimeLeft = timer;
+			colorIndex++;
+			if (colorIndex >= Colors.Length)
 			{
-				cno = 0;
+				colorIndex = 0;
 			}
-			image.color = Colors[cno];
+			image.color = Colors[colorIndex];
 		}
-		tm2 -= Time.deltaTime;
-		if (tm2 < 0)
+		animationTimeLeft -= Time.deltaTime;
+		if (animationTimeLeft < 0)
 		{
 			// Animation replays after a random 5 to 29 seconds, as the integer range excludes its
 			// upper bound.
-			tm2 = Random.Range(5,30);
+			animationTimeLeft = Random.Range(5,30);
 			animation.Play();
 		}
 	}

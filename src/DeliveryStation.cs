@@ -61,11 +61,11 @@ public class DeliveryStation : MonoBehaviour, IClickable
     {
         Instance = this;
 
-        EntityView ev = transform.GetComponent<EntityView>();
+        EntityView view = transform.GetComponent<EntityView>();
 
-        if (ev != null)
+        if (view != null)
         {
-            deliveryEntity = ev.Entity;
+            deliveryEntity = view.Entity;
         }
 
         Player.Current.Items.ItemsUpdatedEvent += OnItemsUpdated;
@@ -90,7 +90,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
         
     }
 
-    private void OnLevelUp(Player obj)
+    private void OnLevelUp(Player player)
     {
         UpdateQuestCount();
     }
@@ -114,10 +114,10 @@ public class DeliveryStation : MonoBehaviour, IClickable
     /// </summary>
     public void Init(bool first = false)
     {
-        bool delRepaired = Player.Current.Quests.DeliveryRepaired;
-        animator.CrossFade(delRepaired ? "off" : "sloman", 0f);
+        bool repaired = Player.Current.Quests.DeliveryRepaired;
+        animator.CrossFade(repaired ? "off" : "sloman", 0f);
 
-        if (delRepaired)
+        if (repaired)
         {
             RefreshOrderLines();
 
@@ -203,9 +203,9 @@ public class DeliveryStation : MonoBehaviour, IClickable
 
     }
 
-    void CarClick_OnClick(Transform obj)
+    void CarClick_OnClick(Transform clicked)
     {
-        if (obj == car.Trans)
+        if (clicked == car.Trans)
         {
             OnTap();
         }
@@ -280,9 +280,9 @@ public class DeliveryStation : MonoBehaviour, IClickable
 		try {
         if (!Player.Current.Quests.DeliveryRepaired) return;
 
-        foreach (GameObject gObject in Marks)
+        foreach (GameObject mark in Marks)
         {
-            if (gObject != null) gObject.SetActive(false);
+            if (mark != null) mark.SetActive(false);
         }
 
         int i = 0;
@@ -424,7 +424,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
     {
         // Stops any running animation coroutine so its later states cannot override the new one.
         StopAllCoroutines();
-        StartCoroutine(PlayCarBacEmptyAnimation());
+        StartCoroutine(PlayCarBackEmptyAnimation());
         this.car.OnStop -= OnGetBackEmpty;
     }
 
@@ -444,7 +444,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
 
     #region Animations
 
-    private IEnumerator PlayCarBacEmptyAnimation()
+    private IEnumerator PlayCarBackEmptyAnimation()
     {
         ChangeAutoState("on_vp");
         yield return new WaitForSeconds(1f);
