@@ -155,21 +155,21 @@ public class Airplane : Vehicle
     private System.Collections.IEnumerator PropellerRoutine()
     {
         //Get enumerator
-        System.Collections.IEnumerator _enumarator = propellers.GetEnumerator();
+        System.Collections.IEnumerator _propellerEnumerator = propellers.GetEnumerator();
 
         // One enumerator is reused, and Reset rewinds it after each pass so every propeller turns
         // once per frame.
         for (;;)
         {
             //Loop through propellers
-            while (_enumarator.MoveNext())
+            while (_propellerEnumerator.MoveNext())
             {
-                (_enumarator.Current as Transform).Rotate(0, 0, Time.deltaTime
+                (_propellerEnumerator.Current as Transform).Rotate(0, 0, Time.deltaTime
                     * Mathf.Lerp(0, propellerSpeed, propellerSpeedTweener.value));
             }
 
             //Rewind
-            _enumarator.Reset();
+            _propellerEnumerator.Reset();
 
             // Spin is Lerp(0, propellerSpeed, value) per second about z. For example, 900 at value
             // 0.5 gives 450 * deltaTime this frame.

@@ -14,12 +14,12 @@ public class BezierPath: MonoBehaviour
     {
         get
         {
-            Transform[] _new = new Transform[nodes.Length];
+            Transform[] _reversed = new Transform[nodes.Length];
             for (int i = 0; i < nodes.Length; i++)
             {
-                _new[i] = nodes[nodes.Length - 1 - i];
+                _reversed[i] = nodes[nodes.Length - 1 - i];
             }
-            return _new;
+            return _reversed;
         }
     }
 }

@@ -87,11 +87,11 @@ public class Boat : Vehicle
         particleSystem.Stop();
 
         //Check if we are at the platform
-        var _platform = path.nodes[path.nodes.Length - 1].transform.position == transform.position;
+        var _atPlatform = path.nodes[path.nodes.Length - 1].transform.position == transform.position;
 
         // The position must equal the last node exactly, via Vector3 ==. Off-platform with a
         // negative cooldown defers arrival to the routine, and otherwise it completes at once.
-        if (!_platform && cooldown < 0)
+        if (!_atPlatform && cooldown < 0)
         {
             StopCoroutine("PathDoneRoutine");
             StartCoroutine("PathDoneRoutine");

@@ -47,20 +47,20 @@ public class BubbleDialog : Bubble, IPointerClickHandler {
 			_target.ViewObjectCreate();
 		}
 		
-		BubbleDialog _b = null;
-		BubbleGroup _bGroup = Bubbles.Get(_target.BubbleNode, "dlg");
-		if(_bGroup != null) {
-			_b = _bGroup.bubbles.First(null) as BubbleDialog;
+		BubbleDialog _dialog = null;
+		BubbleGroup _group = Bubbles.Get(_target.BubbleNode, "dlg");
+		if(_group != null) {
+			_dialog = _group.bubbles.First(null) as BubbleDialog;
 		}
-		if(_b == null) {
-			_b = Bubbles.BPrefab(UITutorialInterface.DialogBubblePrefab.gameObject).GetComponent<BubbleDialog>();
-			Bubbles.ShowCustom(_target.BubbleNode, "dlg", _b);
+		if(_dialog == null) {
+			_dialog = Bubbles.BPrefab(UITutorialInterface.DialogBubblePrefab.gameObject).GetComponent<BubbleDialog>();
+			Bubbles.ShowCustom(_target.BubbleNode, "dlg", _dialog);
 		}
-		_b.Init(_owner, _text, _closeOnAnyClick, _showButton, _onNext);
-		if(_b.CameraTarget != null && Map.instance.currentMode != Map.MapControlMode.Drag) {
-			GameCamera.instance.Follow(_b.CameraTarget);
+		_dialog.Init(_owner, _text, _closeOnAnyClick, _showButton, _onNext);
+		if(_dialog.CameraTarget != null && Map.instance.currentMode != Map.MapControlMode.Drag) {
+			GameCamera.instance.Follow(_dialog.CameraTarget);
 		}
-		return _b;
+		return _dialog;
 	}
 
 	public static void Hide(ITutorialStageController _owner) {

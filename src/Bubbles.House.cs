@@ -32,12 +32,12 @@ public static class HouseBubbleCreator
             var house = o as EntityProducer;
             if (house != null && house.IsIdle())
             {
-                var info= house.jobs.Settings.RecipeList;
-                if (info.Count > 0 && info[0].Components.Count > 0)
+                var recipes= house.jobs.Settings.RecipeList;
+                if (recipes.Count > 0 && recipes[0].Components.Count > 0)
                 {
                     // Shows the first component of the first recipe as the hint (a recipe without
                     // components has none).
-                    var curItem = info[0].Components[0];
+                    var curItem = recipes[0].Components[0];
                     Bubbles.ShowCustom(o.BubbleNode, "reciept", Bubbles.BItem((int)curItem.Count, curItem.Data.icon ));
                 }
             }
@@ -100,16 +100,16 @@ public static class HouseBubbleCreator
         if (drop.Length == 0) return;
 
         // One bubble per distinct drop ID, e.g. drops with IDs 3, 3, 5 show two icons.
-        var bubbels = new List<Bubble>(drop.Length);           
+        var bubbles = new List<Bubble>(drop.Length);           
         var ids = new List<int>(drop.Length);
 		for (int i = 0; i < drop.Length; i++)
 		{
             var entityDrop = drop[i];
             if (ids.Contains(entityDrop.ID)) continue;
             ids.Add(entityDrop.ID);
-            bubbels.Add(Bubbles.BDrop( entityDrop.AsItem.icon ));
+            bubbles.Add(Bubbles.BDrop( entityDrop.AsItem.icon ));
 	    }
-        Bubbles.ShowCustom(_house.BubbleNode, "ind", 2f, bubbels.ToArray());
+        Bubbles.ShowCustom(_house.BubbleNode, "ind", 2f, bubbles.ToArray());
     }
     #endregion
 
