@@ -12,14 +12,11 @@ public class DayItemPrefab : ItemPrefab
 		this.image.sprite = bonus.Data.icon;
 		// Day is zero-based, so day 0 is shown as 1 in the localized label.
 		this.dayText.text = Language.Get("stday", Array.Empty<string>()).Replace("{0}", (day + 1).ToString());
-		bool flag = day == currentDay;
-		this.currentDayImage.enabled = flag;
+		this.currentDayImage.enabled = day == currentDay;
 		// Today and past days get the current background; only later days get the next one, so
 		// exactly one is enabled.
-		bool enabled = day <= currentDay;
-		this.currentBG.enabled = enabled;
-		bool flag2 = day > currentDay;
-		this.nextBG.enabled = flag2;
+		this.currentBG.enabled = day <= currentDay;
+		this.nextBG.enabled = day > currentDay;
 	}
 
 	public bool Active
@@ -45,8 +42,8 @@ public class DayItemPrefab : ItemPrefab
 		{
 			UIDailyBonus.Bonus bonus = UIDailyBonus.Instance.DailyBonusFind(day);
 			// Gems take precedence; coins are shown only when the gem amount is zero or less.
-			Item bonus2 = (bonus.Gems > 0) ? new Item(Player.Current.Items.Gems.id, bonus.Gems) : new Item(Player.Current.Items.Coins.id, bonus.Coins);
-			this.Init(bonus2, day, UIDailyBonus.Instance.InARow);
+			Item reward = (bonus.Gems > 0) ? new Item(Player.Current.Items.Gems.id, bonus.Gems) : new Item(Player.Current.Items.Coins.id, bonus.Coins);
+			this.Init(reward, day, UIDailyBonus.Instance.InARow);
 		}
 	}
 
