@@ -91,13 +91,13 @@ public class EntityDelivery : EntityBase {
     public List<string> EnabledNames { get; set; }
 
     [SerializeField] [Tooltip("Настройки специальных квестов доставки")]
-    private List<SpechialCarQuest> specialCarQuests = new List<SpechialCarQuest>();
+    private List<SpecialCarQuest> specialCarQuests = new List<SpecialCarQuest>();
 
     [Tooltip("Время генерации нового квеста в секундах")]
     public long NewCarQuestTime = 60L;
 
     [Serializable]
-    private class SpechialCarQuest {
+    private class SpecialCarQuest {
         [Tooltip("Минимальное количество целевой сущности")]
         public int GoalItemMinCount;
         [Tooltip("Максимальное количество целевой сущности")]
@@ -387,25 +387,25 @@ public class EntityDelivery : EntityBase {
 
         var items = new List<int>(Player.Quests.QuestItemList());
         if (quest.complex != QuestComplexity.Premade && checkOverflow) {
-            // minItemCount holds the largest count seen so far. The overflow item is the most
+            // maxItemCount holds the largest count seen so far. The overflow item is the most
             // stocked item with at least minOverflowCount, and the first one wins a tie.
             var overflowItem = 0;
-            var minItemCount = 0;
+            var maxItemCount = 0;
             foreach (var itemID in items) {
                 int count = Player.Current.Items.ItemCount(itemID);
                 if (count >= minOverflowCount) {
-                    if (count > minItemCount) {
+                    if (count > maxItemCount) {
                         overflowItem = itemID;
-                        minItemCount = count;
+                        maxItemCount = count;
                     }
                 }
             }
 
-            var carQuestInfo = GetSpecialQuest();
+            var specialQuest = GetSpecialQuest();
 
             // Keeps at most one live special order: a new one is made only when none exists, or
             // the existing one is deleted or is the active order.
-            if (overflowItem != 0 && (carQuestInfo == null || DeletedCarQuestsManager.ContainsKey(carQuestInfo) || carQuestInfo == ActiveCarQuest)) {
+            if (overflowItem != 0 && (specialQuest == null || DeletedCarQuestsManager.ContainsKey(specialQuest) || specialQuest == ActiveCarQuest)) {
                 if (specialCarQuests.Count != 0) {
                     var curSpecQuest = specialCarQuests[Random.Range(0, specialCarQuests.Count)];
                     var typesCount = Random.Range(curSpecQuest.StorageItemMinTypeCount, curSpecQuest.StorageItemMaxTypeCount + 1);
@@ -419,22 +419,22 @@ public class EntityDelivery : EntityBase {
                     // completing a citizen quest.
                     result = new CarQuestInfo();
                     result.IsSpecialQuest = true;
-                    for (var ii = 0; ii < tasks.Length; ii++) {
+                    for (var taskIndex = 0; taskIndex < tasks.Length; taskIndex++) {
                         int id = 0;
-                        int it = 0;
-                        if (ii == 0) {
+                        int amount = 0;
+                        if (taskIndex == 0) {
                             id = overflowItem;
                             // The upper bound is exclusive, so +1 makes GoalItemMaxCount
                             // reachable.
-                            it = Random.Range(curSpecQuest.GoalItemMinCount, curSpecQuest.GoalItemMaxCount + 1);
+                            amount = Random.Range(curSpecQuest.GoalItemMinCount, curSpecQuest.GoalItemMaxCount + 1);
                         }
-                        else if (ii > 0 && ii < 1 + typesCount) {
+                        else if (taskIndex > 0 && taskIndex < 1 + typesCount) {
                             foreach (var itemId in items) {
                                 if (Player.Current.Items.ItemCount(itemId) > 0) {
                                     id = itemId;
                                     // Takes the first item still in stock, asking 1..min(stock, 4)
                                     // of it.
-                                    it = Random.Range(1, Math.Min(Player.Current.Items.ItemCount(itemId) + 1, 5));
+                                    amount = Random.Range(1, Math.Min(Player.Current.Items.ItemCount(itemId) + 1, 5));
                                     break;
                                 }
                             }
@@ -443,20 +443,20 @@ public class EntityDelivery : EntityBase {
                         // Fallback: a random remaining item, 1 to 4 pieces.
                         if (id == 0) {
                             id = items[Random.Range(0, items.Count)];
-                            it = Random.Range(1, 5);
+                            amount = Random.Range(1, 5);
                         }
 
-                        var item = new Item(id, it);
+                        var item = new Item(id, amount);
 
                         // Reward scales with the amount: a price of 5 times 3 pieces gives 15
                         // coins. ExpOnUse is truncated before multiplying.
                         var rewards = new[] {
-                                                new Item(Player.Current.Items.Coins.id, item.Data.BasicPrice * it),
-                                                new Item(Player.Current.Items.Experience.id, (int)item.Data.ExpOnUse * it)
+                                                new Item(Player.Current.Items.Coins.id, item.Data.BasicPrice * amount),
+                                                new Item(Player.Current.Items.Experience.id, (int)item.Data.ExpOnUse * amount)
                                             };
                         var task = new OtherQuestTask(null, item, rewards);
 
-                        tasks[ii] = task;
+                        tasks[taskIndex] = task;
 
                         // Removing the id keeps each item to one task per order.
                         items.Remove(id);

@@ -19,7 +19,7 @@ public class GirlSpawner : MonoBehaviour
 	
 	private bool catRunAway = false;
 	
-	private Coroutine loading;
+	private Coroutine spawnRoutine;
 	
 	private long timeToRun = 0;
 
@@ -67,9 +67,9 @@ public class GirlSpawner : MonoBehaviour
 		if (Player.Current.Entities.GetEntity<EntityGirl>() != null)
 			return;
 		// A restarted spawn replaces any pending one, so repeated loads never queue two girls.
-		if (loading != null)
-			StopCoroutine(loading);
-		loading = StartCoroutine(Spawn());
+		if (spawnRoutine != null)
+			StopCoroutine(spawnRoutine);
+		spawnRoutine = StartCoroutine(Spawn());
 	}
 	
 	private IEnumerator Spawn()
@@ -82,18 +82,18 @@ public class GirlSpawner : MonoBehaviour
 		{
 			// Path points weigh twice as much as road points; 10 path and 20 road points give 10 /
 			// (10 + 10) = 0.5.
-			var chanceToRoad = Path.Instance.Points.Count / (Path.Instance.Points.Count + TheRoad.Instance.Points.Count * 0.5f);
-			if (UnityEngine.Random.value < chanceToRoad)
+			var chanceToPath = Path.Instance.Points.Count / (Path.Instance.Points.Count + TheRoad.Instance.Points.Count * 0.5f);
+			if (UnityEngine.Random.value < chanceToPath)
 				point = Path.Instance.Points.Values.ToArray().GetRandom().PointToWorld3D;
 			else
 			{
 				point = AreaManager.instance.AreasUnlocked.GetRandom().ZoneBorder.GetRandomPoint(true);
-				var b = TheRoad.GetNearestRoad(point);
-				if (b != null)
+				var road = TheRoad.GetNearestRoad(point);
+				if (road != null)
 				{
 					// Only road nodes tagged 2 are candidates; with none, the zone border point
 					// stays.
-					var node = b.GetPointNodes().FindAll(t => t.Tag == 2).GetRandom();
+					var node = road.GetPointNodes().FindAll(t => t.Tag == 2).GetRandom();
 					point = node != null ? (Vector3) node.position : point;
 				}
 			}
