@@ -91,10 +91,10 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             if (!_player.IsCurrent())
                 return;
 
-            var array = _player.Entities.GetEntities<EntityCitizen>();
+            var citizens = _player.Entities.GetEntities<EntityCitizen>();
             // Shuffled so the MaxCustomers slots do not always go to the same citizens after each
             // load.
-            foreach (var citizen in array.Shuffle())
+            foreach (var citizen in citizens.Shuffle())
             {
                 citizen.TakeQuest();
             }
@@ -136,18 +136,18 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
         var componentFilterSettings = GetSettings<ComponentFilterSettings>();
 
-        var db = componentFilterSettings.GetValue<FilterDatabaseLocalData>();
-        if (!db)
+        var databaseFilter = componentFilterSettings.GetValue<FilterDatabaseLocalData>();
+        if (!databaseFilter)
         {
             Debug.LogError("EntityCustomer must have filter of type FilterDatabase");
             generators = null;
         }
         else
         {
-            generators = new TaskData[db.entries.Count];
+            generators = new TaskData[databaseFilter.entries.Count];
             for (int i = 0; i < generators.Length; i++)
             {
-                generators[i] = db.entries[i] as TaskData;
+                generators[i] = databaseFilter.entries[i] as TaskData;
             }
         }
     }
@@ -211,15 +211,15 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
     private void TakeReward()
     {
-        List<Item> groupTask = new List<Item>();
+        List<Item> rewardItems = new List<Item>();
         foreach (var reward in Quest.rewards)
         {
             if (reward.type != QuestRewardType.Items)
                 continue;
 
-            groupTask.Add(new Item(reward.itemID, (int)reward.itemCount));
+            rewardItems.Add(new Item(reward.itemID, (int)reward.itemCount));
         }
-        Player.Current.Items.AddItems(groupTask,
+        Player.Current.Items.AddItems(rewardItems,
             null, Mimenia.SDK.Plugins.StatisticTag.QUEST,
             ProcessMethod.Reject, DisplayType.Normal);
     }
@@ -425,7 +425,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
         if (Target != null)
         {
-            bool oked = false;
+            bool pathFound = false;
 
             var data = Target.GetData<ComponentMapObjectData>();
 
@@ -433,12 +433,12 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             if (Quest == null)
             {
                 if (settings != null && settings.SpecifyEntrance)
-                    oked = unit.Move(new[] { Target.ViewObjectPosition + settings.PreEntrancePosition, Target.ViewObjectPosition + settings.EntrancePosition });
+                    pathFound = unit.Move(new[] { Target.ViewObjectPosition + settings.PreEntrancePosition, Target.ViewObjectPosition + settings.EntrancePosition });
                 else
-                    oked = unit.Move(Target.ViewObjectPosition);
+                    pathFound = unit.Move(Target.ViewObjectPosition);
             }
             else if (settings != null && settings.SpecifyEntrance)
-                oked = unit.Move(Target.ViewObjectPosition + settings.PreEntrancePosition);
+                pathFound = unit.Move(Target.ViewObjectPosition + settings.PreEntrancePosition);
             else if (settings != null)
             {
                 // Picks a random point on the footprint edge, half a cell outside it. Example:
@@ -446,14 +446,14 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
                 var offset = Random.value >= 0.5f
                     ? new Vector3(Random.Range(-0.5f, 0.5f) * (data.MapSize.x + 1), 0, (Random.value >= 0.5f ? -0.5f : 0.5f) * (data.MapSize.z + 1))
                     : new Vector3((Random.value >= 0.5f ? -0.5f : 0.5f) * (data.MapSize.x + 1), 0, Random.Range(-0.5f, 0.5f) * (data.MapSize.z + 1));
-                oked = unit.Move(Target.ViewObjectPosition + offset);
+                pathFound = unit.Move(Target.ViewObjectPosition + offset);
             }
             else
-                oked = unit.Move(Target.ViewObjectPosition);
+                pathFound = unit.Move(Target.ViewObjectPosition);
 
             // A failed path request triggers a retry with a new random target; each failed one is left out until
             // a path is found or none is left.
-            if (!oked)
+            if (!pathFound)
             {
                 unreachable.Add(Target);
                 StartMoving();
@@ -536,16 +536,16 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
     private static IEnumerator doTimer()
     {
-        var wfs = new WaitForSeconds(1);
+        var oneSecond = new WaitForSeconds(1);
         while (true)
         {
             // Checks the clock once per second until the wait time has passed.
             while (nextTimer > Mimenia.SDK.Tools.Clocks.time)
-                yield return wfs;
+                yield return oneSecond;
 
-           var    ctz = Player.Current.Entities.GetEntities<EntityCitizen>();
-            ctz.RemoveAll(t => !t.CanTakeQuest());
-            var next = ctz.GetRandom(null);
+           var    candidates = Player.Current.Entities.GetEntities<EntityCitizen>();
+            candidates.RemoveAll(t => !t.CanTakeQuest());
+            var next = candidates.GetRandom(null);
 
             if (next != null)
                 next.TakeQuest();

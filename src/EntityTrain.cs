@@ -79,7 +79,7 @@ public class EntityTrain : EntityBase
     public event Action OnGenerate;
     public event Action OnCollectReward;
 
-    Coroutine loadBoxedRoutine;
+    Coroutine loadBoxesRoutine;
     Coroutine waitRoutine;
 
     EntityRailway entityRailway;
@@ -215,7 +215,7 @@ public class EntityTrain : EntityBase
         {
             return;
         }
-        ViewObject.StartCoroutine(LoadBoxes(), ref loadBoxedRoutine);
+        ViewObject.StartCoroutine(LoadBoxes(), ref loadBoxesRoutine);
     }
 
     IEnumerator LoadBoxes()
@@ -232,7 +232,7 @@ public class EntityTrain : EntityBase
             // Half a second between carriages so the boxes appear one after another.
             yield return new WaitForSeconds(0.5f);
         }
-        loadBoxedRoutine = null;
+        loadBoxesRoutine = null;
     }
     #endregion
 
@@ -434,12 +434,12 @@ public class EntityTrain : EntityBase
         }
         else
         {
-            foreach (var el in Requests)
+            foreach (var request in Requests)
             {
-                if(el == null)
+                if(request == null)
                     continue;
 
-                foreach (var reward in el.Rewards)
+                foreach (var reward in request.Rewards)
                 {
                     // Experience rewards are summed into one item, so the multiplier below is
                     // applied once to the total.
@@ -490,8 +490,8 @@ public class EntityTrain : EntityBase
         {
             // Clamped index reuses the last carriage as the drop origin when there are more
             // rewards than carriages.
-            var c = Train.Carriages.GetClamped(i);
-            Player.Items.AddItem(totalRewards[i], c != null ? c.gameObject : null, StatisticTag.EXTRACTION, ProcessMethod.Reject, DisplayType.Drop);
+            var carriage = Train.Carriages.GetClamped(i);
+            Player.Items.AddItem(totalRewards[i], carriage != null ? carriage.gameObject : null, StatisticTag.EXTRACTION, ProcessMethod.Reject, DisplayType.Drop);
         }
 
         // Example: 25 total experience with ExpKoef 1.5 gives 37.5, rounded to 38.
@@ -567,16 +567,16 @@ public class EntityTrain : EntityBase
         return false;
     }
 
-    public void Unsuscribe()
+    public void Unsubscribe()
     {
         if (Train == null || Train.Carriages == null)
         {
             return;
         }
 
-        foreach (var el in Train.Carriages)
+        foreach (var carriage in Train.Carriages)
         {
-            el.OnComplete -= OnComplete;
+            carriage.OnComplete -= OnComplete;
         }
     }
     #endregion
@@ -588,15 +588,15 @@ public class EntityTrain : EntityBase
         // "a" stores the arrival time and "tr" the requests; empty slots are skipped, so the saved
         // array can be shorter than Requests.
         result["a"] = NextArriveTime;
-        var trains = new JsonArray(Requests.Length);
+        var savedRequests = new JsonArray(Requests.Length);
         for (int i = 0; i < Requests.Length; i++)
         {
             if (Requests[i] != null)
             {
-                trains.Add(Requests[i].Serialize());
+                savedRequests.Add(Requests[i].Serialize());
             }
         }
-        result["tr"] = trains;
+        result["tr"] = savedRequests;
         return result;
     }
 
@@ -605,15 +605,15 @@ public class EntityTrain : EntityBase
         base.Deserialize(_data);
         NextArriveTime = _data.Get("a", 0L);
 
-        var m = _data.Get<JsonArray>("tr", null);
-        if (m != null)
+        var savedRequests = _data.Get<JsonArray>("tr", null);
+        if (savedRequests != null)
         {
-            Requests = new EntityRailway.Request[m.Count];
+            Requests = new EntityRailway.Request[savedRequests.Count];
             // Each slot is rebuilt from its own entry; the loop direction does not change the
             // result.
-            for (int i = m.Count - 1; i >= 0; i--)
+            for (int i = savedRequests.Count - 1; i >= 0; i--)
             {
-                Requests[i] = new EntityRailway.Request((JsonObject)m[i]);
+                Requests[i] = new EntityRailway.Request((JsonObject)savedRequests[i]);
             }
         }
         else

@@ -165,7 +165,7 @@ public class Train : Vehicle, IEntityView, IClickable
 		if (Owner != null)
 		{
 			Owner.OnGenerate -= UpdateWagons;
-			Owner.Unsuscribe();
+			Owner.Unsubscribe();
 		}
 	}
 
