@@ -35,65 +35,65 @@ public class EntityData : DatabaseEntry
 
     public Type GetBehaviour()
     {
-        var set = EntityDatabase.instance.categorySettings.Find(_c => _c.category == category);
+        var categorySettings = EntityDatabase.instance.categorySettings.Find(_c => _c.category == category);
 
         // A per-entity behaviour overrides the category's custom behaviour, which in turn
         // overrides the database default.
         if (IndividualBehaviour != null) return IndividualBehaviour;
 
-        Type result = set.CustomBehaviour == null ? EntityDatabase.instance.DefaultBehaviour: set.CustomBehaviour;
+        Type result = categorySettings.CustomBehaviour == null ? EntityDatabase.instance.DefaultBehaviour: categorySettings.CustomBehaviour;
 
         return result;
     }
 
     public int GetMaximum(Player _player = null)
     {
-        EntityBuildData p = GetPackLast(_player);
-        return p != null ? p.maxSelfCount : 0;
+        EntityBuildData pack = GetPackLast(_player);
+        return pack != null ? pack.maxSelfCount : 0;
     }
     public int GetMinLevel()
     {
         // Returns -1 when there are no packs, otherwise the lowest pack level. For example, levels
         // 3, 1, 5 give 1.
-        int lvl = -1;
-        foreach (var p in shopPacks)
+        int minLevel = -1;
+        foreach (var pack in shopPacks)
         {
-            if (lvl > p.level || lvl < 0) lvl = p.level;
+            if (minLevel > pack.level || minLevel < 0) minLevel = pack.level;
         }
-        return lvl;
+        return minLevel;
     }
     public Item GetPrice(Player _player = null)
     {
-        EntityBuildData p = GetPack(_player);
-        return p != null ? new Item(p.itemType, p.price) : new Item(ItemDatabase.instance.basicCurrency, 0);
+        EntityBuildData pack = GetPack(_player);
+        return pack != null ? new Item(pack.itemType, pack.price) : new Item(ItemDatabase.instance.basicCurrency, 0);
     }
     public Item GetSellPrice(Player _player = null)
     {
         if (_player == null) _player = Player.Current;
         // Count - 1 prices the sale with the pack the most recently bought copy fell under. For
         // example, owning 3 copies uses the pack chosen when buying the third.
-        EntityBuildData p = GetPack(_player.level, _player.Entities.GetEntities(this).Count - 1, _player.Population.Value);
-        return p != null ? new Item(p.itemType, p.price) : new Item(ItemDatabase.instance.basicCurrency, 0);
+        EntityBuildData pack = GetPack(_player.level, _player.Entities.GetEntities(this).Count - 1, _player.Population.Value);
+        return pack != null ? new Item(pack.itemType, pack.price) : new Item(ItemDatabase.instance.basicCurrency, 0);
     }
     public int GetBuildTime(Player _player = null)
     {
-        EntityBuildData p = GetPack(_player);
-        return p != null ? p.time : 0;
+        EntityBuildData pack = GetPack(_player);
+        return pack != null ? pack.time : 0;
     }
     public int GetBuildReward(Player _player = null)
     {
-        EntityBuildData p = GetPack(_player);
-        return p != null ? p.expOnBuild : 0;
+        EntityBuildData pack = GetPack(_player);
+        return pack != null ? pack.expOnBuild : 0;
     }
     public EntityData GetParent(Player _player = null)
     {
-        EntityBuildData p = GetPack(_player);
-        return p != null ? p.Parent : null;
+        EntityBuildData pack = GetPack(_player);
+        return pack != null ? pack.Parent : null;
     }
     public int GetParentsRequired(Player _player = null)
     {
-        EntityBuildData p = GetPack(_player);
-        return p != null ? p.minParentCount : 0;
+        EntityBuildData pack = GetPack(_player);
+        return pack != null ? pack.minParentCount : 0;
     }
 
     public delegate void CanBuyDelegate(EntityData _entity, ref bool _canBuy, ref string _message);
@@ -149,28 +149,28 @@ public class EntityData : DatabaseEntry
         if (shopPacks.Length == 0) return CanBuyResult.FailNotBuyable;
         if (_player == null) _player = Player.Current;
         CanBuyResult result = CanBuyResult.Success;
-        EntityBuildData p = GetPackLast(ref result, _player);
-        if (p == null) return result;
+        EntityBuildData pack = GetPackLast(ref result, _player);
+        if (pack == null) return result;
         EntityBuildData currentPack = GetPack(_player);
 
         if (currentPack != null && _player.Population.Value < currentPack.PopulationRequired) result |= CanBuyResult.FailPoplulationLimit;
 
-        if (p.maxSelfCount > 0 && _player.Entities.GetEntities(this).Count >= p.maxSelfCount)
+        if (pack.maxSelfCount > 0 && _player.Entities.GetEntities(this).Count >= pack.maxSelfCount)
             result |= CanBuyResult.FailLimitReached;
 
         if (OnCanBuy != null)
         {
-            bool r = true;
+            bool canBuy = true;
             string message = CanBuyResult.FailCustom.ToString();
-            // If r ends false, the result carries the handler's message and the parent check below
+            // If canBuy ends false, the result carries the handler's message and the parent check below
             // is skipped.
-            OnCanBuy(this, ref r, ref message);
-            if(!r) return new CanBuyInfo(result | CanBuyResult.FailCustom, message);
+            OnCanBuy(this, ref canBuy, ref message);
+            if(!canBuy) return new CanBuyInfo(result | CanBuyResult.FailCustom, message);
         }
 
         // Whether a parent is needed comes from the last unlocked pack, but the parent and count
         // checked come from the current pack. No current pack counts as a missing parent.
-        if (p.Parent == null) return result;
+        if (pack.Parent == null) return result;
 
         return currentPack != null && _player.Entities.GetEntities(currentPack.Parent).Count >= currentPack.minParentCount ? result : result | CanBuyResult.FailNeedParent;
     }
@@ -185,8 +185,8 @@ public class EntityData : DatabaseEntry
     [CanBeNull]
     public EntityBuildData GetPackLast(int _level, int _population)
     {
-        CanBuyResult tmp = CanBuyResult.Success;
-        return GetPackLast(ref tmp, _level, _population);
+        CanBuyResult ignored = CanBuyResult.Success;
+        return GetPackLast(ref ignored, _level, _population);
     }
 
     [CanBeNull]
@@ -199,13 +199,13 @@ public class EntityData : DatabaseEntry
     [CanBeNull]
     public EntityBuildData GetPackLast(ref CanBuyResult _result, int _level, int _population)
     {
-        EntityBuildData p = null;
+        EntityBuildData pack = null;
         // Returns the last pack in array order whose level is at or below _level. With levels 1,
         // 3, 5 and level 4, this is the level-3 pack.
         for (int i = shopPacks.Length - 1; i >= 0; --i)
         {
-            p = shopPacks[i];
-            if (_level >= p.level) return p;
+            pack = shopPacks[i];
+            if (_level >= pack.level) return pack;
             
         }
 
@@ -227,16 +227,16 @@ public class EntityData : DatabaseEntry
     {
         for (int i = 0; i < shopPacks.Length; ++i)
         {
-            EntityBuildData p = shopPacks[i];
+            EntityBuildData pack = shopPacks[i];
             // Stopping at the first pack above _level assumes packs are sorted by ascending level.
-            if (_level < p.level) break;
+            if (_level < pack.level) break;
 
             // A pack is skipped once _count reaches its maxSelfCount. A negative limit never
             // skips, while 0 always does.
-            if (_count >= p.maxSelfCount && p.maxSelfCount >= 0) continue;
+            if (_count >= pack.maxSelfCount && pack.maxSelfCount >= 0) continue;
 
             // Population must strictly exceed PopulationRequired.
-            if (p.PopulationRequired < _population) return p;
+            if (pack.PopulationRequired < _population) return pack;
         }
 
         // If no pack qualified, this falls back to the last pack unlocked at this level, even if

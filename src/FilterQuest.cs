@@ -19,29 +19,29 @@ public class FilterQuest : FilterSerialized<TaskData, FilterQuestLocalData>
     protected TaskData[] GetInstances()
     {
         // Indices match the database order, so a picked index maps back to the same entry.
-        TaskData[] list = new TaskData[TaskDatabase.instance.entries.Count];
+        TaskData[] instances = new TaskData[TaskDatabase.instance.entries.Count];
 
         for (int i = TaskDatabase.instance.entries.Count - 1; i >= 0; i--)
         {
-            list[i] = (TaskData)TaskDatabase.instance.entries[i];
+            instances[i] = (TaskData)TaskDatabase.instance.entries[i];
         }
 
-        return list;
+        return instances;
     }
 
     protected GUIContent[] GetContent()
     {
-        GUIContent[] list = new GUIContent[TaskDatabase.instance.entries.Count];
+        GUIContent[] contents = new GUIContent[TaskDatabase.instance.entries.Count];
 
         for (int i = TaskDatabase.instance.entries.Count - 1; i >= 0; i--)
         {
             DatabaseEntry entry = TaskDatabase.instance.entries[i];
 
             // Throws if an entry has no icon.
-            list[i] = new GUIContent(entry.name, entry.icon.texture);
+            contents[i] = new GUIContent(entry.name, entry.icon.texture);
         }
 
-        return list;
+        return contents;
     }
 }
 

@@ -60,9 +60,9 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
         // Throws if Globals is null or is not values global data.
         FilterValuesGlobalData globals = (FilterValuesGlobalData)Globals;
 
-        foreach (FilterValuesGlobalData.ValueSetting v in globals.ValueNames)
+        foreach (FilterValuesGlobalData.ValueSetting setting in globals.ValueNames)
         {
-            list.Add(GetValue(v.Name, v.Default));
+            list.Add(GetValue(setting.Name, setting.Default));
         }
 
         return list;
@@ -76,11 +76,11 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
 
         int index = 0;
 
-        foreach (FilterValuesGlobalData.ValueSetting v in globals.ValueNames)
+        foreach (FilterValuesGlobalData.ValueSetting setting in globals.ValueNames)
         {
             // Assumes the list holds at least one item per declared setting, in the same order; a
             // shorter list throws, and a duplicate name throws on Add.
-            ValuesDict.Add(v.Name, _list[index++]);
+            ValuesDict.Add(setting.Name, _list[index++]);
         }
     }
 
@@ -137,34 +137,34 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
         refs = new Reference[globals.ValueNames.Count];
 
 
-        // Starts at -1 so the pre-increment keeps k equal to the index of the current setting even
+        // Starts at -1 so the pre-increment keeps settingIndex equal to the index of the current setting even
         // when the loop continues early.
-        int k = -1;
+        int settingIndex = -1;
 
-        foreach (FilterValuesGlobalData.ValueSetting v in globals.ValueNames)
+        foreach (FilterValuesGlobalData.ValueSetting setting in globals.ValueNames)
         {
-            k++;
-            object defVal = v.Default;
-            object val = GetValue(v.Name, defVal);
+            settingIndex++;
+            object defaultValue = setting.Default;
+            object value = GetValue(setting.Name, defaultValue);
             
             // Reference comparison on boxed values, so a default only matches when both are null;
             // boxed ints, bools and floats are always stored even when zero or false.
-            if (val == defVal)
+            if (value == defaultValue)
             {
                 continue;
             }
 
-            IList l = GetList(v.Type);
+            IList list = GetList(setting.Type);
 
-            if (l == null)
+            if (list == null)
             {
                 continue;
             }
 
             // Pos is cast to byte, so an index of 256 or more in one typed list wraps round and
             // points at the wrong element.
-            refs[k] = new Reference(v.Type, v.Name, l.Count);
-            l.Add(val);
+            refs[settingIndex] = new Reference(setting.Type, setting.Name, list.Count);
+            list.Add(value);
         }
     }
 
@@ -181,18 +181,18 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
         
         for (int i = refs.Length - 1; i >= 0; i--)
         {
-            Reference r = refs[i];
-            if (string.IsNullOrEmpty(r.Key))
+            Reference reference = refs[i];
+            if (string.IsNullOrEmpty(reference.Key))
             {
                 continue;
             }
 
-            IList l = GetList(r.Type);
+            IList list = GetList(reference.Type);
 
             // Skips a reference whose position falls outside its typed list instead of throwing.
-            if (l != null && l.Count > r.Pos)
+            if (list != null && list.Count > reference.Pos)
             {
-                ValuesDict.Add(r.Key, l[r.Pos]);
+                ValuesDict.Add(reference.Key, list[reference.Pos]);
             }
         }
         // Cleared so the refs are only read once; the next serialize rebuilds them from the

@@ -86,13 +86,13 @@ public class FontPrecache : MonoBehaviour
         {
             // Uses the CacheFont-to-Text operator to find an entry with the same font, size and
             // style.
-            var f = list.Find(t => t == text);
-            if (ReferenceEquals(f, null))
+            var cacheFont = list.Find(t => t == text);
+            if (ReferenceEquals(cacheFont, null))
             {
-                f = new CacheFont(text);
-                list.AddOnce(f);
+                cacheFont = new CacheFont(text);
+                list.AddOnce(cacheFont);
             }
-            f.References.Add(text);
+            cacheFont.References.Add(text);
         }
 
         // Orders by font name, then style, then size, so the inspector list is grouped.

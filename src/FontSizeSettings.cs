@@ -43,15 +43,15 @@ public class FontSizeSettings : MonoBehaviour
         var settings = GetSettings(_text.font);
         if (settings == null) return;
         var size = _text.fontSize;
-        var dif = int.MaxValue;
+        var nearestDistance = int.MaxValue;
 
         foreach (var allowedSize in settings.AllowedSizes)
         {
-            var d = Math.Abs(allowedSize - _text.fontSize);
+            var distance = Math.Abs(allowedSize - _text.fontSize);
             // Strict less-than keeps the first of two equally near sizes, e.g. 14 from 12 and 16
             // picks 12.
-            if (d >= dif) continue;
-            dif = d;
+            if (distance >= nearestDistance) continue;
+            nearestDistance = distance;
             size = allowedSize;
         }
         _text.fontSize = size;
