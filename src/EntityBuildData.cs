@@ -30,8 +30,8 @@ public class EntityBuildData
             // if no currency exists.
             if (_itemType == null)
             {
-                List<DatabaseEntry> l = ItemDatabase.instance.GetByCategory((byte) ItemCategory.Currency);
-                if (l.Count > 0) _itemType = (ItemData) l[0];
+                List<DatabaseEntry> currencies = ItemDatabase.instance.GetByCategory((byte) ItemCategory.Currency);
+                if (currencies.Count > 0) _itemType = (ItemData) currencies[0];
             }
 
             return _itemType;

@@ -25,19 +25,19 @@ public class EntityCollectableAnimations : MonoBehaviour
 			return null;
 		}
 
-		foreach( var item in Animations )
+		foreach( var itemAnimation in Animations )
 		{
-			if( item.Data != _entityCollectable.ItemRequired )
+			if( itemAnimation.Data != _entityCollectable.ItemRequired )
 			{
 				continue;
 			}
 
-			if( item.Prefab == null )
+			if( itemAnimation.Prefab == null )
 			{
 				continue;
 			}
 
-			return Animation( _entityCollectable, item.Prefab );
+			return Animation( _entityCollectable, itemAnimation.Prefab );
 		}
 
 		return null;
@@ -45,9 +45,9 @@ public class EntityCollectableAnimations : MonoBehaviour
 
 	private IEnumerator Animation( EntityBase _owner, GameObject _prefab )
 	{
-		var prefab = Instantiate<GameObject>( _prefab ).transform;
-		prefab.position = _owner.ViewObjectWorldPosition - GameCamera.instance.transform.forward * 0.25f;
-		prefab.gameObject.SetActive( true );
+		var instance = Instantiate<GameObject>( _prefab ).transform;
+		instance.position = _owner.ViewObjectWorldPosition - GameCamera.instance.transform.forward * 0.25f;
+		instance.gameObject.SetActive( true );
 
 		var map = _owner.GetData<ComponentMapObjectData>();
 		if( map != null )
@@ -55,22 +55,22 @@ public class EntityCollectableAnimations : MonoBehaviour
 			map.IsClickableSet( this, false );
 		}
 
-		var s100 = Vector3.one * 0.95f;
+		var squeezedScale = Vector3.one * 0.95f;
 
 		TweenScaleMulti.Begin( _owner.ViewGameObject, 2f, _owner.ViewObjectTransform.localScale, new Vector3[]
 		{
 			Vector3.one,
-			s100,
+			squeezedScale,
 			Vector3.one,
-			s100,
+			squeezedScale,
 			Vector3.one,
-			s100,
+			squeezedScale,
 			Vector3.one,
-			s100,
+			squeezedScale,
 			Vector3.one,
 		} );
 
-		var anim = prefab.GetComponentInChildren<Animator>();
+		var anim = instance.GetComponentInChildren<Animator>();
 		if( anim == null )
 		{
 			yield return new WaitForSeconds( 5 );
@@ -87,13 +87,13 @@ public class EntityCollectableAnimations : MonoBehaviour
 			map.IsClickableReset(this);
 		}
 
-		TweenScaleMulti.Begin( prefab.gameObject, 0.4f, prefab.localScale, new Vector3[]
+		TweenScaleMulti.Begin( instance.gameObject, 0.4f, instance.localScale, new Vector3[]
 		{
 			Vector3.one,
 			Vector3.zero
 		} );
 
-		Destroy( prefab.gameObject, 0.45f );
+		Destroy( instance.gameObject, 0.45f );
 
 		yield break;
 	}

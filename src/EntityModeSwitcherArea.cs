@@ -19,9 +19,9 @@ public class EntityModeSwitcherArea : MonoBehaviour
             Area.OnUnlocked -= OnUnlock;
     }
 
-    void OnUnlock(bool _b)
+    void OnUnlock(bool _unlocked)
     {
         // Mode 1 when the area unlocks, 0 when it locks.
-        this.Switcher.Mode = _b ? 1 : 0;
+        this.Switcher.Mode = _unlocked ? 1 : 0;
     }
 }

@@ -32,8 +32,8 @@ public class EntityStatic : EntityBase
         var pos = EntitiesController.GetDefaultPosition(ID);
         if (pos != null)
         {
-            var dis = pos.Value - ViewObjectPosition;
-            if (dis.sqrMagnitude < 0.05f)
+            var offset = pos.Value - ViewObjectPosition;
+            if (offset.sqrMagnitude < 0.05f)
             {
                 return null;
             }

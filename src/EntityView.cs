@@ -47,8 +47,8 @@ public class EntityView : MonoBehaviour, IEntityView
         {
             if (childNode == null)
             {
-                GameObject obj = new GameObject("childs");
-                childNode = obj.transform;
+                GameObject node = new GameObject("childs");
+                childNode = node.transform;
                 Transform parent = Transform;
                 childNode.SetParent(parent, false);
 
@@ -97,8 +97,8 @@ public class EntityView : MonoBehaviour, IEntityView
 
         // Выкл. настоящие части
         ComponentMapObjectData mapObjectData = Entity.GetData<ComponentMapObjectData>();
-        ComponentMapObjectSettings mapObject = mapObjectData.Settings;
-        if (mapObject.Size == Vector3.zero)
+        ComponentMapObjectSettings mapSettings = mapObjectData.Settings;
+        if (mapSettings.Size == Vector3.zero)
         {
             return;
         }
@@ -119,7 +119,7 @@ public class EntityView : MonoBehaviour, IEntityView
         }
 
         // Добавить спрайт
-        editModeBubble = Bubbles.ShowIcon(BubbleNode, mapObject.EditModeIcon ?? Icons.coinIcon.GetSprite(), null);
+        editModeBubble = Bubbles.ShowIcon(BubbleNode, mapSettings.EditModeIcon ?? Icons.coinIcon.GetSprite(), null);
 
         // Фундамент on/off
         List<GraphNode> nodesForBuild = mapObjectData.mapObject.Nodes;
@@ -129,12 +129,12 @@ public class EntityView : MonoBehaviour, IEntityView
             // Tiles are placed at the graph node world positions and then parented with the world
             // pose kept. The prefab's scale is then restored so that the parent's scale does not
             // shrink or grow them.
-            GameObject tile = Instantiate(mapObject.Foundation);
-            Transform t = tile.transform;
-            Vector3 scale = t.localScale;
-            t.transform.position = (Vector3) node.position;
-            t.SetParent(Transform, true);
-            t.localScale = scale;
+            GameObject tile = Instantiate(mapSettings.Foundation);
+            Transform tileTransform = tile.transform;
+            Vector3 scale = tileTransform.localScale;
+            tileTransform.transform.position = (Vector3) node.position;
+            tileTransform.SetParent(Transform, true);
+            tileTransform.localScale = scale;
             foundationTiles.Add(tile);
         }
     }

@@ -24,9 +24,9 @@ public class EntityZoneHider : EntityBase
     /// Only an unlock (true) destroys the cover; the handler is removed first so it is not called
     /// again.
     /// </summary>
-    void Suicide(bool _b)
+    void Suicide(bool _unlocked)
     {
-        if (!_b)
+        if (!_unlocked)
         {
             return;
         }

@@ -200,9 +200,9 @@ public class Helicopter : Vehicle
 
         if (active)
         {
-            foreach (ParticleSystem part in propellersParticles)
+            foreach (ParticleSystem particles in propellersParticles)
             {
-                part.Play();
+                particles.Play();
             }
 
             //Start coroutine
@@ -215,9 +215,9 @@ public class Helicopter : Vehicle
         }
         else
         {
-            foreach (ParticleSystem part in propellersParticles)
+            foreach (ParticleSystem particles in propellersParticles)
             {
-                part.Stop();
+                particles.Stop();
             }
 
             //Tween speed

@@ -17,7 +17,7 @@ public class HouseHintBubble : Bubble {
 	/// </summary>
 	public void Set( EntityView entityView) {
 		GameCamera.instance.onDragEnd -= OnDragEnd;
-		GameCamera.instance.onDragCellProgress -= instance_onDragCellProgress;
+		GameCamera.instance.onDragCellProgress -= OnDragCellProgress;
 
 		this.entityView = entityView;
 
@@ -34,20 +34,20 @@ public class HouseHintBubble : Bubble {
         // Subscribed only after the house and recipe checks pass, so a hidden bubble gets no drag
         // events.
         GameCamera.instance.onDragEnd += OnDragEnd;
-        GameCamera.instance.onDragCellProgress += instance_onDragCellProgress;
+        GameCamera.instance.onDragCellProgress += OnDragCellProgress;
 
         // Only the first recipe is shown.
-        var craft = job.Settings.RecipeList[0];
+        var recipe = job.Settings.RecipeList[0];
 
 		var bonusDictionary = house.GetBonusKoef();
-		SetHouseInfo(new EntityDrop(craft), bonusDictionary);
+		SetHouseInfo(new EntityDrop(recipe), bonusDictionary);
 	}
 
 	/// <summary>
 	/// Refreshes the hint while a cell is dragged; returning false hides the bubble once the entity
 	/// no longer has a producer with a recipe.
 	/// </summary>
-	bool instance_onDragCellProgress() {
+	bool OnDragCellProgress() {
 		if(entityView == null){
 			Hide();
 			return false;
@@ -63,9 +63,9 @@ public class HouseHintBubble : Bubble {
 			return false;
 		}
 
-		var craft = job.Settings.RecipeList[0];
+		var recipe = job.Settings.RecipeList[0];
 		var bonusDictionary = house.GetBonusKoef();
-		SetHouseInfo(new EntityDrop(craft), bonusDictionary);
+		SetHouseInfo(new EntityDrop(recipe), bonusDictionary);
 
 		return true;
 	}
@@ -76,21 +76,21 @@ public class HouseHintBubble : Bubble {
 	/// <summary>
 	/// With a null bonus table the base count is shown with "+0%".
 	/// </summary>
-	public void SetHouseInfo(EntityDrop item, System.Collections.Generic.Dictionary<ItemData, float> dropCountKoefs) {
-		var itemCount = item.Count;
-		icon.sprite = item.AsItem.icon;
+	public void SetHouseInfo(EntityDrop drop, System.Collections.Generic.Dictionary<ItemData, float> dropCountKoefs) {
+		var itemCount = drop.Count;
+		icon.sprite = drop.AsItem.icon;
 
 		if(dropCountKoefs != null) {
 
 			// Items missing from the table use a multiplier of 1, giving no bonus.
-			var countMultiplier = dropCountKoefs.GetOrDefault(item.AsItem, 1f);
+			var countMultiplier = dropCountKoefs.GetOrDefault(drop.AsItem, 1f);
 			// Example: a base count of 3 with a multiplier of 1.5 shows 5, since 4.5 rounds to the
 			// even number 4 under Mathf.RoundToInt; 2.5 becomes 2.
 			itemCount = Mathf.RoundToInt(itemCount * countMultiplier);
 
 			textProfit.text = itemCount.ToString();
 			textBonus.text   = BonusText(countMultiplier - 1);
-			icon.sprite = item.AsItem.icon;
+			icon.sprite = drop.AsItem.icon;
 		} else {
 			textProfit.text = itemCount.ToString();
 			textBonus.text = BonusText(0);
@@ -102,14 +102,14 @@ public class HouseHintBubble : Bubble {
 		// unsubscribing.
 		if(GameCamera.instance != null) {
 			GameCamera.instance.onDragEnd -= OnDragEnd;
-			GameCamera.instance.onDragCellProgress -= instance_onDragCellProgress;
+			GameCamera.instance.onDragCellProgress -= OnDragCellProgress;
 		}
 		gameObject.SetActive(false);
 	}
 
 	void OnDragEnd() {
 		GameCamera.instance.onDragEnd -= OnDragEnd;
-		GameCamera.instance.onDragCellProgress -= instance_onDragCellProgress;
+		GameCamera.instance.onDragCellProgress -= OnDragCellProgress;
 
 		// The handler can run after this component is destroyed; the Unity null check stops a call
 		// on a dead object.
