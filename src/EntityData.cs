@@ -41,9 +41,7 @@ public class EntityData : DatabaseEntry
         // overrides the database default.
         if (IndividualBehaviour != null) return IndividualBehaviour;
 
-        Type result = categorySettings.CustomBehaviour == null ? EntityDatabase.instance.DefaultBehaviour: categorySettings.CustomBehaviour;
-
-        return result;
+        return categorySettings.CustomBehaviour == null ? EntityDatabase.instance.DefaultBehaviour: categorySettings.CustomBehaviour;
     }
 
     public int GetMaximum(Player _player = null)

@@ -454,9 +454,7 @@ public class EntityDelivery : EntityBase {
                                                 new Item(Player.Current.Items.Coins.id, item.Data.BasicPrice * amount),
                                                 new Item(Player.Current.Items.Experience.id, (int)item.Data.ExpOnUse * amount)
                                             };
-                        var task = new OtherQuestTask(null, item, rewards);
-
-                        tasks[taskIndex] = task;
+                        tasks[taskIndex] = new OtherQuestTask(null, item, rewards);
 
                         // Removing the id keeps each item to one task per order.
                         items.Remove(id);

@@ -49,8 +49,7 @@ public class EntityView : MonoBehaviour, IEntityView
             {
                 GameObject node = new GameObject("childs");
                 childNode = node.transform;
-                Transform parent = Transform;
-                childNode.SetParent(parent, false);
+                childNode.SetParent(Transform, false);
 
                 if (Transform.childCount > 0)
                 {
@@ -132,7 +131,7 @@ public class EntityView : MonoBehaviour, IEntityView
             GameObject tile = Instantiate(mapSettings.Foundation);
             Transform tileTransform = tile.transform;
             Vector3 scale = tileTransform.localScale;
-            tileTransform.transform.position = (Vector3) node.position;
+            tileTransform.position = (Vector3) node.position;
             tileTransform.SetParent(Transform, true);
             tileTransform.localScale = scale;
             foundationTiles.Add(tile);
