@@ -14,7 +14,7 @@ public partial class AnimatorResetter : MonoBehaviour
 
 		private bool Enabled;
 
-		private bool gotRnd;
+		private bool gotSprite;
 
 		private Sprite UsedSprite;
 
@@ -33,7 +33,7 @@ public partial class AnimatorResetter : MonoBehaviour
 			SpriteRenderer spriteRenderer = _trans.GetComponent<SpriteRenderer>();
 			if (spriteRenderer != null)
 			{
-				gotRnd = true;
+				gotSprite = true;
 				UsedSprite = spriteRenderer.sprite;
 			}
 			AnimatableSortingOrder sortingOrder = _trans.GetComponent<AnimatableSortingOrder>();
@@ -57,7 +57,7 @@ public partial class AnimatorResetter : MonoBehaviour
 				_tran.localScale = Scale;
 				_tran.localRotation = Rotation;
 				_tran.gameObject.SetActive(Enabled);
-				if (gotRnd)
+				if (gotSprite)
 				{
 					SpriteRenderer spriteRenderer = _tran.GetComponent<SpriteRenderer>();
 					if (spriteRenderer != null)

@@ -396,7 +396,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
     /// <summary>
     /// Reaching InitPosition immediately turns the car around toward the station.
     /// </summary>
-    public void OnGetDestination(Unit car)
+    public void OnGetDestination(Unit _unit)
     {
         this.car.OnStop -= OnGetDestination;
         GetBackCar();
@@ -420,7 +420,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
         car.OnStop += OnGetBack;
     }
 
-    private void OnGetBackEmpty(Unit car)
+    private void OnGetBackEmpty(Unit _unit)
     {
         // Stops any running animation coroutine so its later states cannot override the new one.
         StopAllCoroutines();
@@ -428,7 +428,7 @@ public class DeliveryStation : MonoBehaviour, IClickable
         this.car.OnStop -= OnGetBackEmpty;
     }
 
-    private void OnGetBack(Unit car)
+    private void OnGetBack(Unit _unit)
     {
         canTakeReward = true;
         StopAllCoroutines();
