@@ -14,7 +14,7 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     [SerializeField] private Color pressedColor;
     [SerializeField] private string audioClip;
 
-    Vector3 mScale;
+    Vector3 restScale;
     TweenScale scaleTweener;
     TweenColor colorTweener;
     Image image;
@@ -39,7 +39,7 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         scaleTweener = GetComponent<TweenScale>();
         image = GetComponent<Image>();
 
-        mScale = transform.localScale;
+        restScale = transform.localScale;
 
         if (!scaleTweener)
         {
@@ -66,7 +66,7 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         {
             // Snaps back to the rest scale, so a button that is disabled mid-press is not left
             // shrunk.
-            scaleTweener.value = mScale;
+            scaleTweener.value = restScale;
             scaleTweener.enabled = false;
         }
     }
@@ -80,7 +80,7 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     {
         var isHovered = eventData.hovered.Find(g => g.Equals(gameObject)) != null;
 
-        TweenScale.Begin(gameObject, duration, isPressed ? Vector3.Scale(mScale, pressed) : (isHovered ? Vector3.Scale(mScale, hover) : mScale)).method = UITweener.Method.EaseInOut;
+        TweenScale.Begin(gameObject, duration, isPressed ? Vector3.Scale(restScale, pressed) : (isHovered ? Vector3.Scale(restScale, hover) : restScale)).method = UITweener.Method.EaseInOut;
 
         // Tinting switches to additive mode from black, so white (no tint) is moved to black
         // before the color tween runs.
@@ -121,6 +121,6 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     {
         // Ignores hover while a press is in progress, so the pressed scale is kept.
         if (eventData.pointerPress != null) return;
-        TweenScale.Begin(gameObject, duration, isOver ? Vector3.Scale(mScale, hover) : mScale).method = UITweener.Method.EaseInOut;
+        TweenScale.Begin(gameObject, duration, isOver ? Vector3.Scale(restScale, hover) : restScale).method = UITweener.Method.EaseInOut;
     }
 }

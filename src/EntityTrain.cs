@@ -125,7 +125,7 @@ public class EntityTrain : EntityBase
         TrySend();
     }
 
-    void OnLoad(Player player, bool b)
+    void OnLoad(Player player, bool isFirstLoad)
     {
         // One-shot handler: it unsubscribes first so a later load event does not run it twice.
         Player.OnAfterLoaded -= OnLoad;

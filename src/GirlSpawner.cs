@@ -38,7 +38,7 @@ public class GirlSpawner : MonoBehaviour
 
 	// Spawns after every load of the active current player, unless the girl quest tutorial is
 	// still running.
-	private void OnAfterLoaded(Player player, bool b)
+	private void OnAfterLoaded(Player player, bool isFirstLoad)
 	{
 		if (!IsTutorial() && Player.Active.IsCurrent())
 			DoSpawn();
