@@ -263,10 +263,10 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		PlayAppearance ();
 	}
 
-	private void OnBeforeDestroy(bool _b)
+	private void OnBeforeDestroy(bool _isClearing)
 	{
 		// Only a false argument tears down the colliders and this component.
-		if ( !_b ) 
+		if ( !_isClearing ) 
 		{
 			if ( colliders != null )
 			{

@@ -59,7 +59,7 @@ public class Players : MonoBehaviour {
     /// One-shot: unsubscribes itself and unloads the previous players just before the new one
     /// loads.
     /// </summary>
-    private static void OnBeforeLoad(Player _player, bool _b) {
+    private static void OnBeforeLoad(Player _player, bool _firstLoad) {
         Player.OnBeforeLoad -= OnBeforeLoad;
         
         Unload();

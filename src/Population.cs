@@ -143,11 +143,11 @@ public class Population : PlayerStored
 		EntityBuilder.OnGlobalConfirm += (_builder, _b) => incompleteInfo = null;
 		EntityBuilder.OnGlobalBuilt += (_base, _b) => incompleteInfo = null;
 		
-		Player.OnBeforeLoad += (_player, b) => incompleteInfo = null;
+		Player.OnBeforeLoad += (_player, _firstLoad) => incompleteInfo = null;
 		
 		EntityBase.OnEntityCreate += _e => OnEntityAppear(_e, 1);
 		// Destroys with the flag set are not subtracted.
-		EntityBase.OnEntityDestroy += (_base, _b) => { if (!_b) OnEntityAppear(_base, -1); };
+		EntityBase.OnEntityDestroy += (_base, _isClearing) => { if (!_isClearing) OnEntityAppear(_base, -1); };
 		EntityRepairable.OnEntityRepaired += _entity => OnEntityAppear(_entity, 1);
 		
 		EntityData.OnCanBuy += delegate(EntityData _entity, ref bool _buy, ref string _msg)

@@ -36,9 +36,9 @@ public class ProfileLoader : MonoBehaviour {
         Unsubscribe();
     }
     
-    private void ReturnProfileInfo(bool _b)
+    private void ReturnProfileInfo(bool _success)
     {
-        if (!_b)
+        if (!_success)
             return;
         StartCoroutine(checkWhenLoaded());
     }
@@ -137,7 +137,7 @@ public class ProfileLoader : MonoBehaviour {
         Player.OnLoaded -= OnLoaded;
     }
 
-    private void OnLoaded(Player _player, bool _b) {
+    private void OnLoaded(Player _player, bool _firstLoad) {
         // A load of any other player ends the preview session.
         if (!_player.IsCurrent()) {
             Unsubscribe();
