@@ -34,9 +34,9 @@ public class ItemDropInterface : WindowBase, IPointerClickHandler
 		if (isNew)
 		{
 			bool existsQueued = false;
-			foreach (var obj in queue)
+			foreach (var queued in queue)
 			{
-				if (obj.id == id)
+				if (queued.id == id)
 				{
 					existsQueued = true;
 				}

@@ -154,8 +154,8 @@ public class ItemTableController : MonoBehaviour {
             _tableItem.Set(_entityDrop, CustomProductionSprite);
     }
 
-    void ApplyJob(TableItem _tableItem, EntityJob _entityDrop) {
-        _tableItem.Set(_entityDrop.AsItem.icon);
+    void ApplyJob(TableItem _tableItem, EntityJob _entityJob) {
+        _tableItem.Set(_entityJob.AsItem.icon);
     }
 
     void BeginGrowth(ComponentJobQueueData _data, EntityJob _entityJob) {
@@ -201,26 +201,26 @@ public class ItemTableController : MonoBehaviour {
     /// </summary>
     void UpdateIcons<T>(System.Collections.Generic.List<T> drops, Action<TableItem, T> _applyIcon) where T : EntityProduction
     {
-        var drop = new System.Collections.Generic.Dictionary<EntityProduction, TableElement>();
+        var elements = new System.Collections.Generic.Dictionary<EntityProduction, TableElement>();
 
         // Add throws if the same drop object shows up twice in the list.
         foreach (var it in drops)
-            drop.Add(it, new TableElement(it));
+            elements.Add(it, new TableElement(it));
 
         foreach (TableItem icon in icons) {
-            var iDrop = icon.Drop;
+            var iconDrop = icon.Drop;
 
-            if (iDrop != null) {
+            if (iconDrop != null) {
                 // A drop that is no longer listed gets a fresh element, so its icon is kept while
                 // that element's count lasts.
-                var dic = drop.ContainsKey(iDrop) ? drop[iDrop] : new TableElement (iDrop);
+                var iconElement = elements.ContainsKey(iconDrop) ? elements[iconDrop] : new TableElement (iconDrop);
 
-                if (dic.Count <= 0) {
+                if (iconElement.Count <= 0) {
                     icon.Reset();
                 } else {
                     // With SplitDrop each icon takes one unit; otherwise one icon takes the whole
                     // stack.
-                    dic.Count -= SplitDrop ? 1 : iDrop.Count;
+                    iconElement.Count -= SplitDrop ? 1 : iconDrop.Count;
                 }
             } else {
                 icon.Reset();
@@ -241,7 +241,7 @@ public class ItemTableController : MonoBehaviour {
             if (element == null) {
                 // Skips drops whose units are already used by kept icons.
                 while (index < drops.Count) {
-                    element = drop[drops[index++]];
+                    element = elements[drops[index++]];
 
                     if (element.Count <= 0)
                         element = null;

@@ -72,8 +72,8 @@ public sealed class LanguageFontSwapper : LanguageReciever
         }
         isSwapped = false;
 
-       var si= LanguageFontSwapperSettings.GetInfo(_code);
-        if (si == null)
+       var swapInfo= LanguageFontSwapperSettings.GetInfo(_code);
+        if (swapInfo == null)
             return;
         isSwapped = true;
 
@@ -89,18 +89,18 @@ public sealed class LanguageFontSwapper : LanguageReciever
         for (int i= possibleTargets.Length - 1; i >= 0; i--)
         {
             var swapTarget = possibleTargets[i];
-            for(int j=si.Swaps.Length-1; j>=0; j--)
+            for(int j=swapInfo.Swaps.Length-1; j>=0; j--)
             {
-                var swp = si.Swaps[j];
+                var swap = swapInfo.Swaps[j];
                 // Only a font matching a Source is swapped; the first match from the end of Swaps
                 // wins.
-                if (swp.Source == swapTarget.font)
+                if (swap.Source == swapTarget.font)
                 {
-                    swapTarget.font = swp.Target;
+                    swapTarget.font = swap.Target;
                     // A fontResize of zero or less keeps the size; e.g. 1.2 on size 20 gives 24,
                     // truncated toward zero.
-                    if (swp.fontResize > 0f)
-                        swapTarget.fontSize = (int)(swp.fontResize * swapTarget.fontSize);
+                    if (swap.fontResize > 0f)
+                        swapTarget.fontSize = (int)(swap.fontResize * swapTarget.fontSize);
                     break;
                 }
             }

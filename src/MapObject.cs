@@ -23,7 +23,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 	public EntityView View;
 	[HideInInspector]
 	public GraphNode node;
-	bool initialized;
+	bool collidersInitialized;
 	bool _isClickable;
 	bool isFlipped;
 	public bool Is2DRoot;
@@ -80,7 +80,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 			// reads it later.
 			if ( colliders == null )
 			{
-				if ( !initialized )
+				if ( !collidersInitialized )
 				{
 					return;
 				}
@@ -316,7 +316,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 
 	private void InitColliders()
 	{
-		initialized = true;
+		collidersInitialized = true;
 		if ( IsClickable )
 		{
 			SetCollider ();
@@ -351,9 +351,9 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 			{
 				var x = size.x;
 				var z = size.z;
-				var disSqr = Mathf.Sqrt ( x * x + z * z );
-				var baseDis = disSqr / size.x;
-				size *= baseDis;
+				var diagonal = Mathf.Sqrt ( x * x + z * z );
+				var coverScale = diagonal / size.x;
+				size *= coverScale;
 
 				collider.center = Vector3.zero + Vector3.up * ( data.MapSize.y * .5f );
 				collider.size = size;
@@ -390,9 +390,9 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 			{
 				var x = size.x;
 				var z = size.z;
-				var disSqr = Mathf.Sqrt ( x * x + z * z );
-				var baseDis = disSqr / size.x;
-				size *= baseDis;
+				var diagonal = Mathf.Sqrt ( x * x + z * z );
+				var coverScale = diagonal / size.x;
+				size *= coverScale;
 
 				collider.center = Vector3.zero + Vector3.up * ( data.MapSize.y * .5f );
 				collider.size = size;

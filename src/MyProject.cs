@@ -81,11 +81,11 @@ public class TweenScaleDisney : UITweener
 
 	public static void Stop(GameObject go)
 	{
-		TweenScaleDisney component = go.GetComponent<TweenScaleDisney>();
-		if (component != null)
+		TweenScaleDisney tween = go.GetComponent<TweenScaleDisney>();
+		if (tween != null)
 		{
 			// Switching to Once stops the looping.
-			component.style = UITweener.Style.Once;
+			tween.style = UITweener.Style.Once;
 		}
 	}
 }
@@ -493,9 +493,9 @@ public class UIAchievementInterface : WindowBase
 
 	private void CheckPosition(Vector2 scrollPos)
 	{
-		foreach (AchievementLine allAchievment in allAchievments)
+		foreach (AchievementLine line in allAchievments)
 		{
-			allAchievment.HideObj();
+			line.HideObj();
 		}
 	}
 
@@ -503,12 +503,12 @@ public class UIAchievementInterface : WindowBase
 	{
 		int levelSum = 0;
 		List<int> list = new List<int>();
-		foreach (Achievement achievments in achievmentsList)
+		foreach (Achievement achievement in achievmentsList)
 		{
-			levelSum += achievments.level;
-			if (achievments.done && !achievments.RewardDone && achievments.level < achievments.levels.Count)
+			levelSum += achievement.level;
+			if (achievement.done && !achievement.RewardDone && achievement.level < achievement.levels.Count)
 			{
-				list.Add(achievmentsList.IndexOf(achievments));
+				list.Add(achievmentsList.IndexOf(achievement));
 			}
 		}
 		doneCount.text = levelSum + "/" + achievmentsList.Count * 3;
@@ -566,13 +566,13 @@ public class UIAchievementInterface : WindowBase
 
 	public override void OnClose()
 	{
-		foreach (AchievementLine allAchievment in allAchievments)
+		foreach (AchievementLine line in allAchievments)
 		{
-			allAchievment.Active = false;
+			line.Active = false;
 		}
-		RectTransform component = achievementsPool.GetComponent<RectTransform>();
+		RectTransform poolRect = achievementsPool.GetComponent<RectTransform>();
 		// Puts the pool back at y 165 for the next opening.
-		component.localPosition = new Vector3(0f, 165f, 0f);
+		poolRect.localPosition = new Vector3(0f, 165f, 0f);
 		scroller.onValueChanged.RemoveAllListeners();
 	}
 

@@ -75,8 +75,8 @@ public class Present : AnimJumping
     {
         Vector3 bottomScale = Bottom.transform.localScale;
         // Squashes the bottom, waits for it, then springs it back.
-        TweenScaleMulti twn = TweenScaleMulti.Begin(Bottom.gameObject, 0.4f, bottomScale, Vector3.one, new Vector3(1.1f, 0.75f, 1.1f));
-        while (twn.enabled)
+        TweenScaleMulti squash = TweenScaleMulti.Begin(Bottom.gameObject, 0.4f, bottomScale, Vector3.one, new Vector3(1.1f, 0.75f, 1.1f));
+        while (squash.enabled)
             yield return null;
         TweenScaleMulti.Begin(Bottom.gameObject, 0.1f, bottomScale, new Vector3(1.1f, 0.85f, 1.1f), new Vector3(0.95f, 1.1f, 0.95f), Vector3.one);
         // A copy of the lid is flung off as a bouncing particle while the real lid is hidden;
@@ -90,13 +90,13 @@ public class Present : AnimJumping
         topTransform.localScale = Vector3.one;
         topTransform.localRotation = Quaternion.identity;
         topTransform.SetParent(null, true);
-        var prt = topCopy.AddComponent<ObjectParticle>();
-        prt.UseBounce = true;
-        prt.Life = Random.Range(1.3f, 2);
-        prt.AngleSpeed = new Vector3(0, 0, Random.Range(-270f, 270f));
+        var particle = topCopy.AddComponent<ObjectParticle>();
+        particle.UseBounce = true;
+        particle.Life = Random.Range(1.3f, 2);
+        particle.AngleSpeed = new Vector3(0, 0, Random.Range(-270f, 270f));
         // Mostly upward launch with a random horizontal drift in X and Z.
-        prt.Speed = Vector3.up * 6 + Extensions.RandomXZ(new Vector3(2, 0, 2), -1, 1);
-        prt.Gravity = Vector3.down * 9.81f;
+        particle.Speed = Vector3.up * 6 + Extensions.RandomXZ(new Vector3(2, 0, 2), -1, 1);
+        particle.Gravity = Vector3.down * 9.81f;
         Top.gameObject.SetActive(false);
     }
 }
