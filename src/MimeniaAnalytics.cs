@@ -26,7 +26,7 @@ public class MimeniaAnalytics : MonoBehaviour {
     private static MimeniaAnalytics instance;
 
     private WWW www;
-    private int pocketNumber;
+    private int packetNumber;
 
     private static int spoolperiod = 60;
     private float timer = spoolperiod;
@@ -105,31 +105,31 @@ public class MimeniaAnalytics : MonoBehaviour {
         timer = spoolperiod;
 
         if (PlayerPrefs.HasKey("A_PN"))
-            pocketNumber = PlayerPrefs.GetInt("A_PN");
+            packetNumber = PlayerPrefs.GetInt("A_PN");
 
-        pocketNumber++;
+        packetNumber++;
 
         bool hasData = false;
 
         WWWForm form = new WWWForm();
 
 
-        string pocket = string.Empty;
+        string packet = string.Empty;
 
         if (PlayerPrefs.HasKey("A_PK"))
         {
-            pocket = PlayerPrefs.GetString("A_PK");
+            packet = PlayerPrefs.GetString("A_PK");
             hasData = true;
         }
 
         if (events.Count > 0) {
             foreach(FAEvent fEvent in events)
-				pocket += ";" + fEvent.serialized;
+				packet += ";" + fEvent.serialized;
             hasData = true;
         }
 
 
-        PlayerPrefs.SetString("A_PK", pocket);
+        PlayerPrefs.SetString("A_PK", packet);
         PlayerPrefs.Save();
         events.Clear();
 
@@ -139,7 +139,7 @@ public class MimeniaAnalytics : MonoBehaviour {
             form.AddField("PL", CurrentBundle.platform.ToString());
             form.AddField("ID", Mimenia.SDK.Tools.NativeTools.IMEI);
             form.AddField("SN", sessionNo);
-            form.AddField("PN", pocketNumber);
+            form.AddField("PN", packetNumber);
 
             if (pAttachItems) {
                 form.AddField("IT", Mimenia.SDK.Player.Current.Items.Serialize().ToString().Replace(" ", string.Empty).Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty));
@@ -149,7 +149,7 @@ public class MimeniaAnalytics : MonoBehaviour {
             form.AddField("VR", CurrentBundle.version);
             form.AddField("RE", CurrentBundle.revision);
             form.AddField("LN", Language.CurrentLanguage.ToString());
-            form.AddField("PK", pocket);
+            form.AddField("PK", packet);
             www = new WWW(MimeniaAnalytics.serverURL, form);
         }
     }
@@ -158,7 +158,7 @@ public class MimeniaAnalytics : MonoBehaviour {
         if (www != null && www.isDone)
         {
             if (string.IsNullOrEmpty(www.error) && www.text.Contains("OK")) {
-                PlayerPrefs.SetInt("A_PN", pocketNumber);
+                PlayerPrefs.SetInt("A_PN", packetNumber);
                 PlayerPrefs.DeleteKey("A_PK");
                 PlayerPrefs.Save();
             }

@@ -445,7 +445,7 @@ public class UIAchievementInterface : WindowBase
 
 	private float currentX;
 
-	private float newval;
+	private float targetX;
 
 	private List<Achievement> achievmentsList => AchievementManager.Instance.Achivements;
 
@@ -519,13 +519,13 @@ public class UIAchievementInterface : WindowBase
 	{
 		// Step size per 0.05 s tick grows with distance. A 500-unit scroll moves 83 per tick,
 		// about 7 ticks.
-		float duration = AnimationDurationByCount(Mathf.Abs(currentX - newval));
-		Debug.Log(duration);
-		while (currentX < newval)
+		float step = ScrollStepByDistance(Mathf.Abs(currentX - targetX));
+		Debug.Log(step);
+		while (currentX < targetX)
 		{
-			currentX += duration;
+			currentX += step;
 			rect.localPosition = new Vector3(0f, currentX, 0f);
-			if (currentX >= newval)
+			if (currentX >= targetX)
 			{
 				StopAllCoroutines();
 			}
@@ -533,13 +533,13 @@ public class UIAchievementInterface : WindowBase
 		}
 	}
 
-	private float AnimationDurationByCount(float countToUpdate)
+	private float ScrollStepByDistance(float distance)
 	{
-		if (countToUpdate < 200f)
+		if (distance < 200f)
 		{
 			return 42f;
 		}
-		if (countToUpdate < 800f)
+		if (distance < 800f)
 		{
 			return 83f;
 		}
