@@ -241,7 +241,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		SafetyNodes = new List<GraphNode> ( ( (int) MapSize.x + (int) MapSize.z ) * 2 + 4 );
 		// Bonus ring sits one cell further out than the safety ring, so it takes the safety
 		// capacity plus (x + z + 4) * 2 more cells.
-		BonusNodes = new List<GraphNode> ( (int) SafetyNodes.Capacity + ( ( (int) MapSize.x + (int) MapSize.z + 4 ) * 2 ) );
+		BonusNodes = new List<GraphNode> ( SafetyNodes.Capacity + ( ( (int) MapSize.x + (int) MapSize.z + 4 ) * 2 ) );
 
 		// Default entities that have a category wait at the back of the collider queue; all others
 		// jump to the front.
@@ -615,8 +615,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 	private Vector3 AnimKoef(Vector3 _vec)
 	{
 		// Pulls a squash factor toward 1 by animationKoef: 0.8 with koef 0.75 becomes 0.85.
-		var val = Vector3.one + ( _vec - Vector3.one ) * animationKoef;
-		return val;
+		return Vector3.one + ( _vec - Vector3.one ) * animationKoef;
 	}
 
 	public void Pump()
@@ -666,7 +665,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 
 	void SetupSelectionTweener()
 	{
-		if ( (bool)tweener )
+		if ( tweener )
 		{
 			return;
 		}

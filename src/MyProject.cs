@@ -46,11 +46,11 @@ public class TweenScaleDisney : UITweener
 		factor = Mathf.Clamp01(factor);
 		// Maps the overall factor onto a pair of neighbouring stages. With 3 stages and factor
 		// 0.75, 0.75*2 = 1.5, so it blends stage 1 into stage 2 at 0.5.
-		int stage = Mathf.FloorToInt(factor * (float)(Stages.Length - 1));
+		int stage = Mathf.FloorToInt(factor * (Stages.Length - 1));
 		// At factor 1 the stage is the last one, so next is clamped to it and the blend settles on
 		// the final stage.
 		int nextStage = Math.Min(stage + 1, Stages.Length - 1);
-		factor = factor * (float)(Stages.Length - 1) % 1f;
+		factor = factor * (Stages.Length - 1) % 1f;
 		// Each axis keeps the sign of the current scale, so a mirrored object stays mirrored while
 		// it pulses.
 		value = Vector3.Scale(Vector3.Lerp(Stages[stage], Stages[nextStage], factor), cachedTransform.localScale.Sign());
@@ -125,9 +125,9 @@ public class TweenScaleMulti : UITweener
 		factor = Mathf.Clamp01(factor);
 		// Same stage mapping as TweenScaleDisney: 4 stages at factor 0.5 give 1.5, so stage 1
 		// blends halfway into stage 2.
-		int stage = Mathf.FloorToInt(factor * (float)(Stages.Length - 1));
+		int stage = Mathf.FloorToInt(factor * (Stages.Length - 1));
 		int nextStage = Math.Min(stage + 1, Stages.Length - 1);
-		factor = factor * (float)(Stages.Length - 1) % 1f;
+		factor = factor * (Stages.Length - 1) % 1f;
 		value = Vector3.Scale(Vector3.Lerp(Stages[stage], Stages[nextStage], factor), cachedTransform.localScale.Sign());
 	}
 
@@ -378,8 +378,7 @@ public class AchievementLine : GUIItem
 		}
 		// First every medal gets sprite 3, then the earned ones get their own sprite. The earned
 		// count is the level, or all levels once every reward is taken.
-		Image[] medalImages = medals;
-		foreach (Image image in medalImages)
+		foreach (Image image in medals)
 		{
 			image.sprite = medalsSprite[3];
 		}
@@ -478,7 +477,7 @@ public class UIAchievementInterface : WindowBase
 			total += tempList[i].levels.Count;
 			// Lines appear one by one across AnimationTime in total. The loop body never runs on
 			// an empty list, so there is no division by zero count.
-			yield return new WaitForSeconds(AnimationTime / (float)achievmentsList.Count);
+			yield return new WaitForSeconds(AnimationTime / achievmentsList.Count);
 		}
 		doneCount.text = done + "/" + total;
 		StopAllCoroutines();

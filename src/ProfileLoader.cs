@@ -64,8 +64,8 @@ public class ProfileLoader : MonoBehaviour {
 
             levelOnServer = _info.Level;
 
-            UIDialog.ShowQueued((StringLocale)DialogTitle,
-                string.Format((StringLocale)LoadMessage, _info.Level, _info.SaveTime.ToString("g")),
+            UIDialog.ShowQueued(DialogTitle,
+                string.Format(LoadMessage, _info.Level, _info.SaveTime.ToString("g")),
                 new UIDialog.ButtonBlue(LoadConfirm, DoLoad), new UIDialog.ButtonRed(LoadRefuse, null));
         }
     }
@@ -90,7 +90,7 @@ public class ProfileLoader : MonoBehaviour {
             // A failed load restores the local profile, and the error appears 3 seconds later.
             Player.Current.Load((string)null);
             Player.Current.CallTimeout(() =>   
-                UIDialog.ShowQueued((StringLocale)DialogTitle, (StringLocale)LoadFailedMessage,
+                UIDialog.ShowQueued(DialogTitle, LoadFailedMessage,
                     new UIDialog.ButtonDefault(LoadFailedOK, null)), 3);
             yield break;
         }
