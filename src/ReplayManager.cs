@@ -61,7 +61,7 @@ public class ReplayManager : PlayerStoredOptional
     /// The seed is taken before the save loads. Playback sets the same seed at the same moment
     /// through SetSeed.
     /// </summary>
-    private void GetLastSeed(Player _player, bool _b)
+    private void GetLastSeed(Player _player, bool _firstLoad)
     {
         if (_player == Player && !IsPlaying)
         {
@@ -77,7 +77,7 @@ public class ReplayManager : PlayerStoredOptional
         Player.CanSave -= PlayerOnCanSave;
     }
 
-    private void OnLoaded(Player _player, bool _b)
+    private void OnLoaded(Player _player, bool _firstLoad)
     {
         if (_player == Player && Player.IsCurrent() && !IsPlaying)
         {
@@ -189,11 +189,11 @@ public class ReplayManager : PlayerStoredOptional
         if (!IsRecording)
             return null;
 
-        zipLoader z = new zipLoader();
+        zipLoader zip = new zipLoader();
 
         // The raw input bytes are base64-encoded, zipped, then base64-encoded again, so
         // Replay.Stream stays a plain string.
-        byte[] zipped = z.getZip("CityBuilderFile", new Dictionary<string, string> { { "log", Convert.ToBase64String(stream.ToArray()) } });
+        byte[] zipped = zip.getZip("CityBuilderFile", new Dictionary<string, string> { { "log", Convert.ToBase64String(stream.ToArray()) } });
         Debug.Log("Zipped size: " + zipped.Length + "bytes");
         replay.Stream = Convert.ToBase64String(zipped);
 
@@ -264,27 +264,27 @@ public class ReplayManager : PlayerStoredOptional
 
     private IEnumerator CPlay(Replay _replay)
     {
-        zipLoader z = new zipLoader();
+        zipLoader zip = new zipLoader();
 
         //----------
         // LOAD
 
         byte[] bytes = Convert.FromBase64String(_replay.Stream);
-        bool doneNorm = z.LoadZip(bytes, "CityBuilderFile");
+        bool unzipped = zip.LoadZip(bytes, "CityBuilderFile");
 
-        if (!doneNorm)
+        if (!unzipped)
         {
             Debug.LogError("Error loading steam!");
             yield break;
         }
 
-        byte[] strm = Convert.FromBase64String(z.loaded["log"]);
+        byte[] inputBytes = Convert.FromBase64String(zip.loaded["log"]);
 
-        z.loaded.Clear();
+        zip.loaded.Clear();
         bytes = Convert.FromBase64String(_replay.Savedata);
-        doneNorm = z.LoadZip(bytes, Player.IsCurrent() ? "CityBuilderFile" : Player.UserId);
+        unzipped = zip.LoadZip(bytes, Player.IsCurrent() ? "CityBuilderFile" : Player.UserId);
 
-        if (!doneNorm)
+        if (!unzipped)
         {
             Debug.LogError("Error loading replay savedata!");
             yield break;
@@ -308,7 +308,7 @@ public class ReplayManager : PlayerStoredOptional
         // SetSeed is subscribed only around this Load, so the seed is reset right before the save
         // loads.
         Player.OnBeforeLoad += SetSeed;
-        yield return Player.Load(z.loaded, Player.IsCurrent() ? null : Player.UserId);
+        yield return Player.Load(zip.loaded, Player.IsCurrent() ? null : Player.UserId);
 
 
         Player.OnBeforeLoad -= SetSeed;
@@ -318,16 +318,16 @@ public class ReplayManager : PlayerStoredOptional
 
         int pos = 0;
 
-        while (pos < strm.Length)
+        while (pos < inputBytes.Length)
         {
-            InputType code = (InputType)strm[pos++];
+            InputType code = (InputType)inputBytes[pos++];
 
             switch (code)
             {
                 // A Frame entry is one code byte plus a 4-byte float delta. The coroutine waits
                 // one frame, then applies the recorded delta to the new frame.
                 case InputType.Frame:
-                    float dt = StreamReadFloat(strm, ref pos);
+                    float dt = StreamReadFloat(inputBytes, ref pos);
 
                     yield return null;
 
@@ -339,19 +339,19 @@ public class ReplayManager : PlayerStoredOptional
                     break;
                 case InputType.MouseClick:
                     // Any nonzero byte means pressed.
-                    Input.MouseState newState = strm[pos++] > 0 ? Input.MouseState.Down : Input.MouseState.Up;
+                    Input.MouseState newState = inputBytes[pos++] > 0 ? Input.MouseState.Down : Input.MouseState.Up;
                     Debug.Log("Mouse state: " + newState);
                     Input.SetMouseButton(0, newState);
                     break;
                 case InputType.MousePosition:
                     // Two little-endian ushorts, 5 bytes including the code byte.
-                    uint m_x = StreamReadUShort(strm, ref pos);
-                    uint m_y = StreamReadUShort(strm, ref pos);
-                    Input.mousePosition = new Vector3(m_x, m_y, 0);
-                    Debug.Log("Mouse pos: " + m_x + ", " + m_y);
+                    uint x = StreamReadUShort(inputBytes, ref pos);
+                    uint y = StreamReadUShort(inputBytes, ref pos);
+                    Input.mousePosition = new Vector3(x, y, 0);
+                    Debug.Log("Mouse pos: " + x + ", " + y);
                     break;
                 case InputType.MouseWheel:
-                    float wheel = StreamReadFloat(strm, ref pos);
+                    float wheel = StreamReadFloat(inputBytes, ref pos);
                     Input.SetAxis("Mouse ScrollWheel", wheel);
                     Debug.Log("Mouse wheel: " + wheel);
                     break;
@@ -365,7 +365,7 @@ public class ReplayManager : PlayerStoredOptional
         yield break;
     }
 
-    private void SetSeed(Player _player, bool _b)
+    private void SetSeed(Player _player, bool _firstLoad)
     {
         Debug.Log("Setting seed");
         global::Random.seed = replayPlaying.RandomSeed;
@@ -379,9 +379,9 @@ public class ReplayManager : PlayerStoredOptional
         public string StackTrace;
         public int Seed;
     }
-    private void OnNext(float _f, string _trace)
+    private void OnNext(float _value, string _trace)
     {
-        currentValuesList.Add(new RandomInfo() {Value = _f, StackTrace = _trace, Seed = global::Random.seed});
+        currentValuesList.Add(new RandomInfo() {Value = _value, StackTrace = _trace, Seed = global::Random.seed});
     }
 
     #endregion
