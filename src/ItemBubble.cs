@@ -31,10 +31,10 @@ public class ItemBubble : TextBubble {
 
 		// The bubble group is expected to be the grandparent; the parent's name picks the bubble
 		// to hide.
-		var tr = transform.parent != null ? transform.parent.parent : null;
+		var bubbleGroup = transform.parent != null ? transform.parent.parent : null;
 
-		if(tr != null)
-			Bubbles.Hide(tr, transform.parent.name );
+		if(bubbleGroup != null)
+			Bubbles.Hide(bubbleGroup, transform.parent.name );
 	}
 	/// <summary>
 	/// Recipe cost layout: it hides on the recipe drag end, not the camera drag end, so the camera

@@ -677,9 +677,9 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		{
 			var sg = gameObject.GetComponentInChildren<SortingGroup> ( true );
 			var srs = gameObject.GetComponentsInChildren<SpriteRenderer> ( true );
-			var t = transform.GetChild ( 0 );
-			var op = t.localPosition;
-			var tp = op + Vector3.up;
+			var child = transform.GetChild ( 0 );
+			var restPosition = child.localPosition;
+			var raisedPosition = restPosition + Vector3.up;
 
 			var applySortingOrder = true;
 			if ( sg != null )
@@ -721,7 +721,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 				}
 
 				// The first child rises one unit as alpha falls, the square easing the lift.
-				t.localPosition = Vector3.Lerp ( tp, op, value * value );
+				child.localPosition = Vector3.Lerp ( raisedPosition, restPosition, value * value );
 			}, ( val ) =>
 			{
 				// Only the end of a reverse play restores sorting and removes the tweener, so the
