@@ -29,7 +29,7 @@ public class QuestLogicNameCity : QuestLogic
 		return !CityBillboard.IsDefaultName;
 	}
 
-	private void CheckNameChanged(string _s)
+	private void CheckNameChanged(string _name)
 	{
 		// The name is checked after every change event, because a rename may return it to the
 		// default name.

@@ -55,10 +55,10 @@ public class ShopSubCategoryItem : MonoBehaviour
     /// <summary>
     /// Passing true activates both the tile and its mask, and false deactivates both.
     /// </summary>
-    public void ElementsActive(bool hide)
+    public void ElementsActive(bool active)
     {
-        gameObject.SetActive(hide);
-        mask.gameObject.SetActive(hide);
+        gameObject.SetActive(active);
+        mask.gameObject.SetActive(active);
     }
 
     private void OnClickPrev()
