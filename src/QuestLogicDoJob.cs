@@ -252,17 +252,17 @@ public class QuestLogicDoJob : QuestLogic<QuestLogicDoJob_Objective>
 	{
 		switch (QuestKind) {
 			case SelectionKind.ByType:
-				List<EntityBase> entities2 = Player.Current.Entities.GetEntities(base.Obj.EntityType);
-				if (entities2.Count > 0) {
-					ShowObject(entities2, _scaleUp: true);
+				List<EntityBase> typeEntities = Player.Current.Entities.GetEntities(base.Obj.EntityType);
+				if (typeEntities.Count > 0) {
+					ShowObject(typeEntities, _scaleUp: true);
 				} else {
 					ShopWindow.Show(base.Obj.EntityType);
 				}
 				break;
 			case SelectionKind.ByCategory:
-				List<EntityBase> entities = Player.Current.Entities.GetEntities(Category);
-				if (entities.Count > 0) {
-					ShowObject(entities, _scaleUp: true);
+				List<EntityBase> categoryEntities = Player.Current.Entities.GetEntities(Category);
+				if (categoryEntities.Count > 0) {
+					ShowObject(categoryEntities, _scaleUp: true);
 				} else {
 					ShopWindow.Show(Category);
 				}

@@ -124,21 +124,21 @@ public class RailwayStation : MonoBehaviour {
 
     void Awake()
     {
-        EntityView ev = transform.GetComponent<EntityView>();
+        EntityView view = transform.GetComponent<EntityView>();
 
-        if (ev == null)
+        if (view == null)
         {
             gameObject.SetActive(false);
             return;
         }
 
-        _entityBase = ev.Entity;
+        _entityBase = view.Entity;
         
         // Init runs every time the entity becomes visible, so event handlers can be added more
         // than once.
-        _entityBase.OnThisEntityVisibility += (entityView, b) =>
+        _entityBase.OnThisEntityVisibility += (entityView, visible) =>
         {
-            if (b)
+            if (visible)
             {
                 Init();
             }

@@ -22,11 +22,11 @@ public class RoadFlag : RoadFlagBase
     }
     else
     {
-      float dst = Vector3.Distance(lastMousePosition, GameCamera.instance.ScreenPointToNavCoord(Input.mousePosition));
+      float distance = Vector3.Distance(lastMousePosition, GameCamera.instance.ScreenPointToNavCoord(Input.mousePosition));
 
       // A point is laid only after the cursor moves at least half a cell, so each cell gets one
       // point.
-      if (dst < TheRoad.Instance.CellWidth / 2)
+      if (distance < TheRoad.Instance.CellWidth / 2)
       {
         return;
       }

@@ -44,10 +44,10 @@ public class SkeletonUtilityKinematicShadow : MonoBehaviour {
 			Destroy(joint);
 		}
 		Rigidbody[] rbArray = this.GetComponentsInChildren<Rigidbody>();
-		foreach(Rigidbody joint in rbArray) Destroy(joint);
+		foreach(Rigidbody body in rbArray) Destroy(body);
 
 		Collider[] colliderArray = this.GetComponentsInChildren<Collider>();
-		foreach(Collider joint in colliderArray) Destroy(joint);
+		foreach(Collider col in colliderArray) Destroy(col);
 
 		SkeletonUtilityBone[] shadowBoneArray = shadowRoot.GetComponentsInChildren<SkeletonUtilityBone>();
 		SkeletonUtilityBone[] boneArray = this.GetComponentsInChildren<SkeletonUtilityBone>();

@@ -31,13 +31,13 @@ public class SortingGroupSorter : MonoBehaviour
 			}
 		}
 
-		SortingGroup me = GetComponent<SortingGroup>();
+		SortingGroup ownGroup = GetComponent<SortingGroup>();
 		// True only on mismatch: groups below but none here, or none below but one here.
-		if ((childGroups.Count != 0) == (me == null)) {
-			if (me == null) {
+		if ((childGroups.Count != 0) == (ownGroup == null)) {
+			if (ownGroup == null) {
 				gameObject.AddComponent<SortingGroup>();
 			} else {
-				Destroy(me);
+				Destroy(ownGroup);
 			}
 		}
 	}
