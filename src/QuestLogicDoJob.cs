@@ -78,7 +78,7 @@ public class QuestLogicDoJob : QuestLogic<QuestLogicDoJob_Objective>
 	/// </summary>
 	public override Item[] GetBonusReward()
 	{
-		return ItemHelper.Convert(RewardPerAction, (int)base.Obj.Count);
+		return ItemHelper.Convert(RewardPerAction, base.Obj.Count);
 	}
 	
     protected override void OnGenerate()

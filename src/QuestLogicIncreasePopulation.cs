@@ -26,7 +26,7 @@ public class QuestLogicIncreasePopulation_Objective : Objective
 		StartPopulation = Player.Current.Population.Value;
 		// Target moves the Koef share of the gap to the limit. With a value of 100, a limit of 200
 		// and Koef 0.2, the target is 100 + 20 = 120.
-		TargetPopulation = StartPopulation + Mathf.CeilToInt((float)(Player.Current.Population.Limit - StartPopulation) * Koef);
+		TargetPopulation = StartPopulation + Mathf.CeilToInt((Player.Current.Population.Limit - StartPopulation) * Koef);
 	}
 
 	public override JsonObject Serialize()
