@@ -11,14 +11,14 @@ public class SpriteToggle : MonoBehaviour
 	/// <summary>
 	/// Starts active although the sprite is not set until the first assignment.
 	/// </summary>
-	private bool _isCheced = true;
+	private bool isActive = true;
 
 	public bool Active
 	{
-		get { return _isCheced; }
+		get { return isActive; }
 		set
 		{
-			_isCheced = value;
+			isActive = value;
 			image.sprite = value ? activeSprite : passiveSprite;
 		}
 	}
