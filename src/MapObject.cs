@@ -23,7 +23,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 	public EntityView View;
 	[HideInInspector]
 	public GraphNode node;
-	bool initialized;
+	bool collidersInitialized;
 	bool _isClickable;
 	bool isFlipped;
 	public bool Is2DRoot;
@@ -80,7 +80,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 			// reads it later.
 			if ( colliders == null )
 			{
-				if ( !initialized )
+				if ( !collidersInitialized )
 				{
 					return;
 				}
@@ -241,7 +241,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		SafetyNodes = new List<GraphNode> ( ( (int) MapSize.x + (int) MapSize.z ) * 2 + 4 );
 		// Bonus ring sits one cell further out than the safety ring, so it takes the safety
 		// capacity plus (x + z + 4) * 2 more cells.
-		BonusNodes = new List<GraphNode> ( (int) SafetyNodes.Capacity + ( ( (int) MapSize.x + (int) MapSize.z + 4 ) * 2 ) );
+		BonusNodes = new List<GraphNode> ( SafetyNodes.Capacity + ( ( (int) MapSize.x + (int) MapSize.z + 4 ) * 2 ) );
 
 		// Default entities that have a category wait at the back of the collider queue; all others
 		// jump to the front.
@@ -263,10 +263,10 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		PlayAppearance ();
 	}
 
-	private void OnBeforeDestroy(bool _b)
+	private void OnBeforeDestroy(bool _isClearing)
 	{
 		// Only a false argument tears down the colliders and this component.
-		if ( !_b ) 
+		if ( !_isClearing ) 
 		{
 			if ( colliders != null )
 			{
@@ -316,7 +316,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 
 	private void InitColliders()
 	{
-		initialized = true;
+		collidersInitialized = true;
 		if ( IsClickable )
 		{
 			SetCollider ();
@@ -351,9 +351,9 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 			{
 				var x = size.x;
 				var z = size.z;
-				var disSqr = Mathf.Sqrt ( x * x + z * z );
-				var baseDis = disSqr / size.x;
-				size *= baseDis;
+				var diagonal = Mathf.Sqrt ( x * x + z * z );
+				var coverScale = diagonal / size.x;
+				size *= coverScale;
 
 				collider.center = Vector3.zero + Vector3.up * ( data.MapSize.y * .5f );
 				collider.size = size;
@@ -390,9 +390,9 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 			{
 				var x = size.x;
 				var z = size.z;
-				var disSqr = Mathf.Sqrt ( x * x + z * z );
-				var baseDis = disSqr / size.x;
-				size *= baseDis;
+				var diagonal = Mathf.Sqrt ( x * x + z * z );
+				var coverScale = diagonal / size.x;
+				size *= coverScale;
 
 				collider.center = Vector3.zero + Vector3.up * ( data.MapSize.y * .5f );
 				collider.size = size;
@@ -615,8 +615,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 	private Vector3 AnimKoef(Vector3 _vec)
 	{
 		// Pulls a squash factor toward 1 by animationKoef: 0.8 with koef 0.75 becomes 0.85.
-		var val = Vector3.one + ( _vec - Vector3.one ) * animationKoef;
-		return val;
+		return Vector3.one + ( _vec - Vector3.one ) * animationKoef;
 	}
 
 	public void Pump()
@@ -666,7 +665,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 
 	void SetupSelectionTweener()
 	{
-		if ( (bool)tweener )
+		if ( tweener )
 		{
 			return;
 		}
@@ -678,9 +677,9 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 		{
 			var sg = gameObject.GetComponentInChildren<SortingGroup> ( true );
 			var srs = gameObject.GetComponentsInChildren<SpriteRenderer> ( true );
-			var t = transform.GetChild ( 0 );
-			var op = t.localPosition;
-			var tp = op + Vector3.up;
+			var child = transform.GetChild ( 0 );
+			var restPosition = child.localPosition;
+			var raisedPosition = restPosition + Vector3.up;
 
 			var applySortingOrder = true;
 			if ( sg != null )
@@ -722,7 +721,7 @@ public class MapObject : MonoBehaviour, IMapObject, IClickChargeable, IClickable
 				}
 
 				// The first child rises one unit as alpha falls, the square easing the lift.
-				t.localPosition = Vector3.Lerp ( tp, op, value * value );
+				child.localPosition = Vector3.Lerp ( raisedPosition, restPosition, value * value );
 			}, ( val ) =>
 			{
 				// Only the end of a reverse play restores sorting and removes the tweener, so the

@@ -46,11 +46,11 @@ public class TweenScaleDisney : UITweener
 		factor = Mathf.Clamp01(factor);
 		// Maps the overall factor onto a pair of neighbouring stages. With 3 stages and factor
 		// 0.75, 0.75*2 = 1.5, so it blends stage 1 into stage 2 at 0.5.
-		int stage = Mathf.FloorToInt(factor * (float)(Stages.Length - 1));
+		int stage = Mathf.FloorToInt(factor * (Stages.Length - 1));
 		// At factor 1 the stage is the last one, so next is clamped to it and the blend settles on
 		// the final stage.
 		int nextStage = Math.Min(stage + 1, Stages.Length - 1);
-		factor = factor * (float)(Stages.Length - 1) % 1f;
+		factor = factor * (Stages.Length - 1) % 1f;
 		// Each axis keeps the sign of the current scale, so a mirrored object stays mirrored while
 		// it pulses.
 		value = Vector3.Scale(Vector3.Lerp(Stages[stage], Stages[nextStage], factor), cachedTransform.localScale.Sign());
@@ -81,11 +81,11 @@ public class TweenScaleDisney : UITweener
 
 	public static void Stop(GameObject go)
 	{
-		TweenScaleDisney component = go.GetComponent<TweenScaleDisney>();
-		if (component != null)
+		TweenScaleDisney tween = go.GetComponent<TweenScaleDisney>();
+		if (tween != null)
 		{
 			// Switching to Once stops the looping.
-			component.style = UITweener.Style.Once;
+			tween.style = UITweener.Style.Once;
 		}
 	}
 }
@@ -125,9 +125,9 @@ public class TweenScaleMulti : UITweener
 		factor = Mathf.Clamp01(factor);
 		// Same stage mapping as TweenScaleDisney: 4 stages at factor 0.5 give 1.5, so stage 1
 		// blends halfway into stage 2.
-		int stage = Mathf.FloorToInt(factor * (float)(Stages.Length - 1));
+		int stage = Mathf.FloorToInt(factor * (Stages.Length - 1));
 		int nextStage = Math.Min(stage + 1, Stages.Length - 1);
-		factor = factor * (float)(Stages.Length - 1) % 1f;
+		factor = factor * (Stages.Length - 1) % 1f;
 		value = Vector3.Scale(Vector3.Lerp(Stages[stage], Stages[nextStage], factor), cachedTransform.localScale.Sign());
 	}
 
@@ -378,8 +378,7 @@ public class AchievementLine : GUIItem
 		}
 		// First every medal gets sprite 3, then the earned ones get their own sprite. The earned
 		// count is the level, or all levels once every reward is taken.
-		Image[] medalImages = medals;
-		foreach (Image image in medalImages)
+		foreach (Image image in medals)
 		{
 			image.sprite = medalsSprite[3];
 		}
@@ -445,7 +444,7 @@ public class UIAchievementInterface : WindowBase
 
 	private float currentX;
 
-	private float newval;
+	private float targetX;
 
 	private List<Achievement> achievmentsList => AchievementManager.Instance.Achivements;
 
@@ -478,7 +477,7 @@ public class UIAchievementInterface : WindowBase
 			total += tempList[i].levels.Count;
 			// Lines appear one by one across AnimationTime in total. The loop body never runs on
 			// an empty list, so there is no division by zero count.
-			yield return new WaitForSeconds(AnimationTime / (float)achievmentsList.Count);
+			yield return new WaitForSeconds(AnimationTime / achievmentsList.Count);
 		}
 		doneCount.text = done + "/" + total;
 		StopAllCoroutines();
@@ -493,9 +492,9 @@ public class UIAchievementInterface : WindowBase
 
 	private void CheckPosition(Vector2 scrollPos)
 	{
-		foreach (AchievementLine allAchievment in allAchievments)
+		foreach (AchievementLine line in allAchievments)
 		{
-			allAchievment.HideObj();
+			line.HideObj();
 		}
 	}
 
@@ -503,12 +502,12 @@ public class UIAchievementInterface : WindowBase
 	{
 		int levelSum = 0;
 		List<int> list = new List<int>();
-		foreach (Achievement achievments in achievmentsList)
+		foreach (Achievement achievement in achievmentsList)
 		{
-			levelSum += achievments.level;
-			if (achievments.done && !achievments.RewardDone && achievments.level < achievments.levels.Count)
+			levelSum += achievement.level;
+			if (achievement.done && !achievement.RewardDone && achievement.level < achievement.levels.Count)
 			{
-				list.Add(achievmentsList.IndexOf(achievments));
+				list.Add(achievmentsList.IndexOf(achievement));
 			}
 		}
 		doneCount.text = levelSum + "/" + achievmentsList.Count * 3;
@@ -519,13 +518,13 @@ public class UIAchievementInterface : WindowBase
 	{
 		// Step size per 0.05 s tick grows with distance. A 500-unit scroll moves 83 per tick,
 		// about 7 ticks.
-		float duration = AnimationDurationByCount(Mathf.Abs(currentX - newval));
-		Debug.Log(duration);
-		while (currentX < newval)
+		float step = ScrollStepByDistance(Mathf.Abs(currentX - targetX));
+		Debug.Log(step);
+		while (currentX < targetX)
 		{
-			currentX += duration;
+			currentX += step;
 			rect.localPosition = new Vector3(0f, currentX, 0f);
-			if (currentX >= newval)
+			if (currentX >= targetX)
 			{
 				StopAllCoroutines();
 			}
@@ -533,13 +532,13 @@ public class UIAchievementInterface : WindowBase
 		}
 	}
 
-	private float AnimationDurationByCount(float countToUpdate)
+	private float ScrollStepByDistance(float distance)
 	{
-		if (countToUpdate < 200f)
+		if (distance < 200f)
 		{
 			return 42f;
 		}
-		if (countToUpdate < 800f)
+		if (distance < 800f)
 		{
 			return 83f;
 		}
@@ -566,13 +565,13 @@ public class UIAchievementInterface : WindowBase
 
 	public override void OnClose()
 	{
-		foreach (AchievementLine allAchievment in allAchievments)
+		foreach (AchievementLine line in allAchievments)
 		{
-			allAchievment.Active = false;
+			line.Active = false;
 		}
-		RectTransform component = achievementsPool.GetComponent<RectTransform>();
+		RectTransform poolRect = achievementsPool.GetComponent<RectTransform>();
 		// Puts the pool back at y 165 for the next opening.
-		component.localPosition = new Vector3(0f, 165f, 0f);
+		poolRect.localPosition = new Vector3(0f, 165f, 0f);
 		scroller.onValueChanged.RemoveAllListeners();
 	}
 
