@@ -56,12 +56,12 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A long press on the building at _at starts its drag; a walker that passes under the finger takes the press,
+		/// A long press on the building at _at starts its drag; a walker that passes or stands under the finger takes the press,
 		/// and the player presses again.
 		/// </summary>
 		private static void LongPress(Vector3 _at)
 		{
-			for (int press = 0; press < 3 && Map.instance.currentMode != Map.MapControlMode.Drag; press++)
+			for (int press = 0; press < 10 && Map.instance.currentMode != Map.MapControlMode.Drag; press++)
 				Press(_at, 1f);
 		}
 

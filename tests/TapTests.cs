@@ -43,13 +43,13 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A press held still on the map object (over its middle) until it counts as a long press; a walker that passes
+		/// A press held still on the map object (over its middle) until it counts as a long press; a walker that passes or stands
 		/// under the finger takes the press, and the player lets go and presses again.
 		/// </summary>
 		private static void LongPress(MapObject _object)
 		{
 			Point(_object.transform.position + Vector3.up * 0.5f);
-			for (int press = 0; press < 3 && Map.instance.currentMode != Map.MapControlMode.Drag; press++)
+			for (int press = 0; press < 10 && Map.instance.currentMode != Map.MapControlMode.Drag; press++)
 			{
 				UnityEngine.Input.SetMouseButton(0, false);
 				Frames(2);
