@@ -89,7 +89,7 @@ public class AttractedParticles : SpawnableProp {
             intentionAmount++;
             // The delay grows with the curve up to 0.05 s; delays of 0.002 s or less emit in the
             // same frame.
-            var delay = Mathf.Lerp(0, 0.05f, emissionDelayCurve.Evaluate((float)i / (float)amount));
+            var delay = Mathf.Lerp(0, 0.05f, emissionDelayCurve.Evaluate((float)i / amount));
 
             if (delay > 0.002f)
                 yield return new WaitForSeconds(delay);

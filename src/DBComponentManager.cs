@@ -149,7 +149,7 @@ public class DBComponentManager : ScriptableObject
         public ComponentLink(ScriptableObject _owner, Type _componentType)
         {
             ComponentType = _componentType;
-            Component = (ScriptableObject)CreateInstance(_componentType);
+            Component = CreateInstance(_componentType);
 
             Component.hideFlags = HideFlags.HideInHierarchy;
             iComponent created = (iComponent)Component;
