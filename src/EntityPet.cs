@@ -66,7 +66,7 @@ public class EntityPet : EntityRepairable
                 Area = AreaManager.FindArea(this.ViewObjectPosition);
                 if (Area == null) return false;
                 // The required level is whichever is higher, the area's or the recipe's.
-                var level = Mathf.Max((int)Area.Level, RepairInfo.Level);
+                var level = Mathf.Max(Area.Level, RepairInfo.Level);
                 // In a locked area the click opens that area's unlock flow rather than the taming
                 // dialog.
                 if(!Area.Unlocked)

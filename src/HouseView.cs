@@ -26,6 +26,6 @@ public class HouseView : MonoBehaviour, IEntityView
         if (!(_base is EntityBuilder))
             this.SetImage(_data.icon);
         else
-            this.SetImage(((_base as EntityBuilder).Entity as EntityData).icon);
+            this.SetImage((_base as EntityBuilder).Entity.icon);
     }
 }
