@@ -684,7 +684,7 @@ public class TiledAreaBase : MonoBehaviour
         {
             // A clone holds the old mesh so it can fade out while the new mesh fades in on the
             // main renderer.
-            tempObj = (GameObject)Instantiate(HighlightPrefab);
+            tempObj = Instantiate(HighlightPrefab);
         }
         tempObj.GetComponent<MeshFilter>().sharedMesh = _meshPrevious;
         MeshRenderer rndTemp = tempObj.GetComponent<MeshRenderer>(), rnd = GetComponent<MeshRenderer>();
@@ -740,14 +740,14 @@ public class TiledAreaBase : MonoBehaviour
                             // Repeat mode stretches the UVs so the texture repeats once per Ratio
                             // cells. For example, YScale 4 with Ratio 2 gives a UV factor of 2, and
                             // never less than 1.
-                            uvChange = new Vector2(Mathf.Max(1, Mathf.Round((float)grid.YScale / cachedPattern.Ratio)), 1);
+                            uvChange = new Vector2(Mathf.Max(1, Mathf.Round(grid.YScale / cachedPattern.Ratio)), 1);
                             break;
 
                         case OptimizationType.OptimizedTiled:
                             // Tiled mode splits the strip into quads instead of stretching the
                             // UVs. For example, YScale 5 with Tiling 0.5 rounds to 2 quads, and
                             // never fewer than 1.
-                            resolution = new Pathfinding.Int2(1, Mathf.Max(1, Mathf.RoundToInt((float)grid.YScale * cachedPattern.Tiling)));
+                            resolution = new Pathfinding.Int2(1, Mathf.Max(1, Mathf.RoundToInt(grid.YScale * cachedPattern.Tiling)));
                             break;
                     }
                     break;
@@ -757,11 +757,11 @@ public class TiledAreaBase : MonoBehaviour
                     switch (OptimizeSides)
                     {
                         case OptimizationType.OptimizedRepeat:
-                            uvChange = new Vector2(Mathf.Max(1, Mathf.Round((float)grid.XScale / cachedPattern.Ratio)), 1);
+                            uvChange = new Vector2(Mathf.Max(1, Mathf.Round(grid.XScale / cachedPattern.Ratio)), 1);
                             break;
 
                         case OptimizationType.OptimizedTiled:
-                            resolution = new Pathfinding.Int2(Mathf.Max(1, Mathf.RoundToInt((float)grid.XScale * cachedPattern.Tiling)), 1);
+                            resolution = new Pathfinding.Int2(Mathf.Max(1, Mathf.RoundToInt(grid.XScale * cachedPattern.Tiling)), 1);
                             break;
                     }
                     break;
@@ -781,8 +781,8 @@ public class TiledAreaBase : MonoBehaviour
             // The depth layer is also the submesh index, so the background goes to submesh 1 and
             // can use a second material.
             var triangles = _triangles[i];
-            var massScale = new Vector3((float)grid.XScale / (float)resolution.x, 0,
-                                        (float)grid.YScale / (float)resolution.y);
+            var massScale = new Vector3((float)grid.XScale / resolution.x, 0,
+                                        (float)grid.YScale / resolution.y);
             // Pattern vertices span -0.5..0.5, so scaling them by massScale and offsetting by half
             // of it places the merged rectangle. Subtracting x and z shifts each sub-tile. For
             // example, XScale 3 with resolution 3 gives massScale.x 1 and three unit quads side by

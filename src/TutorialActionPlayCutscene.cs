@@ -19,7 +19,7 @@ public class TutorialActionPlayCutscene : TutorialAction
     {
         // An asset cutscene is instantiated so the asset itself is never played or changed; a
         // scene cutscene is played directly.
-        var cutscene = this.isAsset ? ((GameObject)GameObject.Instantiate(this.Target.gameObject)).GetComponent<CinemaDirector.Cutscene>() : this.Target;
+        var cutscene = this.isAsset ? GameObject.Instantiate(this.Target.gameObject).GetComponent<CinemaDirector.Cutscene>() : this.Target;
         this.realTarget = cutscene;
         if(this.realTarget != this.Target)
         {
